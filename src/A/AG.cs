@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Android.App;
+using Android.Views;
+using Android.OS;
+using Android.Widget;
+
+using IrasBasic;
+using IrasBasic.Utility;
+
+namespace A
+{
+    /// <summary>
+    /// Adapter for server accounts, keeping parallel availability and checked lists indexed like
+    /// settingsList.
+    /// </summary>
+    internal sealed class AG : BaseAdapter<IrasBasic.IrasProjectUserSettings>
+    {
+        private List<IrasBasic.IrasProjectUserSettings> settingsList;
+        private Activity activity;
+        //доступность элементов списка
+        private List<bool> availability;
+        private bool allowAll;
+        //состояния чекбоксов элементов списка
+        private List<bool> checkedStates;
+        
+        internal AG(object b, List<IrasBasic.IrasProjectUserSettings> e, bool g)
+        {
+            if (b != null)
+            {
+                if (b is Activity)
+                {
+                    this.activity = (b as Activity);
+                    
+                    // settingsList is shared with the caller; the parallel lists are sized from it
+                    // once, so adding items later makes them mismatch and index out of range.
+                    this.settingsList = e;
+                    
+                    this.checkedStates = new List<bool>();
+
+                    this.availability = new List<bool>();
+                    
+                    this.allowAll = g;
+                    
+                    int state = II.C(17410);
+                    
+                    while (state < this.settingsList.Count)
+                    {
+                        this.checkedStates.Add(II.C(17414) != 0);
+                        
+                        this.availability.Add(II.C(17418) != 0);
+
+                        state += II.C(17422);
+                    }
+                    
+                    // An account counts as a match only when ServerUrl, UserName and Password all
+                    // agree with an entry from AF.P(); duplicate entries mark the same index
+                    // again.
+                    using (List<IrasBasic.IrasProjectUserSettings>.Enumerator enumerator = AF.P().GetEnumerator())
+                    {
+                        while (enumerator.MoveNext())
+                        {
+                            IrasBasic.IrasProjectUserSettings userSettings = enumerator.Current;
+                            
+                            int num = II.C(17426);
+
+                            while (num < this.settingsList.Count)
+                            {
+                                //если URL, имя пользователя и пароль совпадают
+                                if (userSettings.ServerUrl == this.settingsList[num].ServerUrl
+                                    && (userSettings.UserName == this.settingsList[num].UserName
+                                        && userSettings.Password == this.settingsList[num].Password))
+                                {
+                                    this.availability[num] = (II.C(17430) != 0);
+                                    
+                                    // Matched accounts are pre-checked only when allowAll is off.
+                                    if (!g)
+                                    {
+                                        this.checkedStates[num] = (II.C(17434) != 0);
+                                    }
+                                }
+                                
+                                num += II.C(17438);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+
+        public override IrasProjectUserSettings this[int position]
+        {
+            get
+            {
+                return this.settingsList[position];
+            }
+        }
+        /// <summary>
+        /// Exposes the live checked list, so changes made by the caller show up in D and in
+        /// GetView.
+        /// </summary>
+        public List<bool> C
+        {
+            get
+            {
+                return this.checkedStates;
+            }
+        }
+        /// <summary>
+        /// Builds a new list of the checked accounts in settingsList order.
+        /// </summary>
+        public List<IrasProjectUserSettings> D
+        {
+            get
+            {
+                List<IrasProjectUserSettings> list = new List<IrasProjectUserSettings>();
+                
+                int num3 = II.C(17310);
+
+                while (num3 < this.settingsList.Count)
+                {
+                    if (this.checkedStates[num3])
+                    {
+                        list.Add(this.settingsList[num3]);
+                    }
+                    num3 += II.C(17314);
+                }
+
+                return list;
+            }
+        }
+
+
+        public override long GetItemId(int position)
+        {
+            return position;
+        }
+
+
+        public override int Count
+        {
+            get
+            {
+                return this.settingsList.Count;
+            }
+        }
+
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            //конвертируемое view
+            View view = convertView;
+
+            CheckBox checkBoxisItemSelected = null;
+
+            if (position >= this.settingsList.Count)
+            {
+                return null;
+            }
+
+            if (view == null)
+            {
+                {
+                    try
+                    {
+                        // Inflated with no parent, so layout parameters from the root are not
+                        // applied.
+                        view = activity.LayoutInflater.Inflate(II.C(17318), null);
+                        
+                        (view.FindViewById<LinearLayout>(II.C(17322))).Click += delegate
+                        {//срабатывает при нажатии на элемент списка
+                            // Entries can be toggled when allowAll is set, or when availability
+                            // for that entry is false.
+                            if (allowAll || !availability[position])
+                            {
+                                checkBoxisItemSelected = view.FindViewById<CheckBox>(II.C(26476));
+                                
+                                // Flips the stored state by comparing it to a constant, then
+                                // mirrors it onto the checkbox.
+                                checkedStates[position] = (checkedStates[position] ? 1 : 0) == II.C(26480);
+                                
+                                checkBoxisItemSelected.Checked = checkedStates[position];
+                            }
+                        };
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Console.WriteLine(ex.Message ?? "");
+                    }
+                }
+            }
+            
+            if (view != null)
+            {
+                if (position < this.settingsList.Count)
+                {
+                    IrasProjectUserSettings irasProjectUserSettings = this[position];
+                    
+                    checkBoxisItemSelected = view.FindViewById<CheckBox>(II.C(17326));
+                    
+                    //устанавливаем выбран/не выбран
+                    checkBoxisItemSelected.Checked = this.checkedStates[position];
+
+                    TextView textView = view.FindViewById<TextView>(II.C(17330));
+                    
+                    textView.SetTextSizeDirect(II.E(17334));
+                    
+                    textView.Text = irasProjectUserSettings.ServerUrl;
+                    
+                    TextView textView2 = view.FindViewById<TextView>(II.C(17338));
+                    
+                    textView2.SetTextSizeDirect(II.E(17342));
+                    
+                    textView2.Text = irasProjectUserSettings.ProjectName;
+
+                    TextView textView3 = view.FindViewById<TextView>(II.C(17346));
+                    
+                    textView3.SetTextSizeDirect(II.E(17350));
+                    
+                    textView3.Text = irasProjectUserSettings.UserName;//имя пользователя
+                    
+                    TextView textView4 = view.FindViewById<TextView>(II.C(17354));
+                    
+                    textView4.SetTextSizeDirect(II.E(17358));
+                    
+                    textView4.Text = this.E(irasProjectUserSettings.Password);//пароль
+                    
+                    TextView textView5 = view.FindViewById<TextView>(II.C(17362));
+                    
+                    textView5.SetTextSizeDirect(II.E(17366));
+
+                    // The status text and its colour both follow availability, so the two always
+                    // agree.
+                    string userWoiOption = availability[position] ? Txt.Get(Text.Доступен) : Txt.Get(Text.Занят);
+                    textView5.Text = userWoiOption;
+                    
+                    textView5.SetTextColor(availability[position] ? new Android.Graphics.Color(II.C(17390), II.C(17394), II.C(17398)) : new Android.Graphics.Color(II.C(17378), II.C(17382), II.C(17386)));
+                }
+            }
+
+            return view;//конвертированный view
+        }
+        /// <summary>
+        /// Masks a password with one character per step through its length, so only its length is
+        /// shown; a null b throws.
+        /// </summary>
+        private string E(string b)
+        {
+            string text = "";
+
+            int num = II.C(17402);
+
+            while (num < b.Length)
+            {
+                text += HI.C(42312);
+                num += II.C(17406);
+            }
+            
+            return text;
+        }
+    }
+}

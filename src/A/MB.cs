@@ -1,0 +1,386 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Support.V4.App;
+using Android.Graphics;
+using IrasBasic;
+using System;
+using System.Collections.Generic;
+using IrasBasic.BackgroundService;
+using System.IO;
+using IrasBasic.Activitys;
+using IrasBasic.Db;
+using Android.Media;
+using Android.Runtime;
+using Android.Net;
+
+namespace A
+{
+	/// <summary>
+	/// Central helper for the program's paths, activities and notifications
+	/// </summary>
+	internal sealed partial class MB
+	{
+		/// <summary>
+		/// Get the path to the folder of the program
+		/// </summary>
+		internal static string get_D() { return get_F() + IrasBasic.Text.File_System.Directory_Sep_Char + IrasBasic.Text.File_System.Applications_Dir_Name + IrasBasic.Text.File_System.Directory_Sep_Char; }
+		/// <summary>
+		/// Get the path to the folder of the project
+		/// </summary>
+		internal static string get_E() { return get_F() + IrasBasic.Text.File_System.Directory_Sep_Char + IrasBasic.Text.File_System.Projects_Dir_Name + IrasBasic.Text.File_System.Directory_Sep_Char; }
+
+        /// <summary>
+        /// Get the path to the folder of the program on the external storage
+        /// </summary>
+        internal static string get_F() { return Android.OS.Environment.ExternalStorageDirectory.Path + IrasBasic.Text.File_System.Directory_Sep_Char; }
+        /// <summary>
+        /// Get the path to the folder of the sounds
+        /// </summary>
+        internal static string get_H() { return get_F() + IrasBasic.Text.File_System.Directory_Sep_Char + IrasBasic.Text.File_System.Sounds_Dir_Name + IrasBasic.Text.File_System.Directory_Sep_Char; }
+
+        /// <summary>
+        /// Gets the name of the program
+        /// </summary>
+        internal static string get_I()
+        {
+            return Txt.Get(Text.IrasX_String_Minus);
+        }
+
+        /// <summary>
+        /// Public static fields with no initialiser, so each starts at 0.
+        /// </summary>
+        internal static int C;
+        internal static int D;
+        internal static int E;
+        internal static int F;
+        internal static int H;
+        internal static int I;
+        
+        internal static int md;
+        internal static int me;
+
+        /// <summary>
+        /// The single instance of the class MB
+        /// </summary>
+        private static MB instance;
+        
+
+        /// <summary>
+        /// Pointer to the Preferences of your choice were tailored
+        /// </summary>
+        private ISharedPreferences preferences;
+
+        /// <summary>
+        /// Indicator for whether the service IrasBackgroundService is active
+        /// </summary>
+        private bool serviceIsStarted;
+
+        /// <summary>
+        /// Indicator for whether the application is shut
+        /// </summary>
+        private bool isFinishing;
+
+        /// <summary>
+        /// List with the activities
+        /// </summary>
+        internal List<Activity> mj = new List<Activity>();
+
+        public MB()
+        {
+            
+        }
+       
+        /// <summary>
+        /// Get an instance of the class MB
+        /// </summary>
+        /// <returns>the object MB</returns>
+        public static MB get_C ()
+        {
+            // Lazy creation with no lock, so two threads calling this at once for the first time
+            // can each build their own MB. The public constructor also lets callers create
+            // instances outside this one.
+            if (instance == null)
+            {
+                instance = new MB();
+            }
+            return instance;
+        }
+
+        /// <summary>
+        /// Pointer to the Preferences of your choice were tailored
+        /// </summary>
+        internal ISharedPreferences Preferences
+        {
+            get
+            {
+                return preferences;
+            }
+            set
+            {
+                preferences = value;
+            }
+        }
+
+        /// <summary>
+        /// Indicator for whether the service IrasBackgroundService is active
+        /// </summary>
+        internal bool ServiceIsStarted
+        {
+            get
+            {
+                return serviceIsStarted;
+            }
+            set
+            {
+                serviceIsStarted = value;
+            }
+        }
+        
+
+        /// <summary>
+        /// Indicator for whether the application is shut
+        /// </summary>
+        internal bool IsFinishing
+        {
+            get
+            {
+                return isFinishing;
+            }
+            private set
+            {
+                isFinishing = value;
+            }
+        }
+
+        /// <summary>
+        /// Adds an Activity to the list 
+        /// </summary>
+        internal void J(Activity activity)
+        {
+            // Duplicates are ignored, so an activity registered twice is finished only once by K.
+            if (!mj.Contains(activity))
+            {
+                mj.Add(activity);
+            }
+        }
+        
+        /// <summary>
+        /// Closes all activities
+        /// </summary>
+        internal void K()
+        {
+            // Set before closing so code run while the activities finish can see that the
+            // application is being shut.
+            IsFinishing = true;
+            // Always removes index 0 in the finally block, even when Finish throws, so the loop
+            // ends and every activity leaves the list exactly once.
+            while (mj.Count > 0)
+            {
+                try
+                {
+                    mj[0].Finish();
+                }
+                catch
+                {
+                }
+                finally
+                {
+                    mj.RemoveAt(0);
+                }
+            }
+        }
+        
+        /// <summary>
+        /// Creates the folders of the program
+        /// </summary>
+        internal void L()
+        {
+            try
+            {
+                // get_F is created first because the other three folders sit inside it. Any IO
+                // failure is swallowed, so later folders may be missing without notice.
+                if (!System.IO.Directory.Exists(get_F()))
+                {
+                        System.IO.Directory.CreateDirectory(get_F());
+                }
+                if (!System.IO.Directory.Exists(get_H()))
+                {
+                        System.IO.Directory.CreateDirectory(get_H());
+                }
+                if (!System.IO.Directory.Exists(get_D()))
+                {
+                        System.IO.Directory.CreateDirectory(get_D());
+                }
+                if (!System.IO.Directory.Exists(get_E()))
+                {
+                        System.IO.Directory.CreateDirectory(get_E());
+                }
+            }
+            catch
+            {
+            }
+        }
+        
+        /// <summary>
+        /// Creates an intent for the service start of IrasBackgroundService
+        /// </summary>
+        internal Intent M(Activity activity)
+        {
+            return new Intent(activity, typeof(IrasBackgroundService));
+        }
+
+        /// <summary>
+        /// Creates Intent for the opening of Program
+        /// </summary>
+        internal Intent N(Context context, string openUrl)
+        {
+
+            var intent = new Intent(context, typeof(MainActivity));
+            var action = intent.SetAction(Text.Iras_Notification_Intent_Open_Activity);
+            // SingleTop with ClearTop brings an existing MainActivity to the front and drops the
+            // activities above it, instead of stacking a new one.
+            var flags = intent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.ClearTop);
+            var category = intent.AddCategory(Text.Android_Intent_Category_Launcher);
+            // A null openUrl leaves the extra out entirely, so the receiver sees no URL rather
+            // than an empty one.
+            if (openUrl != null)
+            {
+
+                var url = intent.PutExtra(Text.Iras_Task_Open_Url, openUrl);
+            }
+            return intent;
+             
+        }
+        /// <summary>
+        /// Get the foreground service type by version of SDK
+        /// </summary>
+        internal static int O ()
+        {
+            // At SDK level 32 and above this returns 0x40000000 (special use); below that it
+            // returns 1 (data sync).
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 32)
+            {
+                return 0x40000000; // special use
+            }
+            else
+            {
+                return 1; // data sync
+            }
+        }
+        /// <summary>
+        /// Creates a foreground notification
+        /// </summary>
+        internal void P(Context context)
+        {
+
+            var intent = N(context, null);
+            // Request code 0 with no update flag means every call for this same intent gets the
+            // same pending intent back.
+            var pending = PendingIntent.GetActivity(context, 0, intent, PendingIntentFlags.Immutable);
+            var builder = new NotificationCompat.Builder(context).SetOngoing(true).SetContentIntent(pending)
+                .SetContentTitle(Txt.Get(Text.IrasX_N_RUNNING_ONE_NAME)).SetSmallIcon(Resource.Drawable.Notification);
+            var manager = (NotificationManager)context.GetSystemService(Text.Context_Service_Notification);
+
+            // Posting again under this fixed id replaces the earlier foreground notification
+            // instead of adding a second one.
+            manager.Notify(Text.Constant_Iras_Foreground_Notification, builder.Build());
+
+        }
+
+        /// <summary>
+        /// Create a notification with button and opens a 
+        /// project if you touch the notification
+        /// </summary>
+        internal void Q(Context context, string title, string text, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
+        {
+            var builder = Q(context, title, text, true, 0, Resource.Drawable.Notification, bitmap, project, firstOption, secondOption);
+        }
+
+        /// <summary>
+        /// Create a notification with button and opens a 
+        /// project if you touch the notification
+        /// </summary>
+        internal NotificationCompat.Builder Q(Context context, string title, string text, bool enabled, int number, int icon, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
+        {
+            return Q(context, title, text, enabled, number, icon, null, bitmap, project, firstOption, secondOption);
+
+        }
+
+        /// <summary>
+        /// Updates the title and text of a notification and shows it
+        /// </summary>
+        internal void S(Context context, NotificationCompat.Builder notificationBuilder, string title, string text, int id)
+        {
+            S(context, notificationBuilder, title, text, id, null);
+        }
+
+        /// <summary>
+        /// Updates the title, text and action of a notification and shows it
+        /// </summary>
+        internal void S(Context context, NotificationCompat.Builder notificationBuilder, string title, string text, int id, PendingIntent pendingIntent)
+        {
+            // The builder is changed in place, so the caller's builder keeps the new title and
+            // text for later updates.
+            var builder = notificationBuilder.SetContentTitle(title);
+            var builder2 = notificationBuilder.SetContentText(text);
+            // A null pendingIntent keeps the content intent the builder already had.
+            if (pendingIntent != null)
+            {
+                var builder3 = notificationBuilder.SetContentIntent(pendingIntent);
+            }
+            var manager = (NotificationManager)context.GetSystemService(Text.Context_Service_Notification);
+            manager.Notify(id, notificationBuilder.Build());
+        }
+
+        /// <summary>
+        /// Open a URL as file in the browser
+        /// </summary>
+        internal void T(string url, string name, Context context, IrasProject project)
+        {
+            // URLs that don't start with the project file prefix are ignored without any feedback.
+            // A null url throws here.
+            if (url.StartsWith(IrasBasic.Text.File_System_Project_URL))
+            {
+				void action()
+				{
+					try
+					{
+                        IrasBasic.Db.FileDBEntry fileDBEntry = AF.E(project, name, true, url);
+						// A null entry means no file is found, and then no viewer is started.
+						if (fileDBEntry != null)
+						{
+							var intent = new Intent(IrasBasic.Text.Android_Intent_Action_VIEW);
+                            // Every opened file goes to the same fixed name, so each call
+                            // overwrites the file written by the previous one.
+                            string filePath = Path.Combine(get_E(), Text.IrasX_Downloaded_FileName);
+
+                            File.WriteAllBytes(filePath, fileDBEntry.Data);
+
+							// The content URI is built from the projects folder path, the provider
+							// authority name and the file name, in that order, and has to point at
+							// the file written above.
+							var apkURI = Android.Net.Uri.Parse(IrasBasic.Text.Android_FileProvider_Content_Scheme + get_E() + 
+                                                   Text.Android_FileProvider_Authority_Name + "/" + 
+                                                   Text.IrasX_Downloaded_FileName);
+							var data = intent.SetData(apkURI);
+							// SetDataAndType replaces the data set just before and adds a generic
+							// MIME type so any matching viewer can be offered.
+							var type = intent.SetDataAndType(apkURI, IrasBasic.Text.Iras_Variable_MimeType_GenericType);
+							context.StartActivity(intent);
+						}
+					}
+					catch (Exception exc)
+					{
+						Console.WriteLine(IrasBasic.Text.Error_Missing_Document_UI + exc.Message + IrasBasic.Text.Int_Crlf_Preceeding + exc.StackTrace);
+						AE.I(A.L.MB, IrasBasic.Text.Error_Missing_Document_UI + exc);
+					}
+				}
+                // The lookup and the file write run through LoggedAsync rather than in the
+                // caller's flow. Any failure is written to the console and to AE.I instead of
+                // being thrown.
+                IrasBasic.LoggedAsync.Do(action);
+			}
+		}
+    }
+}

@@ -1,0 +1,959 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using IrasBasic;
+using IrasBasic.Api;
+using IrasBasic.Db;
+using System.Threading.Tasks;
+using A;
+namespace A
+{
+internal sealed class NC : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasApiNewEventsReceivedConsumer
+{
+	Dictionary<int, DF> eventLists;
+
+	AC uiConsumer;
+	BC mediaProgressConsumer;
+
+	volatile bool countdownRunning;
+	volatile int countdownRemaining;
+	int currentTab;
+	int requestedTab;
+	object selectionLock;
+	int cachedMediaCount;
+	int mediaCount;
+
+	IrasBasic.ServerBoxApi api;
+
+	System.Threading.CancellationTokenSource cacheCancellation;
+
+	static int reservedCount;
+	static int reservedIndex;
+
+	IrasBasic.EventInfoDetail selectedEvent;
+	bool isEventListLoading;
+	bool isEventDetailsLoading;
+	bool isEventMapLoading;
+	bool isCameraButtonVisible;
+	byte[] currentMapPreviewImage;
+	bool currentTabChanged;
+	IrasBasic.IrasProject project;
+
+	List<IrasBasic.EventInfo> groupPlaceholderEvents;
+	IrasBasic.Api.JSONRevisionOverviewElement selectedRevisionOverviewElement;
+
+	object mediaCacheLock = new Object ();
+	object eventListsLock = new Object ();
+
+	internal NC (IrasBasic.IrasProject b)
+	{
+		selectionLock = new Object ();
+
+		api = b.Api;
+		Project = b;
+
+		api.AddCompleteEventConsumer (this);
+
+		BC ();
+	}
+
+	internal IrasBasic.EventInfoDetail SelectedEvent {
+		get { return selectedEvent;}
+		private set{selectedEvent=value;}
+	}
+
+	internal bool IsEventListLoading {
+		get { return isEventListLoading;}
+		private set{isEventListLoading=value;}
+	}
+
+	internal bool IsEventDetailsLoading {
+		get { return isEventDetailsLoading;}
+		private set{isEventDetailsLoading=value;}
+	}
+
+	internal bool IsEventMapLoading {
+		get { return isEventMapLoading;}
+		private set{isEventMapLoading=value;}
+	}
+
+	internal bool IsCameraButtonVisible {
+		get { return isCameraButtonVisible;}
+		private set{isCameraButtonVisible=value;}
+	}
+
+	internal byte[] CurrentMapPreviewImage {
+		get { return currentMapPreviewImage;}
+		private set{currentMapPreviewImage=value;}
+	}
+
+	public bool MB {
+get{
+				if (SelectedEvent != null) {
+					if (SelectedEvent.CamLink != null) {
+						string[] suffixes = { HI.C ( 7364 ), HI.C ( 7373 ), HI.C ( 7384 ), HI.C ( 7393 ), HI.C ( 7402 ) };
+						for (int i = II.C ( 4633 ); i < suffixes.Length; i+=II.C ( 4641 )) {
+							string suffix = suffixes [i];
+							if (SelectedEvent.CamLink.EndsWith (suffix)) {
+								return II.C ( 4637 ) != 0;
+							}
+						}
+						if (SelectedEvent.CamLink.Contains (HI.C ( 7411 ))) {
+							return II.C ( 4645 ) != 0;
+						}
+					}
+				}
+				return II.C ( 4649 ) != 0;
+			}
+}
+
+	internal  int NB {
+get { return cachedMediaCount; }
+// Writing through this setter notifies the progress consumer on every change. CacheMediaFiles
+// writes the field directly and notifies once per step instead.
+private set {
+				cachedMediaCount = value;
+				NotifyCachedMediaProgressChanged ();
+			}
+}
+
+	 internal int OB{
+get { return mediaCount; }
+ private set {
+				mediaCount = value;
+				NotifyCachedMediaProgressChanged ();
+			}
+}
+
+	internal bool PB{
+get{
+			if (currentTab == II.C ( 4653 ) || currentTab == II.C ( 4657 ) || currentTab == II.C ( 4661 ) || currentTab == II.C ( 4665 )) {
+				return II.C ( 4673 ) != 0;
+			}
+			return currentTab == II.C ( 4669 );
+		}
+}
+
+internal bool QB{ get { return currentTab == II.C ( 4677 ); } }
+
+internal bool CurrentTabChanged{
+get { return currentTabChanged; }
+			private set {
+				currentTabChanged = value;
+			}
+}
+
+	internal int RB {
+get { return currentTab; }
+// CurrentTabChanged is raised only on a real change. Setting the same tab again neither flags it
+// nor stops revision activity.
+set {
+			if (value != currentTab) {
+				currentTab = value;
+				CurrentTabChanged = II.C ( 4681 ) != 0;
+			if (currentTab != II.C ( 4685 )) {
+					api.StopRevisionActivity ();
+				}
+			}
+		}
+}
+
+	internal List<IrasBasic.EventLayer> SB { get { return api.GetEventLayerDefinitions (); } }
+
+	/// <summary>
+	/// Hands out a copy taken under eventListsLock, so callers can enumerate it while layers are
+	/// added or removed elsewhere. It returns null if copying fails, so callers must check for
+	/// null.
+	/// </summary>
+	internal Dictionary<int, DF> TB { get { 
+try {
+				lock (eventListsLock) {
+					return new Dictionary<int, DF> (eventLists);
+				}
+			} catch (Exception e) {
+				AE.I ((L)II.C ( 4693 ), e.Message + HI.C ( 7426 ) + e.StackTrace);
+				return null;
+			}
+}
+	}
+
+	internal BC UB { get { return mediaProgressConsumer; } set {
+if (mediaProgressConsumer != value) {
+				mediaProgressConsumer = value;
+
+				if (mediaProgressConsumer != null) {
+					mediaProgressConsumer.CachedMediaItemsProgessChanged ();
+				}
+			}
+}
+	}
+
+	internal AC VB { get { return uiConsumer; } 
+set {
+			// The order matters. ApplyConfiguration runs first so the new consumer sees the layer
+			// setup before the first UiChanged and before the current events are applied.
+			if (uiConsumer != value) {
+				uiConsumer = value;
+				if (uiConsumer != null) {
+					ApplyConfiguration ();
+					NotifyUiChanged ();
+					ApplyCurrentEvents ();
+				}
+			}
+}
+	}
+
+	internal IrasBasic.ServerBoxApi WB { get { return api; } }
+
+	internal IrasBasic.IrasProject Project {
+get { return project; }
+private set { project= value; }
+}
+
+	public void XB (IrasBasic.RevisionRequestType_e a, int c)
+	{
+api.SetRevisionPollMode (a, c);
+	}
+
+	public IrasBasic.RevisionRequestType_e YB { get { return api.Requesttype; } }
+
+	public int ZB { get { return api.RevsionPollID; } }
+
+internal void AC ()
+	{
+		if (eventLists != null) {
+			if (eventLists.ContainsKey (II.C ( 4697 ))) {
+				eventLists [II.C ( 4701 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.AllEvents);
+			}
+			if (eventLists.ContainsKey (II.C ( 4709 ))) {
+				eventLists [II.C ( 4713 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.NewEvents);
+			}
+			if (eventLists.ContainsKey (II.C ( 4721 ))) {
+			eventLists [II.C ( 4725 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.MyEvents);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Resets to the two built-in lists and drops any layer lists. It runs from the constructor, so
+	/// eventLists is never null afterwards.
+	/// </summary>
+	public void BC ()
+	{
+		lock (eventListsLock) {
+		eventLists = new Dictionary<int, DF> ();
+		eventLists.Add (II.C ( 4737 ), new DF (IrasBasic.Txt.Get (IrasBasic.Text.AllEvents), II.C ( 4745 )));
+		eventLists.Add (II.C ( 4749 ), new DF (IrasBasic.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 4757 )));
+		}
+		currentTab = II.C ( 4761 );
+	}
+
+	internal void CC ()
+	{
+		if (RB == II.C ( 4765 )) {
+			JC (II.C ( 4769 ));
+		}
+	}
+
+	internal void DC (int b)
+	{
+		lock (selectionLock) {
+			if (eventLists.ContainsKey (currentTab)) {
+				eventLists [currentTab].SelectedEventIndex = b;
+			}
+		}
+	}
+
+	internal async void EC (IrasBasic.EventInfo a)
+	{
+		try {
+			IrasBasic.EventInfo selected = null;
+
+			System.GC.Collect ();
+			int selectedIndex = II.C ( 24512 );
+			int position = II.C ( 24516 );
+			bool found = II.C ( 24520 ) != 0;
+			// position counts the items before the match. If nothing matches, it ends equal to the
+			// list count, which the range check under the lock then replaces with the fallback
+			// index.
+			foreach (IrasBasic.EventInfo item in eventLists [currentTab].C) {
+				if (ReferenceEquals (item, a)) {
+					found = II.C ( 24524 ) != 0;
+					break;
+				}
+				position += II.C ( 24528 );
+			}
+			if (found) {
+				selectedIndex = position;
+			}
+
+			if (position < II.C ( 24536 )) {
+				return;
+			}
+
+		// The list is checked again under selectionLock because it may have been replaced since
+		// the unlocked scan above.
+		lock (selectionLock) {
+				if (eventLists.ContainsKey (currentTab)) {
+					
+					if (eventLists [currentTab].C.Count > position) {
+					selectedIndex = position;
+				} else {
+		selectedIndex = II.C ( 24544 );
+				}
+
+					if (eventLists [currentTab].C.Count > selectedIndex) {
+						selected = eventLists [currentTab].C [selectedIndex];
+					}
+
+					eventLists [currentTab].SelectedEventIndex = selectedIndex;
+				}
+			}
+
+			// Shared preview loader. It falls back to a null image when the URL matches the empty
+			// marker or the cached entry has no data, and it always clears the map-loading flag
+			// afterwards.
+			System.Action loadPreview = async delegate {
+				string previewUrl = api.GetPicUrlForEvent (selected);
+				if (previewUrl.Equals (HI.C ( 14613 ))) {
+					CurrentMapPreviewImage = null;
+				} else {
+					IrasBasic.Db.FileDBEntry preview = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (() => AF.E (Project, api.GetEventInfoDetail (selected).MediaKey, II.C ( 24492 ) != 0, previewUrl));
+					if (preview != null && preview.Data != null && preview.Data.Length != 0) {
+						CurrentMapPreviewImage = preview.Data;
+					} else {
+						CurrentMapPreviewImage = null;
+					}
+				}
+				IsEventMapLoading = II.C ( 27052 ) != 0;
+				NotifyUiChanged ();
+			};
+
+			CurrentMapPreviewImage = null;
+			IsCameraButtonVisible = II.C ( 24552 ) != 0;
+
+				if (selected != null) {
+					if (selected.EventId == 0) {
+							IsEventMapLoading = II.C ( 24556 ) != 0;
+			if (selected is IrasBasic.EventInfoDetail) {
+								SelectedEvent = selected as IrasBasic.EventInfoDetail;
+							} else if (selected != null) {
+								SelectedEvent = new IrasBasic.EventInfoDetail (selected);
+							}
+							NotifyUiChanged ();
+
+		 string b = api.GetPicUrlForEvent (selected);
+		 IrasBasic.Db.FileDBEntry c = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (delegate {
+								if (string.IsNullOrEmpty (selected.MediaKey)) {
+									return null;
+								}
+								return AF.E (api.Project, selected.MediaKey, II.C ( 24496 ) != 0, b);
+							});
+
+						// A null result means nothing was found for this media key. The preview is
+						// then fetched in the background so this caller is not held up. When an
+						// entry exists, the preview is loaded inline.
+						if (c == null) {
+							IrasBasic.LoggedAsync.Do (() => {
+								try {
+									loadPreview.Invoke ();
+								} catch (Exception ex) {
+									IF.S (HI.C ( 45829 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
+									throw;
+								}
+							});
+						} else {
+							loadPreview.Invoke ();
+						}
+					}else{
+						if (api.IsEventInfoDetailCached (selected)) {
+							SelectedEvent = api.GetEventInfoDetail (selected);
+							NotifyUiChanged ();
+						} else {
+		IsEventDetailsLoading = II.C ( 24568 ) != 0;
+
+				NotifyUiChanged ();
+						// Details are fetched in the background. The loading flag is cleared and
+						// the UI notified only after a successful fetch. Exceptions are logged and
+						// rethrown.
+						IrasBasic.LoggedAsync.Do (() => {
+			try {
+								SelectedEvent = api.GetEventInfoDetail (selected);
+								IsEventDetailsLoading = II.C ( 24488 ) != 0;
+								NotifyUiChanged ();
+						} catch (Exception ex) {
+		IF.S (HI.C ( 45878 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
+								throw;
+							}
+							});
+						}
+
+					string b = api.GetPicUrlForEvent (selected);
+							IrasBasic.Db.FileDBEntry c = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (delegate {
+								if (string.IsNullOrEmpty (selected.MediaKey)) {
+									return null;
+								}
+								return AF.E (api.Project, selected.MediaKey, II.C ( 24500 ) != 0, b);
+							});
+
+						if (c == null) {
+							IsEventMapLoading = II.C ( 24580 ) != 0;
+							IrasBasic.LoggedAsync.Do (() => {
+								try {
+									loadPreview.Invoke ();
+								} catch (Exception ex) {
+									IF.S (HI.C ( 45927 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
+									throw;
+								}
+							});
+						} else {
+							loadPreview.Invoke ();
+						}
+					}
+				}else{
+					SelectedEvent = null;
+					NotifyUiChanged ();
+				}
+				
+		} catch (Exception e) {
+			IF.Z (e);
+		}
+	}
+
+internal void FC ()
+	{
+		if (currentTab == II.C ( 4781 )) {
+			countdownRemaining = II.C ( 4785 );
+			return;
+		}
+		countdownRemaining = II.C ( 4789 );
+	}
+
+	 /// <summary>
+	 /// A new call only resets the remaining count. The running loop picks up the new value, so
+	 /// repeated arrivals extend one countdown rather than starting several.
+	 /// </summary>
+	 void StartTabResetCountdown (int a)
+	{
+		countdownRemaining = a;
+		if (!countdownRunning) {
+			System.Threading.Tasks.Task b = VD.C (new System.Action (RunTabResetCountdown));
+		}
+	}
+
+	void RunTabResetCountdown ()
+	{
+		countdownRunning = II.C ( 4793 ) != 0;
+
+		// Each pass waits one IF.Q interval and then counts down. Once the count reaches zero, the
+		// view moves to the lowest layer that holds events, unless one of the excluded tabs is
+		// shown or that layer is already current.
+		while (countdownRemaining > II.C ( 4805 )) {
+			IF.Q (II.C ( 4797 ));
+		countdownRemaining -= II.C ( 4801 );
+		}
+		countdownRunning = II.C ( 4809 ) != 0;
+
+        System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> currentEvents = api.GetCurrentEvents ();
+		int needReset=GetLowestLayerWithEvents (currentEvents);
+		if (currentTab != II.C ( 4813 ) && currentTab != II.C ( 4817 ) && currentTab != II.C ( 4821 ) && currentTab != II.C ( 4825 )&&needReset!=currentTab) {
+				LC (needReset, II.C ( 4829 ) != 0);
+			}
+	}
+
+	internal int IC ()
+	{
+        System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> a = api.GetCurrentEvents ();
+		return GetLowestLayerWithEvents (a);
+	}
+
+	 /// <summary>
+	 /// While a countdown is running, the request is only recorded in requestedTab. The tab changes
+	 /// when the countdown ends, not here.
+	 /// </summary>
+	 internal void JC (int a)
+	{
+		requestedTab = a;
+
+		if (!countdownRunning) {
+			LC (requestedTab, II.C ( 4833 ) != 0);
+		}
+	}
+
+	/// <summary>
+	/// Returns the smallest layer id whose list is not empty. Keys absent from eventLists are
+	/// ignored. If no list qualifies, the starting value is returned unchanged.
+	/// </summary>
+	int GetLowestLayerWithEvents(System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> currentEvents)
+	{
+		int b = II.C ( 4837 );
+
+		foreach (int c in currentEvents.Keys) {
+				if (eventLists.ContainsKey (c)) {
+					
+					if (eventLists [c].C.Count > II.C ( 4841 )) {
+					b = Math.Min (c, b);
+					}
+				}
+		}
+		return b;
+	}
+
+	/// <summary>
+	/// When b is true, a countdown starts before switching, so later event arrivals do not move the
+	/// user away from this tab at once.
+	/// </summary>
+	internal void LC(int a, bool b)
+	{
+		if (a == II.C ( 4845 ) || a == II.C ( 4849 ) || a == II.C ( 4853 )) {
+			RB = a;
+			return;
+		}
+			if (!eventLists.ContainsKey (a)) {
+				return;
+			}
+
+			if (b) {
+				if (a == II.C ( 4857 )) {
+					StartTabResetCountdown (II.C ( 4861 ));
+				} else if (a != II.C ( 4865 )) {
+				StartTabResetCountdown (II.C ( 4869 ));
+				}
+			}
+
+			IrasBasic.EventInfo c;
+
+			lock (selectionLock) {
+				if (a == II.C ( 4877 ) || a == II.C ( 4881 )) {
+				RB = a;
+				} else {
+					// An unknown or empty target layer falls back to a fixed tab, so RB never
+					// points at an empty layer list.
+					if (! eventLists.ContainsKey (a) || eventLists [a].C.Count == 0) {
+						a = II.C ( 4885 );
+					}
+
+				RB = a;
+				}
+			}
+
+			NotifyUiChanged ();
+			c = null;
+		// The event is reselected only when the stored index is still inside the list.
+		// CurrentTabChanged is cleared only in that case.
+		if (eventLists [currentTab].C.Count> eventLists [currentTab].SelectedEventIndex) {
+				c = eventLists [currentTab].C [eventLists [currentTab].SelectedEventIndex];
+
+			EC (c);
+			CurrentTabChanged = II.C ( 4889 ) != 0;
+			}
+	}
+
+	/// <summary>
+	/// Ties go to the first layer in key enumeration order. If every layer is empty or has only
+	/// zero ids, the starting value is returned.
+	/// </summary>
+	int GetLayerWithNewestEvent ()
+	{
+		 System.Collections.Generic.Dictionary<int, int> a = new Dictionary<int,int>();
+
+		foreach (int b in eventLists.Keys) {
+			if (b != II.C ( 4893 ) && b != II.C ( 4897 ) && b != II.C ( 4901 )) {
+					a.Add (b, II.C ( 4905 ));
+					
+                    foreach (IrasBasic.EventInfo c2 in eventLists [b].C) {
+							a [b] = Math.Max (a [b], c2.EventId);
+						}
+			}
+		}
+
+		int d = II.C ( 4909 );
+
+		foreach (int e in a.Keys) {
+			
+		d = Math.Max (a [e], d);
+			}
+
+		int f = II.C ( 4913 );
+
+		foreach (int g in a.Keys) {
+			if (d != 0 && a [g] == d) {
+				f = g;
+				break;
+				}
+			}
+
+		return f;
+		}
+
+	void ApplyCurrentEvents()
+		{
+		System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> a = api.GetCurrentEvents ();
+
+		foreach (int b in a.Keys) {
+				if (eventLists.ContainsKey (b)) {
+
+					eventLists [b].D (a [b]);
+				} else {
+					ApplyConfiguration ();
+					// An unknown layer means the definitions are stale. The remaining layers are
+					// skipped, because ApplyConfiguration reloads them.
+					break; // Layer definition has changed, abort
+				}
+		}
+
+		int c = GetLowestLayerWithEvents (a);
+		if (c == currentTab) {
+			LC (currentTab, II.C ( 4917 ) != 0);
+		} else if (c != II.C ( 4921 )) {
+				if (currentTab != II.C ( 4925 ) && currentTab != II.C ( 4929 ) && currentTab != II.C ( 4933 ) && currentTab != II.C ( 4937 ) && currentTab != II.C ( 4941 )) {
+					
+				JC (c);
+				}
+
+		} else {
+				if (currentTab != II.C ( 4945 ) && currentTab != II.C ( 4949 ) && currentTab != II.C ( 4953 ) && currentTab != II.C ( 4957 ) && currentTab != II.C ( 4961 )) {
+
+				LC (II.C ( 4965 ), II.C ( 4969 ) != 0);
+				}
+		}
+
+		NotifyUiChanged ();
+	}
+
+	internal async void OC ()
+	{
+		string ha = await api.StartRevisionAsync ();
+	}
+
+internal async void PC ()
+	{
+		string ha = await api.StopRevisionAsync ();
+	}
+
+	internal async void QC ()
+	{
+		string ha = await api.ContinueRevisionAsync ();
+	}
+
+	/// <summary>
+	/// Updates the event layer definitions without changing other properties
+	/// </summary>
+	/// <param name="eventLayerDefinitions">Event layer definitions.</param>
+	private void UpdateEventLayers (List<IrasBasic.EventLayer> eventLayerDefinitions)
+	{
+	lock (selectionLock)
+		{
+					// Layer lists in this id range are removed and then rebuilt from the
+					// definitions. Add throws if two definitions share a LayerId.
+					for (int i = II.C ( 4989 );i<II.C ( 5001 );i+=II.C ( 4997 )) {
+						
+						if (eventLists.ContainsKey (i)) {
+							lock (eventListsLock) {
+								eventLists.Remove (i);
+							}
+						}
+					}
+					foreach(IrasBasic.EventLayer x in eventLayerDefinitions) {
+						lock (eventListsLock) {
+							eventLists.Add (x.LayerId, new DF (x.Name, x.LayerId));
+						}
+					}
+		}
+	}
+
+	public void ConfigurationChanged ()
+	{
+		AE.I ((L)II.C ( 5009 ), HI.C ( 7431 ));
+
+		if (api.Project.FbfModel != null) {
+			api.Project.FbfModel.AB ();
+		}
+		UpdateEventLayers (SB);
+
+		if (api.E) {
+			// The list is added and both names are set only when it is missing, so repeated
+			// configuration changes do not duplicate it.
+			if (!eventLists.ContainsKey (II.C ( 5013 )))
+			{
+				eventLists.Add (II.C ( 5017 ), new DF (IrasBasic.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 5025 )));
+				eventLists [II.C ( 5029 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.MyEvents);
+			}
+		} else {
+			if (eventLists.ContainsKey (II.C ( 5037 ))) {
+				bool b = eventLists.Remove (II.C ( 5041 ));
+
+				// If the removed list was on screen, the view falls back so currentTab never names
+				// a missing list.
+				if (currentTab == II.C ( 5045 )) {
+					currentTab = II.C ( 5049 );
+				}
+			}
+		}
+
+		IrasBasic.LoggedAsync.Do (new System.Action (UpdateEventOverviewList));
+
+		ApplyConfiguration ();
+	}
+
+	void OnOverviewItemsReceived (List<IrasBasic.EventInfo> a)
+	{
+		if (groupPlaceholderEvents == null) {
+			groupPlaceholderEvents = new List<IrasBasic.EventInfo> ();
+		}
+
+		List<IrasBasic.EventInfo> b = new List<IrasBasic.EventInfo> (a);
+		// Takes one representative per (BMZ, Gruppe) pair. A placeholder is added only when no
+		// entry with a zero Melder exists for that group.
+		foreach (IrasBasic.EventInfo c in b.Where((cA) => (ulong)cA.Gruppe > (ulong)(long)II.C ( 24652 )).GroupBy((cB) => new C<int,long>(cB.BMZ, cB.Gruppe)).Select((cC) => cC.First()).ToList()) {
+			if (c.Melder != 0) {
+				
+				if (b.FirstOrDefault (a1 => a1.BMZ == c.BMZ && a1.Gruppe == c.Gruppe ? a1.Melder == II.C ( 24640 ) : II.C ( 24644 ) != 0) == null) {
+					
+					// Placeholders are kept across calls and reused, so the same group keeps the
+					// same EventInfo instance between updates.
+					IrasBasic.EventInfo d = groupPlaceholderEvents.Where((cE) => cE.BMZ == c.BMZ ? cE.Gruppe == c.Gruppe : II.C ( 24648 ) != 0).FirstOrDefault();
+					if (d == null) {
+					if (c.BMZ == 0) {
+							d = new IrasBasic.EventInfo (II.C ( 5053 ), II.C ( 5057 ), IrasBasic.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.Gruppe, II.C ( 5065 )) {
+								Melder = II.C ( 5069 ),
+								Gruppe = c.Gruppe
+							};
+						} else {
+							d = new IrasBasic.EventInfo (II.C ( 5073 ), II.C ( 5077 ), IrasBasic.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.BMZ + HI.C ( 6227 ) + c.Gruppe, II.C ( 5109 )) {
+								Melder = II.C ( 5113 ),
+								Gruppe = c.Gruppe,
+								BMZ = c.BMZ
+							};
+						}
+					groupPlaceholderEvents.Add (d);
+					}
+					b.Add (d);
+				}
+			}
+		}
+
+		// Sorted by BMZ, then Gruppe, then Melder, so each placeholder sorts just before the real
+		// entries of its group.
+		b = b.OrderBy((cF) => cF.BMZ).ThenBy((cG) => cG.Gruppe).ThenBy((cH) => cH.Melder).ToList();
+		TB [II.C ( 5117 )].C = b;
+		NotifyUiChanged ();
+	}
+
+	private void NotifyCachedMediaProgressChanged ()
+	{
+		if (mediaProgressConsumer != null) {
+			mediaProgressConsumer.CachedMediaItemsProgessChanged ();
+		}
+	}
+
+	/// <summary>
+	/// Any earlier caching run is cancelled. The task gets its own token source through a local
+	/// copy, so replacing the field does not affect a run that has already started.
+	/// </summary>
+	public void UC ()
+	{
+		if (cacheCancellation == null) {
+			cacheCancellation = new System.Threading.CancellationTokenSource ();
+		} else {
+			cacheCancellation.Cancel ();
+			cacheCancellation = new System.Threading.CancellationTokenSource ();
+		}
+		System.Threading.CancellationTokenSource a = cacheCancellation;
+		var b = System.Threading.Tasks.Task.Run (() => CacheMediaFiles (a), a.Token);
+	}
+
+	void CacheMediaFiles(System.Threading.CancellationTokenSource a)
+	{
+		// The lock serialises caching runs. A new run waits until a cancelled one has left, so the
+		// counters and CachedMediaFileSize are reset only by one run at a time.
+		lock (mediaCacheLock) {
+			try {
+			mediaCount = II.C ( 24660 );
+			cachedMediaCount = II.C ( 24664 );
+			int b = II.C ( 24668 );
+			Project.CachedMediaFileSize = II.C ( 24672 );
+		// Works on a snapshot so the list can change while entries are downloaded. The first pass
+		// counts and sizes what is already cached. Downloading happens only if CacheAllMedia is
+		// set.
+		List<IrasBasic.EventInfo> c = new List<IrasBasic.EventInfo> (eventLists [II.C ( 24676 )].C);
+		foreach (IrasBasic.EventInfo d in c) {
+				if (a.IsCancellationRequested) {
+					return;
+				} else {
+					string e = WB.GetPicUrlForEvent (d);
+					string pdfUrl = WB.GetPdfUrlForEvent (d);
+					if (e != HI.C ( 14613 ) && pdfUrl != HI.C ( 14613 )) {
+						mediaCount = mediaCount + II.C ( 24680 );
+					}
+
+					FileDBEntry f = AF.E (Project, d.MediaKey, II.C ( 24684 ) != 0, e);
+					FileDBEntry g = AF.E (Project, d.MediaKey, II.C ( 24688 ) != 0, pdfUrl);
+
+					if (f != null) {
+						Project.CachedMediaFileSize += f.Data.Length;
+					}
+					if (g != null) {
+						Project.CachedMediaFileSize += g.Data.Length;
+					}
+					if (f != null || g != null) {
+						cachedMediaCount = cachedMediaCount + II.C ( 24692 );
+					}
+				}
+			}
+			NotifyCachedMediaProgressChanged ();
+			if (!WB.Project.UserSettings.CacheAllMedia) {
+			return;
+			}
+
+			foreach (IrasBasic.EventInfo d in c) {
+				if (a.IsCancellationRequested) {
+					return;
+				}
+
+				// With the Wi-Fi-only setting on, the loop waits here, polling until IF.I is true,
+				// and still honours cancellation.
+				while (WB.Project.UserSettings.CacheOnlyInWiFi && ! IF.I) {
+					if (a.IsCancellationRequested) {
+						return;
+					}
+					
+				IF.Q (II.C ( 24696 ));
+				}
+
+			string g = WB.GetPicUrlForEvent (d);
+			string pdfUrl = WB.GetPdfUrlForEvent (d);
+			// Caching stops completely, not just for this event, once this condition holds.
+			if (IF.C () <= IF.D () || !Project.O) {
+
+				break;
+				}
+			if (g != HI.C ( 14613 )) {
+				FileDBEntry f = AF.E(Project, d.MediaKey, II.C ( 24700 ) != 0, g);
+					b += II.C ( 24704 );
+				}
+			if (pdfUrl != HI.C ( 14613 )) {
+				FileDBEntry g1 = AF.E (Project, d.MediaKey, II.C ( 24708 ) != 0, pdfUrl);
+				}
+				// Math.Max keeps the progress count from dropping below the count from the first
+				// pass.
+				cachedMediaCount = Math.Max (b, cachedMediaCount);
+			NotifyCachedMediaProgressChanged ();
+			}
+			} catch (Exception) {
+			}
+		}
+	}
+
+public void ErrorOccured (IrasBasic.Api.ServerBoxErrorArgs error)
+	{
+}
+	
+	public void RevisionStateChanged ()
+	{
+NotifyUiChanged ();
+	}
+	
+	public void RevisionDateChanged ()
+	{
+		if (currentTab == II.C ( 5121 )) {
+NotifyUiChanged ();
+		}
+	}
+	
+	public void RevisionOverviewChanged ()
+	{
+NotifyUiChanged ();
+	}
+	
+	public void ConnectionStateChanged ()
+	{
+		if (!WB.IsConnected) {
+			if (WB.Project != null) {
+				if (WB.Project.UserSettings.NotifyOnDisconnect) {
+					global::A.MB c = global::A.MB.C;
+					Android.Content.Context a = IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext;
+
+                    System.String b = IrasBasic.Txt.Get (IrasBasic.Text.ConnectionLost);
+
+					System.String d = DateTime.Now.ToString () + HI.C ( 7347 ) + IrasBasic.Txt.Get (IrasBasic.Text.ConnectionLostBecauseInternetMissingOrSelectedProjectWentOffline) + HI.C ( 7490 ) + WB.Project.E + HI.C ( 7495 ) + IrasBasic.Txt.Get (IrasBasic.Text.IfThisNotesOccursRepeatedly_PleaseMakeSureYourInternetConnectionIsProperlyWorkingAndThatNoTimeoutErrorsAreLoggedByTheServer);
+
+					// The notification is built only when the user asked to be told about
+					// disconnects. UI refresh and the new-events call below run on every
+					// connection change.
+					bool e = II.C ( 5169 ) != 0;int f = II.C ( 5173 );
+					Android.Support.V4.App.NotificationCompat.Builder auc = c.Q (a, b, d, e, f, global::A.MB.O (), (Android.Graphics.Bitmap)null, WB.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
+				}
+			}
+		}
+		NotifyUiChanged ();
+		global::A.XB.H.NewEventsReceived (null);
+	}
+	
+	public void TextUpdateReceived ()
+	{
+NotifyTextUpdate ();
+	}
+	
+	public void NewEventsReceived (IrasBasic.EventUpdateEventArgs a)
+	{
+ApplyCurrentEvents ();
+	}
+
+	private void ApplyConfiguration()
+	{
+		if (uiConsumer != null) {
+			if (api.ApiVersion != 0) {
+				// Servers that report an API version below this bound are switched to a fixed poll
+				// mode. Version 0 is left unchanged.
+				if (api.ApiVersion < II.C ( 5185 )) {
+					api.SetRevisionPollMode ((IrasBasic.RevisionRequestType_e)II.C ( 5189 ), II.C ( 5193 ));
+				}
+			}
+			uiConsumer.ConfigurationChanged ();
+			if (currentTab == II.C ( 5197 )) {
+				api.StartRevisionActivity ();
+			}
+		}
+	}
+
+	private void NotifyUiChanged()
+	{
+		// Camera visibility is recomputed before every UI notification, so it always follows the
+		// current SelectedEvent.CamLink.
+		if (SelectedEvent != null && ! string.IsNullOrEmpty (SelectedEvent.CamLink)) {
+				IsCameraButtonVisible = II.C ( 5201 ) != 0;
+		} else {
+				IsCameraButtonVisible = II.C ( 5205 ) != 0;
+		}
+		AE.I ((L)II.C ( 5209 ), HI.C ( 7500 ));
+		if (uiConsumer != null) {
+			uiConsumer.UiChanged ();
+		}
+	}
+
+	private void NotifyTextUpdate()
+	{
+		if (uiConsumer != null) {
+			uiConsumer.TextUpdate ();
+		}
+	}
+
+	internal IrasBasic.Api.JSONRevisionOverviewElement SelectedRevisionOveriewElement{ get{ return selectedRevisionOverviewElement;} set{ selectedRevisionOverviewElement = value;} }
+
+	void UpdateEventOverviewList()
+	{
+		try{
+					// Overview items arrive through the callback. Current events are applied right
+					// after the request is made. Failures are logged and rethrown to LoggedAsync.
+					api.GetOverviewItems (new System.Action<List<IrasBasic.EventInfo>> (OnOverviewItemsReceived));
+					ApplyCurrentEvents ();
+		}catch(Exception e)
+		{
+			IF.S (HI.C ( 7529 ) + e.Message + HI.C ( 7052 ) + e.StackTrace);
+			throw;
+		}
+	}
+}
+	}

@@ -1,0 +1,664 @@
+namespace A {
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
+	using System.Threading;
+	using System.Threading.Tasks;
+	using Android.Graphics;
+	using IrasBasic;
+	using IrasBasic.Activitys;
+
+	/// <summary>
+	/// Singleton that owns the project list and the selected project, drives polling and turns
+	/// received events into notifications. The list is read under syncRoot, but several members
+	/// touch it without the lock.
+	/// </summary>
+	internal sealed class XB:IIrasApiNewEventsReceivedConsumer {
+
+		/// <summary>
+		/// Volatile so that the unlocked first check in H sees a fully built instance.
+		/// </summary>
+		private static volatile XB instance;
+		private int interval;
+		private int randomDelta;
+		private Random random=null;
+		private bool polling;
+		private string pushBoxIdentifier;
+		private string pushEventId;
+		private int pollCounter;
+		private List<IrasProject> projects=null;
+		private ZB listener=null;
+		private IrasProject selectedProject=null;
+		private string pushToken;
+
+		public CancellationTokenSource mt=new CancellationTokenSource();
+
+		private XB() {
+			this.Configure();
+		}
+
+		private static object syncRoot=new object();
+
+		/// <summary>
+		/// Retreives the Singleton instance
+		/// </summary>
+		/// <value>The H.</value>
+		internal static XB H {
+			get {
+				if (instance==null) {
+					// Double-checked locking: only the first caller builds the instance, and later
+					// calls skip the lock.
+					lock (syncRoot) {
+						if (instance==null) {
+							instance=new XB();
+						}
+					}
+				}
+				return instance;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the polling interval of the selected project
+		/// </summary>
+		/// <value>The I.</value>
+		internal int I {
+			set { interval=value; }
+			get { return interval; }
+		}
+
+		/// <summary>
+		/// Gets or sets the ramdomDelta
+		/// </summary>
+		/// <value>The J.</value>
+		internal int J {
+			set { randomDelta=value; }
+			get { return randomDelta; }
+		}
+		/// <summary>
+		/// Retreives the randomGenrator for async requests
+		/// </summary>
+		/// <value>The <see cref="System.Random"/>.</value>
+		private Random RandomGenerator {
+			get { if (random==null) { random=new Random(); } return random; }
+		}
+
+		/// <summary>
+		/// Retreives the Push instance Iden from google
+		/// </summary>
+		internal string L {
+			set {
+				// The new token is copied into every loaded project's Api. Projects added later
+				// get it in BB and CB.
+				if (pushToken!=value) {
+					if (this.projects!=null) {
+						foreach (IrasProject i in this.projects) {
+							i.Api.PushToken=value;
+						}
+					}
+					this.pushToken=value;
+				}
+			}
+			// Never returns null, so callers can assign it straight to Api.PushToken.
+			get { return pushToken ?? string.Empty; }
+		}
+
+		/// <summary>
+		/// Retreives or sets The polling status
+		/// </summary>
+		/// <value><c>true</c> if this instance is polling; otherwise, <c>false</c>.</value>
+		public bool M {
+			set {
+				if (value) {
+					AE.I(A.L.i,HI.C(6627)+polling.ToString());
+					// If a poll is already running, resetting the counter extends that poll
+					// instead of starting a second loop.
+					if (polling) {
+						this.pollCounter=II.C(4097);
+					} else {
+						// A fresh token is needed because U's setter may have cancelled the
+						// previous one, and a cancelled source cannot be reused.
+						this.mt=new CancellationTokenSource();
+						this.StartPolling();
+					}
+				}
+				// The flag is stored after StartPolling has begun. StartPolling runs synchronously
+				// up to its first await, so the order matters if that code reads M.
+				this.polling=value;
+			}
+			get { return polling; }
+		}
+
+		/// <summary>
+		/// The Running Pushnotification Box-ID
+		/// </summary>
+		public string PushBoxIdentifier {
+			set { pushBoxIdentifier=value; }
+			get { return pushBoxIdentifier; }
+		}
+		/// <summary>
+		/// The Running PushNotification ProjectEvent ID
+		/// </summary>
+		public string PushEventID {
+			set { pushEventId=value; }
+			get { return pushEventId; }
+		}
+
+		/// <summary>
+		/// General POD-Config
+		/// </summary>
+		private void Configure() {
+			this.randomDelta=II.C(4101);
+			this.interval=II.C(4105);
+			// Assigning M twice runs the setter twice. With a true value, the second call only
+			// resets the counter of the poll already running.
+			this.M=II.C(4109)!=0;
+			this.M=II.C(4113)!=0;
+		}
+
+		/// <summary>
+		/// Manages the polling Requests.
+		/// </summary>
+		private async void StartPolling() {
+			AE.I(A.L.i,HI.C(45353));
+			// The await keeps the polling state set until the loop ends or is cancelled, and then
+			// the flag is set back.
+			await this.PollAsync();
+			this.M=II.C(24344)!=0;
+		}
+
+		private async Task PollAsync() {
+			this.pollCounter=II.C(24360);
+			// The loop keeps the poll alive for a bounded number of delay steps. Setting
+			// pollCounter from outside lengthens the current poll.
+			while (this.pollCounter<II.C(24384)) {
+				// Cancellation is checked only once per step, so a cancel takes effect after at
+				// most one delay.
+				if (this.mt.Token.IsCancellationRequested) {
+					break;
+				}
+				AE.I(A.L.i,HI.C(45434)+this.pollCounter.ToString());
+				await Task.Delay(II.C(24368));
+				this.pollCounter+=II.C(24380);
+			}
+		}
+
+		/// <summary>
+		/// Updates the project.
+		/// </summary>
+		/// <param name="project">Project.</param>
+		/// <param name="sek">Sek.</param>
+		private void UpdateProject(IrasProject project,double sek) {
+			if (project!=null) {
+				AE.I(A.L.i,"StartUpdateOpticClick");
+				// StartUpdate is called synchronously so that IsUpdating is already set before S
+				// checks it again on its next pass.
+				project.StartUpdate();
+				LoggedAsync.Do(delegate {
+					try {
+						AE.I(A.L.i,HI.C(45479)+project.E+HI.C(4440)+project.UserSettings.ServerUrl+HI.C(45530)+sek+HI.C(45573));
+						project.L();
+						project.FinishUpdate();
+					} catch (Exception ex) {
+						AE.I(A.L.i,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
+						// The exception is rethrown after logging so that LoggedAsync still sees
+						// the failure.
+						throw;
+					}
+				});
+			}
+		}
+
+		/// <summary>
+		/// Main Service-Loop
+		/// Checks the APIs and uppdate, if needed. 
+		/// </summary>
+		internal void S() {
+			if (this.projects==null) {
+				return;
+			}
+			List<IrasProject> k;
+			lock (syncRoot) {
+				// A snapshot under the lock lets the loop run while other threads add or remove
+				// projects.
+				k=new List<IrasProject>(this.projects);
+			}
+			foreach (IrasProject j in k) {
+				if (j.UserSettings.AllwaysPolling||IF.K||j.NeedsPolling()) {
+					if (!j.IsUpdating) {
+						// LastUpdate holds a DateTime in its ToBinary form. For example, 90
+						// seconds since the last update gives since = 90.
+						double since=(DateTime.Now-DateTime.FromBinary(j.LastUpdate)).TotalSeconds;
+						if (j==this.U) {
+							if (IF.K) {
+								if (since>=this.I) {
+									AE.I(A.L.j,HI.C(6721));
+									UpdateProject(j,since);
+								}
+								continue;
+							}
+						}
+						if (j!=IrasProject.P) {
+							// The random addition spreads out background updates so that projects
+							// don't all poll at the same moment.
+							if (since>=this.J+RandomGenerator.Next(II.C(4137))) {
+								UpdateProject(j,since);
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Manages incoming Events from the APIs, 
+		/// and push a Notification if the poll is not running in Foreground. 
+		/// </summary>
+		public void NewEventsReceived(EventUpdateEventArgs e) {
+			AE.I(A.L.i,"NewEventsReceived");
+			if (e!=null) {
+				bool notifyOnlyFires=e.Project.UserSettings.NofifyOnlyFire;
+				bool notifyOnlyComing=e.Project.UserSettings.NotifyOnlyComming;
+				bool infoShouldFire=II.C(4145)!=0;
+				// Coming fires always notify. Going fires are filtered by the "only coming"
+				// setting, and other events by the "only fire" setting.
+				if(e.CommingFire != 0){
+					infoShouldFire=true;
+				}
+				if(e.GoingFire != 0 && !notifyOnlyComing){
+					infoShouldFire=true;    
+				}
+				if(e.CommingOthers != 0 && !notifyOnlyFires){
+					infoShouldFire=true;    
+				}
+				if(e.GoingOthers != 0 && !notifyOnlyFires && !notifyOnlyComing){
+					infoShouldFire=true;                          
+				}
+				if(infoShouldFire){
+					IF.S("NewFireGotNotification"+this.M.ToString());
+					// The selection moves to the project with the event only when no alarm mode is
+					// active on the current one and no foreground poll is running.
+					if (this.U==null||!this.U.AlarmModel.PB) {
+						if (!this.M) {
+							if (e.Project.UserSettings.NotificationJump) {
+								IF.S("NewFireInAnotherProject");
+								this.U=e.Project;
+							}
+						}
+					}
+					Bitmap bitmp=null;
+					try{
+						LoggedAsync.Do(delegate {
+							MB.C.Q(IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext, IrasBasic.Txt.Get(IrasBasic.Text.A_s__Teilnehmer), e.Project.ToString(), bitmp,e.Project,e.CommingFire!=0,false);
+						});
+						if(e.ListeDerNeuenFeuer != null){
+							if(e.ListeDerNeuenFeuer.Count>0){
+								// The fire dialog is shown only for the selected project, when its
+								// alarm model allows it and its Api reports a maintenance box.
+								if(e.Project == XB.H.U){
+									if(e.Project.AlarmModel.QB){
+										if (e.Project.Api._boIsWartungsBox){
+											MainActivity.Instance.createFireDialog(e.ListeDerNeuenFeuer[0].ToString());
+										}
+									}
+								}
+							}
+						}
+					}catch(Exception ex){
+						IF.S("NotifyFrag:SendApiEventUpdateNotificationAbort:"+ex.Message+"|"+ex.StackTrace.ToString());
+						throw;
+					}
+				}
+
+			}
+			// The listener is notified even when e is null or nothing triggered a notification.
+			this.OnProjectListChanged(false);
+		}
+
+		/// <summary>
+		/// The listener for changes of the projects
+		/// </summary>
+		/// <value>The T.</value>
+		internal ZB T {
+			set {
+				if (this.listener!=value) {
+					this.listener=value;
+					this.OnProjectListChanged(false);
+					// A newly attached listener gets the current state straight away.
+					this.OnSelectedProjectChanged(this.U);
+				}
+			}
+			get { return listener; }
+		}
+
+		/// <summary>
+		/// Retrieves the selected Project
+		/// </summary>
+		/// <value>The U.</value>
+		internal IrasProject U {
+			set {
+				if (this.selectedProject!=value) {
+					this.selectedProject=value;
+					IF.S(HI.C(7061)+selectedProject);
+					//Cancel poll on the newly selected Project
+					if (this.mt!=null) {
+						this.mt.Cancel();
+					}
+					this.OnSelectedProjectChanged(selectedProject);
+				}
+			}
+			// Never returns null; if nothing is selected, IrasProject.P is returned.
+			get { if (selectedProject==null) { return IrasProject.P; }; return selectedProject; }
+		}
+
+		internal IrasProject V(string boxIdentifier) {
+			// The list is loaded lazily on first lookup, outside the lock. Y then checks again
+			// under the lock.
+			if (this.projects==null) {
+				projects=Y();
+			}
+			lock (syncRoot) {
+				return this.projects.FirstOrDefault((IrasProject project)=>{ return project.BoxIdentifier==boxIdentifier; });
+			}
+		}
+
+		internal IrasProject W(string id) {
+			if (this.projects==null) {
+				projects=Y();
+			}
+			lock (syncRoot) {
+				return this.projects.FirstOrDefault((IrasProject project)=>{ return project.F==id; });
+			}
+		}
+
+		internal List<IrasProject> X() {
+			// Clearing the field forces a reload of the projects from the stored settings.
+			this.projects=null;
+			return Y();
+		}
+
+		/// <summary>
+		/// Gets the project and initialize the Managers if the have not been done
+		/// </summary>
+		/// <returns>The Y.</returns>
+		internal List<IrasProject> Y() {
+			bool listLoaded=II.C(4193)!=0;
+			bool selectionChanged=false;
+			List<IrasProjectUserSettings> usersettingsList=null;
+			if (this.projects==null) {
+				// The settings are read outside the lock. If another thread has already filled the
+				// list, the result is thrown away.
+				usersettingsList=AF.P();
+			}
+			lock (syncRoot) {
+				if (this.projects==null) {
+					projects=new List<IrasProject>();
+					foreach (IrasProjectUserSettings usersettings in usersettingsList) {
+						IrasProject project=new IrasProject(usersettings);
+						// Entries without a server URL are skipped, so the list only holds usable
+						// servers.
+						if (!string.IsNullOrEmpty(usersettings.ServerUrl)) {
+							this.projects.Add(project);
+						}
+					}
+
+					//Set defaultProject for faster access and consistency
+					if(this.projects.Count>0){
+						// The first project is selected only if nothing is selected yet. The field
+						// is set directly so that the setter's cancel and notify are not triggered
+						// inside the lock.
+						if(this.U==IrasProject.P){
+							this.selectedProject=this.projects[0];
+							selectionChanged=true;
+						}
+					}
+					listLoaded=II.C(4217)!=0;
+				}
+			}
+			// The listeners are called after the lock is released, so their callbacks can use this
+			// class again.
+			if (listLoaded) {
+				this.OnProjectListChanged(false);
+			}
+			if (selectionChanged) {
+				this.OnSelectedProjectChanged(this.U);
+			}
+			return projects;
+		}
+
+		internal List<IrasProjectUserSettings> Z() {
+			List<IrasProjectUserSettings> settings=new List<IrasProjectUserSettings>();
+			// Throws if the projects have not been loaded yet.
+			foreach (IrasProject project in this.projects) {
+				settings.Add(project.UserSettings);
+			} return settings;
+		}
+
+		internal List<YB> AB(bool includePictures,bool includePdfs) {
+			List<YB> urls=new List<YB>();
+			// Y loads the list if needed. Each event adds up to two entries, one picture URL and
+			// one PDF URL, each paired with the box identifier.
+			foreach (IrasProject project in XB.H.Y()) {
+				foreach (EventInfo eventInfo in project.Api.OverViewCache.Values) {
+					if (includePictures) {
+						urls.Add(new YB(project.Api.GetPicUrlForMapKey(eventInfo.MediaKey,eventInfo.PathName),project.Api.ServerBoxIdentifier));
+					} if (includePdfs) {
+						urls.Add(new YB(project.Api.GetPdfUrlForMapKey(eventInfo.MediaKey,eventInfo.PathName),project.Api.ServerBoxIdentifier));
+					}
+				}
+			}
+			return urls;
+		}
+
+		/// <summary>
+		/// Replaces the Project.
+		/// </summary>
+		/// <param name="oldProject">Old project.</param>
+		/// <param name="newProject">New project.</param>
+		internal void BB(IrasProject oldProject,IrasProject newProject) {
+			bool overrideMain=II.C(4225)!=0;
+			if (this.projects==null) {
+				projects=Y();
+			}
+			lock (syncRoot) {
+				// An unknown oldProject is ignored, with no logout and no notifications.
+				if (this.projects.Contains(oldProject)) {
+					if (this.selectedProject==oldProject) {
+						overrideMain=true;
+					}
+					int i=0;
+					// The index is kept so that the replacement takes the old position in the
+					// list.
+					while (i<this.projects.Count) {
+						if (this.projects[i]==oldProject) {
+							break;
+						}
+						i++;
+					}
+					// The logout runs asynchronously, so it is not guaranteed to finish before the
+					// new project is inserted.
+					LoggedAsync.Do(delegate {
+						try {
+							if (oldProject!=null) {
+								if (oldProject.Api!=null) {
+									oldProject.Api.Logout();
+								}
+							}
+						} catch (Exception ex) {
+							IF.S(HI.C(45637)+ex.Message+"|"+ex.StackTrace);
+							throw;
+						}
+					});
+					this.projects.RemoveAt(i);
+					// The replacement receives the current push token before it becomes visible in
+					// the list.
+					newProject.Api.PushToken=this.L;
+					this.projects.Insert(i,newProject);
+					if (overrideMain) {
+						this.selectedProject=newProject;
+					}
+				} else {
+					return;
+				}
+			}
+			if (overrideMain) {
+				this.OnSelectedProjectChanged(this.selectedProject);
+			}
+			this.OnProjectListChanged(true);
+		}
+
+		/// <param name="newProject">New project.</param>
+		internal void CB(IrasProject newProject) {
+			bool overrideMain=false;
+			if (this.projects==null) {
+				projects=Y();
+			}
+			lock (syncRoot) {
+				// Adding the first project also selects it.
+				overrideMain=this.projects.Count==0;
+				this.projects.Add(newProject);
+				newProject.Api.PushToken=this.L;
+				if (overrideMain) {
+					this.selectedProject=this.projects[0];
+				}
+			}
+			this.OnProjectListChanged(true);
+			if (overrideMain) {
+				this.OnSelectedProjectChanged(this.U);
+			}
+		}
+
+		/// <param name="oldProject">Old project.</param>
+		internal void EB(IrasProject oldProject) {
+			if (this.projects==null) {
+				projects=Y();
+			}
+			bool overrideMain=II.C(4269)!=0;
+			lock (syncRoot) {
+				if (this.projects.Contains(oldProject)) {
+					if (oldProject==this.selectedProject) {
+						overrideMain=true;
+					}
+					LoggedAsync.Do(delegate {
+						try{    
+							if(oldProject != null){
+								if (oldProject.Api!=null) {
+									oldProject.Api.Logout();
+								}
+							}
+						}catch(Exception ex){
+							IF.S("#logoutProblem"+ex.Message+"|"+ex.StackTrace);
+							throw;
+						}
+					});
+					this.projects.Remove(oldProject);
+					// After a removal, the selection always falls back to the first project, or to
+					// P if the list is empty.
+					this.selectedProject=this.projects.Count>0?this.projects[0]:IrasProject.P;
+				}
+			}
+			// Runs even when oldProject was not in the list.
+			AF.K(oldProject);
+			if (overrideMain) {
+				this.OnSelectedProjectChanged(this.selectedProject);
+			}
+			this.OnProjectListChanged(II.C(4289)!=0);
+		}
+
+		/// <summary>
+		/// Logs out all projects and waits until they are disconnected.
+		/// </summary>
+		internal void GB() {
+			foreach (IrasProject project in this.projects) {
+				LoggedAsync.Do(delegate {
+					try {
+						if (project!=null) {
+							if (project.Api!=null) {
+								project.Api.Logout();
+							}
+						}
+					} catch (Exception ex) {
+						IF.S(HI.C(45739)+ex.Message+"|"+ex.StackTrace);
+						throw;
+					}
+				});
+			}
+			// The loop polls the connection state after each wait. It stops when all projects are
+			// disconnected or once the attempt limit is reached.
+			int attempt=II.C(4293);
+			while (true) {
+				bool _boAllDisconnected=true;
+				foreach (IrasProject project in this.projects) {
+					// Unlike the logout loop above, this loop assumes every project has a non-null
+					// Api.
+					if (project.Api.IsConnected) {
+						_boAllDisconnected=false;
+						break;
+					}
+				}
+				IF.Q(II.C(4305));
+				if (_boAllDisconnected) {
+					break;
+				}
+				int previous=attempt;
+				attempt=previous+II.C(4309);
+				if (previous>=II.C(4313)) {
+					break;
+				}
+			}
+		}
+
+		internal void HB() {
+			foreach (IrasProject project in this.projects) {
+				if (project.AlarmModel!=null) {
+					project.AlarmModel.AC();
+				}
+			}
+		}
+
+		internal void IB() {
+			lock (syncRoot) {
+				if (this.projects==null) {
+					return;
+				}
+				List<IrasProjectUserSettings> settings=new List<IrasProjectUserSettings>();
+				foreach (IrasProject project in this.projects) {
+					// Projects without a server URL are not saved, which matches the filter
+					// applied when loading.
+					if (!string.IsNullOrEmpty(project.UserSettings.ServerUrl)) {
+						settings.Add(project.UserSettings);
+					}
+				}
+				AF.Q(settings);
+			}
+		}
+
+		/// <summary>
+		/// Notifies the listener about the selected Project.
+		/// </summary>
+		private void OnSelectedProjectChanged(IrasProject newSelected) {
+			if (listener!=null) {
+				listener.SelectedProjectChanged(newSelected);
+			}
+			// A selection change also re-notifies the list listener.
+			this.OnProjectListChanged(II.C(4321)!=0);
+		}
+
+		/// <param name="save">If set to <c>true</c> the project settings are saved.</param>
+		private void OnProjectListChanged(bool save) {
+			if (listener!=null) {
+				listener.ProjectListChanged();
+			} if (save) {
+				this.IB();
+			}
+		}
+
+		/// <summary>
+		/// Notifies the listener about the project list and the selected Project.
+		/// </summary>
+		internal void LB() {
+			this.OnProjectListChanged(true);
+			this.OnSelectedProjectChanged(this.U);
+		}
+	}   
+}

@@ -1,0 +1,11 @@
+namespace IrasBasic
+{
+    public class IrasApiLevelVersioning
+    {
+        /// <summary>
+        /// A mutable static field with no initialiser, so it starts at 0 until something assigns
+        /// it.
+        /// </summary>
+        public static int FILTER_APIVERSION;
+    }
+}
