@@ -11,7 +11,7 @@ using System.Linq;
 using Android.Support.V4.App;
 using IrasBasic;
 using IrasBasic.BackgroundService;
-using IrasBasic.Droid;
+using A;
 using System;
 
 [Service(Exported = false), IntentFilter(new[] { "com.google.android.c2dm.intent.RECEIVE" })]
@@ -39,7 +39,7 @@ public class MyGcmListenerService : GcmListenerService
             // either.
             if (IrasBackgroundService.ServiceContext != null)
             {
-                var nachricht = Store.Get.DeserializeObject(data.GetString(BaseClass__.TKMNachricht));
+                var nachricht = XB.H.V(data.GetString(BaseClass__.TKMNachricht));
 
                 // A message counts as complete only when the project payload, title and body keys
                 // are all present; any missing key gives fewer than 3.
@@ -51,13 +51,13 @@ public class MyGcmListenerService : GcmListenerService
                 if (data.ContainsKey(TKCNotificationBody))
                     keyCount++;
 
-                // On a complete, deserialisable message while not yet authenticated, showing the
+                // On a complete message for a known project whose connection is down, showing the
                 // notification is handed to LoggedAsync.Do and the key dump below is skipped.
-                if (keyCount == 3 && nachricht != null && !LoggedAsync.Login.ISAuthentified)
+                if (keyCount == 3 && nachricht != null && !nachricht.Api.IsConnected)
                 {
                     LoggedAsync.Do(() =>
                     {
-                        NotifyMessages.Get.OnGCMMessageArrived(
+                        MB.get_C().Q(
                             IrasBackgroundService.ServiceContext,
                             nachricht.ToString(),
                             data.GetString(TKCNotificationBody), null, nachricht,
@@ -66,10 +66,10 @@ public class MyGcmListenerService : GcmListenerService
                     });
                     return;
                 }
-                // Any other message, including one that does not deserialise, is written to the
+                // Any other message, including one for an unknown project, is written to the
                 // log key by key for diagnosis.
                 foreach (var key in data.KeySet())
-                    BaseClass__.AddToLog(EType.Information, "Key {0} Value {1}", key, data.GetString(key));
+                    Logger.W(EType.Information, "Key {0} Value {1}", key, data.GetString(key));
             }
         }
     }

@@ -9,6 +9,7 @@ using static IrasBasic.EFlowApp;
 using Android.Gms.Iid;
 using Xamarin.Forms;
 using IrasBasic;
+using A;
 
 
 /// <summary>
@@ -73,7 +74,7 @@ public class MyRegistrationService : IntentService
 
             // The token is stored before subscribers are told, so a handler that reads the store
             // sees the new value.
-            Store.Get.GCMToken = token;
+            XB.H.L = token;
             mOnTokenRefreshed?.Invoke(token);
             Console.WriteLine("----------------Token: {0}", token);
         }

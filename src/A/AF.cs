@@ -24,12 +24,13 @@ namespace A
                 checkTableObject<ConfigurationID>();
                 checkTableObject<FileDBEntry>();
                 checkTableObject<IrasProjectUserSettings>();
-                checkTableObject<BF>();
+                checkTableObject<EventInfoDB>();
                 checkTableObject<CF>();
+                checkTableObject<MacAndUDIDMap>();
             }
             catch (Exception ex)
             {
-                IF.Z(ex);
+                IrasBasic.Database.LogExeption(ex);
                 Console.WriteLine(ex.Message + ex.StackTrace);
             }
         }
@@ -47,7 +48,7 @@ namespace A
                 {
 
                     var SQLTableAttributes = typeof(T).GetCustomAttributes(true);
-                    AE.I(A.L.Debug, "Checking " + typeof(T).Name);
+                    Logger.W(A.L.Debug, "Checking " + typeof(T).Name);
                     foreach (var sqltabattrib in SQLTableAttributes)
                     {
                         if (sqltabattrib is SQLite.TableAttribute)
@@ -73,20 +74,20 @@ namespace A
 
                             foreach (var prop in props)
                             {
-                                AE.I(A.L.Debug, "Properties: " + prop.Name + "\n");
+                                Logger.W(A.L.Debug, "Properties: " + prop.Name + "\n");
                                 var bFound = false;
                                 foreach (var objectcolumn in getCurrentColumnsInObject)
                                 {
                                     if (prop.Name == objectcolumn.Name)
                                     {
-                                        AE.I(A.L.Debug, "Column name match.");
+                                        Logger.W(A.L.Debug, "Column name match.");
                                         bFound = true;
                                         break;
                                     }
                                 }
                                 if (!bFound)
                                 {
-                                    AE.I(A.L.Debug, "Column not found on data object, rebuilding table object, losing data.");
+                                    Logger.W(A.L.Debug, "Column not found on data object, rebuilding table object, losing data.");
                                     // CreateTable on an existing table adds missing columns in
                                     // SQLite-net; rows stay in the table, and the log text
                                     // describes a rebuild.
@@ -100,7 +101,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                IF.Z(ex);
+                IrasBasic.Database.LogExeption(ex);
                 Console.WriteLine(ex.Message + ex.StackTrace);
             }
         }
@@ -136,12 +137,12 @@ namespace A
                     // Matches on Url and BoxMac together; the same URL cached for two boxes gives
                     // two rows, and only the first match is used.
                     dbFileEntry = Database.Connection.CreateCommand("SELECT * FROM [FileStore] WHERE [Url]=? AND [BoxMac]=?", sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier).ExecuteQuery<FileDBEntry>().FirstOrDefault<FileDBEntry>();
-                    AE.I(A.L.Debug, "Retrieved file entry for: " + sURL);
+                    Logger.W(A.L.Debug, "Retrieved file entry for: " + sURL);
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
-                    Console.WriteLine(ex.Message + "," + ex.StackTrace + "\n" + sURL + "\n" + projectRef.UserSettings.BoxIdentifier + "\n" + projectRef.E);
+                    IrasBasic.Database.LogExeption(ex);
+                    Console.WriteLine(ex.Message + "," + ex.StackTrace + "\n" + sURL + "\n" + projectRef.UserSettings.BoxIdentifier + "\n" + projectRef.ProjectName);
                 }
             }
 
@@ -155,10 +156,10 @@ namespace A
                     // found, possibly null.
                     if (snapshotURL.StartsWith("http"))
                     {
-                        var data = projectRef.WebAccess.J(snapshotURL, 0);
+                        var data = projectRef.WebAccess.GetImageSynchronous(snapshotURL, 0);
                         if (data != null)
                         {
-                            AE.I(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                            Logger.W(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                             // The new entry carries the suffixed key, so the next lookup with the
                             // same snapshotURL finds it.
                             dbFileEntry = new FileDBEntry(sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier, data);
@@ -166,13 +167,13 @@ namespace A
                         }
                         else
                         {
-                            AE.I(A.L.Debug, "Could not download " + snapshotURL + ".");
+                            Logger.W(A.L.Debug, "Could not download " + snapshotURL + ".");
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -204,12 +205,12 @@ namespace A
                     try
                     {
                         dbFileEntry = Database.Connection.CreateCommand("SELECT * FROM [FileStore] WHERE [Url]=? AND [BoxMac]=?", sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier).ExecuteQuery<FileDBEntry>().FirstOrDefault<FileDBEntry>();
-                        AE.I(A.L.Debug, "Retrieved file entry for: " + sURL);
+                        Logger.W(A.L.Debug, "Retrieved file entry for: " + sURL);
                     }
                     catch (Exception ex)
                     {
-                        IF.Z(ex);
-                        Console.WriteLine(ex.Message + "," + ex.StackTrace + "\n" + sURL + "\n" + projectRef.UserSettings.BoxIdentifier + "\n" + projectRef.E);
+                        IrasBasic.Database.LogExeption(ex);
+                        Console.WriteLine(ex.Message + "," + ex.StackTrace + "\n" + sURL + "\n" + projectRef.UserSettings.BoxIdentifier + "\n" + projectRef.ProjectName);
                     }
                 }
 
@@ -219,23 +220,23 @@ namespace A
                     {
                         if (snapshotURL.StartsWith("http"))
                         {
-                            AE.I(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
-                            var data = projectRef.WebAccess.J(snapshotURL, 0);
+                            Logger.W(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                            var data = projectRef.WebAccess.GetImageSynchronous(snapshotURL, 0);
                             if (data != null)
                             {
-                                AE.I(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                                Logger.W(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                                 dbFileEntry = new FileDBEntry(sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier, data);
                                 AF.H(dbFileEntry, projectRef);
                             }
                             else
                             {
-                                AE.I(A.L.Debug, "Could not download " + snapshotURL + ".");
+                                Logger.W(A.L.Debug, "Could not download " + snapshotURL + ".");
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        IF.Z(ex);
+                        IrasBasic.Database.LogExeption(ex);
                         Console.WriteLine(ex.Message + ex.StackTrace);
                     }
                 }
@@ -244,12 +245,12 @@ namespace A
         }
 
         /// <summary>
-        /// Stores an entry only while IF.C() exceeds IF.D(); otherwise the entry is dropped without
-        /// error and the size counter is unchanged.
+        /// Stores an entry only while Database.FreeSpace() exceeds Database.TotalSpace(); otherwise the entry is
+        /// dropped without error and the size counter is unchanged.
         /// </summary>
         internal static void H(FileDBEntry f, IrasProject currentProjectRef)
         {
-            if (IF.C() > IF.D())
+            if (IrasBasic.Database.FreeSpace() > IrasBasic.Database.TotalSpace())
             {
 
 
@@ -274,7 +275,7 @@ namespace A
                     }
                     catch (Exception ex)
                     {
-                        IF.Z(ex);
+                        IrasBasic.Database.LogExeption(ex);
                         Console.WriteLine(ex.Message, ex.StackTrace);
                     }
                 }
@@ -298,7 +299,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -327,7 +328,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine("Failed During DB Calculations: " + ex.Message);
                 }
             }
@@ -351,7 +352,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -371,7 +372,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -443,7 +444,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -465,13 +466,13 @@ namespace A
                     try
                     {
                         string query = "SELECT * FROM [EventStore] WHERE [BoxMac] = ? AND [Server] LIKE ?";
-                        var dbItems = Database.Connection.Query<BF>(query, sBoxMac, "%" + IF.E() + "%");
+                        var dbItems = Database.Connection.Query<EventInfoDB>(query, sBoxMac, "%" + IrasBasic.Database.PhoneLanguage() + "%");
                         eventInfoList.AddRange(dbItems);
                     }
                     catch (Exception ex)
                     {
-                        IF.Z(ex);
-                        AE.I(A.L.Error, ex.ToString());
+                        IrasBasic.Database.LogExeption(ex);
+                        Logger.W(A.L.Error, ex.ToString());
                     }
                 }
                 return eventInfoList;
@@ -489,8 +490,8 @@ namespace A
             {
                 try
                 {
-                    var dbOverwriteStored = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ? AND [Server] LIKE ? AND [EventID] LIKE ?", sBoxMac, "%" + IF.E() + "%", eventInfo.OrderID).ExecuteNonQuery();
-                    var eventMapObject = new BF(eventInfo, sBoxMac, IF.E());
+                    var dbOverwriteStored = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ? AND [Server] LIKE ? AND [EventID] LIKE ?", sBoxMac, "%" + IrasBasic.Database.PhoneLanguage() + "%", eventInfo.OrderID).ExecuteNonQuery();
+                    var eventMapObject = new EventInfoDB(eventInfo, sBoxMac, IrasBasic.Database.PhoneLanguage());
 
                     Database.Connection.BeginTransaction();
                     var store = Database.Connection.Insert(eventMapObject);
@@ -501,7 +502,7 @@ namespace A
                     // Rollback also runs when the failure came before BeginTransaction, such as in
                     // the delete.
                     Database.Connection.Rollback();
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -517,7 +518,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -544,7 +545,7 @@ namespace A
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message + "," + ex.StackTrace);
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                 }
                 return storedProjectSettingsToFillWith;
             }
@@ -571,7 +572,7 @@ namespace A
                 catch (Exception ex)
                 {
                     Database.Connection.Rollback();
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -589,7 +590,7 @@ namespace A
                 catch (Exception ex)
                 {
                     Database.Connection.Rollback();
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -615,7 +616,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
                 return cachePreferences;
@@ -637,7 +638,7 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
+                    IrasBasic.Database.LogExeption(ex);
                     Console.WriteLine(ex.Message + ex.StackTrace);
                 }
             }
@@ -662,13 +663,52 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    IF.Z(ex);
-                    AE.I(A.L.Error, "Could not remove file entry: " + ex);
+                    IrasBasic.Database.LogExeption(ex);
+                    Logger.W(A.L.Error, "Could not remove file entry: " + ex);
                 }
             }
         }
 
 
+
+        /// <summary>
+        /// Returns the UDID row stored for a box, or null when none is stored or reading fails.
+        /// </summary>
+        internal static MacAndUDIDMap GetDevice(string sBoxMac)
+        {
+            lock (Database.Connection)
+            {
+                try
+                {
+                    return Database.Connection.Find<MacAndUDIDMap>(sBoxMac);
+                }
+                catch (Exception ex)
+                {
+                    IrasBasic.Database.LogExeption(ex);
+                    Console.WriteLine(ex.Message + ex.StackTrace);
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Stores the UDID for a box; the MAC is the key, so an earlier row of that box is replaced.
+        /// </summary>
+        internal static void SetDevice(MacAndUDIDMap device)
+        {
+            lock (Database.Connection)
+            {
+                try
+                {
+                    Database.Connection.InsertOrReplace(device);
+                }
+                catch (Exception ex)
+                {
+                    IrasBasic.Database.LogExeption(ex);
+                    Console.WriteLine(ex.Message + ex.StackTrace);
+                }
+            }
+        }
 
         /// <summary>
         /// One shared connection for the whole process. Every member above locks on it so that
@@ -690,12 +730,12 @@ namespace A
                 {
                     if (connection == null)
                     {
-                        // An empty FileName falls back to the default database file in the IF.F
+                        // An empty FileName falls back to the default database file in the Database.LibraryPath
                         // folder.
                         var filename = (FileName.Length == 0 ? "IrasCacheDB.db3" : FileName);
                         // FullMutex lets SQLite serialize calls itself as well; the final true
                         // stores DateTime values as ticks.
-                        connection = new SQLite.SQLiteConnection(System.IO.Path.Combine(IF.F, filename), SQLite.SQLiteOpenFlags.FullMutex | SQLite.SQLiteOpenFlags.ReadWrite | SQLite.SQLiteOpenFlags.Create, true);
+                        connection = new SQLite.SQLiteConnection(System.IO.Path.Combine(IrasBasic.Database.LibraryPath, filename), SQLite.SQLiteOpenFlags.FullMutex | SQLite.SQLiteOpenFlags.ReadWrite | SQLite.SQLiteOpenFlags.Create, true);
                     }
                     return connection;
                 }

@@ -9,6 +9,7 @@ using Android.Widget;
 
 using IrasBasic;
 using IrasBasic.Utility;
+using ZenteRen;
 
 namespace A
 {

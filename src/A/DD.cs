@@ -303,7 +303,7 @@ namespace A
                     {
                       melder = II.C(7233),
                       gruppe = current.gruppe,
-                      buttonName = IrasBasic.Txt.Get(Text.Gruppe) + HI.C(4440) + current.gruppe
+                      buttonName = ZenteRen.Txt.Get(Text.Gruppe) + HI.C(4440) + current.gruppe
                     };
                   }
                   else
@@ -312,7 +312,7 @@ namespace A
                     revisionOverviewElement.melder = II.C(7241);
                     revisionOverviewElement.gruppe = current.gruppe;
                     revisionOverviewElement.bmz = current.bmz;
-                    revisionOverviewElement.buttonName = IrasBasic.Txt.Get(Text.Melder) + HI.C(4440) + current.bmz + HI.C(6227) + current.gruppe;
+                    revisionOverviewElement.buttonName = ZenteRen.Txt.Get(Text.Melder) + HI.C(4440) + current.bmz + HI.C(6227) + current.gruppe;
                     element2 = revisionOverviewElement;
                   }
                   generatedOverviewElements.Add(element2);
@@ -431,7 +431,7 @@ namespace A
               revisionRequestResult.Data.revItems.Count,
               HI.C(9541)
             });
-            AE.I(level, msg);
+            Logger.W(level, msg);
           }
         }
         if (revisionRequestResult == null)
@@ -482,7 +482,7 @@ namespace A
             }
             L level1 = (L) II.C(7389);
             string msg1 = string.Concat(HI.C(9554), highestId, HI.C(9603), lowestId);
-            AE.I(level1, msg1);
+            Logger.W(level1, msg1);
             // Bounds only widen. With maxEventId 120 and minEventId 80, a batch with ids 95 to 130
             // moves the maximum to 130 and leaves the minimum at 80.
             if (maxEventId == 0 || highestId > maxEventId && highestId != 0)
@@ -491,7 +491,7 @@ namespace A
               minEventId = lowestId;
             L level2 = (L) II.C(7413);
             string msg2 = string.Concat(HI.C(9620), maxEventId, HI.C(9675), minEventId);
-            AE.I(level2, msg2);
+            Logger.W(level2, msg2);
             int num = II.C(7437);
             JSONRevisionEvent ev1 = null;
             using (List<JSONRevisionEvent>.Enumerator enumerator = revisionRequestResult.Data.revItems.GetEnumerator())
@@ -624,7 +624,7 @@ namespace A
             {
               Monitor.Exit(overviewLock);
             }
-            AE.I((L) II.C(7533), HI.C(9694) + revisionEvents.Count);
+            Logger.W((L) II.C(7533), HI.C(9694) + revisionEvents.Count);
             RaiseEventsChanged();
           }
           else
@@ -717,12 +717,12 @@ namespace A
         {
           if (!serverBoxApi.Project.UserSettings.SprachAusgabeBeiRevision || ev.isOutGoing != HI.C(1631))
             return;
-          IF.X(ev);
+          Database.WriteSpeakByEvent(ev);
         }
       }
       catch (Exception ex)
       {
-        AE.I((L) II.C(7557), HI.C(9761) + ex.ToString());
+        Logger.W((L) II.C(7557), HI.C(9761) + ex.ToString());
       }
     }
 
@@ -730,7 +730,7 @@ namespace A
     {
       if (!serverBoxApi.Project.UserSettings.SprachAusgabeBeiRevision)
         return;
-      IF.X(anzahl.ToString() + IrasBasic.Txt.Get(Text.NeueMeldungenSprache));
+      Database.WriteSpeakByText(anzahl.ToString() + ZenteRen.Txt.Get(Text.NeueMeldungenSprache));
     }
   }
 }

@@ -7,9 +7,9 @@ using IrasBasic.IrasBasicCommon.Utility;
 
 namespace A
 {
-	internal sealed class FatDisplay : IIrasApiNewEventsReceivedConsumer, IDisposable
+	internal sealed partial class FatModel : IIrasApiNewEventsReceivedConsumer, IDisposable
 	{
-		internal FatDisplay(ServerBoxApi serverBox)
+		internal FatModel(ServerBoxApi serverBox)
 		{
 			this.serverBox = serverBox;
 			this.InitLeds();
@@ -35,7 +35,7 @@ namespace A
 		/// <summary>
 		/// Assigning a different observer triggers a full refresh, unless rl is set.
 		/// </summary>
-		internal OC Observer
+		internal IDisplayConsumer Observer
 		{
 			get
 			{
@@ -56,7 +56,7 @@ namespace A
 				}
 				catch (Exception bm)
 				{
-					IF.Z(bm);
+					Database.LogExeption(bm);
 				}
 			}
 		}
@@ -90,7 +90,7 @@ namespace A
 
 		public void NewEventsReceived(EventUpdateEventArgs e)
 		{
-			A.AE.I((L)II.C(5225), HI.C(7578));
+			Logger.W((L)II.C(5225), HI.C(7578));
 			this.RefreshDisplay();
 		}
 
@@ -261,7 +261,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				A.AE.I((L)II.C(5481), HI.C(7643) + ex.Message + HI.C(7684) + ex.StackTrace);
+				Logger.W((L)II.C(5481), HI.C(7643) + ex.Message + HI.C(7684) + ex.StackTrace);
 			}
 		}
 
@@ -311,7 +311,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				A.AE.I((L)II.C(24720), HI.C(45976) + ex.Message + HI.C(7052) + ex.StackTrace.ToString());
+				Logger.W((L)II.C(24720), HI.C(45976) + ex.Message + HI.C(7052) + ex.StackTrace.ToString());
 				throw;
 			}
 		}
@@ -352,7 +352,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				IF.Z(ex);
+				Database.LogExeption(ex);
 			}
 		}
 
@@ -733,7 +733,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				IF.Z(ex);
+				Database.LogExeption(ex);
 			}
 		}
 
@@ -752,7 +752,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				IF.Z(ex);
+				Database.LogExeption(ex);
 			}
 		}
 
@@ -773,7 +773,7 @@ namespace A
 
 		private Dictionary<FatLed, LedState_e> ledStates;
 
-		private OC observer;
+		private IDisplayConsumer observer;
 
 		private ServerBoxApi serverBox;
 
@@ -814,7 +814,15 @@ namespace A
 			Alarm = 5,
 			Stoerung = 6,
 			Abschaltung = 7,
-			Blink = 8
+			Blink = 8,
+			Internal,
+			Receiver,
+			Extern,
+			Zone1,
+			Zone2,
+			Zone3,
+			Zone4,
+			Zone5
 		}
 	}
 }

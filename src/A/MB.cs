@@ -13,6 +13,7 @@ using IrasBasic.Db;
 using Android.Media;
 using Android.Runtime;
 using Android.Net;
+using ZenteRen;
 
 namespace A
 {
@@ -24,20 +25,20 @@ namespace A
 		/// <summary>
 		/// Get the path to the folder of the program
 		/// </summary>
-		internal static string get_D() { return get_F() + IrasBasic.Text.File_System.Directory_Sep_Char + IrasBasic.Text.File_System.Applications_Dir_Name + IrasBasic.Text.File_System.Directory_Sep_Char; }
+		internal static string get_D() { return get_F() + Directory_Sep_Char + Applications_Dir_Name + Directory_Sep_Char; }
 		/// <summary>
 		/// Get the path to the folder of the project
 		/// </summary>
-		internal static string get_E() { return get_F() + IrasBasic.Text.File_System.Directory_Sep_Char + IrasBasic.Text.File_System.Projects_Dir_Name + IrasBasic.Text.File_System.Directory_Sep_Char; }
+		internal static string get_E() { return get_F() + Directory_Sep_Char + Projects_Dir_Name + Directory_Sep_Char; }
 
         /// <summary>
         /// Get the path to the folder of the program on the external storage
         /// </summary>
-        internal static string get_F() { return Android.OS.Environment.ExternalStorageDirectory.Path + IrasBasic.Text.File_System.Directory_Sep_Char; }
+        internal static string get_F() { return Android.OS.Environment.ExternalStorageDirectory.Path + Directory_Sep_Char; }
         /// <summary>
         /// Get the path to the folder of the sounds
         /// </summary>
-        internal static string get_H() { return get_F() + IrasBasic.Text.File_System.Directory_Sep_Char + IrasBasic.Text.File_System.Sounds_Dir_Name + IrasBasic.Text.File_System.Directory_Sep_Char; }
+        internal static string get_H() { return get_F() + Directory_Sep_Char + Sounds_Dir_Name + Directory_Sep_Char; }
 
         /// <summary>
         /// Gets the name of the program
@@ -237,17 +238,17 @@ namespace A
         {
 
             var intent = new Intent(context, typeof(MainActivity));
-            var action = intent.SetAction(Text.Iras_Notification_Intent_Open_Activity);
+            var action = intent.SetAction(Iras_Notification_Intent_Open_Activity);
             // SingleTop with ClearTop brings an existing MainActivity to the front and drops the
             // activities above it, instead of stacking a new one.
             var flags = intent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.ClearTop);
-            var category = intent.AddCategory(Text.Android_Intent_Category_Launcher);
+            var category = intent.AddCategory(Android_Intent_Category_Launcher);
             // A null openUrl leaves the extra out entirely, so the receiver sees no URL rather
             // than an empty one.
             if (openUrl != null)
             {
 
-                var url = intent.PutExtra(Text.Iras_Task_Open_Url, openUrl);
+                var url = intent.PutExtra(Iras_Task_Open_Url, openUrl);
             }
             return intent;
              
@@ -280,11 +281,11 @@ namespace A
             var pending = PendingIntent.GetActivity(context, 0, intent, PendingIntentFlags.Immutable);
             var builder = new NotificationCompat.Builder(context).SetOngoing(true).SetContentIntent(pending)
                 .SetContentTitle(Txt.Get(Text.IrasX_N_RUNNING_ONE_NAME)).SetSmallIcon(Resource.Drawable.Notification);
-            var manager = (NotificationManager)context.GetSystemService(Text.Context_Service_Notification);
+            var manager = (NotificationManager)context.GetSystemService(Context_Service_Notification);
 
             // Posting again under this fixed id replaces the earlier foreground notification
             // instead of adding a second one.
-            manager.Notify(Text.Constant_Iras_Foreground_Notification, builder.Build());
+            manager.Notify(Constant_Iras_Foreground_Notification, builder.Build());
 
         }
 
@@ -329,7 +330,7 @@ namespace A
             {
                 var builder3 = notificationBuilder.SetContentIntent(pendingIntent);
             }
-            var manager = (NotificationManager)context.GetSystemService(Text.Context_Service_Notification);
+            var manager = (NotificationManager)context.GetSystemService(Context_Service_Notification);
             manager.Notify(id, notificationBuilder.Build());
         }
 
@@ -340,7 +341,7 @@ namespace A
         {
             // URLs that don't start with the project file prefix are ignored without any feedback.
             // A null url throws here.
-            if (url.StartsWith(IrasBasic.Text.File_System_Project_URL))
+            if (url.StartsWith(File_System_Project_URL))
             {
 				void action()
 				{
@@ -350,34 +351,34 @@ namespace A
 						// A null entry means no file is found, and then no viewer is started.
 						if (fileDBEntry != null)
 						{
-							var intent = new Intent(IrasBasic.Text.Android_Intent_Action_VIEW);
+							var intent = new Intent(Android_Intent_Action_VIEW);
                             // Every opened file goes to the same fixed name, so each call
                             // overwrites the file written by the previous one.
-                            string filePath = Path.Combine(get_E(), Text.IrasX_Downloaded_FileName);
+                            string filePath = Path.Combine(get_E(), IrasX_Downloaded_FileName);
 
                             File.WriteAllBytes(filePath, fileDBEntry.Data);
 
 							// The content URI is built from the projects folder path, the provider
 							// authority name and the file name, in that order, and has to point at
 							// the file written above.
-							var apkURI = Android.Net.Uri.Parse(IrasBasic.Text.Android_FileProvider_Content_Scheme + get_E() + 
-                                                   Text.Android_FileProvider_Authority_Name + "/" + 
-                                                   Text.IrasX_Downloaded_FileName);
+							var apkURI = Android.Net.Uri.Parse(Android_FileProvider_Content_Scheme + get_E() + 
+                                                   Android_FileProvider_Authority_Name + "/" + 
+                                                   IrasX_Downloaded_FileName);
 							var data = intent.SetData(apkURI);
 							// SetDataAndType replaces the data set just before and adds a generic
 							// MIME type so any matching viewer can be offered.
-							var type = intent.SetDataAndType(apkURI, IrasBasic.Text.Iras_Variable_MimeType_GenericType);
+							var type = intent.SetDataAndType(apkURI, Iras_Variable_MimeType_GenericType);
 							context.StartActivity(intent);
 						}
 					}
 					catch (Exception exc)
 					{
-						Console.WriteLine(IrasBasic.Text.Error_Missing_Document_UI + exc.Message + IrasBasic.Text.Int_Crlf_Preceeding + exc.StackTrace);
-						AE.I(A.L.MB, IrasBasic.Text.Error_Missing_Document_UI + exc);
+						Console.WriteLine(Error_Missing_Document_UI + exc.Message + Int_Crlf_Preceeding + exc.StackTrace);
+						Logger.W(A.L.MB, Error_Missing_Document_UI + exc);
 					}
 				}
                 // The lookup and the file write run through LoggedAsync rather than in the
-                // caller's flow. Any failure is written to the console and to AE.I instead of
+                // caller's flow. Any failure is written to the console and to Logger.W instead of
                 // being thrown.
                 IrasBasic.LoggedAsync.Do(action);
 			}

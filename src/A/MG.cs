@@ -75,7 +75,7 @@ jsonRevisionOverviewElement1 = new JSONRevisionOverviewElement()
 	{
 		melder = 0,
 		gruppe = jsonRevisionOverviewElement.gruppe,
-		buttonName = IrasBasic.Txt.Get(IrasBasic.Text.Gruppe) + ": " + jsonRevisionOverviewElement.gruppe
+		buttonName = ZenteRen.Txt.Get(IrasBasic.Text.Gruppe) + ": " + jsonRevisionOverviewElement.gruppe
 	};
 }else{
 jsonRevisionOverviewElement1 = new JSONRevisionOverviewElement()
@@ -83,7 +83,7 @@ jsonRevisionOverviewElement1 = new JSONRevisionOverviewElement()
 						melder = -1,
 						gruppe = jsonRevisionOverviewElement.gruppe,
 						bmz = jsonRevisionOverviewElement.bmz,
-						buttonName = IrasBasic.Txt.Get(IrasBasic.Text.BMZ) + ": " + jsonRevisionOverviewElement.bmz + " (Gruppe " +
+						buttonName = ZenteRen.Txt.Get(IrasBasic.Text.BMZ) + ": " + jsonRevisionOverviewElement.bmz + " (Gruppe " +
 				                jsonRevisionOverviewElement.gruppe
 	};
 
@@ -290,7 +290,7 @@ groups = xxx;
                         ImageView flagIcon = view.FindViewById<ImageView>(Resource.Id.item_flag);
                         // The flag icon carries the entry as its tag, so a click handler can
                         // recover which entry the row shows, even after the view is recycled.
-                        flagIcon.Tag = new FG<JSONRevisionOverviewElement>(item);
+                        flagIcon.Tag = new Holder<JSONRevisionOverviewElement>(item);
 
 
                         // Flags take precedence over notes when choosing the flag icon.
@@ -454,13 +454,13 @@ groups = xxx;
             Java.Lang.Object tag = (sender as Android.Views.View).Tag;
             if (tag != null)
             {
-                FG<JSONRevisionOverviewElement> info = (sender as Android.Views.View).Tag as FG<JSONRevisionOverviewElement>;
-                JSONRevisionOverviewElement revision = info.get_C();
+                Holder<JSONRevisionOverviewElement> info = (sender as Android.Views.View).Tag as Holder<JSONRevisionOverviewElement>;
+                JSONRevisionOverviewElement revision = info.Value;
 
                 if (activity is IrasBasic.Activitys.MainActivity)
                 {
                     ((activity as IrasBasic.Activitys.MainActivity)).openrevisionDialog(revision.buttonName, revision.bmz,
-                        revision.gruppe, revision.melder, project.get_F());
+                        revision.gruppe, revision.melder, project.BoxIdentifier);
                 }
             }
         }
@@ -470,16 +470,16 @@ groups = xxx;
             Java.Lang.Object tag = (sender as Android.Views.View).Tag;
             if (tag != null)
             {
-                FG<JSONRevisionOverviewElement> info = (sender as Android.Views.View).Tag as FG<JSONRevisionOverviewElement>;
-                JSONRevisionOverviewElement revision = info.get_C();
+                Holder<JSONRevisionOverviewElement> info = (sender as Android.Views.View).Tag as Holder<JSONRevisionOverviewElement>;
+                JSONRevisionOverviewElement revision = info.Value;
 
                 if (activity is IrasBasic.Activitys.MainActivity)
                 {
-                    // Stores the tapped entry in VD.za before opening the dialog. OnIconClick
+                    // Stores the tapped entry in Common.revisionElement before opening the dialog. OnIconClick
                     // opens the same dialog without setting it.
-                    VD.za = revision;
+                    Common.revisionElement = revision;
                     ((activity as IrasBasic.Activitys.MainActivity)).openrevisionDialog(revision.buttonName, revision.bmz,
-                        revision.gruppe, revision.melder, project.get_F());
+                        revision.gruppe, revision.melder, project.BoxIdentifier);
                 }
             }
         }
@@ -489,14 +489,14 @@ groups = xxx;
             Java.Lang.Object tag = (sender as Android.Views.View).Tag;
             if (tag != null)
             {
-                FG<JSONRevisionOverviewElement> info = (sender as Android.Views.View).Tag as FG<JSONRevisionOverviewElement>;
-                JSONRevisionOverviewElement revision = info.get_C();
+                Holder<JSONRevisionOverviewElement> info = (sender as Android.Views.View).Tag as Holder<JSONRevisionOverviewElement>;
+                JSONRevisionOverviewElement revision = info.Value;
 
                 if (activity is IrasBasic.Activitys.MainActivity)
                 {
-                    VD.za = revision;
+                    Common.revisionElement = revision;
                     ((activity as IrasBasic.Activitys.MainActivity)).openrevisionDialog(revision.buttonName, revision.bmz,
-                        revision.gruppe, revision.melder, project.get_F());
+                        revision.gruppe, revision.melder, project.BoxIdentifier);
                 }
             }
         }

@@ -13,8 +13,8 @@ internal sealed class NC : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasA
 {
 	Dictionary<int, DF> eventLists;
 
-	AC uiConsumer;
-	BC mediaProgressConsumer;
+	IConfigurationConsumer uiConsumer;
+	ICachedMediaItemsConsumer mediaProgressConsumer;
 
 	volatile bool countdownRunning;
 	volatile int countdownRemaining;
@@ -172,13 +172,13 @@ try {
 					return new Dictionary<int, DF> (eventLists);
 				}
 			} catch (Exception e) {
-				AE.I ((L)II.C ( 4693 ), e.Message + HI.C ( 7426 ) + e.StackTrace);
+				Logger.W ((L)II.C ( 4693 ), e.Message + HI.C ( 7426 ) + e.StackTrace);
 				return null;
 			}
 }
 	}
 
-	internal BC UB { get { return mediaProgressConsumer; } set {
+	internal ICachedMediaItemsConsumer UB { get { return mediaProgressConsumer; } set {
 if (mediaProgressConsumer != value) {
 				mediaProgressConsumer = value;
 
@@ -189,7 +189,7 @@ if (mediaProgressConsumer != value) {
 }
 	}
 
-	internal AC VB { get { return uiConsumer; } 
+	internal IConfigurationConsumer VB { get { return uiConsumer; } 
 set {
 			// The order matters. ApplyConfiguration runs first so the new consumer sees the layer
 			// setup before the first UiChanged and before the current events are applied.
@@ -224,13 +224,13 @@ internal void AC ()
 	{
 		if (eventLists != null) {
 			if (eventLists.ContainsKey (II.C ( 4697 ))) {
-				eventLists [II.C ( 4701 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.AllEvents);
+				eventLists [II.C ( 4701 )].Name = ZenteRen.Txt.Get (IrasBasic.Text.AllEvents);
 			}
 			if (eventLists.ContainsKey (II.C ( 4709 ))) {
-				eventLists [II.C ( 4713 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.NewEvents);
+				eventLists [II.C ( 4713 )].Name = ZenteRen.Txt.Get (IrasBasic.Text.NewEvents);
 			}
 			if (eventLists.ContainsKey (II.C ( 4721 ))) {
-			eventLists [II.C ( 4725 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.MyEvents);
+			eventLists [II.C ( 4725 )].Name = ZenteRen.Txt.Get (IrasBasic.Text.MyEvents);
 			}
 		}
 	}
@@ -243,8 +243,8 @@ internal void AC ()
 	{
 		lock (eventListsLock) {
 		eventLists = new Dictionary<int, DF> ();
-		eventLists.Add (II.C ( 4737 ), new DF (IrasBasic.Txt.Get (IrasBasic.Text.AllEvents), II.C ( 4745 )));
-		eventLists.Add (II.C ( 4749 ), new DF (IrasBasic.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 4757 )));
+		eventLists.Add (II.C ( 4737 ), new DF (ZenteRen.Txt.Get (IrasBasic.Text.AllEvents), II.C ( 4745 )));
+		eventLists.Add (II.C ( 4749 ), new DF (ZenteRen.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 4757 )));
 		}
 		currentTab = II.C ( 4761 );
 	}
@@ -359,7 +359,7 @@ internal void AC ()
 								try {
 									loadPreview.Invoke ();
 								} catch (Exception ex) {
-									IF.S (HI.C ( 45829 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
+									Database.SleepForGood (HI.C ( 45829 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
 									throw;
 								}
 							});
@@ -383,7 +383,7 @@ internal void AC ()
 								IsEventDetailsLoading = II.C ( 24488 ) != 0;
 								NotifyUiChanged ();
 						} catch (Exception ex) {
-		IF.S (HI.C ( 45878 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
+		Database.SleepForGood (HI.C ( 45878 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
 								throw;
 							}
 							});
@@ -403,7 +403,7 @@ internal void AC ()
 								try {
 									loadPreview.Invoke ();
 								} catch (Exception ex) {
-									IF.S (HI.C ( 45927 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
+									Database.SleepForGood (HI.C ( 45927 ) + ex.Message + HI.C ( 7052 ) + ex.StackTrace);
 									throw;
 								}
 							});
@@ -417,7 +417,7 @@ internal void AC ()
 				}
 				
 		} catch (Exception e) {
-			IF.Z (e);
+			Database.LogExeption (e);
 		}
 	}
 
@@ -438,7 +438,7 @@ internal void FC ()
 	{
 		countdownRemaining = a;
 		if (!countdownRunning) {
-			System.Threading.Tasks.Task b = VD.C (new System.Action (RunTabResetCountdown));
+			System.Threading.Tasks.Task b = Common.Do (new System.Action (RunTabResetCountdown));
 		}
 	}
 
@@ -446,11 +446,11 @@ internal void FC ()
 	{
 		countdownRunning = II.C ( 4793 ) != 0;
 
-		// Each pass waits one IF.Q interval and then counts down. Once the count reaches zero, the
+		// Each pass waits one Database.SleepBetweenTries interval and then counts down. Once the count reaches zero, the
 		// view moves to the lowest layer that holds events, unless one of the excluded tabs is
 		// shown or that layer is already current.
 		while (countdownRemaining > II.C ( 4805 )) {
-			IF.Q (II.C ( 4797 ));
+			Database.SleepBetweenTries (II.C ( 4797 ));
 		countdownRemaining -= II.C ( 4801 );
 		}
 		countdownRunning = II.C ( 4809 ) != 0;
@@ -665,20 +665,20 @@ internal async void PC ()
 
 	public void ConfigurationChanged ()
 	{
-		AE.I ((L)II.C ( 5009 ), HI.C ( 7431 ));
+		Logger.W ((L)II.C ( 5009 ), HI.C ( 7431 ));
 
 		if (api.Project.FbfModel != null) {
-			api.Project.FbfModel.AB ();
+			api.Project.FbfModel.fbfForceClose ();
 		}
 		UpdateEventLayers (SB);
 
-		if (api.E) {
+		if (api.RevisionIsAllowed) {
 			// The list is added and both names are set only when it is missing, so repeated
 			// configuration changes do not duplicate it.
 			if (!eventLists.ContainsKey (II.C ( 5013 )))
 			{
-				eventLists.Add (II.C ( 5017 ), new DF (IrasBasic.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 5025 )));
-				eventLists [II.C ( 5029 )].Name = IrasBasic.Txt.Get (IrasBasic.Text.MyEvents);
+				eventLists.Add (II.C ( 5017 ), new DF (ZenteRen.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 5025 )));
+				eventLists [II.C ( 5029 )].Name = ZenteRen.Txt.Get (IrasBasic.Text.MyEvents);
 			}
 		} else {
 			if (eventLists.ContainsKey (II.C ( 5037 ))) {
@@ -716,12 +716,12 @@ internal async void PC ()
 					IrasBasic.EventInfo d = groupPlaceholderEvents.Where((cE) => cE.BMZ == c.BMZ ? cE.Gruppe == c.Gruppe : II.C ( 24648 ) != 0).FirstOrDefault();
 					if (d == null) {
 					if (c.BMZ == 0) {
-							d = new IrasBasic.EventInfo (II.C ( 5053 ), II.C ( 5057 ), IrasBasic.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.Gruppe, II.C ( 5065 )) {
+							d = new IrasBasic.EventInfo (II.C ( 5053 ), II.C ( 5057 ), ZenteRen.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.Gruppe, II.C ( 5065 )) {
 								Melder = II.C ( 5069 ),
 								Gruppe = c.Gruppe
 							};
 						} else {
-							d = new IrasBasic.EventInfo (II.C ( 5073 ), II.C ( 5077 ), IrasBasic.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.BMZ + HI.C ( 6227 ) + c.Gruppe, II.C ( 5109 )) {
+							d = new IrasBasic.EventInfo (II.C ( 5073 ), II.C ( 5077 ), ZenteRen.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.BMZ + HI.C ( 6227 ) + c.Gruppe, II.C ( 5109 )) {
 								Melder = II.C ( 5113 ),
 								Gruppe = c.Gruppe,
 								BMZ = c.BMZ
@@ -812,20 +812,20 @@ internal async void PC ()
 					return;
 				}
 
-				// With the Wi-Fi-only setting on, the loop waits here, polling until IF.I is true,
+				// With the Wi-Fi-only setting on, the loop waits here, polling until Database.NetworkIsConnected is true,
 				// and still honours cancellation.
-				while (WB.Project.UserSettings.CacheOnlyInWiFi && ! IF.I) {
+				while (WB.Project.UserSettings.CacheOnlyInWiFi && ! Database.NetworkIsConnected) {
 					if (a.IsCancellationRequested) {
 						return;
 					}
 					
-				IF.Q (II.C ( 24696 ));
+				Database.SleepBetweenTries (II.C ( 24696 ));
 				}
 
 			string g = WB.GetPicUrlForEvent (d);
 			string pdfUrl = WB.GetPdfUrlForEvent (d);
 			// Caching stops completely, not just for this event, once this condition holds.
-			if (IF.C () <= IF.D () || !Project.O) {
+			if (Database.FreeSpace () <= Database.TotalSpace () || !Project.Connected) {
 
 				break;
 				}
@@ -872,18 +872,18 @@ NotifyUiChanged ();
 		if (!WB.IsConnected) {
 			if (WB.Project != null) {
 				if (WB.Project.UserSettings.NotifyOnDisconnect) {
-					global::A.MB c = global::A.MB.C;
+					global::A.MB c = global::A.MB.get_C ();
 					Android.Content.Context a = IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext;
 
-                    System.String b = IrasBasic.Txt.Get (IrasBasic.Text.ConnectionLost);
+                    System.String b = ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLost);
 
-					System.String d = DateTime.Now.ToString () + HI.C ( 7347 ) + IrasBasic.Txt.Get (IrasBasic.Text.ConnectionLostBecauseInternetMissingOrSelectedProjectWentOffline) + HI.C ( 7490 ) + WB.Project.E + HI.C ( 7495 ) + IrasBasic.Txt.Get (IrasBasic.Text.IfThisNotesOccursRepeatedly_PleaseMakeSureYourInternetConnectionIsProperlyWorkingAndThatNoTimeoutErrorsAreLoggedByTheServer);
+					System.String d = DateTime.Now.ToString () + HI.C ( 7347 ) + ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLostBecauseInternetMissingOrSelectedProjectWentOffline) + HI.C ( 7490 ) + WB.Project.ProjectName + HI.C ( 7495 ) + ZenteRen.Txt.Get (IrasBasic.Text.IfThisNotesOccursRepeatedly_PleaseMakeSureYourInternetConnectionIsProperlyWorkingAndThatNoTimeoutErrorsAreLoggedByTheServer);
 
 					// The notification is built only when the user asked to be told about
 					// disconnects. UI refresh and the new-events call below run on every
 					// connection change.
 					bool e = II.C ( 5169 ) != 0;int f = II.C ( 5173 );
-					Android.Support.V4.App.NotificationCompat.Builder auc = c.Q (a, b, d, e, f, global::A.MB.O (), (Android.Graphics.Bitmap)null, WB.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
+					Android.Support.V4.App.NotificationCompat.Builder auc = c.Q (a, b, d, e, f, global::A.MB.NotificationIcon (), (Android.Graphics.Bitmap)null, WB.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
 				}
 			}
 		}
@@ -927,7 +927,7 @@ ApplyCurrentEvents ();
 		} else {
 				IsCameraButtonVisible = II.C ( 5205 ) != 0;
 		}
-		AE.I ((L)II.C ( 5209 ), HI.C ( 7500 ));
+		Logger.W ((L)II.C ( 5209 ), HI.C ( 7500 ));
 		if (uiConsumer != null) {
 			uiConsumer.UiChanged ();
 		}
@@ -951,7 +951,7 @@ ApplyCurrentEvents ();
 					ApplyCurrentEvents ();
 		}catch(Exception e)
 		{
-			IF.S (HI.C ( 7529 ) + e.Message + HI.C ( 7052 ) + e.StackTrace);
+			Database.SleepForGood (HI.C ( 7529 ) + e.Message + HI.C ( 7052 ) + e.StackTrace);
 			throw;
 		}
 	}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using IrasBasic.Api;
 using IrasBasic;
+using ZenteRen;
 
 namespace A
 {
@@ -28,7 +29,7 @@ namespace A
 
         private IrasProject project;
 
-        private RE frame;
+        private SettingsFrame frame;
 
         public NoteEditPage(INotificationEditLauncher notificationEditLauncher, int bmz, long group, int detector, IrasProject irasProject)
         {
@@ -51,12 +52,12 @@ namespace A
             Grid grid2 = grid;
             NavigationPage.SetHasNavigationBar(this, false);
             Color color = (Color)UniColor.RGB(64, 64, 64);
-            frame = new RE();
+            frame = new SettingsFrame();
             grid2.Children.Add(frame);
             Content = grid2;
-            frame.C += OnSave;
-            frame.D += OnDelete;
-            frame.E += OnCancel;
+            frame.ScreenLockImageClicked += OnSave;
+            frame.TaskBarImageClicked += OnDelete;
+            frame.SkipTheSettingsButtonClicked += OnCancel;
             Grid grid3 = new Grid
             {
                 RowSpacing = 2.0,
@@ -117,28 +118,28 @@ namespace A
             }
             frame.VerticalOptions = LayoutOptions.FillAndExpand;
             frame.ScrollView.Content = contentGrid;
-            // Row indices must follow the RowDefinitions above in order. Spacer rows from SE.O
+            // Row indices must follow the RowDefinitions above in order. Spacer rows from TU.AddHorizontalSeperator
             // take the star-sized heights.
             int row = 0;
-            SE.O(contentGrid, row++);
-            SE.K(contentGrid, Txt.Get((Text)4), "Main", SE.H, color, ref noteEditor, row++);
-            SE.O(contentGrid, row++);
-            SE.J(contentGrid, Txt.Get((Text)8), SE.H, color, ref firstFlagSwitch, null, row++);
-            SE.J(contentGrid, Txt.Get((Text)9), SE.H, color, ref secondFlagSwitch, null, row++);
-            SE.O(contentGrid, row++);
+            TU.AddHorizontalSeperator(contentGrid, row++);
+            TU.AddHorizontalMyEditor(contentGrid, Txt.Get((Text)4), "Main", TU.MyFont, color, ref noteEditor, row++);
+            TU.AddHorizontalSeperator(contentGrid, row++);
+            TU.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)8), TU.MyFont, color, ref firstFlagSwitch, null, row++);
+            TU.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)9), TU.MyFont, color, ref secondFlagSwitch, null, row++);
+            TU.AddHorizontalSeperator(contentGrid, row++);
             // The test-mode switch exists only for a real group (group > 0) on a maintenance box
             // in production online revision. Otherwise testModeSwitch stays null, and UpdateView
             // checks for that.
-            if (group > 0L && detector == 0 && project.Api.GetRevisionState() == EAzState.ONLINE_REVISION_STATUS_PROD && project.Api._boIsWartungsBox)
+            if (group > 0L && detector == 0 && project.Api.GetRevisionState() == RevisionState.Running && project.Api._boIsWartungsBox)
             {
-                SE.L(contentGrid, Txt.Get((Text)41), SE.H, color, row++);
-                SE.O(contentGrid, row++);
-                SE.J(contentGrid, Txt.Get((Text)42), SE.H, color, ref testModeSwitch, null, row++);
+                TU.AddLable(contentGrid, Txt.Get((Text)41), TU.MyFont, color, row++);
+                TU.AddHorizontalSeperator(contentGrid, row++);
+                TU.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)42), TU.MyFont, color, ref testModeSwitch, null, row++);
                 testModeSwitch.Toggled += new EventHandler<ToggledEventArgs>(this.OnTestModeToggled);
             }
-            else if (group > 0L && detector == 0 && project.Api.GetRevisionState() != EAzState.ONLINE_REVISION_STATUS_PROD && project.Api._boIsWartungsBox)
+            else if (group > 0L && detector == 0 && project.Api.GetRevisionState() != RevisionState.Running && project.Api._boIsWartungsBox)
             {
-                SE.L(contentGrid, Txt.Get((Text)49), SE.H, Color.Red, row++);
+                TU.AddLable(contentGrid, Txt.Get((Text)49), TU.MyFont, Color.Red, row++);
             }
             // Runs in the background, so the constructor returns before the note is loaded. Until
             // UpdateView runs, note is null.
@@ -157,7 +158,7 @@ namespace A
                 }
                 // The frame state is set here before the fetch, and UpdateView sets it again after
                 // the view is filled.
-                frame.F(true, "black");
+                frame.ShowCoverView(true, "black");
                 note = await project.Api.GetNoteAsync(bmz, group, detector);
                 // The continuation after await may not be on the UI thread, so the view update is
                 // marshalled to the main thread.
@@ -172,9 +173,9 @@ namespace A
 
         private async void OnTestModeToggled(object sender, ToggledEventArgs e)
         {
-            // Test-mode commands act on the element cached in VD.za, not on the note's bmz, group
+            // Test-mode commands act on the element cached in Common.revisionElement, not on the note's bmz, group
             // or detector. They are sent only when that element is a zone (melder 0).
-            JSONRevisionOverviewElement aZa = VD.za;
+            JSONRevisionOverviewElement aZa = Common.revisionElement;
             if (aZa != null)
             {
                 if (aZa.melder == 0)
@@ -309,21 +310,21 @@ namespace A
             firstFlagSwitch.IsToggled = list.Contains(1);
             secondFlagSwitch.IsToggled = list.Contains(2);
             noteEditor.Text = note.text;
-            frame.Title = "Meldung: " + Eventutils.C(note.bmz, note.gruppe, note.melder, "");
-            if (VD.za != null)
+            frame.Title = "Meldung: " + Eventutils.GetObjectName(note.bmz, note.gruppe, note.melder, "");
+            if (Common.revisionElement != null)
             {
-                if (VD.za.melder == 0)
+                if (Common.revisionElement.melder == 0)
                 {
                     if (project.Api._boIsWartungsBox)
                     {
                         if (testModeSwitch != null)
                         {
-                            testModeSwitch.IsToggled = VD.za.boTestModeAktiv;
+                            testModeSwitch.IsToggled = Common.revisionElement.boTestModeAktiv;
                         }
                     }
                 }
             }
-            frame.F(true, "black");
+            frame.ShowCoverView(true, "black");
         }
     }
 }

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using System.Threading.Tasks;
 using System.Threading;
 using IrasBasic;
+using ZenteRen;
 
 namespace A
 {
@@ -18,7 +19,7 @@ namespace A
         Label cacheSizeLabel, soundLabel;
         ISettingsLauncher launcher;
         Grid grid;
-        RE settingsView;
+        SettingsFrame settingsView;
         CancellationTokenSource soundCancellation = new CancellationTokenSource();
         CancellationTokenSource connectCancellation = new CancellationTokenSource();
         IrasProject savedProject;
@@ -58,11 +59,11 @@ namespace A
 
             var color = UniColor.RGB(153, 200, 250);
 
-            settingsView = new RE();
+            settingsView = new SettingsFrame();
             Content = settingsView;
-            settingsView.C += OnSaveClicked;
-            settingsView.D += OnDeactivateClicked;
-            settingsView.E += OnCloseClicked;
+            settingsView.ScreenLockImageClicked += OnSaveClicked;
+            settingsView.TaskBarImageClicked += OnDeactivateClicked;
+            settingsView.SkipTheSettingsButtonClicked += OnCloseClicked;
 
             Grid eee = new Grid
             {
@@ -107,93 +108,93 @@ namespace A
 
             settingsView.ScrollView.Content = grid;
 
-            // Each control takes one row and SE.O adds a spacer; grouped switches share no spacer,
+            // Each control takes one row and TU.AddHorizontalSeperator adds a spacer; grouped switches share no spacer,
             // so the order of these calls sets the layout.
             var row = 0;
 
-            SE.N(grid, Txt.Get(Text.ServerUrl), SE.H, color, ref serverUrlEntry, "", false, row);
+            TU.AddHorizontalMyEntry(grid, Txt.Get(Text.ServerUrl), TU.MyFont, color, ref serverUrlEntry, "", false, row);
             row++;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            SE.N(grid, Txt.Get(Text.UserName), SE.H, color, ref userNameEntry, "", false, row);
+            TU.AddHorizontalMyEntry(grid, Txt.Get(Text.UserName), TU.MyFont, color, ref userNameEntry, "", false, row);
             row++;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            SE.N(grid, Txt.Get(Text.Password), SE.H, color, ref passwordEntry, "", false, row);
+            TU.AddHorizontalMyEntry(grid, Txt.Get(Text.Password), TU.MyFont, color, ref passwordEntry, "", false, row);
             row++;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            SE.J(grid, Txt.Get(Text.EnableHttps), SE.H, color, ref httpsSwitch, HI.C(37178), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.EnableHttps), TU.MyFont, color, ref httpsSwitch, HI.C(37178), row);
             row++;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            SE.J(grid, Txt.Get(Text.ViewOnlySignalsOfAlarm), SE.H, color, ref onlyAlarmSwitch, HI.C(37203), row);
-            row++;
-
-            SE.J(grid, Txt.Get(Text.ViewOnlySignalsOfRevise), SE.H, color, ref onlyRevisionSwitch, HI.C(37228), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.ViewOnlySignalsOfAlarm), TU.MyFont, color, ref onlyAlarmSwitch, HI.C(37203), row);
             row++;
 
-            SE.J(grid, Txt.Get(Text.DeactivatePushNotifications), SE.H, color, ref pushOffSwitch, HI.C(37259), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.ViewOnlySignalsOfRevise), TU.MyFont, color, ref onlyRevisionSwitch, HI.C(37228), row);
             row++;
 
-            SE.J(grid, Txt.Get(Text.AlarmOnLostConnection), SE.H, color, ref notifyOnDisconnectSwitch, HI.C(37286), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.DeactivatePushNotifications), TU.MyFont, color, ref pushOffSwitch, HI.C(37259), row);
             row++;
 
-            SE.M(grid, Txt.Get(Text.NotyficationSound), SE.H, color, ref soundLabel, ref soundButton, Txt.Get(Text.ChangeSound), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.AlarmOnLostConnection), TU.MyFont, color, ref notifyOnDisconnectSwitch, HI.C(37286), row);
+            row++;
+
+            TU.AddHorizontalLableAndButton(grid, Txt.Get(Text.NotyficationSound), TU.MyFont, color, ref soundLabel, ref soundButton, Txt.Get(Text.ChangeSound), row);
             row++;
             soundButton.Clicked += OnChooseSoundClicked;
 
-            SE.J(grid, Txt.Get(Text.DINFirePlaySound), SE.H, color, ref fireSoundSwitch, HI.C(37323), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.DINFirePlaySound), TU.MyFont, color, ref fireSoundSwitch, HI.C(37323), row);
             row++;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            SE.J(grid, Txt.Get(Text.RevisionPlaySound), SE.H, color, ref revisionSoundSwitch, HI.C(37346), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.RevisionPlaySound), TU.MyFont, color, ref revisionSoundSwitch, HI.C(37346), row);
             row++;
 
-            SE.J(grid, Txt.Get(Text.AlwaysPolling), SE.H, color, ref pollingSwitch, HI.C(37409), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.AlwaysPolling), TU.MyFont, color, ref pollingSwitch, HI.C(37409), row);
             row++;
             pollingSwitch.Toggled += OnPollingToggled;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            SE.J(grid, Txt.Get(Text.CacheAllSounds), SE.H, color, ref cacheAllSwitch, HI.C(37444), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.CacheAllSounds), TU.MyFont, color, ref cacheAllSwitch, HI.C(37444), row);
             row++;
 
-            SE.J(grid, Txt.Get(Text.CacheOnlyOverWifi), SE.H, color, ref cacheOnlyWifiSwitch, HI.C(37477), row);
+            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.CacheOnlyOverWifi), TU.MyFont, color, ref cacheOnlyWifiSwitch, HI.C(37477), row);
             row++;
             // Disabled until UpdateSettings or the cache-all handler enables it from the cache-all
             // switch.
             cacheOnlyWifiSwitch.IsEnabled = false;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            SE.K(grid, Txt.Get(Text.CachesSizes), SE.H, color, ref cacheSizeLabel, row);
+            TU.AddHorizontalLable(grid, Txt.Get(Text.CachesSizes), TU.MyFont, color, ref cacheSizeLabel, row);
             row++;
-            SE.O(grid, row++);
+            TU.AddHorizontalSeperator(grid, row++);
 
-            saveButton = SE.M(grid, Txt.Get(Text.SaveSettings), "", SE.H, row);
+            saveButton = TU.AddHorizontalButton(grid, Txt.Get(Text.SaveSettings), "", TU.MyFont, row);
             row++;
             saveButton.Clicked += OnSaveClicked;
 
             if (project != null)
             {
-                // The project P gets neither clear-cache nor deactivate buttons;
-                // OnDeactivateClicked also checks for it, since the view raises D independently of
+                // The empty project gets neither clear-cache nor deactivate buttons;
+                // OnDeactivateClicked also checks for it, since the view raises TaskBarImageClicked independently of
                 // the button.
-                if (project != IrasProject.P)
+                if (project != IrasProject.EmptyProject)
                 {
-                    clearCacheButton = SE.M(grid, Txt.Get(Text.ClearCache), "", SE.H, row);
+                    clearCacheButton = TU.AddHorizontalButton(grid, Txt.Get(Text.ClearCache), "", TU.MyFont, row);
                     row++;
                     clearCacheButton.Clicked += OnClearCacheClicked;
-                    deactivateButton = SE.M(grid, Txt.Get(Text.DeactivateProject), "", SE.H, row);
+                    deactivateButton = TU.AddHorizontalButton(grid, Txt.Get(Text.DeactivateProject), "", TU.MyFont, row);
                     row++;
                     deactivateButton.Clicked += OnDeactivateClicked;
                 }
 
             }
 
-            openProjectButton = SE.M(grid, Txt.Get(Text.OpenProject), "", SE.H, row);
+            openProjectButton = TU.AddHorizontalButton(grid, Txt.Get(Text.OpenProject), "", TU.MyFont, row);
             row++;
             openProjectButton.Clicked += OnOpenInBrowserClicked;
-            closeButton = SE.M(grid, Txt.Get(Text.Cancel), "", SE.H, row);
+            closeButton = TU.AddHorizontalButton(grid, Txt.Get(Text.Cancel), "", TU.MyFont, row);
             row++;
             closeButton.Clicked += OnCloseClicked;
 
@@ -260,10 +261,10 @@ namespace A
         {
 
             // Stops any pending connection wait first, even when the dialog is later cancelled or
-            // the project is new or P.
+            // the project is new or the empty project.
             connectCancellation.Cancel();
 
-            if (currentProject != null && currentProject != IrasProject.P)
+            if (currentProject != null && currentProject != IrasProject.EmptyProject)
             {
                 soundCancellation.Cancel();
 
@@ -273,9 +274,9 @@ namespace A
                 {
                     if (currentProject != null)
                     {
-                        // A project with an empty F is not passed to EB, yet the page still closes
+                        // A project with an empty BoxIdentifier is not passed to EB, yet the page still closes
                         // when the user confirms.
-                        if (currentProject.F != string.Empty)
+                        if (currentProject.BoxIdentifier != string.Empty)
                         {
                             XB.H.EB(currentProject);
                         }
@@ -316,7 +317,7 @@ namespace A
                 UpdateIrasProjectSettings();
 
                 //Create Project
-                if (currentProject == null || currentProject.F == string.Empty)
+                if (currentProject == null || currentProject.BoxIdentifier == string.Empty)
                 {
                     savedProject = new IrasProject(userSettings);
                     XB.H.CB(savedProject);
@@ -342,10 +343,10 @@ namespace A
             {
                 List<string> list = new List<string>();
 
-                foreach (var i in IF.M)
+                foreach (var i in Database.SoundsInStorage)
                 {
                     var sound = i.Key;
-                    list.Add(sound.C);
+                    list.Add(sound.FileNameWithoutExtension);
 
                 }
 
@@ -370,14 +371,14 @@ namespace A
             // cases the current sound stays.
             if (soundName != null && soundName != "" && soundName != Txt.Get(Text.Cancel))
             {
-                foreach (var i in IF.M)
+                foreach (var i in Database.SoundsInStorage)
                 {
                     var sound = i.Key;
                     // Names are matched exactly; if no name matches, an empty path is played and
                     // stored.
-                    if (sound.C == soundName)
+                    if (sound.FileNameWithoutExtension == soundName)
                     {
-                        soundFilePath = sound.D;
+                        soundFilePath = sound.FileName;
                         break;
                     }
                 }
@@ -386,7 +387,7 @@ namespace A
                 if (soundCancellation != null) soundCancellation.Cancel();
 
                 soundCancellation = new CancellationTokenSource();
-                await IF.N(soundFilePath, soundCancellation.Token);
+                await Database.Speak(soundFilePath, soundCancellation.Token);
 
                 // The label holds the file path, not the display name, and is saved as
                 // NotificationSound; it changes only after playback completes or is cancelled.
@@ -530,7 +531,7 @@ namespace A
 
             if (answer == true && currentProject != null)
             {
-                if (currentProject.F != string.Empty)
+                if (currentProject.BoxIdentifier != string.Empty)
                 {
                     // Shown at once as feedback; it is overwritten by the real size after
                     // clearing.
@@ -553,7 +554,7 @@ namespace A
             }
         }
 
-        void ShowConnecting() => settingsView.F(false, Txt.Get(Text.Connecting));
+        void ShowConnecting() => settingsView.ShowCoverView(false, Txt.Get(Text.Connecting));
 
         async Task WaitForConnection()
         {
@@ -608,7 +609,7 @@ namespace A
             settingsView.ShowIndicator = false;
         }
 
-        void HideConnecting() => settingsView.F(false, "");
+        void HideConnecting() => settingsView.ShowCoverView(false, "");
 
         void CloseSettings()
         {

@@ -46,11 +46,11 @@ namespace A
             promptLabel.TextColor = Color.Blue;
             if (Device.Idiom == TargetIdiom.Phone)
             {
-                promptLabel.FontSize = SE.H.FontSize;
+                promptLabel.FontSize = TU.MyFont.FontSize;
             }
             else
             {
-                promptLabel.FontSize = SE.I.FontSize;
+                promptLabel.FontSize = TU.MyFontHeader.FontSize;
             }
             promptLabel.IsVisible = false;
 
@@ -82,7 +82,7 @@ namespace A
                     Text = "SkipTheSettings",
                     IsVisible = false,
                     BackgroundColor = IrasBasic.IrasColors.DarkBlue,
-                    FontSize = SE.F.FontSize,
+                    FontSize = TU.MyFontMain.FontSize,
                     Margin = new Thickness(16),
                 };
             }
@@ -204,8 +204,8 @@ namespace A
             titleLabel = new Label
             {
                 BackgroundColor = IrasBasic.IrasColors.ProjectSettingsBackground,
-                FontFamily = SE.I.FontFamily,
-                FontSize = SE.I.FontSize,
+                FontFamily = TU.MyFontHeader.FontFamily,
+                FontSize = TU.MyFontHeader.FontSize,
                 TextColor = IrasBasic.UniColor.RGB(56, 56, 56),
                 StyleId = "CloseThisPage",
                 HorizontalOptions = LayoutOptions.Start,
@@ -214,11 +214,10 @@ namespace A
 
             titleGrid.Children.Add(titleLabel, 0, 0);
 
-		    // These images come from SE as stored values; if SE hands out a shared instance, each
-		    // new frame adds another tap recognizer and re-parents it.
-		    var screenLockImg = SE.C;
-		    var taskBarImg = SE.D;
-		    var closeImg = SE.E;
+		    // TU builds a fresh Image on each get, so each frame gets its own icons.
+		    var screenLockImg = TU.MyValuesImage;
+		    var taskBarImg = TU.HistoryImage;
+		    var closeImg = TU.DiaryImage;
 
 		    screenLockImg.GestureRecognizers.Add(new TapGestureRecognizer
 		    {

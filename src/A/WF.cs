@@ -12,6 +12,7 @@ using Android.Support.V4.Content;
 
 using IrasBasic;
 using IrasBasic.Utility;
+using ZenteRen;
 
 namespace A
 {
@@ -139,7 +140,7 @@ namespace A
                                 // BMZ can be told apart.
                                 if (eventInfo.BMZ == 0)
                                 {
-                                    eventInfo3 = new EventInfo(II.C(17038), II.C(17042), Txt.Get(Text.Группа) + HI.C(4440) + eventInfo.Gruppe, II.C(17050))
+                                    eventInfo3 = new EventInfo(II.C(17038), II.C(17042), Txt.Get(Text.Gruppe) + HI.C(4440) + eventInfo.Gruppe, II.C(17050))
                                     {
                                         Melder = (II.C(17054)),
                                         Gruppe = (eventInfo.Gruppe)
@@ -149,7 +150,7 @@ namespace A
                                 {
                                     eventInfo3 = new EventInfo(II.C(17058), II.C(17062), string.Concat(new object[]
                                     {
-                                        Txt.Get(Text.Группа),
+                                        Txt.Get(Text.Gruppe),
                                         HI.C(4440),
                                         eventInfo.BMZ,
                                         HI.C(6227),

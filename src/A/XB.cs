@@ -27,7 +27,7 @@ namespace A {
 		private string pushEventId;
 		private int pollCounter;
 		private List<IrasProject> projects=null;
-		private ZB listener=null;
+		private IProjectStoreConsumer listener=null;
 		private IrasProject selectedProject=null;
 		private string pushToken;
 
@@ -110,7 +110,7 @@ namespace A {
 		public bool M {
 			set {
 				if (value) {
-					AE.I(A.L.i,HI.C(6627)+polling.ToString());
+					IrasBasic.Logger.W(A.L.i,HI.C(6627)+polling.ToString());
 					// If a poll is already running, resetting the counter extends that poll
 					// instead of starting a second loop.
 					if (polling) {
@@ -160,7 +160,7 @@ namespace A {
 		/// Manages the polling Requests.
 		/// </summary>
 		private async void StartPolling() {
-			AE.I(A.L.i,HI.C(45353));
+			IrasBasic.Logger.W(A.L.i,HI.C(45353));
 			// The await keeps the polling state set until the loop ends or is cancelled, and then
 			// the flag is set back.
 			await this.PollAsync();
@@ -177,7 +177,7 @@ namespace A {
 				if (this.mt.Token.IsCancellationRequested) {
 					break;
 				}
-				AE.I(A.L.i,HI.C(45434)+this.pollCounter.ToString());
+				IrasBasic.Logger.W(A.L.i,HI.C(45434)+this.pollCounter.ToString());
 				await Task.Delay(II.C(24368));
 				this.pollCounter+=II.C(24380);
 			}
@@ -190,17 +190,17 @@ namespace A {
 		/// <param name="sek">Sek.</param>
 		private void UpdateProject(IrasProject project,double sek) {
 			if (project!=null) {
-				AE.I(A.L.i,"StartUpdateOpticClick");
+				IrasBasic.Logger.W(A.L.i,"StartUpdateOpticClick");
 				// StartUpdate is called synchronously so that IsUpdating is already set before S
 				// checks it again on its next pass.
 				project.StartUpdate();
 				LoggedAsync.Do(delegate {
 					try {
-						AE.I(A.L.i,HI.C(45479)+project.E+HI.C(4440)+project.UserSettings.ServerUrl+HI.C(45530)+sek+HI.C(45573));
-						project.L();
+						IrasBasic.Logger.W(A.L.i,HI.C(45479)+project.ProjectName+HI.C(4440)+project.UserSettings.ServerUrl+HI.C(45530)+sek+HI.C(45573));
+						project.DoWork();
 						project.FinishUpdate();
 					} catch (Exception ex) {
-						AE.I(A.L.i,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
+						IrasBasic.Logger.W(A.L.i,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
 						// The exception is rethrown after logging so that LoggedAsync still sees
 						// the failure.
 						throw;
@@ -224,21 +224,21 @@ namespace A {
 				k=new List<IrasProject>(this.projects);
 			}
 			foreach (IrasProject j in k) {
-				if (j.UserSettings.AllwaysPolling||IF.K||j.NeedsPolling()) {
+				if (j.UserSettings.AllwaysPolling||IrasBasic.Database.IsForeground||j.NeedsPolling()) {
 					if (!j.IsUpdating) {
 						// LastUpdate holds a DateTime in its ToBinary form. For example, 90
 						// seconds since the last update gives since = 90.
 						double since=(DateTime.Now-DateTime.FromBinary(j.LastUpdate)).TotalSeconds;
 						if (j==this.U) {
-							if (IF.K) {
+							if (IrasBasic.Database.IsForeground) {
 								if (since>=this.I) {
-									AE.I(A.L.j,HI.C(6721));
+									IrasBasic.Logger.W(A.L.j,HI.C(6721));
 									UpdateProject(j,since);
 								}
 								continue;
 							}
 						}
-						if (j!=IrasProject.P) {
+						if (j!=IrasProject.EmptyProject) {
 							// The random addition spreads out background updates so that projects
 							// don't all poll at the same moment.
 							if (since>=this.J+RandomGenerator.Next(II.C(4137))) {
@@ -255,7 +255,7 @@ namespace A {
 		/// and push a Notification if the poll is not running in Foreground. 
 		/// </summary>
 		public void NewEventsReceived(EventUpdateEventArgs e) {
-			AE.I(A.L.i,"NewEventsReceived");
+			IrasBasic.Logger.W(A.L.i,"NewEventsReceived");
 			if (e!=null) {
 				bool notifyOnlyFires=e.Project.UserSettings.NofifyOnlyFire;
 				bool notifyOnlyComing=e.Project.UserSettings.NotifyOnlyComming;
@@ -275,13 +275,13 @@ namespace A {
 					infoShouldFire=true;                          
 				}
 				if(infoShouldFire){
-					IF.S("NewFireGotNotification"+this.M.ToString());
+					IrasBasic.Database.SleepForGood("NewFireGotNotification"+this.M.ToString());
 					// The selection moves to the project with the event only when no alarm mode is
 					// active on the current one and no foreground poll is running.
 					if (this.U==null||!this.U.AlarmModel.PB) {
 						if (!this.M) {
 							if (e.Project.UserSettings.NotificationJump) {
-								IF.S("NewFireInAnotherProject");
+								IrasBasic.Database.SleepForGood("NewFireInAnotherProject");
 								this.U=e.Project;
 							}
 						}
@@ -289,7 +289,7 @@ namespace A {
 					Bitmap bitmp=null;
 					try{
 						LoggedAsync.Do(delegate {
-							MB.C.Q(IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext, IrasBasic.Txt.Get(IrasBasic.Text.A_s__Teilnehmer), e.Project.ToString(), bitmp,e.Project,e.CommingFire!=0,false);
+							MB.get_C().Q(IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext, ZenteRen.Txt.Get(IrasBasic.Text.A_s__Teilnehmer), e.Project.ToString(), bitmp,e.Project,e.CommingFire!=0,false);
 						});
 						if(e.ListeDerNeuenFeuer != null){
 							if(e.ListeDerNeuenFeuer.Count>0){
@@ -305,7 +305,7 @@ namespace A {
 							}
 						}
 					}catch(Exception ex){
-						IF.S("NotifyFrag:SendApiEventUpdateNotificationAbort:"+ex.Message+"|"+ex.StackTrace.ToString());
+						IrasBasic.Database.SleepForGood("NotifyFrag:SendApiEventUpdateNotificationAbort:"+ex.Message+"|"+ex.StackTrace.ToString());
 						throw;
 					}
 				}
@@ -319,7 +319,7 @@ namespace A {
 		/// The listener for changes of the projects
 		/// </summary>
 		/// <value>The T.</value>
-		internal ZB T {
+		internal IProjectStoreConsumer T {
 			set {
 				if (this.listener!=value) {
 					this.listener=value;
@@ -339,7 +339,7 @@ namespace A {
 			set {
 				if (this.selectedProject!=value) {
 					this.selectedProject=value;
-					IF.S(HI.C(7061)+selectedProject);
+					IrasBasic.Database.SleepForGood(HI.C(7061)+selectedProject);
 					//Cancel poll on the newly selected Project
 					if (this.mt!=null) {
 						this.mt.Cancel();
@@ -347,8 +347,8 @@ namespace A {
 					this.OnSelectedProjectChanged(selectedProject);
 				}
 			}
-			// Never returns null; if nothing is selected, IrasProject.P is returned.
-			get { if (selectedProject==null) { return IrasProject.P; }; return selectedProject; }
+			// Never returns null; if nothing is selected, IrasProject.EmptyProject is returned.
+			get { if (selectedProject==null) { return IrasProject.EmptyProject; }; return selectedProject; }
 		}
 
 		internal IrasProject V(string boxIdentifier) {
@@ -367,7 +367,7 @@ namespace A {
 				projects=Y();
 			}
 			lock (syncRoot) {
-				return this.projects.FirstOrDefault((IrasProject project)=>{ return project.F==id; });
+				return this.projects.FirstOrDefault((IrasProject project)=>{ return project.BoxIdentifier==id; });
 			}
 		}
 
@@ -407,7 +407,7 @@ namespace A {
 						// The first project is selected only if nothing is selected yet. The field
 						// is set directly so that the setter's cancel and notify are not triggered
 						// inside the lock.
-						if(this.U==IrasProject.P){
+						if(this.U==IrasProject.EmptyProject){
 							this.selectedProject=this.projects[0];
 							selectionChanged=true;
 						}
@@ -485,7 +485,7 @@ namespace A {
 								}
 							}
 						} catch (Exception ex) {
-							IF.S(HI.C(45637)+ex.Message+"|"+ex.StackTrace);
+							IrasBasic.Database.SleepForGood(HI.C(45637)+ex.Message+"|"+ex.StackTrace);
 							throw;
 						}
 					});
@@ -547,14 +547,14 @@ namespace A {
 								}
 							}
 						}catch(Exception ex){
-							IF.S("#logoutProblem"+ex.Message+"|"+ex.StackTrace);
+							IrasBasic.Database.SleepForGood("#logoutProblem"+ex.Message+"|"+ex.StackTrace);
 							throw;
 						}
 					});
 					this.projects.Remove(oldProject);
 					// After a removal, the selection always falls back to the first project, or to
 					// P if the list is empty.
-					this.selectedProject=this.projects.Count>0?this.projects[0]:IrasProject.P;
+					this.selectedProject=this.projects.Count>0?this.projects[0]:IrasProject.EmptyProject;
 				}
 			}
 			// Runs even when oldProject was not in the list.
@@ -578,7 +578,7 @@ namespace A {
 							}
 						}
 					} catch (Exception ex) {
-						IF.S(HI.C(45739)+ex.Message+"|"+ex.StackTrace);
+						IrasBasic.Database.SleepForGood(HI.C(45739)+ex.Message+"|"+ex.StackTrace);
 						throw;
 					}
 				});
@@ -596,7 +596,7 @@ namespace A {
 						break;
 					}
 				}
-				IF.Q(II.C(4305));
+				IrasBasic.Database.SleepBetweenTries(II.C(4305));
 				if (_boAllDisconnected) {
 					break;
 				}
@@ -660,5 +660,15 @@ namespace A {
 			this.OnProjectListChanged(true);
 			this.OnSelectedProjectChanged(this.U);
 		}
+
+		/// <summary>
+		/// Settings the screens hand to the project manager (request timeout in ms, ports from the
+		/// preferences, whether the app was opened from a push message, the Forms app).
+		/// </summary>
+		internal int RequestTimeout { get; set; }
+		internal int TelnetPort { get; set; }
+		internal int HttpsPort { get; set; }
+		internal bool IsStartingFromPushMessage { get; set; }
+		internal NoRA.App App { get; set; }
 	}   
 }

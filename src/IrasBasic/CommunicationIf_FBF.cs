@@ -26,7 +26,7 @@ namespace IrasBasic
         /// they index by id.
         /// </summary>
         private Dictionary<FBFCellID_e, LedState_e> fbfWPSchreiben = null;
-        private IGuiUpdater fbfGuiUpdater;
+        private IPanelConsumer fbfGuiUpdater;
         private ServerBoxApi sbApi;
         private FBFConfig fbfConfig;
  
@@ -76,7 +76,7 @@ namespace IrasBasic
             }
         }
 
-        internal IGuiUpdater fbfGuiUpdaterRef
+        internal IPanelConsumer fbfGuiUpdaterRef
         {
             get
             {
@@ -97,7 +97,7 @@ namespace IrasBasic
                 }
                 catch (Exception ex)
                 {
-                    ExceptionFunctions.Exceptionhandling(ex);
+                    Database.LogExeption(ex);
                 }
             }
         }
@@ -124,7 +124,7 @@ namespace IrasBasic
             LedState_e ret = LedState_e.LedLeuchtetNicht;
             // An unconfigured cell shows its stored state; a configured cell shows it only when
             // both active and led are set, otherwise it stays dark.
-            if (!fbfButtonDictionary.ContainsKey(fbfCell) || ( fbfButtonDictionary[fbfCell].active && fbfButtonDictionary[fbfCell].led  ))
+            if (!fbfButtonDictionary.ContainsKey(fbfCell) || ( fbfButtonDictionary[fbfCell].active != 0 && fbfButtonDictionary[fbfCell].led != 0 ))
             {
                 ret = fbfWPLesen[fbfCell];
             }
@@ -175,12 +175,12 @@ namespace IrasBasic
         // A configured button with endWithReply false is ignored entirely and sends nothing.
         if (fbfButtonDictionary.ContainsKey(id))
         {
-            if (fbfButtonDictionary[id].endWithReply == false)
+            if (fbfButtonDictionary[id].Typ != ButtonTyp_e.Taster)
                 return;
         }
 
         // Nothing is sent without a configuration or while FBFFunctionComServer is off.
-        if(fbfConfig == null || fbfConfig.FBFFunctionComServer == false)
+        if(fbfConfig == null || fbfConfig.FBFFunctionComServer == 0)
             return;
 
         // A key that is already lit switches to blinking, so a repeated press stays visible until
@@ -198,7 +198,7 @@ namespace IrasBasic
 
         // Unconfigured cells only get the delayed reset for the two keys named here; every other
         // unconfigured key keeps its state until the next server update.
-        if ((fbfButtonDictionary.ContainsKey(id) && fbfButtonDictionary[id].endWithReply) ||
+        if ((fbfButtonDictionary.ContainsKey(id) && fbfButtonDictionary[id].Typ == ButtonTyp_e.Taster) ||
             (!fbfButtonDictionary.ContainsKey(id) && (id == FBFCellID_e.Key_Cell_BrandfallsteuerungAb || id == FBFCellID_e.Key_Cell_BmzRueckstellen)))
         {
             // send back state according to timeout
@@ -223,7 +223,7 @@ namespace IrasBasic
         public LedState_e FbfWpislLesenLedSet(FBFCellID_e id)
         {
             if (fbfButtonDictionary.ContainsKey(id) 
-                && (fbfButtonDictionary[id].endWithReply == false || fbfButtonDictionary[id].active == false))
+                && (fbfButtonDictionary[id].Typ != ButtonTyp_e.Taster || fbfButtonDictionary[id].active == 0))
             {
                 return LedState_e.LedLeuchtetNicht;
             }
@@ -241,14 +241,14 @@ namespace IrasBasic
         {
             if (fbfButtonDictionary.ContainsKey(fbfCell))
             {
-                if (fbfButtonDictionary[fbfCell].active)
+                if (fbfButtonDictionary[fbfCell].active != 0)
                 {
                     return fbfButtonDictionary[fbfCell].name;
                 }
             }
             if(fbfButtonDictionary.ContainsKey(fbfCell))
             { 
-                if(!fbfButtonDictionary[fbfCell].active)
+                if(fbfButtonDictionary[fbfCell].active == 0)
                 {
                     return string.Empty;
                 }
@@ -260,7 +260,7 @@ namespace IrasBasic
         {
             if (fbfButtonDictionary.ContainsKey(fbfCell))
             {
-                return fbfButtonDictionary[fbfCell].textColor;
+                return fbfButtonDictionary[fbfCell].LedColor;
             }
             // Red is the colour for cells missing from the configuration.
             return LedColor_e.LEDColorRed;
@@ -270,7 +270,7 @@ namespace IrasBasic
         {
             if (fbfButtonDictionary.ContainsKey(fbfCell))
             {
-                return fbfButtonDictionary[fbfCell].blinkColor;
+                return fbfButtonDictionary[fbfCell].ButtonLedColor;
             }
             return LedColor_e.LEDColorRed;
         }
@@ -367,7 +367,7 @@ namespace IrasBasic
             }
             catch (Exception ex)
             {
-                ExceptionFunctions.Exceptionhandling(ex);
+                Database.LogExeption(ex);
             }
         }
 
@@ -385,7 +385,7 @@ namespace IrasBasic
             }
             catch (Exception ex)
             {
-                ExceptionFunctions.Exceptionhandling(ex);
+                Database.LogExeption(ex);
             }
         }
 
@@ -403,7 +403,7 @@ namespace IrasBasic
             }
             catch (Exception ex)
             {
-                ExceptionFunctions.Exceptionhandling(ex);
+                Database.LogExeption(ex);
             }
         }
 
@@ -417,7 +417,7 @@ namespace IrasBasic
         {
             Action act = () =>
             {
-                ExceptionFunctions.Wait(milliseconds);
+                Database.SleepBetweenTries(milliseconds);
                 action();
             };
             new System.Threading.Tasks.Task(act).Start();
@@ -441,7 +441,7 @@ namespace IrasBasic
             }
             catch (Exception ex)
             {
-                ExceptionFunctions.Exceptionhandling(ex);
+                Database.LogExeption(ex);
             }
         }
         #endregion -------------------------- FBF ConsoleModel.IFrameworkUpdater-delegations ---------------------- 

@@ -15,13 +15,8 @@ namespace IrasBasic
 		void CachedMediaItemsProgessChanged();
 	}
 
-	internal interface IDownloadFinishedConsumer
-	{
-		void DownloadFinished(Download dl);
-	}
-
 	/// <summary>
-	/// The category tags each entry for IrasLogger.
+	/// The category tags each entry for Logger.W.
 	/// </summary>
 	internal enum LogCategory
 	{
@@ -41,7 +36,9 @@ namespace IrasBasic
 		Events,
 		Error,
 		Debug,
-		Preferences
+		Preferences,
+		Controller,
+		Database
 	}
 
 	internal interface IDisplayConsumer
@@ -73,6 +70,13 @@ namespace IrasBasic
 	/// Event signature used for the IRAS events.
 	/// </summary>
 	internal delegate void IrasEventHandler(Object sender, IrasEventArgs e);
+
+	/// <summary>
+	/// Arguments of an IrasEventHandler call; they carry nothing beyond EventArgs.
+	/// </summary>
+	internal sealed class IrasEventArgs : EventArgs
+	{
+	}
 
 	internal interface IProjectStoreConsumer
 	{

@@ -11,6 +11,7 @@ using IrasBasic.Api;
 using IrasBasic.BackgroundService;
 using Environment = System.Environment;
 using MediaPlayer = Android.Media.MediaPlayer;
+using ZenteRen;
 
 namespace IrasBasic
 {
@@ -144,7 +145,7 @@ internal sealed class Database
             // with value 0.
             Dictionary<SoundObj, int> temp = new Dictionary<SoundObj, int>();
             temp.Add(new SoundObj {Path = ""}, 0);
-            var files = Directory.GetFiles(Settings.StorageFolder);
+            var files = Directory.GetFiles(A.MB.get_H());
             var l1 = files.ToList();
             // Values are indexes into the full file list, so they skip numbers where non-sound
             // files sit.
@@ -181,9 +182,9 @@ internal sealed class Database
         var p = MediaPlayer.Create(Xamarin.Forms.Forms.Context, Resource.Raw.gong3mp3);
         if (name != "")
         {
-            if (File.Exists(Settings.StorageFolder + "/" + name))
+            if (File.Exists(A.MB.get_H() + "/" + name))
             {
-                Android.Net.Uri soundFileUri = Android.Net.Uri.Parse("file://" + Settings.StorageFolder + "/" + name);
+                Android.Net.Uri soundFileUri = Android.Net.Uri.Parse("file://" + A.MB.get_H() + "/" + name);
                 p = MediaPlayer.Create(Xamarin.Forms.Forms.Context, soundFileUri);
             }
         }
@@ -282,7 +283,7 @@ internal sealed class Database
     internal static void WriteSpeakByEvent(JSONRevisionEvent jsonRevEv)
     {
         // Chooses the spoken word for an incoming versus an outgoing event.
-        var textToSay = ((jsonRevEv.isOutGoing == (int) IsOutGoingEnum.Comming)
+        var textToSay = ((jsonRevEv.isOutGoing == ((int) IsOutGoingEnum.Comming).ToString())
                               ? Txt.Get(Text.SpeechCommingShort)
                               : Txt.Get(Text.SpeechGoingShort));
         string speech;
@@ -299,7 +300,7 @@ internal sealed class Database
             speech = string.Format("{0} at {1}, {2}", jsonRevEv.eventCodeName, jsonRevEv.systemText, textToSay);
         }
         Plugin.TextToSpeech.CrossTextToSpeech.Current.Speak(speech);
-        Log.E(LogTag.EventSpeech, "-------------------------" + speech);
+        Logger.W(LogCategory.Speech, "-------------------------" + speech);
     }
 
     internal static float DurchsageLauter

@@ -8,7 +8,11 @@ namespace IrasBasic
         Undef,
         IOS,
         Android,
-        WindowsMobile
+        WindowsMobile,
+        Ios = IOS,
+        Unknown,
+        Uwp,
+        Winphone
     }
 
     /// <summary>
@@ -20,7 +24,19 @@ namespace IrasBasic
         Off,
         Invisible,
         Pending,
-        Blink
+        Blink,
+        LedLeuchtet,
+        LedLeuchtetNicht,
+        LedLeuchtetBlinkt
+    }
+
+    /// <summary>
+    /// Display mode of an FBF LED beside the steady light, which is mode 0.
+    /// </summary>
+    public enum FBFLedMode_e
+    {
+        BLINK = 1,
+        OFF
     }
 
     /// <summary>
@@ -34,6 +50,11 @@ namespace IrasBasic
         Rot,
         Gelb,
         Grün,
-        Weiss
+        Weiss,
+        FBF_LEDCOLOR_NONE,
+        LEDColorRed,
+        RED,
+        GREEN,
+        BLUE
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Text;
+using ZenteRen;
 
 namespace IrasBasic
 {
@@ -55,6 +56,21 @@ namespace IrasBasic
             : this(eventId, layerId, summaryText, notificate, null, null)
         {
             this.boIsCollapsed = false;
+        }
+
+        /// <summary>
+        /// Built from an event of the event poll (RequestEvents): the layer is the parsed ebene
+        /// (0 if it does not parse), position, type and code come from the event.
+        /// </summary>
+        public EventInfo(IrasBasic.Api.ServerBoxIsNewEvent ev)
+            : this(ev.id, int.TryParse(ev.ebene, out int layerId) ? layerId : 0, ev.text, ev.notificate, null, null)
+        {
+            this.BMZ = ev.bmz;
+            this.Gruppe = ev.gruppe;
+            this.Melder = ev.melder;
+            this.Typ = (DeviceType)ev.typ;
+            this.eventcode = (Codes)ev.eventcode;
+            this.Code = (Codes)ev.eventcode;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace IrasBasic
     /// Stored with the box MAC and language so cached overview entries can be told apart per panel
     /// and language.
     /// </summary>
-    [Table("OverviewElements")]
+    [Table("EventStore")]
    internal sealed class EventInfoDB:EventInfo
     {
 
@@ -28,6 +28,7 @@ namespace IrasBasic
         }
 
         public string BoxMac { get; set; }
+        [Column("Server")]
         public string Language { get; set; }
 
 

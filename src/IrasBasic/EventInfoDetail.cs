@@ -1,6 +1,7 @@
 using IrasBasic.Api;
 using System;
 using System.Text;
+using ZenteRen;
 
 namespace IrasBasic
 {
@@ -365,7 +366,7 @@ namespace IrasBasic
                     {
                         // Reads the API version of the shared view, not of the api that built this
                         // object; from version 5 this branch leaves the line empty.
-                        if (Helper.Instance.TheView.Api.ApiVersion < ServerBoxApi.API_VERSION_5)
+                        if (A.XB.H.U.Api.ApiVersion < ServerBoxApi.API_VERSION_5)
                         {
                             //alte Info
                             if (Text != null && Text != string.Empty)

@@ -1,9 +1,27 @@
+using ZenteRen;
 namespace IrasBasic
 {
     public class Eventutils
     {
         public Eventutils()
         { }
+
+        /// <summary>
+        /// Object name of an event position: "bmz/group-detector" (e.g. "2/14-5"), "bmz/group"
+        /// without a detector, and the system text when bmz, group and detector are all 0.
+        /// </summary>
+        static internal string GetObjectName(int bmz, long gruppe, int melder, string systemText)
+        {
+            if (bmz == 0 && gruppe == 0 && melder == 0)
+            {
+                return systemText ?? string.Empty;
+            }
+            if (melder == 0)
+            {
+                return bmz + "/" + gruppe;
+            }
+            return bmz + "/" + gruppe + "-" + melder;
+        }
 
         /// <summary>
         /// Builds a display text from the event ids, preferring the provided text when the flags

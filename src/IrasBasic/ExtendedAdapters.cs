@@ -14,6 +14,8 @@ using Android.Media;
 using IrasBasic.Utility;
 using Android.Support.V4.Content;
 using IrasBasic.Activitys;
+using A;
+using ZenteRen;
 
 namespace IrasBasic
 {
@@ -140,7 +142,7 @@ namespace IrasBasic
                         {
                             IrasProject current = ((Holder<IrasProject>)(sender as View).Tag).Value;
                             if (m_Context is MainActivity)
-                                (m_Context as MainActivity).OpenProjectDialog((current as IrasProject).Topic);
+                                (m_Context as MainActivity).OpenProjectDialog((current as IrasProject).BoxIdentifier);
                         }
                     };
                
@@ -153,7 +155,7 @@ namespace IrasBasic
                         {
                             IrasProject current = ((Holder<IrasProject>)(sender as View).Tag).Value;
                             current.UserSettings.NotificationJump = subscriptions.subscrCheckBox.Checked;
-                            Settings.Instance.SaveCurrent();
+                            XB.H.IB();
                         }
                     };
  
@@ -184,7 +186,7 @@ namespace IrasBasic
                     View imgApiAvailable = view.FindViewById<View>(Resource.Id.imgListItemProjectServerAvailable);
                     // Each light is green when its flag is true and red otherwise. All three
                     // lights are set on every bind, because a recycled row keeps its old colours.
-                    if (iproject.IsProjectApiAvailable)
+                    if (iproject.Connected)
                     {
                         imgApiAvailable.SetBackgroundResource(Resource.Drawable.drawable_bubble_green);
                     }
@@ -194,7 +196,7 @@ namespace IrasBasic
                     }
 
                     View imgAlertAvailable = view.FindViewById<View>(Resource.Id.imgListItemProjectAlertAvailable);
-                    if (iproject.IsAlertOn)
+                    if (iproject.HasUnacknowledgedPersistentAlarm)
                     {
                         imgAlertAvailable.SetBackgroundResource(Resource.Drawable.drawable_bubble_green);
                     }
@@ -204,7 +206,7 @@ namespace IrasBasic
                     }
 
                     View imgDispoAvailable = view.FindViewById<View>(Resource.Id.imgListItemProjectDispoAvailable);
-                    if (iproject.IsDispoOn)
+                    if (iproject.HasUnacknowledgedPermanentAlarm)
                     {
                         imgDispoAvailable.SetBackgroundResource(Resource.Drawable.drawable_bubble_green);
                     }
@@ -391,10 +393,10 @@ namespace IrasBasic
                                 // any other text. The dialog is removed before it is shown again,
                                 // so it is rebuilt for the newly selected revision instead of
                                 // reusing the cached one.
-                                ATD.SelectedRevisionID = Convert.ToInt32(current.revisionID);
+                                RevisionDialogs.PollId = Convert.ToInt32(current.revisionID);
 
-                                (m_Context as MainActivity).RemoveDialog((int)Dialogs.REVISION_DIALOG);
-                                (m_Context as MainActivity).ShowDialog((int)Dialogs.REVISION_DIALOG);
+                                (m_Context as MainActivity).RemoveDialog(MainActivity.DIALOG_EXPORTREVISION);
+                                (m_Context as MainActivity).ShowDialog(MainActivity.DIALOG_EXPORTREVISION);
                             }
                         }
                     };
@@ -621,7 +623,7 @@ namespace IrasBasic
         void OpenIrasMap(JSONRevisionEvent tag)
         {
             string url = m_Iproject.Api.GetPdfUrlForEvent(tag);
-            MapActivity.Instance.OpenPdfDocument(url, tag.mapKey, m_Context, m_Iproject);
+            MB.get_C().T(url, tag.mapKey, m_Context, m_Iproject);
         }
     }
 

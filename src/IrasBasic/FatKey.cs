@@ -4,7 +4,8 @@ namespace IrasBasic {
 	/// </summary>
 	public enum FatKey
 	{
-		SummerAb
+		SummerAb,
+		UEAB
 	};
 
 }

@@ -27,9 +27,12 @@ namespace IrasBasic
 		stoe_loesch, uhrzeit,   datum,      loesch_dev, scharf_moegl,scharf_bereit,revision,   alarm_rev, absch_rev,   tech_al_rev,  //80 - Löschgruppen Störung, Uhrzeit, Datum, Löschgerät, BMA scharfschaltbar, BMA scharfgeschaltet, Wartung BMA in Revision, Revisions Alarm, Revisions Abschaltung, Revisions techn Alarm
 		priority,    steuer,  ausgel_test, information,info_1,     info_2,     info_3,    info_4,    supervision, supervision_rev,   //90 Priority, steuer, Auslösung Test, Information, Information User1-4, Information Supervision, Supervision Revision
 		/// <summary>
-		/// code_anzahl is 103, the count of real codes, and must stay last.
+		/// code_anzahl is 103, the count of the panel codes above; the names after it come later
+		/// and keep it at 103.
 		/// </summary>
 		einbruch_rev,ueberfall_rev,  sabotage_rev,code_anzahl,               //100 Einbruch Revision, Überfall Revision, Sabotage Revision, Code Anzahl
+		ALARM, STOERUNG, MELDER, NORMAL, Unknown, Multiple, On, Off, StatusOff, Inactive, StatusMsg,
+		ActiveError, Anomalous, Warning, Emergency, AkustikAb, UeAb, BfstAb,
 	}                  
 
 	/// <summary>
@@ -45,7 +48,14 @@ namespace IrasBasic
 		FDAP_TYP_14 ,        FDAP_TYP_15 ,     FDAP_TYP_16 ,      FDAP_TYP_17 ,      FDAP_TYP_GRUPPE ,     
 		FDAP_TYP_19 ,        FDAP_TYP_1A ,     FDAP_TYP_1B,       FDAP_TYP_1C ,      FDAP_TYP_1D ,      
 		FDAP_TYP_1E ,        FDAP_TYP_1F ,     FDAP_TYP_IO,       FDAP_TYP_SYS ,     FDAP_TYP_COM ,     
-		FDAP_TYP_DUAL
+		FDAP_TYP_DUAL,
+		FDAP_EV_TYP_MELDER,  FDAP_EV_TYP_BOOL, FDAP_EV_TYP_ON_OFF, FDAP_EV_TYP_SCHALTFLAECHE, FDAP_EV_TYP_NO_SCHALTFLAECHE,
+		FDAP_EV_TYP_SIGNALAUGE, FDAP_EV_TYP_SIGNALAUGE_SW, FDAP_EV_TYP_EINGABE,
+		FDA221_MK,           FDA221_ELA_MK,    FDA221_ELA,        FDA221_WINTER,     FDA221_LINE,
+		/// <summary>
+		/// Stays last: types below it are panel types that ServerBoxApi folds into the app's event types.
+		/// </summary>
+		FDAP_EV_TYPEN_LAST
 	}
 
 	/// <summary>
@@ -56,6 +66,7 @@ namespace IrasBasic
 		KeinButton=0,		
 		Schalter,  
 		Taster,
+		FBF_TYP_UNDEF,
 	}
 
 	/// <summary>
@@ -73,7 +84,7 @@ namespace IrasBasic
         DEV_LICENSE = 65532,
 
         /// <summary>
-        /// The only value between 256 and 65531.
+        /// The only panel value between 256 and 65531; the app's own names follow from 269 on.
         /// </summary>
         DEV_SENSOR = 268,
 
@@ -189,5 +200,24 @@ namespace IrasBasic
 	    /// Lowest assigned value; anything below 147 has no name.
 	    /// </summary>
 	    DEV_NULL = 147, 
+
+	    Unknown = 269,
+	    unknown,
+	    Undefined,
+	    Other,
+	    RueVirtual,
+	    Device,
+	    Detection,
+	    Alarm,
+	    FireBrigade,
+	    Order,
+	    RRZeLe,
+	    BackupPower,
+	    line,
+	    MA,
+	    MGSI,
+	    Unported,
+	    Detector,
+	    Modul,
 	}
 }

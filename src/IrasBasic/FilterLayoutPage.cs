@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using IrasBasic.Api;
-using IrasProject;
+using static IrasBasic.IrasProject;
 using Xamarin.Forms;
 
 namespace IrasBasic
@@ -156,7 +156,7 @@ namespace IrasBasic
 
             // Every layer the API reports gets one row, in the order returned; an empty result
             // leaves only the neutral row.
-            var layerDefs = Container.Get.Connection.Api.GetEventLayerDefinitions();
+            var layerDefs = A.XB.H.U.Api.GetEventLayerDefinitions();
 
             _layerFilters = new List<LayerFilterCell>();
 

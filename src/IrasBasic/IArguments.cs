@@ -22,14 +22,14 @@ namespace IrasBasic
 		}
 
 		/// <summary>
-		/// The task runs IF.Q with the id before the action, so the action always follows that call
-		/// on the same task.
+		/// The task runs Database.SleepBetweenTries with the id before the action, so the action always
+		/// follows that call on the same task.
 		/// </summary>
 		internal static void Do(int turningId, Action turningActie)
 		{
 			Task task = new Task(() =>
 			{
-				IF.Q(turningId);
+				Database.SleepBetweenTries(turningId);
 
 				turningActie();
 			});
@@ -63,12 +63,12 @@ namespace IrasBasic
 	/// <summary>
 	/// Loads objects from JSON text.
 	/// </summary>
-	internal sealed class JsonLoader
+	internal static class JsonLoader
 	{
-		internal static T TryToLoad<T>(string source) where T : new()
+		internal static T JDeserialize<T>(this string source) where T : new()
 		{
 			bool _;
-			return TryToLoad<T>(source, out _);
+			return JDeserialize<T>(source, out _);
 		}
 
 		/// <summary>
@@ -78,7 +78,7 @@ namespace IrasBasic
 		/// <param name="source">Source.</param>
 		/// <param name="deserialized">Deserialized.</param>
 		/// <typeparam name="T">The 1st type parameter.</typeparam>
-		internal static T TryToLoad<T>(string source, out bool deserialized) where T : new()
+		internal static T JDeserialize<T>(this string source, out bool deserialized) where T : new()
 		{
 			// A fresh instance is created first so every early return hands back a non-null
 			// default rather than null.
@@ -101,11 +101,11 @@ namespace IrasBasic
 					return t;
 				}
 
-				// Only a source without this marker is handed to Json.NET; deserialized stays
-				// false on that path even when parsing succeeds.
+				// Only a source without this marker is handed to Json.NET.
 				if (!source.Contains(HI.C(36344)))
 				{
 					t = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(source);
+					deserialized = true;
 
 					// DeserializeObject can return null, for example for a literal null, so
 					// callers may still receive null here.
@@ -216,7 +216,7 @@ namespace IrasBasic
 
 							// The loop never exits, so the task stays alive for the process
 							// lifetime and pauses between checks.
-							IF.Q(II.C(25452));
+							Database.SleepBetweenTries(II.C(25452));
 						}
 					});
 
@@ -369,7 +369,7 @@ namespace IrasBasic
 	/// <summary>
 	/// This holds the arrival and departure switches for one layer, identified by Layerid.
 	/// </summary>
-	internal sealed class LayerSwitches
+	internal sealed class LayerFilterCell
 	{
 		private Xamarin.Forms.Switch skewed1;
 		private Xamarin.Forms.Switch leaved1;

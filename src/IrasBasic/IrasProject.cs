@@ -23,17 +23,18 @@ namespace IrasBasic
 		private long cachedMediaFileSize;
 		private string boxLogoUrl;
 		private string projectName;
-		private WebAccessor webAccess;
+		private ValvaVik.WebApi webAccess;
 		private ServerBoxApi api;
-		private NumberedEventsModel alarmModel;
-		private ValueChangedModel fbfModel;
-		private StepBasedValueChangedModel fatModel;
+		private A.NC alarmModel;
+		private CommunicationIf_FBF fbfModel;
+		private A.FatModel fatModel;
 		private ServerBoxApiSettings serverBoxSettings;
 		private IrasProjectUserSettings userSettings;
 		private long lastUpdate = 0;
 		private bool isUpdating = false;
 		private DateTime createDate;
 		private static IrasProject emptyProject;
+		private ProjectLogging appLogging;
 
 		/// <summary>
 		/// Parses a saved identifier string and loads auto-login project.
@@ -60,9 +61,7 @@ namespace IrasBasic
 			// stored.
 			tmp = tmp.Substring(tmp.IndexOf(',') + 6 /* ,http\ */);
 			settings.ServerUrl = tmp;
-			// The loadModels argument is not passed on, so a project built from a serialized
-			// string never gets its alarm, figure or table models.
-			this.Init(settings);
+			this.Init(settings, loadModels);
 		}
 
 		/// <summary>
@@ -72,7 +71,7 @@ namespace IrasBasic
 		/// Project.
 		/// </param>
 		internal IrasProject(IrasProjectUserSettings project)
-			:this(project, false)
+			:this(project, true)
 		{}
 
 		internal IrasProject(IrasProjectUserSettings project, bool loadModels)
@@ -220,7 +219,7 @@ namespace IrasBasic
 				}
 				catch (Exception ex)
 				{
-					AndroidDebugLogger.Log("ProjectInit", "BoxIdentifier Int Parsing failed" + ex.ToString());
+					Logger.W(A.L.Debug, "ProjectInit: BoxIdentifier Int Parsing failed" + ex.ToString());
 				}
 
 				return identifier;
@@ -299,7 +298,7 @@ namespace IrasBasic
 						this.projectName = value;
 					}
 
-					IrasBasicApp.ProjectManager.NewEventsReceived(null);
+					A.XB.H.NewEventsReceived(null);
 				}
 			}
 		}
@@ -308,10 +307,18 @@ namespace IrasBasic
 		/// Gets the web accessor.
 		/// </summary>
 		/// <value>The web accessor.</value>
-		internal WebAccessor WebAccess
+		internal ValvaVik.WebApi WebAccess
 		{
 			get { return this.webAccess; }
 			private set { this.webAccess = value; }
+		}
+
+		/// <summary>
+		/// Gets the project's log.
+		/// </summary>
+		internal ProjectLogging AppLogging
+		{
+			get { return this.appLogging ?? (this.appLogging = new ProjectLogging(this)); }
 		}
 
 		/// <summary>
@@ -328,7 +335,7 @@ namespace IrasBasic
 		/// Gets the alarm model.
 		/// </summary>
 		/// <value>The alarm model.</value>
-		internal NumberedEventsModel AlarmModel
+		internal A.NC AlarmModel
 		{
 			get { return this.alarmModel; }
 			private set { this.alarmModel = value; }
@@ -338,7 +345,7 @@ namespace IrasBasic
 		/// Gets the Figure Binary File model.
 		/// </summary>
 		/// <value>The Figure Binary File model.</value>
-		internal ValueChangedModel FbfModel
+		internal CommunicationIf_FBF FbfModel
 		{
 			get { return this.fbfModel; }
 			private set { this.fbfModel = value; }
@@ -348,7 +355,7 @@ namespace IrasBasic
 		/// Gets the Figure Adjustment Table model.
 		/// </summary>
 		/// <value>The Figure Adjustment Table model.</value>
-		internal StepBasedValueChangedModel FatModel
+		internal A.FatModel FatModel
 		{
 			get { return this.fatModel; }
 			private set { this.fatModel = value; }
@@ -439,7 +446,7 @@ namespace IrasBasic
 		{
 			get
 			{
-				if (this.FbfModel != null && this.FbfModel.InitCommand != null)
+				if (this.FbfModel != null && this.FbfModel.fbfKonfiguration != null)
 				{
 					if (this.Api != null)
 					{
@@ -447,11 +454,11 @@ namespace IrasBasic
 						// Newer ones also need the FBF license entry.
 						if (this.Api.ApiVersion < 2)
 						{
-							return this.FbfModel.InitCommand.active == 1;
+							return this.FbfModel.fbfKonfiguration.active == 1;
 						}
 						else
 						{
-							if (this.FbfModel.InitCommand.active == 1)
+							if (this.FbfModel.fbfKonfiguration.active == 1)
 							{
 								return this.Api._Lizenzeinfo["FBF"]["value"] == ServerBoxApi.DigitalTrueValue;
 							}
@@ -517,20 +524,20 @@ namespace IrasBasic
 			// first. The web accessor and API also receive this instance, so it must be partly set
 			// up by then.
 			this.ServerBoxSettings = new ServerBoxApiSettings(project.ServerUrl, project.UserName, project.Password, project.Os, project.IsHttpsEnabled);
-			this.WebAccess = new WebAccessor(this);
+			this.WebAccess = new ValvaVik.WebApi(this);
 			this.Api = new ServerBoxApi(this.ServerBoxSettings, this);
 			if (loadModels)
 			{
-				this.AlarmModel = new NumberedEventsModel(this);
-				this.FbfModel = new ValueChangedModel(this.Api);
-				this.FatModel = new StepBasedValueChangedModel(this.Api);
+				this.AlarmModel = new A.NC(this);
+				this.FbfModel = new CommunicationIf_FBF(this.Api);
+				this.FatModel = new A.FatModel(this.Api);
 			}
 
 			this.HistorySettings = new IrasProject.FilterSettings();
 			this.RevisionSettings = new IrasProject.FilterSettings();
 			// Registers the project manager for new events from this API. Each Init call adds one
 			// more registration.
-			this.Api.AddNewEventsReceivedConsumer(IrasBasicApp.ProjectManager);
+			this.Api.AddNewEventsReceivedConsumer(A.XB.H);
 		}
 
 		/// <summary>
@@ -568,7 +575,7 @@ namespace IrasBasic
 				// updated from this same info.
 				if (logo.sk != this.UserSettings.BoxLogoID)
 				{
-					LocalStorage.DeleteCachedMediaFile(this.UserSettings.BoxLogoUrl, this.BoxIdentifier);
+					A.AF.V(this.UserSettings.BoxLogoUrl, this.BoxIdentifier);
 				}
 
 				this.UserSettings.BoxLogoID = logo.sk;
@@ -595,7 +602,7 @@ namespace IrasBasic
 			// Copied back after the logo and name steps so the saved settings match what is shown.
 			this.UserSettings.ProjectName = this.ProjectName;
 			this.UserSettings.BoxIdentifier = BoxIdentifier;
-			LocalStorage.SaveSettings(this.UserSettings);
+			A.AF.S(this.UserSettings);
 		}
 
 		/// <summary>

@@ -8,13 +8,13 @@ using Environment = System.Environment;
 
 namespace IrasBasic
 {
-   internal sealed class MonitorGroup
+   internal sealed class DF
     {
         #region Constructor
         /// <summary>
         /// A new group starts with the first event selected.
         /// </summary>
-        internal MonitorGroup(string name, int layerID)
+        internal DF(string name, int layerID)
         {
             Name = name;
             LayerId = layerID;
@@ -49,7 +49,7 @@ namespace IrasBasic
         /// Setting a list resets the selection to 0 when the old index falls outside it; a null
         /// value throws here.
         /// </summary>
-        internal List<EventInfo> eventList
+        internal List<EventInfo> C
         {
             set
             {
@@ -74,9 +74,9 @@ namespace IrasBasic
 
         #region Methods
 
-        internal void setEventList(List<EventInfo> eL)
+        internal void D(List<EventInfo> eL)
         {
-            eventList = eL;
+            C = eL;
         }
         #endregion
     }

@@ -21,16 +21,16 @@ namespace IrasBasic
 					// With no alarms, minKey stays at int.MaxValue, fails the ContainsKey check
 					// and the result is false.
 					int minKey = int.MaxValue;
-					foreach (int key in this.AlarmModel.AlarmsByIRTValue.Keys)
+					foreach (int key in this.AlarmModel.TB.Keys)
 					{
 						minKey = System.Math.Min(minKey, key);
 					}
 
-					if (this.AlarmModel.AlarmsByIRTValue.ContainsKey(minKey))
+					if (this.AlarmModel.TB.ContainsKey(minKey))
 					{
 						// The lowest IRT key holds the persistent alarms. One post event is the
 						// default entry, so more than one means an unacknowledged alarm.
-						if (this.AlarmModel.AlarmsByIRTValue[minKey].PostEvents.Count > 1 /*default*/)
+						if (this.AlarmModel.TB[minKey].C.Count > 1 /*default*/)
 						{
 							return true;
 						}
@@ -56,7 +56,7 @@ namespace IrasBasic
 					int minKey = int.MaxValue;
 					// Iterates over a copy so that changes to the model during the scan cannot
 					// break the enumeration.
-					System.Collections.Generic.Dictionary<int, IrasBasic.Api.AlarmNumberLevel> curAlarms = new System.Collections.Generic.Dictionary<int, IrasBasic.Api.AlarmNumberLevel>(this.AlarmModel.AlarmsByIRTValue);
+					System.Collections.Generic.Dictionary<int, DF> curAlarms = new System.Collections.Generic.Dictionary<int, DF>(this.AlarmModel.TB);
 					foreach (int key in curAlarms.Keys)
 					{
 						minKey = System.Math.Min(minKey, key);
@@ -70,7 +70,7 @@ namespace IrasBasic
 							// because it is checked as persistent.
 							if (key < 1000 && key != minKey)
 							{
-								if (curAlarms[key].PostEvents.Count > 1 /* default */)
+								if (curAlarms[key].C.Count > 1 /* default */)
 								{
 									return true;
 								}
@@ -105,7 +105,7 @@ namespace IrasBasic
 			{
 				if (IrasProject.emptyProject == null)
 				{
-					// Created lazily on first use without locking. It has no models loaded.
+					// Created lazily on first use without locking.
 					IrasProject.emptyProject = new IrasProject(new IrasProjectUserSettings() { ProjectName = "Default Project" });
 				}
 
@@ -124,14 +124,14 @@ namespace IrasBasic
 			if (this.AlarmModel != null)
 			{
 				System.Text.StringBuilder result = new System.Text.StringBuilder();
-				foreach (int key in this.AlarmModel.AlarmsByIRTValue.Keys)
+				foreach (int key in this.AlarmModel.TB.Keys)
 				{
-					IrasBasic.Api.AlarmNumberLevel nr = this.AlarmModel.AlarmsByIRTValue[key];
+					DF nr = this.AlarmModel.TB[key];
 					// Keys 0 and 1230 are left out of the overview. Entries are joined with HTML
 					// line breaks.
 					if (key != 0 && key != 1230)
 					{
-						result.Append(nr.Name + ": " + nr.PostEvents.Count + "<br />");
+						result.Append(nr.Name + ": " + nr.C.Count + "<br />");
 					}
 				}
 

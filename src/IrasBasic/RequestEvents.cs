@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using IrasBasic.Api;
-using Application= IrasBasic.Api.Application;
 
 namespace IrasBasic
 {
@@ -19,7 +18,13 @@ namespace IrasBasic
 		/// ReceivedEnd waits until pauseTime milliseconds have passed since lastConnectionOkey,
 		/// then restarts from a clean state. Pause makes every request return at once.
 		/// </summary>
-		public enum workstate_e { ReceivingEvents, ReceivedEnd,Pause}
+		public enum workstate_e { ReceivingEvents, ReceivedEnd,Pause, has_finished, has_idle}
+
+		/// <summary>
+		/// Pause time in milliseconds of the request that polls only the prioritized events
+		/// (ServerBoxApi._alarms).
+		/// </summary>
+		public const int PRIO_EVENTS_ONLY = 5000;
 		#endregion
 
 		#region privates 
@@ -248,7 +253,7 @@ namespace IrasBasic
                     // Before API version 14 the present id list is sent in the query string, so
                     // its length grows with the number of open events.
                     url = serverBoxSettings.BuildApiUrl(serverBoxApi.SessionString) + ".a?lid=" + LastKnownEventID + "&lidlist=" + prepareRequestedEventIds(presentIdsToList());
-                    result = Project.WebAccess.performMethode_Get(url, 0xFF, serverBoxApi);
+                    result = Project.WebAccess.Get(url, 0xFF, serverBoxApi);
                 }
                 else if (serverBoxApi.ApiVersion >= 14) 
                 { 
@@ -262,7 +267,7 @@ namespace IrasBasic
 
                     var checkConnectionStopwatch = new Stopwatch();
                     checkConnectionStopwatch.Start();
-					result = Project.WebAccess.performPostFormData(url , postData, 0xFF, serverBoxApi);
+					result = Project.WebAccess.Post(url , postData, 0xFF, serverBoxApi);
 					 checkConnectionStopwatch.Stop();
 					if ( checkConnectionStopwatch.ElapsedMilliseconds >= 500) // um schnelle klein Requests zu ermöglichen
 						lastwebaccesstime = 2000;
@@ -276,7 +281,7 @@ namespace IrasBasic
                 {
                     var deserializeWorks = true;
 
-                    var api = JsonHelper.DeserializeObject<JsonAPIRequestData>(result, out deserializeWorks );
+                    var api = result.JDeserialize<JsonAPIRequestData>(out deserializeWorks );
                     // The type is normalized before anything else reads it. Only types up to 20
                     // are mapped, and any unlisted type in that range becomes FDAP_EV_TYP_EINGABE.
                     foreach (ServerBoxIsNewEvent serverbox_event in api.isNewEventAndPresentCheck.isNewEvent)
@@ -555,7 +560,7 @@ namespace IrasBasic
 									// alarm detector events are collected as projects.
 									if (levelkey == currentEventLevelview)
 									{
-										if (currentEvents[levelkey][i].Notificationstate == Alarmstate.Idle ||  ( currentEvents[levelkey][i].Notificationstate == Alarmstate.luminated && LiveIrasService.getInstance.IrasActiv ))
+										if (currentEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.Allways ||  ( currentEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.RevisionFilterd && LiveIrasService.getInstance.IrasActiv ))
 										{
 											updateAlarms = updateAlarms + 1;
 											loadedCurrentEvents.Add(currentEvents[levelkey][i]);
@@ -565,12 +570,12 @@ namespace IrasBasic
 									}
 									else
 									{
-										if (currentEvents[levelkey][i].eventcode == FDAP_EV_TYPEN.FDAP_EV_TYP_MELDER)
+										if ((ushort)currentEvents[levelkey][i].eventcode == (ushort)FDAP_EV_TYPEN.FDAP_EV_TYP_MELDER)
 										{
-											if (currentEvents[levelkey][i].Typ == FDAP_EV_TYP_MELDEKATEGORIE.FDAP_RM_ALARM)
+											if ((ushort)currentEvents[levelkey][i].Typ == (ushort)FDAP_EV_TYP_MELDEKATEGORIE.FDAP_RM_ALARM)
 												loadedCurrentProjects.Add(currentEvents[levelkey][i]);
 										}
-										if (currentEvents[levelkey][i].Notificationstate == Alarmstate.Idle || (currentEvents[levelkey][i].Notificationstate == Alarmstate.luminated && LiveIrasService.getInstance.IrasActiv ))
+										if (currentEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.Allways || (currentEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.RevisionFilterd && LiveIrasService.getInstance.IrasActiv ))
 										{
 											newCurrentAlarms = newCurrentAlarms + 1;
 										}
@@ -596,12 +601,12 @@ namespace IrasBasic
 								{
 									if (levelkey == currentEventLevelview)
 									{
-										if (lastEvents[levelkey][i].Notificationstate == Alarmstate.Idle || (lastEvents[levelkey][i].Notificationstate == Alarmstate.luminated && LiveIrasService.getInstance.IrasActiv))
+										if (lastEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.Allways || (lastEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.RevisionFilterd && LiveIrasService.getInstance.IrasActiv))
 											removedCurrentAlarms = removedCurrentAlarms + 1;
 										else
 											needUpdateConfigurationLater = true;
 									}
-									else if (lastEvents[levelkey][i].Notificationstate == Alarmstate.Idle || (lastEvents[levelkey][i].Notificationstate == Alarmstate.luminated && LiveIrasService.getInstance.IrasActiv))
+									else if (lastEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.Allways || (lastEvents[levelkey][i].Notificationstate == EventInfo.Notificationstate_e.RevisionFilterd && LiveIrasService.getInstance.IrasActiv))
 										removedAlarms = removedAlarms + 1;
 									else
 										needUpdateConfigurationLater = true;
@@ -705,9 +710,9 @@ namespace IrasBasic
         {
                     var url = serverBoxSettings.BuildApiUrl(serverBoxApi.SessionString) + ".ebenen";
 
-                    var resultEvents = Project.WebAccess.performMethode_Get(url, 0xFF, serverBoxApi);
+                    var resultEvents = Project.WebAccess.Get(url, 0xFF, serverBoxApi);
                 var deserializeWorks = true;
-                var api = JsonHelper.DeserializeObject<JsonAPIRequestData>(resultEvents,out deserializeWorks );
+                var api = resultEvents.JDeserialize<JsonAPIRequestData>(out deserializeWorks );
 
                 if (deserializeWorks)
                 {

@@ -11,9 +11,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using ModernHttpClient;
 using IrasBasic.Api;
-using IrasBasic.EventModels;
-using IIrasBasic.Converter;
-using Model.Revision;
+using ZenteRen;
 
 namespace IrasBasic
 {
@@ -24,6 +22,10 @@ namespace IrasBasic
 		public static int UNKNOWN_EVENT_ID = 0;
 		public static string NO_URL_DEFINED = "<NO_URL>";
 		public static string PUSHTOKEN_UNDEF = "PushToken undefined";
+		/// <summary>First API version whose event details carry the numbers in their own fields.</summary>
+		public const int API_VERSION_5 = 5;
+		/// <summary>Licence value ("value" of the FAT/FBF licence objects) that grants.</summary>
+		public static string DigitalTrueValue = "1";
 
 		private object m_EventDetailsSyncObject;
 		private List<IIrasApiNewEventsReceivedConsumer> m_newEventConsumerList;
@@ -79,7 +81,7 @@ namespace IrasBasic
 		private RequestEvents _alarms;
 		#endregion
 
-		private RevisionDateReceiver revisionDateReceiver;
+		private A.DD revisionDateReceiver;
 
 		private ServerBoxApiSettings _settings;
 		private volatile bool m_connectionInitializingOrRefreshing;
@@ -106,7 +108,7 @@ namespace IrasBasic
 			m_OverviewSyncObject = new object();
 			m_NewEventConsumerLock = new object();
 			m_AllEventsConsumerLock = new object();
-			project.AppLogging.Log("PROJECT", "Create ServerBoxApi for " + project.Project_key);
+			project.AppLogging.Log("PROJECT", "Create ServerBoxApi for " + project.BoxIdentifier);
 			m_PushToken = PUSHTOKEN_UNDEF;
 			_project = project;
 			Settings = settings;
@@ -318,17 +320,62 @@ namespace IrasBasic
 
 		public List<JSONRevisionOverviewElement> GetRevisionOverviewList()
 		{
-			return revisionDateReceiver.GetRevisionOverviewList();
+			return revisionDateReceiver.L();
 		}
 
 		public List<RevisionHistory> GetRevisionHistoryList()
 		{
-			return revisionDateReceiver.GetRevisionHistoryList();
+			return revisionDateReceiver.M();
 		}
 
 		public bool GetRevisionOverviewReceived()
 		{
 			return this.m_revisionOverviewDataReceived;
+		}
+
+		/// <summary>
+		/// Project name and connection state as one text, e.g. "Box A - connected"; the colour of
+		/// the state comes back through BackgroundColor. With showRevision a revision running in
+		/// the box gives the revision colour.
+		/// </summary>
+		public string GetProjectNameAndConnectionStatusAndConnectionColor(out UniColor BackgroundColor, bool showRevision = false)
+		{
+			string status;
+			if (string.IsNullOrEmpty(Settings.ServerUrl))
+			{
+				status = Txt.Get(Text.StatusKeinProjekt);
+				BackgroundColor = IrasColors.NoProject;
+			}
+			else if (IsConnected)
+			{
+				status = Txt.Get(Text.StatusAktiv);
+				BackgroundColor = (showRevision && IsRevsionInBoxActiv) ? IrasColors.ConnectedRev : IrasColors.Connected;
+			}
+			else
+			{
+				BackgroundColor = IrasColors.NotConnnected;
+				if (IsTrustFailure)
+				{
+					status = Txt.Get(Text.ZertifikatsFehler);
+				}
+				else if (IsTimeoutFailure)
+				{
+					status = Txt.Get(Text.ConTimeout);
+				}
+				else if (Project.LoginIncorrect)
+				{
+					status = Txt.Get(Text.LoginIncorrect);
+				}
+				else if (Project.Banned)
+				{
+					status = Txt.Get(Text.IPBan);
+				}
+				else
+				{
+					status = Txt.Get(Text.StatusGetrennt);
+				}
+			}
+			return Project.ProjectName + " - " + status;
 		}
 
 		#region mtc object note
@@ -383,7 +430,7 @@ namespace IrasBasic
 			// The local revision data is updated without checking the response. A null note counts
 			// as present here, because only the empty string counts as "no note", even though it
 			// was sent as empty.
-			revisionDateReceiver.HandleParseObject(_bmz, _zone, _det, (_note != String.Empty), _flags);
+			revisionDateReceiver.O(_bmz, _zone, _det, (_note != String.Empty), _flags);
 		}
 
 		public async Task<Note> GetNoteAsync(int _bmz, long _zone, int _det)
@@ -777,7 +824,7 @@ namespace IrasBasic
 			this.m_sessionString = string.Empty;
 			// History is kept in descending id order, so the last value is the oldest event, which
 			// is used as the next page offset.
-			this.m_HistoryCache = new SortedList<int,ServerBoxHistoryEvent>(new AppTasks.DescendingIntComparer());
+			this.m_HistoryCache = new SortedList<int,ServerBoxHistoryEvent>(new Common.IntComparer());
 			lock (m_OverviewSyncObject)
 			{
 				this.m_overviewCache = new SortedList<int, EventInfo>();
@@ -788,7 +835,7 @@ namespace IrasBasic
 			}
 			// The overview persisted for this box is loaded back right away, so the cache is not
 			// empty after a reset.
-			foreach (EventInfo var in Helper.GetOverviewCache(_project.BoxIdentifier))
+			foreach (EventInfo var in A.AF.M(_project.BoxIdentifier))
 			{
 				lock (m_OverviewSyncObject)
 				{
@@ -825,10 +872,10 @@ namespace IrasBasic
 			this._alarms.ConnectionError += ConnectionError_Handler;
 			// A new receiver loses the revision state, poll mode and received flags of the
 			// previous session.
-			this.revisionDateReceiver = new RevisionDateReceiver(this);
-			this.revisionDateReceiver.RevisionStateChanged += RevisionStateChanged_Handler;
-			this.revisionDateReceiver.RevisionDateChanged += RevisionDateChanged_Handler;
-			this.revisionDateReceiver.RevisionOverviewReceived += RevisionOverviewReceived_Handler;
+			this.revisionDateReceiver = new A.DD(this);
+			this.revisionDateReceiver.X += RevisionStateChanged_Handler;
+			this.revisionDateReceiver.Y += RevisionDateChanged_Handler;
+			this.revisionDateReceiver.S += RevisionOverviewReceived_Handler;
 
 			m_revisionOverviewDataReceived = false;
 		}
@@ -958,7 +1005,7 @@ namespace IrasBasic
 							// and in-memory overview of the old box.
 							if (Project.BoxIdentifier != raw_json["identifier"])
 							{
-								Helper.ClearCache(Project.BoxIdentifier);
+								A.AF.L(Project.BoxIdentifier);
 
 								lock (m_OverviewSyncObject)
 								{
@@ -969,7 +1016,7 @@ namespace IrasBasic
 
 						// The project takes over the login values before the session is stored, so
 						// handlers reacting to the project see the new box data.
-						_project.Project_To_Serverbox(raw_json);
+						_project.UpdateByInfo(raw_json);
 						SessionString = raw_json["session"];
 						if (raw_json.ContainsKey("identifier"))
 						{
@@ -1029,7 +1076,7 @@ namespace IrasBasic
 										// ceh tells whether the stored revision data changed. If
 										// it did, both overview caches are dropped so they are
 										// loaded fresh.
-										Helper.UpdateRevisionData(raw_json["identifier"], tADD, tIDLE, out bool ceh);
+										A.AF.I(raw_json["identifier"], tADD, tIDLE, out bool ceh);
 										if (ceh == true)
 										{
 											lock (m_OverviewSyncObject)
@@ -1052,13 +1099,13 @@ namespace IrasBasic
 							if (raw_json.ContainsKey("board-cfg"))
 							{
 								Project.AppLogging.Log("LIGHTS", "FBF Config: "+ raw_json["board-cfg"]);
-								_project.FbfModel.Configuration = raw_json["board-cfg"].JDeserialize<FBFConfig>();
+								_project.FbfModel.fbfKonfiguration = raw_json["board-cfg"].JDeserialize<FBFConfig>();
 							}
 							else
 							{
 								// Without a board configuration from the box, the built-in default
 								// layout is used.
-								_project.FbfModel.Configuration = Constants.XBMZDEFBOARDCFG.JDeserialize<FBFConfig>();
+								_project.FbfModel.fbfKonfiguration = Constants.XBMZDEFBOARDCFG.JDeserialize<FBFConfig>();
 							}
 						}
 
@@ -1287,7 +1334,7 @@ namespace IrasBasic
 
 			if (_isRevisionActivity || this.IsRevsionInBoxActiv)
 			{
-				revisionDateReceiver.Cyclic();
+				revisionDateReceiver.V();
 			}
 
 			// Once the alarm request has finished, any alarms newer than the displayed events'
@@ -1295,7 +1342,7 @@ namespace IrasBasic
 			// lets the next cycle start a new alarm request.
 			if (this._alarms.Workstate == RequestEvents.workstate_e.has_finished)
 			{
-				if (AlarmHelper.GetAlarmEvents(this, _alarms, _displayedEvents, _displayedEvents.LastKnownEventID).Count > 0)
+				if (Analyze.PresentEventAnalyzer.GetChangedEvents(this, _alarms, _displayedEvents, _displayedEvents.LastKnownEventID).Count > 0)
 				{
 					Project.AppLogging.Log($"Reinitializing _alarms:{_alarms} _displayedEvents:{_displayedEvents}");
 					// This creates a new RequestEvents and a new event-details cache, so details
@@ -1407,7 +1454,7 @@ namespace IrasBasic
 				// cached, as long as a box identifier is known.
 				if (m_serverBoxIdentifier != String.Empty)
 				{
-					Helper.APPEND_OVERVIEW_PANEL(m_serverBoxIdentifier, conv);
+					A.AF.N(m_serverBoxIdentifier, conv);
 				}
 				// Returns true if at least one entry was new. Known orderIDs are skipped rather
 				// than ending the batch, unlike the revision and history helpers.
@@ -1496,7 +1543,7 @@ namespace IrasBasic
 					m_overviewCache = new SortedList<int, EventInfo>();
 					if (overview != null)
 					{
-						Helper.RESET_OVERVIEW_PANEL(m_serverBoxIdentifier);
+						A.AF.O(m_serverBoxIdentifier);
 						for (int i = 0; i < overview.Count; i++)
 						{
 							overview[i].orderID = i + 1;
@@ -1510,7 +1557,7 @@ namespace IrasBasic
 					{
 						eventsReceived(new List<EventInfo>(m_overviewCache.Values));
 					}
-					Project.AlarmModel.UpdateAlarmConfig();
+					Project.AlarmModel.UC();
 					return;
 				}
 
@@ -1581,7 +1628,7 @@ namespace IrasBasic
 							}
 						}
 						m_overviewpollingstarted = false;
-						Project.AlarmModel.UpdateAlarmConfig();
+						Project.AlarmModel.UC();
 					}
 					catch (Exception ex)
 					{
@@ -1825,7 +1872,7 @@ namespace IrasBasic
 				string url = Settings.BuildApiUrl(SessionString) + "revision";
 				Project.AppLogging.Log($"Exec CMD"+data);
 
-				return await this.Project.WebAccess.PostAsync(url, data, AppTimeouts.INLETRESPONSE_TIMEOUT, this);
+				return await this.Project.WebAccess.PostJson(url, data, AppTimeouts.INLETRESPONSE_TIMEOUT, this);
 			}
 			else
 			{
@@ -1835,22 +1882,22 @@ namespace IrasBasic
 
 		public RevisionState GetRevisionState()
 		{
-			return this.revisionDateReceiver.state;
+			return this.revisionDateReceiver.I;
 		}
 
 		public uint GetRevisionID()
 		{
-			return revisionDateReceiver.id;
+			return revisionDateReceiver.H;
 		}
 
 		public bool GetRevisionDataReceived()
 		{
-			return revisionDateReceiver.wasAnythingReceived;
+			return revisionDateReceiver.J;
 		}
 
 		public List<JSONRevisionEvent> GetCurrentRevisionEvents()
 		{
-			return new List<JSONRevisionEvent>(revisionDateReceiver.revisionCurrentEvents);
+			return new List<JSONRevisionEvent>(revisionDateReceiver.F);
 		}
 
 		public Task<string> StartRevisionAsync()
@@ -1918,7 +1965,7 @@ namespace IrasBasic
 
 		public bool RevisionContainsObject(int _bmz, uint _gruppe, int _det)
 		{
-			return this.revisionDateReceiver.GetBoolObject(_bmz, _gruppe, _det);
+			return this.revisionDateReceiver.Z(_bmz, _gruppe, _det);
 		}
 
 		public RevisionRequestResult GetRevisionData(int startEventId, int count)
@@ -2043,7 +2090,7 @@ namespace IrasBasic
 		{
 			get
 			{
-				return revisionDateReceiver.requesttype;
+				return revisionDateReceiver.C;
 			}
 		}
 
@@ -2051,13 +2098,13 @@ namespace IrasBasic
 		{
 			get
 			{
-				return this.revisionDateReceiver.idw;
+				return this.revisionDateReceiver.D;
 			}
 		}
 
 		public void SetRevisionPollMode(RevisionRequestType_e _mode, int _pollid)
 		{
-			this.revisionDateReceiver.SetPollMode(_mode, _pollid);
+			this.revisionDateReceiver.E(_mode, _pollid);
 		}
 
 		#endregion revisionHandling
@@ -2129,7 +2176,7 @@ namespace IrasBasic
 		{
 			// The key press runs in the background without waiting. Callers get no result and no
 			// error.
-			Task task = AppTasks.Run(() =>
+			Task task = Common.Do(() =>
 			{
 				int keyValue = GetKeyValueFor(key);
 				if (keyValue != 0)
@@ -2147,7 +2194,7 @@ namespace IrasBasic
 		/// <param name="key">Key.</param>
 		public void SendFatKeyPress(FatKey key)
 		{
-			Task task = AppTasks.Run(() =>
+			Task task = Common.Do(() =>
 			{
 				int keyValue = GetValueForFatKey(key);
 				if (keyValue != 0)
@@ -2558,7 +2605,7 @@ namespace IrasBasic
 
 		public void ResetHistory()
 		{
-			this.m_HistoryCache = new SortedList<int,ServerBoxHistoryEvent>(new AppTasks.DescendingIntComparer());
+			this.m_HistoryCache = new SortedList<int,ServerBoxHistoryEvent>(new Common.IntComparer());
 		}
 
 		private bool AppendHistoryEvents(List<ServerBoxHistoryEvent> hisEv)
@@ -2641,7 +2688,7 @@ namespace IrasBasic
 						{
 							// The stored UDID for this box is sent if one exists. Otherwise uuid
 							// stays empty.
-							Iden_fier depp = Helper.GetDevice(m_serverBoxIdentifier);
+							MacAndUDIDMap depp = A.AF.GetDevice(m_serverBoxIdentifier);
 							if (depp != null)
 							{
 								uuid = depp.UDID;
@@ -2672,7 +2719,7 @@ namespace IrasBasic
 							{
 								if (m_serverBoxIdentifier != String.Empty)
 								{
-									Helper.SetDevice(new Iden_fier(m_serverBoxIdentifier, _apn_token));
+									A.AF.SetDevice(new MacAndUDIDMap(m_serverBoxIdentifier, _apn_token));
 								}
 							}
 						}
@@ -2687,7 +2734,7 @@ namespace IrasBasic
 						{
 							if (m_serverBoxIdentifier != String.Empty)
 							{
-								Helper.SetDevice(new Iden_fier(m_serverBoxIdentifier, _apn_token));
+								A.AF.SetDevice(new MacAndUDIDMap(m_serverBoxIdentifier, _apn_token));
 							}
 						}
 					}

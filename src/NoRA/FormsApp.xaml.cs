@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using IrasBasic;
-using IrasBasic.IrasCommon;
+using Logger = NoRA.Util.Logger;
 using Xamarin.Forms;
 using NoRA.View;
 using NoRA.Controller;
@@ -19,7 +19,7 @@ using NoRA.Model;
 
 namespace NoRA
 {
-    public partial class App : IrasFormsApp, INoRA, INoraIras
+    public partial class App : IrasFormsApp, IProjectStoreConsumer, INoraIras
     {
         private IActivityState activityState;
 
@@ -58,7 +58,7 @@ namespace NoRA
         {
             rootPage = new RootPage();
             rootPage.Master = InitEinstellungsSeite();
-            rootPage.Detail = InitAnzeigeSeite(IrasBasic.IrasProject.SelectedProject);
+            rootPage.Detail = InitAnzeigeSeite(A.XB.H.U);
             MainPage = rootPage;
         }
 
@@ -99,11 +99,11 @@ namespace NoRA
 
         private void InitStartseite()
         {
-            SettingStore store = SettingStore.Instance;
-            store.App = this;
+            A.XB store = A.XB.H;
+            store.T = this;
             // The returned list is not used here; the call matters for reading the projects and
             // for the store now knowing this App.
-            List<IrasProject> projects = store.ReadAllProjectsFromDatabase();
+            List<IrasProject> projects = store.X();
         }
 
         private void InitLogging()
@@ -169,7 +169,7 @@ namespace NoRA
                 while (!_isSleeping)
                 {
                     await Task.Delay(10000);
-                    SettingStore.Instance.UpdateAllProjects();
+                    A.XB.H.S();
                 }
             });
         }

@@ -1,5 +1,6 @@
 using ModernHttpClient;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
@@ -50,7 +51,7 @@ namespace ValvaVik
         /// <summary>
         /// Main method for reading a http-json-api
         /// </summary>
-        internal string GetStrictSynchronous(string url, int milliSecondsTimeout, ServerBoxApi srvr)
+        internal string Get(string url, int milliSecondsTimeout, ServerBoxApi srvr)
         {
             // While _AlwaysTrust is set, no request is made and the caller gets the same empty
             // string as after a failure.
@@ -80,7 +81,7 @@ namespace ValvaVik
                         answer = responseMessageTask.Result.Content.ReadAsStringAsync().Result;
                         responseMessageTask.Dispose();
 
-                        Logger.AddLog("new GET", url, answer);
+                        Logger.W("new GET", url, answer);
                     }
                 }
 
@@ -107,7 +108,7 @@ namespace ValvaVik
             }
             catch (Exception e)
             {
-                Logger.AddLog("new GET ERROR", url + Environment.NewLine + "Message: " + e.Message);
+                Logger.W("new GET ERROR", url + Environment.NewLine + "Message: " + e.Message);
 
                 // Only a TrustFailure wrapped directly inside an AggregateException sets the flag;
                 // any other exception shape leaves it unchanged.
@@ -136,9 +137,9 @@ namespace ValvaVik
 
 
         /// <summary>
-        /// Asynchronous alternative to main reading method GetStrictSynchronous
+        /// Asynchronous alternative to main reading method Get
         /// </summary>
-        internal async Task<string> GetStrict(string url, int milliSecondsTimeout, ServerBoxApi srvr)
+        internal async Task<string> GetAsync(string url, int milliSecondsTimeout, ServerBoxApi srvr)
         {
             try
             {
@@ -167,7 +168,7 @@ namespace ValvaVik
 
                         answer = worker;
 
-                        Logger.AddLog("new GETasync", url, answer);
+                        Logger.W("new GETasync", url, answer);
                     }
                 }
 
@@ -186,7 +187,7 @@ namespace ValvaVik
             }
             catch (Exception e)
             {
-                Logger.AddLog("new GETasync ERROR", url + Environment.NewLine + "Message: " + e.Message);
+                Logger.W("new GETasync ERROR", url + Environment.NewLine + "Message: " + e.Message);
 
                 if (e is AggregateException)
                 {
@@ -216,12 +217,38 @@ namespace ValvaVik
                 Stopwatch stw = new Stopwatch();
                 stw.Start();
 
-                // The stopwatch is stopped straight after starting and nothing is sent, so this
-                // always returns true and adds almost nothing to msAll without counting a call.
+                bool success;
+                using (var client = GetClient())
+                {
+                    using (var req = new HttpRequestMessage(HttpMethod.Post, url))
+                    {
+                        client.Timeout = TimeSpan.FromMilliseconds(milliSecondsTimeout);
+                        req.Headers.Add("Cookie", Project.Api.SessionString);
+                        // content is the form body as the caller built it, e.g. "message=<json>".
+                        req.Content = new StringContent(content, Encoding.UTF8, "application/x-www-form-urlencoded");
+
+                        using (HttpResponseMessage response = await client.SendAsync(req))
+                        {
+                            string answer = await response.Content.ReadAsStringAsync();
+                            success = response.IsSuccessStatusCode;
+
+                            Logger.W("new POSTjson", url, answer);
+                        }
+                    }
+                }
+
+                Project.Api.IsTrustFailure = false;
+
                 stw.Stop();
+                countAll += 1;
                 msAll += stw.ElapsedMilliseconds;
 
-                return true;
+                if (srvr != null)
+                {
+                    srvr.ErrorCounter = 0;
+                }
+
+                return success;
             }
             catch (Exception e)
             {
@@ -229,6 +256,73 @@ namespace ValvaVik
                 srvr.ErrorCounter += 1;
 
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Form POST (application/x-www-form-urlencoded), read synchronously like Get; an empty
+        /// string stands for any error.
+        /// </summary>
+        internal string Post(string url, List<KeyValuePair<string, string>> formData, int milliSecondsTimeout, ServerBoxApi srvr)
+        {
+            try
+            {
+                Stopwatch stw = new Stopwatch();
+                stw.Start();
+
+                string answer = string.Empty;
+
+                using (var client = GetClient())
+                {
+                    using (var req = new HttpRequestMessage(HttpMethod.Post, url))
+                    {
+                        client.Timeout = TimeSpan.FromMilliseconds(milliSecondsTimeout);
+                        req.Headers.Add("Cookie", Project.Api.SessionString);
+                        req.Content = new FormUrlEncodedContent(formData);
+
+                        var responseMessageTask = client.SendAsync(req);
+                        answer = responseMessageTask.Result.Content.ReadAsStringAsync().Result;
+                        responseMessageTask.Dispose();
+
+                        Logger.W("new POST", url, answer);
+                    }
+                }
+
+                Project.Api.IsTrustFailure = false;
+
+                stw.Stop();
+                countAll += 1;
+                this.msAll += stw.ElapsedMilliseconds;
+
+                if (srvr != null)
+                {
+                    srvr.ErrorCounter = 0;
+                }
+
+                return answer;
+            }
+            catch (Exception e)
+            {
+                Logger.W("new POST ERROR", url + Environment.NewLine + "Message: " + e.Message);
+
+                if (e is AggregateException)
+                {
+                    AggregateException ae = e as AggregateException;
+                    if (ae.InnerException is WebException)
+                    {
+                        if ((ae.InnerException as WebException).Status == WebExceptionStatus.TrustFailure)
+                        {
+                            Project.Api.IsTrustFailure = true;
+                        }
+                    }
+                }
+
+                if (srvr != null)
+                {
+                    srvr.ErrorCounter += 1;
+                }
+
+                return string.Empty;
             }
         }
 
@@ -309,7 +403,7 @@ namespace ValvaVik
                         }
                         else
                         {
-                            Logger.AddLog("GetImage", "StatusCode: " + result.StatusCode.ToString());
+                            Logger.W("GetImage", "StatusCode: " + result.StatusCode.ToString());
                             result.Dispose();
                             return null;
                         }
@@ -319,7 +413,7 @@ namespace ValvaVik
             }
             catch (Exception e)
             {
-                Logger.AddLog("new Post Error", "Exception: " + e);
+                Logger.W("new Post Error", "Exception: " + e);
             }
             return null;
         }

@@ -224,7 +224,7 @@ namespace XFControls
                 TextColor = Color.Black
             };
 
-            propPad = new ProportionalPadding (this, .08);
+            propPad = new ProportionalPadding (this, "13p"); // 0.08 of the smaller side, in the 1/160 units of "Np"
             this.SizeChanged += HandleSizeChanged;
 
             Content = label;

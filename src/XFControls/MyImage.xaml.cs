@@ -68,7 +68,7 @@ namespace XFControls
 				// short value can match a longer, unrelated resource name.
 				var embededResource = ResourcePaths.FirstOrDefault(res => res.Contains(value));
 				if (embededResource != null)
-					source = ImageSource.FromResource(embededResource, null);
+					source = ImageSource.FromResource(embededResource, typeof(MyImage).GetTypeInfo().Assembly);
 
 				image.Source = source;
 			}

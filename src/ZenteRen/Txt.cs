@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using IrasBasic;
 
 namespace ZenteRen
 {
@@ -755,6 +756,14 @@ namespace ZenteRen
             third.Add(A.II.C(12449), A.HI.C(36263));
             third.Add(A.II.C(12453), A.HI.C(36263));
         }
+
+        /// <summary>
+        /// System language code that selects English, and the names of the German and English
+        /// tables, as the background service sets them.
+        /// </summary>
+        public const string CultureEN = "en";
+        public const string CurrentLanguageEN = "en";
+        public const string CurrentLanguageDE = "de";
 
         /// <summary>
         /// Reading or writing the language first ensures the tables exist.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,17 +15,19 @@ using Android.Widget;
 using IrasBasic.Api;
 using IrasBasic.Db;
 using IrasBasic.Utility;
+using A;
+using ZenteRen;
 
 namespace IrasBasic.Activitys
 {
-	using Text = Txt.Text;
+	using Text = IrasBasic.Text;
 
 	/// <summary>
 	/// Screen for one project's alarm layers, box history and revision sessions, together with the
 	/// map preview, camera stream and connection bar. It registers itself as the model's
 	/// current-alarm and history view and is reachable through MainContext once set up.
 	/// </summary>
-	public class AlarmFragment : Fragment, IAlarmListView, IHistoryView
+	public class AlarmFragment : Fragment, IConfigurationConsumer, ICachedMediaItemsConsumer
 	{
 
 		#region Variablen
@@ -40,8 +43,8 @@ namespace IrasBasic.Activitys
 		private ProgressBar revisionloadingBar;
 		private ExpandableListView RevisionOverviewExplVw;
 		private ExpandableListView expandWorkaroundList;
-		private RevisionOverviewAdapter RevisionOverview_expl;
-		private AlarmEventAdapter expandableListAdapter;
+		private MG RevisionOverview_expl;
+		private WF expandableListAdapter;
 		private ProgressBar revisionOverviewLoadingBar, detailsLoadingBar, mapLoadingBar;
 		private ImageView mapPreviewImage;
 		private ImageView cameraButton;
@@ -67,7 +70,7 @@ namespace IrasBasic.Activitys
 		private static AlarmFragment instance;
 		private JSONRevisionOverviewElement currentButtonIndex;
 		private int olded_image_layer;
-		private AlarmListModel alarmListModel;
+		private NC alarmListModel;
 		private Dictionary<int, CheckedTextView> cbdict;
 		private object eventImageLock = new object();
 		private IrasProject project;
@@ -134,7 +137,7 @@ namespace IrasBasic.Activitys
 		{
 			this.inflater = inflater;
 			this.v = inflater.Inflate(Resource.Layout.AlarmFragment, container, false);
-			this.project = IrasProject.Current;
+			this.project = XB.H.U;
 			filterTabBar = v.FindViewById<LinearLayout>(Resource.Id.filter_container);
 			multiPagerContainer = v.FindViewById<LinearLayout>(Resource.Id.multi_pager_container);
 			revisionActionBar = v.FindViewById<LinearLayout>(Resource.Id.revision_action_bar);
@@ -162,7 +165,7 @@ namespace IrasBasic.Activitys
 				alarmView.Text = Txt.Get(Text.FILTER_ANZEIGEN);
 				historyView.Text = Txt.Get(Text.FILTER_BUCH);
 				revisionView.Text = Txt.Get(Text.FILTER_REV);
-				v.FindViewById<TextView>(Resource.Id.txt_version).Text = Txt.Get(Text.VERSION) + " [" + IContext.GetVersion() + "]";
+				v.FindViewById<TextView>(Resource.Id.txt_version).Text = Txt.Get(Text.VERSION) + " [" + Database.VersionString() + "]";
 				bmz_anzeigen.Text = Txt.Get(Text.WARTUNGSBOX_ANZEIGEN);
 				bmz_exportieren.Text = Txt.Get(Text.BMZ_EXPORTIEREN);
 				bmz_fortsetzen.Text = Txt.Get(Text.BMZ_FORTSETZEN);
@@ -195,18 +198,18 @@ namespace IrasBasic.Activitys
 				guiUpdatesSuspended = true;
 				// Detaches this view from the old project's models before attaching it to the new
 				// one, so callbacks stop reaching the outgoing project.
-				if (project != myProject || project == IrasProject.Current)
+				if (project != myProject || project == XB.H.U)
 				{
-					project.AlarmModel._history = null;
-					project.AlarmModel._current = null;
-					project.FbfModel._file = null;
-					project.FatModel._data = null;
+					project.AlarmModel.UB = null;
+					project.AlarmModel.VB = null;
+					project.FbfModel.fbfGuiUpdaterRef = null;
+					project.FatModel.Observer = null;
 				}
 				project = myProject;
 				alarmListModel = project.AlarmModel;
-				project.AlarmModel.RegisterUserActivity();
-				project.AlarmModel._current = this;
-				project.AlarmModel._history = this;
+				project.AlarmModel.FC();
+				project.AlarmModel.VB = this;
+				project.AlarmModel.UB = this;
 				// cleanup
 				if (boxhistoryTV.Adapter != null)
 				{
@@ -230,7 +233,7 @@ namespace IrasBasic.Activitys
 			if (!initialized)
 			{
 				instance = this;
-				HandleConnection.Instance.ReferenceMe(MainActivity.Instance);
+				MB.get_C().J(MainActivity.Instance);
 				InitializeLayerButtons();
 				initialized = true;
 				PegelgaugeController.MainContext.StartSurfaceWork();
@@ -276,7 +279,7 @@ namespace IrasBasic.Activitys
 					}
 					catch (Exception ex)
 					{
-						IrasLog.Write(LogSeverity.ERROR, "UI Change triggered exception: " + ex.Message + "\n" + ex.StackTrace);
+						Logger.W(LogCategory.Error, "UI Change triggered exception: " + ex.Message + "\n" + ex.StackTrace);
 					}
 				}
 			}
@@ -290,8 +293,8 @@ namespace IrasBasic.Activitys
 			foreach (int i in cbdict.Keys)
 			{
 				if (cbdict.ContainsKey(i))
-					if (alarmListModel._eventLayerMap.ContainsKey(i))
-						SetLayerButtonText(cbdict[i], alarmListModel._eventLayerMap[i].Name, alarmListModel._eventLayerMap[i].Events);
+					if (alarmListModel.TB.ContainsKey(i))
+						SetLayerButtonText(cbdict[i], alarmListModel.TB[i].Name, alarmListModel.TB[i].C);
 			}
 		}
 		internal void HistoryContentChanged(List<ServerBoxHistoryEvent> history)
@@ -302,11 +305,11 @@ namespace IrasBasic.Activitys
 				{
 					if (boxhistoryTV.Adapter == null)
 					{
-						boxhistoryTV.Adapter = new BoxHistoryAdapter(MainActivity.Instance, history);
+						boxhistoryTV.Adapter = new XF(MainActivity.Instance, history);
 					}
 					else
 					{
-						(boxhistoryTV.Adapter as BoxHistoryAdapter).ReloadData(history);
+						(boxhistoryTV.Adapter as XF).C(history);
 					}
 
 					boxhistoryTV.Visibility = ViewStates.Visible;
@@ -326,10 +329,10 @@ namespace IrasBasic.Activitys
 		/// </summary>
 		private void FillHistoryView()
 		{
-			cbdict[alarmListModel._selectedLayer].Checked = true;
+			cbdict[alarmListModel.RB].Checked = true;
 			if (olded_image_layer != LayerCodes.BOXHISTORY_LAYER)
 			{
-				layerNameTV.Text = alarmListModel._eventLayerMap[alarmListModel._selectedLayer].Name;
+				layerNameTV.Text = alarmListModel.TB[alarmListModel.RB].Name;
 				MoveContainers(ContainerState.History);
 				boxhistoryTV.Visibility = ViewStates.Gone;
 				historyLoadingBar.Visibility = ViewStates.Visible;
@@ -340,7 +343,7 @@ namespace IrasBasic.Activitys
 
 		private void FillRevisionView()
 		{
-			cbdict[alarmListModel._selectedLayer].Checked = true;
+			cbdict[alarmListModel.RB].Checked = true;
 			MoveContainers(ContainerState.Revision);
 			if (revisionTV.Adapter == null)
 			{
@@ -356,7 +359,7 @@ namespace IrasBasic.Activitys
 		/// </summary>
 		private void SelectEventInList(int position)
 		{
-			if (alarmListModel._eventLayerMap[alarmListModel._selectedLayer].Events.Count > position)
+			if (alarmListModel.TB[alarmListModel.RB].C.Count > position)
 			{
 				try
 				{
@@ -373,12 +376,12 @@ namespace IrasBasic.Activitys
 						int ptopos = 0;
 						int gpos;
 						int cpos;
-						EventInfo selectedEvent = alarmListModel._eventLayerMap[alarmListModel._selectedLayer].Events[position];
-						this.expandableListAdapter.getValuesFromPosList(selectedEvent, out gpos, out cpos);
+						EventInfo selectedEvent = alarmListModel.TB[alarmListModel.RB].C[position];
+						this.expandableListAdapter.I(selectedEvent, out gpos, out cpos);
 						// Events without a detector or group, and every layer other than revision,
 						// are shown as groups. Only revision events with both values set are
 						// selected as a child inside an expanded group.
-						if (selectedEvent.Melder == 0 || selectedEvent.Gruppe == 0L || alarmListModel._selectedLayer != LayerCodes.REVISION_vLAYER)
+						if (selectedEvent.Melder == 0 || selectedEvent.Gruppe == 0L || alarmListModel.RB != LayerCodes.REVISION_vLAYER)
 						{
 							expandWorkaroundList.SetSelectedGroup(gpos);
 							ptopos = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForGroup(gpos));
@@ -410,7 +413,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				cbdict[alarmListModel._selectedLayer].Checked = true;
+				cbdict[alarmListModel.RB].Checked = true;
 			}
 			catch (Exception ex)
 			{
@@ -419,7 +422,7 @@ namespace IrasBasic.Activitys
 				{
 					keys = keys + key.ToString() + ", ";
 				}
-				throw new Exception(alarmListModel._selectedLayer.ToString() + " not found in [" + keys + "]", ex);
+				throw new Exception(alarmListModel.RB.ToString() + " not found in [" + keys + "]", ex);
 			}
 			MoveContainers(ContainerState.Alarms);
 			MainActivity.Instance.RunOnUiThread(new Action(FillAlarmList));
@@ -489,11 +492,11 @@ namespace IrasBasic.Activitys
 				cbdict[i].Checked = false;
 			}
 
-			if (alarmListModel._selectedLayer == LayerCodes.BOXHISTORY_LAYER)
+			if (alarmListModel.RB == LayerCodes.BOXHISTORY_LAYER)
 			{
 				FillHistoryView();
 			}
-			else if (alarmListModel._selectedLayer == LayerCodes.REVISION_vLAYER)
+			else if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
 			{
 				FillRevisionView();
 			}
@@ -501,7 +504,7 @@ namespace IrasBasic.Activitys
 			{
 				FillAlarmView();
 			}
-			olded_image_layer = alarmListModel._selectedLayer;
+			olded_image_layer = alarmListModel.RB;
 		}
 
 		private void SetLayerButtonText(CheckedTextView button, string name, List<EventInfo> events)
@@ -533,9 +536,9 @@ namespace IrasBasic.Activitys
 					{
 						CancelHistoryLoading();
 						project.Api.ResetHistory();
-						// The token source is the one cancelled just above.
+						historyCancelTokenSrc = new CancellationTokenSource();
 						project.Api.GetAllHistoryEvents(new Action<List<ServerBoxHistoryEvent>>(HistoryContentChanged), historyCancelTokenSrc.Token);
-						boxhistoryTV.Adapter = new BoxHistoryAdapter(MainActivity.Instance, new List<ServerBoxHistoryEvent>());
+						boxhistoryTV.Adapter = new XF(MainActivity.Instance, new List<ServerBoxHistoryEvent>());
 					}
 				}
 			}
@@ -668,7 +671,7 @@ namespace IrasBasic.Activitys
 			AndroidExtensions.SetTextSizeDirect(versionTV, 12f);
 			versionTV.Gravity = GravityFlags.CenterVertical;
 			versionTV.LongClick += onLongTextClickEvent;
-			versionTV.Text = Txt.Get(Text.VERSION) + " [" + IContext.GetVersion() + "]";
+			versionTV.Text = Txt.Get(Text.VERSION) + " [" + Database.VersionString() + "]";
 			alarmListLoadingBar = v.FindViewById<ProgressBar>(Resource.Id.alarmListLoadingBar);
 			alarmListLoadingBar.Visibility = ViewStates.Gone;
 			historyLoadingBar = v.FindViewById<ProgressBar>(Resource.Id.eventHistorieLoadingBar);
@@ -769,7 +772,7 @@ namespace IrasBasic.Activitys
 			{
 				bool result = imm.HideSoftInputFromWindow(focus.WindowToken, HideSoftInputFlags.None);
 			}
-			alarmListModel.RegisterUserActivity();
+			alarmListModel.FC();
 			if (expandableListAdapter != null)
 			{
 				// A changed search text restarts cycling at the first match. Repeated presses with
@@ -779,7 +782,7 @@ namespace IrasBasic.Activitys
 					currentSearchPosition = 0;
 				}
 				revSearchString = textEdit.Text.ToLower();
-				List<EventInfo> events = alarmListModel._eventLayerMap[alarmListModel._selectedLayer].Events.Where(MatchesRevisionSearch).ToList();
+				List<EventInfo> events = alarmListModel.TB[alarmListModel.RB].C.Where(MatchesRevisionSearch).ToList();
 				if (events.Count > 0)
 				{
 					if (currentSearchPosition >= events.Count)
@@ -789,7 +792,7 @@ namespace IrasBasic.Activitys
 					int ptopos;
 					int gpos;
 					int cpos;
-					this.expandableListAdapter.getValuesFromPosList(events[this.currentSearchPosition], out gpos, out cpos);
+					this.expandableListAdapter.I(events[this.currentSearchPosition], out gpos, out cpos);
 					if (events[this.currentSearchPosition].Melder == 0 || events[this.currentSearchPosition].Gruppe == 0L)
 					{
 						expandWorkaroundList.SetSelectedGroup(gpos);
@@ -810,7 +813,7 @@ namespace IrasBasic.Activitys
 		}
 		private void revtextchangedEvent(object sender, Android.Text.TextChangedEventArgs e)
 		{
-			alarmListModel.RegisterUserActivity();
+			alarmListModel.FC();
 		}
 		private void AsycnrevButtonClick(object sender1, EventArgs e1)
 		{
@@ -827,7 +830,7 @@ namespace IrasBasic.Activitys
 					currentAsyncSearchPosition = 0;
 				}
 				revAsyncSearchString = textRevisionEdit.Text.ToLower();
-				List<JSONRevisionOverviewElement> exRevObjects = RevisionOverview_expl.ButtonList.Where(MatchesRevisionOverviewSearch).ToList();
+				List<JSONRevisionOverviewElement> exRevObjects = RevisionOverview_expl.get_C().Where(MatchesRevisionOverviewSearch).ToList();
 				if (exRevObjects.Count > 0)
 				{
 					if (currentAsyncSearchPosition >= exRevObjects.Count)
@@ -837,7 +840,7 @@ namespace IrasBasic.Activitys
 					int ptopos;
 					int gpos;
 					int cpos;
-					RevisionOverview_expl.getValuesFromPosList(exRevObjects[this.currentAsyncSearchPosition], out gpos, out cpos);
+					RevisionOverview_expl.K(exRevObjects[this.currentAsyncSearchPosition], out gpos, out cpos);
 					if (exRevObjects[this.currentAsyncSearchPosition].melder == 0)
 					{
 						RevisionOverviewExplVw.SetSelectedGroup(gpos);
@@ -852,7 +855,7 @@ namespace IrasBasic.Activitys
 						// is no further match to step to.
 						if (exRevObjects.Count == 1)
 						{
-							triggerGUIInFragment(RevisionOverview_expl.getRevisionOverviewDetailsFromPosition(gpos, cpos));
+							triggerGUIInFragment(RevisionOverview_expl.H(gpos, cpos));
 						}
 					}
 					RevisionOverviewExplVw.SetItemChecked(ptopos, true);
@@ -880,19 +883,19 @@ namespace IrasBasic.Activitys
 		}
 		private void OnboxresetClick(object sender, System.EventArgs e)
 		{
-			MainActivity.Instance.RemoveDialog(12);
-			MainActivity.Instance.ShowDialog(12);
+			MainActivity.Instance.RemoveDialog(MainActivity.DIALOG_RESETBMZ);
+			MainActivity.Instance.ShowDialog(MainActivity.DIALOG_RESETBMZ);
 		}
 		private void queryBMZrevClick(object sender, System.EventArgs e)
 		{
 			RevisionDialogs.PollId = project.Api.RevsionPollID;
-			MainActivity.Instance.RemoveDialog(10);
-			MainActivity.Instance.ShowDialog(10);
+			MainActivity.Instance.RemoveDialog(MainActivity.DIALOG_EXPORTREVISION);
+			MainActivity.Instance.ShowDialog(MainActivity.DIALOG_EXPORTREVISION);
 		}
 		private void OnbmzneuClick(object sender, System.EventArgs e)
 		{
-			MainActivity.Instance.RemoveDialog(11);
-			MainActivity.Instance.ShowDialog(11);
+			MainActivity.Instance.RemoveDialog(MainActivity.DIALOG_START_REVSION);
+			MainActivity.Instance.ShowDialog(MainActivity.DIALOG_START_REVSION);
 		}
 		private void togglebmzSortieren(object sender, System.EventArgs e)
 		{
@@ -902,7 +905,7 @@ namespace IrasBasic.Activitys
 		}
 		private void OnListScroll(object sender, AbsListView.ScrollEventArgs e)
 		{
-			alarmListModel.RegisterUserActivity();
+			alarmListModel.FC();
 		}
 		#endregion
 
@@ -938,7 +941,7 @@ namespace IrasBasic.Activitys
 			{
 				CheckedTextView button = cbdict[i];
 				button.Tag = i;
-				button.Text = alarmListModel._eventLayerMap[i].Name;
+				button.Text = alarmListModel.TB[i].Name;
 				try
 				{
 					// Removing a handler that was never added is a no-op. This keeps repeated
@@ -954,7 +957,7 @@ namespace IrasBasic.Activitys
 				button.Gravity = GravityFlags.Center;
 			}
 			// The external-response layer is selected after every rebuild.
-			alarmListModel.SetNewIrasLayer(LayerCodes.EXTERNALRESPONSE_LAYER, true);
+			alarmListModel.LC(LayerCodes.EXTERNALRESPONSE_LAYER, true);
 		}
 		/// <summary>
 		/// The layer comes from the Tag set in InitializeLayerButtons. The revision layer is
@@ -966,7 +969,7 @@ namespace IrasBasic.Activitys
 			if (LayerID != LayerCodes.REVISION_vLAYER || (project != null && project.Api != null && project.Api.RevisionIsAllowed))
 			{
 				olded_image_layer = LayerCodes.ILLEGAL_vLAYER;
-				alarmListModel.SetNewIrasLayer(LayerID, true);
+				alarmListModel.LC(LayerID, true);
 			}
 		}
 		private void InitializeEventCallbacks()
@@ -997,7 +1000,7 @@ namespace IrasBasic.Activitys
 			// Switching to History or Alarms stops revision activity on the server, and switching
 			// to Revision starts it. Repeated calls with the same state therefore do not restart
 			// it.
-			if (lastState != st || lastState == ContainerState.Revision && lastRequestType != alarmListModel.RevisionRequestType)
+			if (lastState != st || lastState == ContainerState.Revision && lastRequestType != alarmListModel.YB)
 			{
 				lastState = st;
 				switch (st)
@@ -1059,8 +1062,8 @@ namespace IrasBasic.Activitys
 
 						// The request type is recorded before branching, so the next call can tell
 						// whether the revision layout must be rebuilt.
-						lastRequestType = alarmListModel.RevisionRequestType;
-						RevisionRequestType_e requestType = alarmListModel.RevisionRequestType;
+						lastRequestType = alarmListModel.YB;
+						RevisionRequestType_e requestType = alarmListModel.YB;
 						// Only the history and presence-code request types select a filter
 						// container. Any other type leaves both containers as they were.
 						if (requestType == RevisionRequestType_e.REQUESTTYPE_BMZ_HISTORIE)
@@ -1119,13 +1122,13 @@ namespace IrasBasic.Activitys
 					ShowRevisionProgress = true;
 					// The reset button is offered during a running session only for a maintenance
 					// box.
-					ShowRevisionResetBMZ = alarmListModel.RevisionStatus._boIsWartungsBox;
+					ShowRevisionResetBMZ = alarmListModel.WB._boIsWartungsBox;
 					// While running, stop is hidden only when neither the five-second display lock
 					// is active nor a group is in test mode.
 					bool stopAllowed = true;
-					if (!alarmListModel.RevisionStatus.bo5SekundenAnzeigeSperreAktiv())
+					if (!alarmListModel.WB.bo5SekundenAnzeigeSperreAktiv())
 					{
-						if (!alarmListModel.RevisionStatus.boGruppeImTestMode())
+						if (!alarmListModel.WB.boGruppeImTestMode())
 						{
 							stopAllowed = false;
 						}
@@ -1179,15 +1182,15 @@ namespace IrasBasic.Activitys
 
 		private void OnExportClick(object sender, System.EventArgs e)
 		{
-			MainActivity.Instance.ShowDialog(16);
+			MainActivity.Instance.ShowDialog(MainActivity.DIALOG_EXPORTHISTORY);
 		}
 		private void OnStopClick(object sender, System.EventArgs e)
 		{
-			alarmListModel.StopRevision();
+			alarmListModel.PC();
 		}
 		private void OnContinueClick(object sender, System.EventArgs e)
 		{
-			alarmListModel.ContinueRevision();
+			alarmListModel.QC();
 		}
 
 		private void SetMapDisplayMode(MapDisplayMode mode)
@@ -1222,7 +1225,7 @@ namespace IrasBasic.Activitys
 			{
 				try
 				{
-					if (alarmListModel.StreamInApp)
+					if (alarmListModel.MB)
 					{
 						if (IsVideoDisplaying)
 						{
@@ -1243,14 +1246,14 @@ namespace IrasBasic.Activitys
 				}
 				catch (Exception ex)
 				{
-					IrasLog.Write(LogSeverity.ERROR, "video error: " + ex);
+					Logger.W(LogCategory.Error, "video error: " + ex);
 				}
 			}
 		}
 
 		private void revisionTVItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			MainActivity.Instance.RunOnUiThread(new Action(OpenRevisionEventDialog));
+			MainActivity.Instance.RunOnUiThread(() => OpenRevisionEventDialog(e.Position));
 		}
 
 		private void revision_history_click_evne_Handler(object sender, AdapterView.ItemClickEventArgs e)
@@ -1258,7 +1261,7 @@ namespace IrasBasic.Activitys
 			try
 			{
 				RevisionHistory revHistObject = null;
-				revHistObject = ((sender as ListView).Adapter as RevisionHistoryAdapter)[e.Position];
+				revHistObject = ((sender as ListView).Adapter as RevisionsListAdapter)[e.Position];
 				project.Api.SetRevisionPollMode(RevisionRequestType_e.REQUESTTYPE_BMZ_TABELLE, Convert.ToInt32(revHistObject.revisionID));
 				LoadCurrentRevisionEvents();
 				FillRevisionView();
@@ -1278,7 +1281,7 @@ namespace IrasBasic.Activitys
 					// Leaving history mode switches polling back to the table with ID 0 and
 					// empties the history list.
 					project.Api.SetRevisionPollMode(RevisionRequestType_e.REQUESTTYPE_BMZ_TABELLE, 0);
-					(revisionhistoryTV.Adapter as RevisionHistoryAdapter).Reload(new List<RevisionHistory>());
+					(revisionhistoryTV.Adapter as RevisionsListAdapter).SetNewListAndRefresh(new List<RevisionHistory>());
 					FillRevisionView();
 				}
 			}
@@ -1289,8 +1292,8 @@ namespace IrasBasic.Activitys
 		{
 			if (RevisionOverview_expl != null)
 			{
-				triggerGUIInFragment(RevisionOverview_expl.getRevisionOverviewDetailsFromPosition(e.GroupPosition, e.ChildPosition));
-				int flat = RevisionOverview_expl.getFlatPosition(e.GroupPosition, e.ChildPosition);
+				triggerGUIInFragment(RevisionOverview_expl.H(e.GroupPosition, e.ChildPosition));
+				int flat = RevisionOverview_expl.J(e.GroupPosition, e.ChildPosition);
 				Console.WriteLine("revision overview position: " + flat.ToString());
 				RevisionOverviewExplVw.SetItemChecked(flat, true);
 			}
@@ -1298,8 +1301,8 @@ namespace IrasBasic.Activitys
 
 		private void expListAsyncRevClick(object sender, ExpandableListView.GroupClickEventArgs e)
 		{
-			triggerGUIInFragment(RevisionOverview_expl.getRevisionOverviewDetailsFromPosition(e.GroupPosition));
-			int ptopos = RevisionOverview_expl.getFlatPosition(e.GroupPosition, -1);
+			triggerGUIInFragment(RevisionOverview_expl.I(e.GroupPosition));
+			int ptopos = RevisionOverview_expl.J(e.GroupPosition, -1);
 			Console.WriteLine("revision overview position: " + ptopos.ToString());
 			// A click on the already checked group toggles its expansion. A click on any other
 			// group only checks it.
@@ -1333,10 +1336,10 @@ namespace IrasBasic.Activitys
 
 		private void revision_child_clicked_eventHandler(object sender, ExpandableListView.ChildClickEventArgs e)
 		{
-			alarmListModel.RegisterUserActivity();
+			alarmListModel.FC();
 			if (expandableListAdapter != null)
 			{
-				alarmListModel.SelectEvent(expandableListAdapter.getEventFromPostion(e.GroupPosition, e.ChildPosition));
+				alarmListModel.EC(expandableListAdapter.F(e.GroupPosition, e.ChildPosition));
 				int flat = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForChild(e.GroupPosition, e.ChildPosition));
 				expandWorkaroundList.SetItemChecked(flat, true);
 			}
@@ -1345,7 +1348,7 @@ namespace IrasBasic.Activitys
 		private void revision_group_clicked_eventHandler(object sender, ExpandableListView.GroupClickEventArgs e)
 		{
 			int ptopos = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForGroup(e.GroupPosition));
-			alarmListModel.SelectEvent(expandableListAdapter.getEventFromPostion(e.GroupPosition));
+			alarmListModel.EC(expandableListAdapter.H(e.GroupPosition));
 			// A second click on the checked group collapses it. Only the revision layer lets it
 			// expand, so alarm layers stay as flat groups.
 			if (expandWorkaroundList.CheckedItemPosition == ptopos)
@@ -1355,7 +1358,7 @@ namespace IrasBasic.Activitys
 					bool b0 = expandWorkaroundList.CollapseGroup(e.GroupPosition);
 					return;
 				}
-				if (alarmListModel._selectedLayer == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
 				{
 					bool b1 = expandWorkaroundList.ExpandGroup(e.GroupPosition);
 					return;
@@ -1369,10 +1372,10 @@ namespace IrasBasic.Activitys
 
 		private void MapViewListClickEvenHandler(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			alarmListModel.RegisterUserActivity();
+			alarmListModel.FC();
 			if (expandableListAdapter != null)
 			{
-				alarmListModel.SelectEvent((expandWorkaroundList.Adapter as EventListAdapter)[e.Position]);
+				alarmListModel.EC((expandWorkaroundList.Adapter as YF)[e.Position]);
 			}
 		}
 
@@ -1386,7 +1389,7 @@ namespace IrasBasic.Activitys
 					if (alarmListModel.SelectedEvent != null)
 					{
 						string pdfUrl = project.Api.GetPdfUrlForEvent((EventInfo)alarmListModel.SelectedEvent);
-						HandleConnection.Instance.OpenPdf(pdfUrl, alarmListModel.SelectedEvent.MediaKey, MainActivity.Instance, project);
+						MB.get_C().T(pdfUrl, alarmListModel.SelectedEvent.MediaKey, MainActivity.Instance, project);
 					}
 				}
 			}
@@ -1453,7 +1456,7 @@ namespace IrasBasic.Activitys
 				{
 					// Each fetch waits at most 5000 ms. A failure leaves frame null and shows the
 					// map, but the loop continues until one of its conditions ends it.
-					frame = await project.WebAccess.GetBytesAsync(url, 5000);
+					frame = await project.WebAccess.GetImage(url, 5000);
 				}
 				catch
 				{
@@ -1464,7 +1467,7 @@ namespace IrasBasic.Activitys
 				runstopwatch.Reset();
 				// Counts as user activity so that watching a stream is treated like interacting
 				// with the screen.
-				alarmListModel.RegisterUserActivity();
+				alarmListModel.FC();
 				if (frame != null && currentStreamUrl == url && IsVideoDisplaying)
 				{
 					SetMapDisplayMode(MapDisplayMode.Stream);
@@ -1568,9 +1571,9 @@ namespace IrasBasic.Activitys
 				UpdateLayerView();
 				// The history request type loads only the history list. The presence-code type
 				// loads the overview and events and refreshes the buttons.
-				if (alarmListModel._selectedLayer == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
 				{
-					RevisionRequestType_e requestType = alarmListModel.RevisionRequestType;
+					RevisionRequestType_e requestType = alarmListModel.YB;
 					if (requestType == RevisionRequestType_e.REQUESTTYPE_BMZ_HISTORIE)
 					{
 						LoadRevisionHistory();
@@ -1586,7 +1589,7 @@ namespace IrasBasic.Activitys
 			}
 			catch (Exception e)
 			{
-				IrasLog.Write(LogSeverity.ERROR, "UI update failed: " + e.Message);
+				Logger.W(LogCategory.Error, "UI update failed: " + e.Message);
 			}
 		}
 
@@ -1616,7 +1619,7 @@ namespace IrasBasic.Activitys
 				View fbfTab = v.FindViewById<View>(Resource.Id.fbf_button);
 				// The FBF tab stays visible when no FBF file is loaded yet and is hidden only for
 				// a file explicitly marked inactive.
-				if (project.FbfModel.File != null && project.FbfModel.File.active == 0)
+				if (project.FbfModel.fbfKonfiguration != null && project.FbfModel.fbfKonfiguration.active == 0)
 				{
 					fbfTab.Visibility = ViewStates.Gone;
 				}
@@ -1663,7 +1666,7 @@ namespace IrasBasic.Activitys
 				// Dynamic layer buttons are inserted from index 3 of the filter bar, after the
 				// fixed buttons that precede them in the layout.
 				int insertIndex = 3;
-				foreach (EventLayer layer in alarmListModel.AdditionalLayers)
+				foreach (EventLayer layer in alarmListModel.SB)
 				{
 					CheckedTextView layerButton = (CheckedTextView)inflater.Inflate(Resource.Layout.layer_button, v.FindViewById<ViewGroup>(Resource.Id.filter_container), false);
 					layerButton.Text = layer.Name;
@@ -1672,7 +1675,7 @@ namespace IrasBasic.Activitys
 					// fresh per iteration in C# 5 and later.
 					layerButton.Click += (o, e) =>
 					{
-						alarmListModel.SetNewIrasLayer(layer.LayerId, true);
+						alarmListModel.LC(layer.LayerId, true);
 					};
 					layerButton.Checked = false;
 					layerButton.Gravity = GravityFlags.Center;
@@ -1690,9 +1693,9 @@ namespace IrasBasic.Activitys
 			{
 				FileDBEntry revisionImageFile = null;
 				// A project without an image name falls back to the default drawable below.
-				if (project.ImageFileName != "")
+				if (project.BoxLogoUrl != "")
 				{
-					revisionImageFile = FileCacheHelper.GetFileIfNeeded(project, IrasPaths.ReviewImageEvent.path, true, project.ImageFileName);
+					revisionImageFile = AF.E(project, IrasPaths.ReviewImageEvent.path, true, project.BoxLogoUrl);
 				}
 				MainActivity.Instance.RunOnUiThread(() =>
 				{
@@ -1724,7 +1727,7 @@ namespace IrasBasic.Activitys
 					catch (Exception ex)
 					{
 						Console.WriteLine("Error Loading List page image: message:" + ex.Message + "  " + ex.StackTrace.ToString());
-						IrasLog.Write(LogSeverity.ERROR, "Error Loading List page image: message:" + ex.Message + "\n" + ex.StackTrace);
+						Logger.W(LogCategory.Error, "Error Loading List page image: message:" + ex.Message + "\n" + ex.StackTrace);
 					}
 				});
 			}
@@ -1739,15 +1742,15 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				EventLayer layer = alarmListModel._eventLayerMap[alarmListModel._selectedLayer];
+				DF layer = alarmListModel.TB[alarmListModel.RB];
 				// The adapter is created once and reused with ReloadData on later calls. An
 				// initial selection is made only when the layer has events.
 				if (expandWorkaroundList.Adapter == null)
 				{
-					expandableListAdapter = new AlarmEventAdapter(MainActivity.Instance, layer.Events);
+					expandableListAdapter = new WF(MainActivity.Instance, layer.C);
 					expandWorkaroundList.SetAdapter(expandableListAdapter);
 					expandWorkaroundList.SetGroupIndicator(null);
-					if (layer.Events.Count > 0)
+					if (layer.C.Count > 0)
 					{
 						SelectEventInList(layer.SelectedEventIndex);
 					}
@@ -1756,7 +1759,7 @@ namespace IrasBasic.Activitys
 				{
 					try
 					{
-						expandableListAdapter.ReloadData(layer.Events);
+						expandableListAdapter.C(layer.C);
 						SelectEventInList(layer.SelectedEventIndex);
 					}
 					catch (Exception ex)
@@ -1832,7 +1835,7 @@ namespace IrasBasic.Activitys
 						// handler, which logs it.
 						if (ex.StackTrace.Contains("OutOfMemory"))
 						{
-							IrasLog.Write(LogSeverity.ERROR, "Out of memory while loading the map preview");
+							Logger.W(LogCategory.Error, "Out of memory while loading the map preview");
 							GC.Collect(GC.MaxGeneration);
 							Console.WriteLine("memory collected after map preview failure");
 						}
@@ -1847,7 +1850,7 @@ namespace IrasBasic.Activitys
 			}
 			catch (Exception ex)
 			{
-				IrasLog.Write(LogSeverity.ERROR, "ERROR while Fill Map view: Message: " + ex.Message);
+				Logger.W(LogCategory.Error, "ERROR while Fill Map view: Message: " + ex.Message);
 			}
 		}
 
@@ -2008,7 +2011,7 @@ namespace IrasBasic.Activitys
 					if (project.Api.RevisionIsAllowed)
 					{
 						olded_image_layer = LayerCodes.ILLEGAL_vLAYER;
-						alarmListModel.SetNewIrasLayer(LayerCodes.REVISION_vLAYER, true);
+						alarmListModel.LC(LayerCodes.REVISION_vLAYER, true);
 					}
 				}
 			}
@@ -2018,17 +2021,17 @@ namespace IrasBasic.Activitys
 			if (project.Api.FatIsReadable)
 			{
 				Intent intent = new Intent(MainActivity.Instance, typeof(FatActivity));
-				Intent myIntent = intent.PutExtra("fileofProject", project.Name);
+				Intent myIntent = intent.PutExtra("ProjectId", project.BoxIdentifier);
 				StartActivity(intent);
 			}
 		}
 		private void onFbf(object sender, System.EventArgs e)
 		{
 			// Same rule as the tab visibility: only a file marked inactive blocks opening.
-			if (project.FbfModel.File == null || project.FbfModel.File.active != 0)
+			if (project.FbfModel.fbfKonfiguration == null || project.FbfModel.fbfKonfiguration.active != 0)
 			{
 				Intent intent = new Intent(MainActivity.Instance, typeof(FbfActivity));
-				Intent myIntent = intent.PutExtra("fileofProject", project.Name);
+				Intent myIntent = intent.PutExtra("a", project.BoxIdentifier);
 				StartActivity(intent);
 			}
 		}
@@ -2042,24 +2045,24 @@ namespace IrasBasic.Activitys
 		private void onNora(object sender, System.EventArgs e)
 		{
 			Intent intent = new Intent(MainActivity.Instance, typeof(NoraActivity));
-			Intent myIntent = intent.PutExtra("fileofProject", project.Name);
+			Intent myIntent = intent.PutExtra(Application.Context.Resources.GetString(Resource.String.general_key_irasproject), project.BoxIdentifier);
 			StartActivity(intent);
 		}
 		private void onclose_Map_layer(object sender, System.EventArgs e)
 		{
 			// The project bar opens from every layer except box history.
-			if (alarmListModel._selectedLayer != LayerCodes.BOXHISTORY_LAYER)
+			if (alarmListModel.RB != LayerCodes.BOXHISTORY_LAYER)
 				MainActivity.Instance.ShowProjectBar();
 		}
 
-		private void OpenRevisionEventDialog()
+		private void OpenRevisionEventDialog(int position)
 		{
 			JSONRevisionEvent revEvent = null;
 			try
 			{
-				revEvent = null;
+				revEvent = (revisionTV.Adapter as RevisionEventListAdapter)[position];
 				MainActivity main = MainActivity.Instance;
-				main.openrevisionDialog(revEvent.ObjectName, revEvent.bmzNr, (long)revEvent.gruppe, revEvent.melder, project.Name);
+				main.openrevisionDialog(revEvent.ObjectName, revEvent.bmzNr, (long)revEvent.gruppe, revEvent.melder, project.BoxIdentifier);
 			}
 			catch
 			{
@@ -2070,7 +2073,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				if (alarmListModel._selectedLayer == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
 				{
 					List<RevisionHistory> revHisLI = project.Api.GetRevisionHistoryList();
 					if (revHisLI != null && revHisLI.Count > 0)
@@ -2079,11 +2082,11 @@ namespace IrasBasic.Activitys
 						{
 							if (revisionhistoryTV.Adapter == null)
 							{
-								revisionhistoryTV.Adapter = new RevisionHistoryAdapter(MainActivity.Instance, revHisLI);
+								revisionhistoryTV.Adapter = new RevisionsListAdapter(MainActivity.Instance, revHisLI);
 							}
 							else
 							{
-								(revisionhistoryTV.Adapter as RevisionHistoryAdapter).Reload(revHisLI);
+								(revisionhistoryTV.Adapter as RevisionsListAdapter).SetNewListAndRefresh(revHisLI);
 							}
 							revisionhistoryTV.DeferNotifyDataSetChanged();
 							// This pause blocks the UI thread for 100 ms between the notify and
@@ -2097,7 +2100,7 @@ namespace IrasBasic.Activitys
 			catch (Exception e)
 			{
 				Console.WriteLine("FillRevisionData: message:" + e.Message + "  " + e.StackTrace.ToString());
-				IrasLog.Write(LogSeverity.ERROR, e.ToString());
+				Logger.W(LogCategory.Error, e.ToString());
 			}
 		}
 
@@ -2105,7 +2108,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				if (alarmListModel._selectedLayer == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
 				{
 					if (project.Api.GetRevisionOverviewReceived())
 					{
@@ -2114,12 +2117,12 @@ namespace IrasBasic.Activitys
 						{
 							if (RevisionOverviewExplVw.Adapter == null)
 							{
-								RevisionOverview_expl = new RevisionOverviewAdapter(MainActivity.Instance, project, overview, RevisionOverviewExplVw);
+								RevisionOverview_expl = new MG(MainActivity.Instance, project, overview, RevisionOverviewExplVw);
 								RevisionOverviewExplVw.SetAdapter(RevisionOverview_expl);
 							}
 							else
 							{
-								RevisionOverview_expl.ReloadData(overview, project);
+								RevisionOverview_expl.E(overview, project);
 							}
 							RevisionOverviewExplVw.DeferNotifyDataSetChanged();
 							System.Threading.Thread.Sleep(100);
@@ -2141,11 +2144,11 @@ namespace IrasBasic.Activitys
 						{
 							if (revisionhistoryTV.Adapter == null)
 							{
-								revisionhistoryTV.Adapter = new RevisionHistoryAdapter(MainActivity.Instance, PollLogs);
+								revisionhistoryTV.Adapter = new RevisionsListAdapter(MainActivity.Instance, PollLogs);
 							}
 							else
 							{
-								(revisionhistoryTV.Adapter as RevisionHistoryAdapter).Reload(PollLogs);
+								(revisionhistoryTV.Adapter as RevisionsListAdapter).SetNewListAndRefresh(PollLogs);
 							}
 							revisionhistoryTV.DeferNotifyDataSetChanged();
 							revisionhistoryTV.Invalidate();
@@ -2156,7 +2159,7 @@ namespace IrasBasic.Activitys
 			catch (Exception g)
 			{
 				Console.WriteLine("FillRevisionData: message:" + g.Message + "  " + g.StackTrace.ToString());
-				IrasLog.Write(LogSeverity.ERROR, g.ToString());
+				Logger.W(LogCategory.Error, g.ToString());
 			}
 		}
 
@@ -2170,7 +2173,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				if (alarmListModel._selectedLayer == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
 				{
 					// The bar is shown until the server reports revision data received. Later
 					// UpdateGui calls load the list once it is.
@@ -2181,11 +2184,11 @@ namespace IrasBasic.Activitys
 						{
 							if (revisionTV.Adapter == null)
 							{
-								revisionTV.Adapter = new RevisionEventAdapter(MainActivity.Instance, project, revEvents, currentButtonIndex);
+								revisionTV.Adapter = new RevisionEventListAdapter(MainActivity.Instance, project, revEvents, currentButtonIndex);
 							}
 							else
 							{
-								(revisionTV.Adapter as RevisionEventAdapter).ReloadData(revEvents, currentButtonIndex);
+								(revisionTV.Adapter as RevisionEventListAdapter).SetNewListAndRefresh(revEvents, currentButtonIndex);
 							}
 							revisionTV.DeferNotifyDataSetChanged();
 							System.Threading.Thread.Sleep(100);

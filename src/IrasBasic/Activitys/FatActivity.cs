@@ -12,6 +12,8 @@ using Android.Widget;
 using IrasBasic.Utility;
 using AndroidExtensions=IrasBasic.Utility.AndroidExtensions;
 using ID=IrasBasic.Resource.Id;
+using ZenteRen;
+using A;
 
 namespace IrasBasic.Activitys{
     /// <summary>
@@ -19,7 +21,7 @@ namespace IrasBasic.Activitys{
     /// the project's FatModel and passes button presses back to it.
     /// </summary>
     [Activity(Label = "FAT", Theme = "@style/CustomTheme.IFAMIOS", Icon = "@drawable/ic_launcher")]
-    public class FatActivity : Activity, IFatModelObserver {
+    public class FatActivity : Activity, IDisplayConsumer {
         #region Private Properties
 
         private FatModel fatModel;
@@ -47,7 +49,7 @@ namespace IrasBasic.Activitys{
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            Notifications.Instance.StartNotificationService(this);
+            MB.get_C().StartNotificationService(this);
 
             this.OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
 
@@ -99,7 +101,7 @@ namespace IrasBasic.Activitys{
             // A missing extra becomes an empty id; an unknown id falls back to the current
             // project.
             string projectId = this.Intent.GetStringExtra("ProjectId") ?? string.Empty;
-            this.ActiveProject = Settings.ProjectSettings.GetProjectById(projectId) ?? IrasProject.CurrentProject;
+            this.ActiveProject = XB.H.V(projectId) ?? XB.H.U;
             this.fatModel = this.ActiveProject.FatModel;
             this.fatModel.Initialize();
             LinearLayout container = this.FindViewById<LinearLayout>(Resource.Id.fatLinearLayoutContainer);
@@ -144,7 +146,7 @@ namespace IrasBasic.Activitys{
             // Back finishes the model and opens the main screen instead of the default back
             // behaviour.
             fatModel.Finish();
-            this.StartActivity(Notifications.Instance.NewIrasStartedIntend(this, null));
+            this.StartActivity(MB.get_C().N(this, null));
         }
 
         // This method increasesses the leds, textboxes and buttons.

@@ -7,19 +7,18 @@ using Android.Support.V4.Content;
 using IrasBasic.Api;
 
 using IrasBasic.Utility;
-using IrasBasic.Abstractions;
 using System.Collections.Generic;
 using Android.Views;
 using Android.Widget;
-using IEventReceiver = IrasBasic.Abstractions.IEventReceiver;
-using static IrasBasic.Utility.Logging;
+using ZenteRen;
+using A;
 
 namespace IrasBasic.Activitys
 {
 	[Activity (Label = "FBF", Theme = "@android:style/Theme.NoTitleBar", Icon = "@drawable/ic_launcher")]
-	public class FbfActivity : Activity, IEventReceiver
+	public class FbfActivity : Activity, IPanelConsumer
 	{
-		private FBFModel Model;
+		private CommunicationIf_FBF Model;
 
 		private Dictionary<FBFCellID_e, View> LedButtons;
 		private Dictionary<FBFCellID_e, View> KeyButtons;
@@ -31,14 +30,14 @@ namespace IrasBasic.Activitys
 		protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
-            Utility.FeatureHighlighter.Features.Subscribe(this);
+            MB.get_C().J(this);
 			OverridePendingTransition(Resource.Animation.fade_in,Resource.Animation.fade_out);
 			SetContentView(Resource.Layout.fbf);
 			// A missing project id becomes empty, which makes GetPresetApi fall through to
 			// IrasProject.InputProject when it returns null.
 			var _projectID = Intent.GetStringExtra("a") ?? string.Empty;
 
-			_project = IrasAppContext.AppContext.GetPresetApi(_projectID) ?? IrasProject.InputProject;
+			_project = XB.H.V(_projectID) ?? XB.H.U;
 
 			// Model can be null, so the handlers check it before use. The confirm callbacks and
 			// OnCreateDialog do not, and they rely on a dialog only opening once the press
@@ -108,7 +107,7 @@ namespace IrasBasic.Activitys
 			{
 				// Registers this activity to receive the LedChanged, KeyChanged and TextsChanged
 				// callbacks.
-				Model.ElevatedView = this;
+				Model.fbfGuiUpdaterRef = this;
 			}
 
 			// Captions are set before the model texts so that texts the model supplies override
@@ -131,10 +130,10 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.GetLedMode(key) == 0)
+							if(Model.FbfWpislLesenLedStateGet(key) == 0)
 							{
 								LedButtons[key].Visibility = ViewStates.Visible;
-								var color = Model.GetLedColor(key);
+								var color = Model.FbfWPLesenColorGet(key);
 								switch(color)
 								{
 
@@ -155,12 +154,12 @@ namespace IrasBasic.Activitys
 									break;
 								}
 							}
-							else if((int)Model.GetLedMode(key) == (int)FBFLedMode_e.BLINK)
+							else if((int)Model.FbfWpislLesenLedStateGet(key) == (int)FBFLedMode_e.BLINK)
 							{
 								LedButtons[key].Visibility = ViewStates.Visible;
 								LedButtons[key].SetBackgroundForApi(ContextCompat.GetDrawable(this,Resource.Drawable.fbf_button_blink));
 							}
-							else if((int)Model.GetLedMode(key) == (int)FBFLedMode_e.OFF)
+							else if((int)Model.FbfWpislLesenLedStateGet(key) == (int)FBFLedMode_e.OFF)
 							{
 							
 								LedButtons[key].Visibility = ViewStates.Gone;
@@ -185,10 +184,10 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.GetKeyMode(key) == 0)
+							if(Model.FbfWpislLesenLedSet(key) == 0)
 							{
 								KeyButtons[key].Visibility = ViewStates.Visible;
-								var color = Model.GetKeyColor(key);
+								var color = Model.FbfWPLesenColorBlinkGet(key);
 
 
 								switch(color)
@@ -208,12 +207,12 @@ namespace IrasBasic.Activitys
 									break;
 								}
 							}
-							else if((int)Model.GetKeyMode(key) == (int)FBFLedMode_e.BLINK)
+							else if((int)Model.FbfWpislLesenLedSet(key) == (int)FBFLedMode_e.BLINK)
 							{
 								KeyButtons[key].Visibility = ViewStates.Visible;
 								KeyButtons[key].SetBackgroundForApi(ContextCompat.GetDrawable(this,Resource.Drawable.fbf_key_blink));
 							}
-							else if((int)Model.GetKeyMode(key) == (int)FBFLedMode_e.OFF)
+							else if((int)Model.FbfWpislLesenLedSet(key) == (int)FBFLedMode_e.OFF)
 							{
 								KeyButtons[key].Visibility = ViewStates.Gone;
 							}
@@ -240,7 +239,7 @@ namespace IrasBasic.Activitys
 			{
 					RunOnUiThread(() =>
 					{
-						var text = Model.GetButtonText(key);
+						var text = Model.FbfWpIsLesenTextGet(key);
 						if(text != null)
 						{
 							FBFTexts[key].Text = text;
@@ -249,16 +248,16 @@ namespace IrasBasic.Activitys
 						txt = FindViewById<TextView>(Resource.Id.text_source);
 
 
-						if(Model.Device != null)
+						if(Model.fbfKonfiguration != null)
 						{
-							if(Model.Device.active != 0)
+							if(Model.fbfKonfiguration.active != 0)
 							{
-							    txt.Text = Model.Device.name;
+							    txt.Text = Model.fbfKonfiguration.name;
 							}
 						}
 						else
 						{
-						    txt.Text = Txt.Get(Text.Project) + ": " + _project.DomainName;
+						    txt.Text = Txt.Get(Text.Project) + ": " + _project.ProjectName;
 						}
 
 					});
@@ -333,14 +332,14 @@ namespace IrasBasic.Activitys
 		{
        		TextView txt = null;
 			txt = FindViewById<TextView>(Resource.Id.text_btopleft);
-			if(Model == null || Model.Device == null || Model.Device.active == 0)
+			if(Model == null || Model.fbfKonfiguration == null || Model.fbfKonfiguration.active == 0)
 			{
 				txt.Text = Txt.Get(Text.Input1);
 			}
 			txt = FindViewById<TextView>(Resource.Id.text_btopcenter);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.BUTTON_4) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_4) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input2);
 				}
@@ -348,7 +347,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_btopright);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.BUTTON_5) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_5) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input3);
 				}
@@ -356,7 +355,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_ctopleft);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.BUTTON_6) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_6) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input4);
 				}
@@ -364,7 +363,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_ctopcenter);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.BUTTON_7) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_7) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input5);
 				}
@@ -372,7 +371,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_ctopright);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.BUTTON_8) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_8) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input6);
 				}
@@ -380,7 +379,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_atopleft);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.BUTTON_9) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_9) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input7);
 				}
@@ -388,7 +387,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_atopcenter);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.KEY_2) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_2) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input8);
 				}
@@ -396,7 +395,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_atopright);
 			if(Model != null)
 			{
-				if(Model.GetButtonText(FBFCellID_e.KEY_1) == null)
+				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_1) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input9);
 				}
@@ -422,30 +421,30 @@ namespace IrasBasic.Activitys
 			switch(id)
 			{
 				case Resource.Layout.pop_off:
-				builder	.SetTitle(Model.GetButtonText(FBFCellID_e.BUTTON_5) ?? Txt.Get(Text.PopoffDialogHeader))
+				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_5) ?? Txt.Get(Text.PopoffDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnXboxConfirm);
 				dialog = builder.Create();
 				break;
 
 				case Resource.Layout.source:
-				builder	.SetTitle(Model.GetButtonText(FBFCellID_e.KEY_2) ?? Txt.Get(Text.SourceDialogHeader))
+				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_2) ?? Txt.Get(Text.SourceDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnSonyConfirm);
 				dialog = builder.Create();
 				break;
 
 				case Resource.Layout.malfunction:
-				builder	.SetTitle(Model.GetButtonText(FBFCellID_e.KEY_1) ?? Txt.Get(Text.MalfunctionDialogHeader))
+				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_1) ?? Txt.Get(Text.MalfunctionDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnPanasonicConfirm);
 				dialog = builder.Create();
 				break;
 
 				case Resource.Layout.help:
-				builder	.SetTitle(Model.GetButtonText(FBFCellID_e.BUTTON_3) ?? Txt.Get(Text.HelpDialogHeader))
+				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_3) ?? Txt.Get(Text.HelpDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnJVCConfirm);
 				dialog = builder.Create();
 				break;
 				case Resource.Layout.app:
-				builder	.SetTitle(Model.GetButtonText(FBFCellID_e.SPLASH) ?? Txt.Get(Text.AppDialogHeader))
+				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.SPLASH) ?? Txt.Get(Text.AppDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnOttoConfirm);
 				dialog = builder.Create();
 				break;
@@ -469,7 +468,7 @@ namespace IrasBasic.Activitys
 				}
 				catch (System.Exception e)
 				{
-					Log(Tag.Activity, e.Message + "\n" + e.StackTrace);
+					Logger.W(LogCategory.Error, e.Message + "\n" + e.StackTrace);
 				}
 			
 			});
@@ -484,9 +483,9 @@ namespace IrasBasic.Activitys
 		{
 			if(Model != null)
 			{
-				if(Model.Device != null)
+				if(Model.fbfKonfiguration != null)
 				{
-					if(Model.Device.FBFFunctionComServer != 0)
+					if(Model.fbfKonfiguration.FBFFunctionComServer != 0)
 					{
 						ShowDialog(Resource.Layout.pop_off);
 					}
@@ -497,9 +496,9 @@ namespace IrasBasic.Activitys
 		{
 			if(Model != null)
 			{
-				if(Model.Device != null)
+				if(Model.fbfKonfiguration != null)
 				{
-					if(Model.Device.FBFFunctionComServer != 0)
+					if(Model.fbfKonfiguration.FBFFunctionComServer != 0)
 					{
 						ShowDialog(Resource.Layout.help);
 					}
@@ -510,9 +509,9 @@ namespace IrasBasic.Activitys
 		{
 			if(Model != null)
 			{
-				if(Model.Device != null)
+				if(Model.fbfKonfiguration != null)
 				{
-					if(Model.Device.FBFFunctionComServer != 0)
+					if(Model.fbfKonfiguration.FBFFunctionComServer != 0)
 					{
 						ShowDialog(Resource.Layout.malfunction);
 					}
@@ -523,9 +522,9 @@ namespace IrasBasic.Activitys
 		{
 			if(Model != null)
 			{
-				if(Model.Device != null)
+				if(Model.fbfKonfiguration != null)
 				{
-					if(Model.Device.FBFFunctionComServer != 0)
+					if(Model.fbfKonfiguration.FBFFunctionComServer != 0)
 					{
 						ShowDialog(Resource.Layout.source);
 					}
@@ -537,9 +536,9 @@ namespace IrasBasic.Activitys
 		{
 			if(Model != null)
 			{
-				if(Model.Device != null)
+				if(Model.fbfKonfiguration != null)
 				{
-					if(Model.Device.FBFFunctionComServer != 0)
+					if(Model.fbfKonfiguration.FBFFunctionComServer != 0)
 					{
 						ShowDialog(Resource.Layout.app);
 					}
@@ -553,23 +552,23 @@ namespace IrasBasic.Activitys
 		/// </summary>
 		void btnXboxConfirm(object s, DialogClickEventArgs e)
 		{
-			Model.SetPopoffMainVisible();
+			Model.FbfKeyBurnUp_Action();
 		}
 		void btnSonyConfirm(object s, DialogClickEventArgs e)
 		{		
-			Model.SetSourceMainVisible();
+			Model.fbfKeyBmz_Action();
 		}
 		void btnPanasonicConfirm(object s, DialogClickEventArgs e)
 		{
-			Model.SetMalfunctionMainVisible();
+			Model.fbfKeyUeAbActionHandler();
 		}
 		void btnOttoConfirm(object s, DialogClickEventArgs e)
 		{
-			Model.SetAppConfirmVisible();
+			Model.FbfKeyUePruefen_Action();
 		}
 		void btnJVCConfirm(object s, DialogClickEventArgs e)
 		{		
-			Model.SetHelpMainVisible();
+			Model.fbfKeyAkkSignaleAb_Action();
 		}
 
 

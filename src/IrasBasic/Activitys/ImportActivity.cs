@@ -1,3 +1,4 @@
+using ZenteRen;
 namespace IrasBasic.Activitys
 {
 	using Android.App;
@@ -7,6 +8,7 @@ namespace IrasBasic.Activitys
 	using Android.Provider;
 	using Android.Widget;
 	using IrasBasic.Utility;
+	using A;
 	using System;
 	using System.Collections.Generic;
 	using Android.Net;
@@ -71,9 +73,9 @@ namespace IrasBasic.Activitys
 				{
 					if (listView.Adapter == null)
 					{
-						projects = Settings.Instance.getIrasProjectsUserSettings();
+						projects = XB.H.Z();
 
-						listView.Adapter = new ListAdapterExport(this, projects);
+						listView.Adapter = new AG(this, projects, true);
 					}
 				}
 		
@@ -167,8 +169,8 @@ namespace IrasBasic.Activitys
 								btnOk.Click += Export_Click;
 								if (listView.Adapter == null)
 								{
-									var sets = Activitys.SettingsActivity.settingsGetValues();
-									listView.Adapter = new ListAdapterExport(this, projects);
+									var sets = XB.H.Z();
+									listView.Adapter = new AG(this, projects, false);
 								}
 							}
 							catch (Exception ex)
@@ -207,12 +209,12 @@ namespace IrasBasic.Activitys
 		{
 			for (var i = 0; i < projects.Count; i++)
 			{
-				if ((listView.Adapter as ListAdapterExport).SelectedItems[i])
+				if ((listView.Adapter as AG).C[i])
 				{
-					Settings.Instance.TestAddIrasProject(new IrasProject(projects[i]));
+					XB.H.CB(new IrasProject(projects[i]));
 				}
 			}
-			Settings.Instance.SaveIrasProjectsToFile();
+			XB.H.IB();
 			Finish();
 		}
 
@@ -253,7 +255,7 @@ namespace IrasBasic.Activitys
 									var path2 = Android.OS.Environment.DataDirectory.AbsolutePath +
 										Android.OS.Environment.DirectoryDownloads + "/iras_projects_exported_" + time + ".xml";
 									var sw = new StringWriter();
-									serializer.Serialize(sw, (listView.Adapter as ListAdapterExport).exportedString);
+									serializer.Serialize(sw, (listView.Adapter as AG).D);
 
 									var iv = new byte[16];
 									var passwBytes = GetHash(passwordInput.Text);

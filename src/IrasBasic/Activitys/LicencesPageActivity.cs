@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using IrasBasic.Forms;
 using IrasBasic.Utility;
-using IrasBasic.Forms.Properties;
 
 namespace IrasBasic.Activitys
 {

@@ -22,6 +22,9 @@ using Android.Support.V4.Widget;
 using Android.Preferences;
 using Android.Util;
 using Xamarin;
+using ZenteRen;
+using A;
+using CheckBox = Android.Widget.CheckBox;
 
 namespace IrasBasic.Activitys
 {
@@ -38,7 +41,7 @@ namespace IrasBasic.Activitys
         , Theme = "@style/CustomTheme.IFAMIOS"
 
     )]
-	public class MainActivity : Activity, IProjectListener, IDownloadListener
+	public class MainActivity : Activity, IProjectStoreConsumer, IDownloadFinished
 	{
         // rev
         public static int DIALOG_REVISONITEM = 0;
@@ -53,7 +56,7 @@ namespace IrasBasic.Activitys
         public static string DIALOG_NOTE_ARG_BMZ = "bmz";
         public static string DIALOG_NOTE_ARG_ZONE = "zone";
         public static string DIALOG_NOTE_ARG_DET = "det";
-        public static string DIALOG_NOTE_ARG_UNIQUEURL = "uniqueurl";    
+        public static string DIALOG_NOTE_ARG_UNIQUEURL = "boxid";    
 
         private DrawerLayout drawerLayout;
         private Android.Widget.ListView projectList;
@@ -95,14 +98,14 @@ namespace IrasBasic.Activitys
 			// crash report.
 			AndroidEnvironment.UnhandledExceptionRaiser += UnhandledExceptionHandler;
 
-			IRASBasicApp.Instantiate ().prepare ();
+			MB.get_C ().L ();
 
 
             // initialize content
 			SetContentView (Resource.Layout.Main);
-			Forms.Init (this, savedInstanceState);
+			Xamarin.Forms.Forms.Init (this, savedInstanceState);
 
-          	Initializer.Initialize ();
+          	A.AF.D ();
 
 			Xamarin.Forms.Forms.ViewInitialized += (object sender, ViewInitializedEventArgs e) =>
 			{
@@ -117,24 +120,24 @@ namespace IrasBasic.Activitys
 			// English.
 			var lang = Resources.System.Configuration.Locale.Language.ToLower ();
 			if (lang == "de")
-				Txt.CurrentLanguage = Text.German;
+				Txt.CurrentLanguage = Txt.CurrentLanguageDE;
 			else
-				Txt.CurrentLanguage = Text.English;
+				Txt.CurrentLanguage = Txt.CurrentLanguageEN;
 			//fill all texts 
-			TextResources.Load(TextResourceKey.LoginPassword);
-			TextResources.Load(TextResourceKey.LoginLogin);
-			TextResources.Load(TextResourceKey.LoginWarningInvalidPassword);
-			TextResources.Load(TextResourceKey.LoginWarningUserNotfound);
-			TextResources.Load(TextResourceKey.LoginWarningOffline);
-			TextResources.Load(TextResourceKey.LoginWarningUnknown);
-			TextResources.Load(TextResourceKey.LoginServer);
-			TextResources.Load(TextResourceKey.LoginWarningOldAppVersion);
-			TextResources.Load(TextResourceKey.NoteCancel);
-			TextResources.Load(TextResourceKey.NoteOk);
-			TextResources.Load(TextResourceKey.Ok);
-			TextResources.Load(TextResourceKey.Cancel);
+			Txt.Get(Text.LoginPassword);
+			Txt.Get(Text.LoginLogin);
+			Txt.Get(Text.LoginWarningInvalidPassword);
+			Txt.Get(Text.LoginWarningUserNotfound);
+			Txt.Get(Text.LoginWarningOffline);
+			Txt.Get(Text.LoginWarningUnknown);
+			Txt.Get(Text.LoginServer);
+			Txt.Get(Text.LoginWarningOldAppVersion);
+			Txt.Get(Text.NoteCancel);
+			Txt.Get(Text.NoteOk);
+			Txt.Get(Text.Ok);
+			Txt.Get(Text.Cancel);
 
-            IrasDownloadManager.Init(this);
+            DownloadHelper.Register(this);
 
             // Remember title
             title = drawerTitle = Title;
@@ -172,16 +175,16 @@ namespace IrasBasic.Activitys
 
                 // Load saved Preferences
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
-                IRASBasicApp.Instantiate().Preferences = prefs;
+                MB.get_C().Preferences = prefs;
                 // The preference is stored as a string. When it cannot be parsed, TryParse leaves
                 // timeout at 0, and 0 is what gets passed on. With the default of "10000" the
                 // request timeout is 10 seconds.
                 int timeout; Int32.TryParse(prefs.GetString("service_timeout", "10000"), out timeout);
-                MainActivityHandler.Instance.RequestTimeout = timeout;
+                XB.H.RequestTimeout = timeout;
                 // Same string storage as above. The default of "300000" polls every 5 minutes, and
                 // an unparsable value leaves 0.
                 int updatetime; Int32.TryParse(prefs.GetString("sync_frequency", "300000"), out updatetime);
-                MainActivityHandler.Instance.AlarmPollTime = updatetime;
+                XB.H.I = updatetime / 1000;
             }
             else if (!IsMyServiceRunning())
             {
@@ -189,8 +192,8 @@ namespace IrasBasic.Activitys
             }
             // Refreshed on every creation so the handler always points at the live activity,
             // including after recreation.
-            MainActivityHandler.Instance.CurrentActivity = this;
-            MainActivityHandler.Instance.Start();
+            XB.H.T = this;
+            XB.H.M = true;
 
             UpdateLanguage();
         }
@@ -211,14 +214,14 @@ namespace IrasBasic.Activitys
                 if (extra.ContainsKey("pushurl"))
                 {
                     string url = extra.GetString("pushurl");
-                    IrasProject target = MainActivityHandler.Instance.GetProject(url);
+                    IrasProject target = XB.H.V(url);
                     // GetProject may return null or the IrasProject.Null placeholder. Both mean no
                     // matching project, and the push URL is then ignored.
-                    if (target != null && target != IrasProject.Null)
+                    if (target != null && target != IrasProject.EmptyProject)
 
                     {
                         SelectedProjectChanged(target);
-                        MainActivityHandler.Instance.IsStartingFromPushMessage = true;
+                        XB.H.IsStartingFromPushMessage = true;
                         System.Console.WriteLine(url);
                     }
                 }
@@ -239,11 +242,11 @@ namespace IrasBasic.Activitys
                 ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
 
-            if (MainActivityHandler.Instance != null)
+            if (XB.H != null)
             {
                 // The drawer opens on its own only when there is more than one project to choose
                 // from.
-                if (MainActivityHandler.Instance.GetProjectList().Count > 1)
+                if (XB.H.Y().Count > 1)
                 {
                     ShowProjectBar();
                 }
@@ -276,7 +279,7 @@ namespace IrasBasic.Activitys
             FindViewById<TextView>(Resource.Id.projectbar_version).Text = Txt.Get(Text.AppVersion);
             ProjectListChanged();
             // Pushes the new texts to every project listener, not just this screen.
-            MainActivityHandler.Instance.CallAllProjectListeners();
+            XB.H.LB();
             alarmFragment.UpdateLanguage();
         }
 
@@ -332,7 +335,7 @@ namespace IrasBasic.Activitys
         private void ChangeSelectedProject(IrasProject project)
         {
 			// Add fragment and set Project
-			alarmFragment.SetProject (project);
+			alarmFragment.ProjectChanged (project);
 
 
             SelectItemInProjectList(project);
@@ -351,9 +354,9 @@ namespace IrasBasic.Activitys
         {
             int nSelectedItem = -1;
             // Matches on BoxIdentifier and stops at the first hit.
-            for (int nLoop = 0; nLoop < ((ProjectListAdapter)projectList.Adapter).Count; nLoop++)
+            for (int nLoop = 0; nLoop < ((IrasListAdapter)projectList.Adapter).Count; nLoop++)
             {
-                if (((ProjectListAdapter)projectList.Adapter)[nLoop].BoxIdentifier == project.BoxIdentifier)
+                if (((IrasListAdapter)projectList.Adapter)[nLoop].BoxIdentifier == project.BoxIdentifier)
                 {
                     nSelectedItem = nLoop;
                     break;
@@ -458,10 +461,10 @@ namespace IrasBasic.Activitys
                                     if (uniqueUrl == null)
                                         uniqueUrl = string.Empty;
 
-                                    IrasProject project = MainActivityHandler.Instance.GetProject(uniqueUrl);
+                                    IrasProject project = XB.H.V(uniqueUrl);
 
                                     if (project == null)
-                                        project = IrasProject.Null;
+                                        project = IrasProject.EmptyProject;
 
                                     // set note
                                     project.Api.SetNoteAsync(args.GetInt("bmz"), (uint)args.GetLong("zone"), args.GetInt("det"), noteEditor.Text, save.ToArray(), revisionStatus);
@@ -488,7 +491,7 @@ namespace IrasBasic.Activitys
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder dialog1 = builder1.SetIconAttribute(Resource.Drawable.Warning);
                     // Panels with an API version below 3 get a different confirmation text.
-                    if (MainActivityHandler.Instance.CurrentProject.Api.ApiVersion < 3)
+                    if (XB.H.U.Api.ApiVersion < 3)
                         dialog1.SetTitle(Txt.Get(Text.RevisionStartConfirmOld));
                     else
                         dialog1.SetTitle(Txt.Get(Text.RevisionStartConfirm));
@@ -505,7 +508,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog3 = builder3.SetTitle(Txt.Get(Text.RevisionHistoryExportOptions));
 
                     // 3. Add Options
-                    Android.App.AlertDialog.Builder dialog3 = builderdialog3.SetItems(GetExportOptions(MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
+                    Android.App.AlertDialog.Builder dialog3 = builderdialog3.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder3.Create();
                 case 4:
@@ -516,7 +519,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog4 = builder4.SetTitle(Txt.Get(Text.HistoryExportOptions));
 
                     // 3. Add Options
-                    Android.App.AlertDialog.Builder dialog4 = builderdialog4.SetItems(GetExportOptions(MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsHistory), ExportHistory_Clicked);
+                    Android.App.AlertDialog.Builder dialog4 = builderdialog4.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsHistory), ExportHistory_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder4.Create();
 
@@ -583,20 +586,20 @@ namespace IrasBasic.Activitys
         {
             // e.Which is the position in the export options list that GetExportOptions was built
             // from.
-            string url = MainActivityHandler.Instance.CurrentProject.Api.GetRevisionExportURL(MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsRevision[e.Which].type, new ExportFilter(), AppHelper.NoRevision);
+            string url = XB.H.U.Api.GetRevisionExportURL(XB.H.U.Api.ExportoptionsRevision[e.Which].type, new ExportFilter(), AppHelper.NoRevision);
             // The file name takes the form "RevisionHistory" plus the date as yyyy-MM-dd, a dot,
             // and the option's extension.
-            String outFileName = "RevisionHistory" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsRevision[e.Which].extension;
-            DoDownload(url,outFileName, MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsRevision[e.Which].mime);
+            String outFileName = "RevisionHistory" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + XB.H.U.Api.ExportoptionsRevision[e.Which].extension;
+            DoDownload(url,outFileName, XB.H.U.Api.ExportoptionsRevision[e.Which].mime);
         }
 
         private void ExportHistory_Clicked(object b, Android.Content.DialogClickEventArgs e)
         {
-            string url = MainActivityHandler.Instance.CurrentProject.Api.GetHistoryExportURL(MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsHistory[e.Which].type, MainActivityHandler.Instance.CurrentProject.HistorySettings.GetExportFilter());
+            string url = XB.H.U.Api.GetHistoryExportURL(XB.H.U.Api.ExportoptionsHistory[e.Which].type, XB.H.U.HistorySettings.GetExportFilter());
             // Same pattern as the revision export, with the "DeviceEvents" prefix and the
             // project's history filter.
-            String outFileName = "DeviceEvents" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsHistory[e.Which].extension;
-            DoDownload(url, outFileName, MainActivityHandler.Instance.CurrentProject.Api.ExportoptionsHistory[e.Which].mime);
+            String outFileName = "DeviceEvents" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + XB.H.U.Api.ExportoptionsHistory[e.Which].extension;
+            DoDownload(url, outFileName, XB.H.U.Api.ExportoptionsHistory[e.Which].mime);
         }
 
         private void DoDownload(string protocolUri, string fileName, string mimeType)
@@ -609,13 +612,13 @@ namespace IrasBasic.Activitys
                         string downloadPath = string.Empty;
 
                         if(Android.OS.Environment.ExternalStorageState != null)
-                            downloadPath = "file://" + Android.OS.Environment.DirectoryDownloads;
+                            downloadPath = Android.OS.Environment.ExternalStorageDirectory.Path + "/" + Android.OS.Environment.DirectoryDownloads;
                         else
-                            downloadPath = "file://" + Android.OS.Environment.DirectoryDownloads;
+                            downloadPath = Android.OS.Environment.ExternalStorageDirectory.Path + "/" + Android.OS.Environment.DirectoryDownloads;
 
                     // IrasDownloadManager reports completion through DownloadFinished, because
                     // this activity was passed to Init.
-                    Download downloader = IrasDownloadManager.CreateDownload(UriHelper.Create(protocolUri), fileName, Txt.Get(Text.ExportOptionDownloadNotification), mimeType, downloadPath);
+                    Download downloader = DownloadHelper.StartDownload(UriHelper.Create(protocolUri), fileName, Txt.Get(Text.ExportOptionDownloadNotification), mimeType, downloadPath);
                    
                 }
             }
@@ -627,7 +630,7 @@ namespace IrasBasic.Activitys
          */       
         private void confirm_SetRevstatus (Object b, Android.Content.DialogClickEventArgs e)
         {      
-            MainActivityHandler.Instance.CurrentProject.AlarmModel.ResetAlarms();
+            XB.H.U.AlarmModel.OC();
         }
 
         private async void Restart_CompleteBMZ(Object b, DialogClickEventArgs e)
@@ -643,14 +646,14 @@ namespace IrasBasic.Activitys
 
             // The call is awaited inside async void, so a failure here is not observed by the
             // dialog.
-            await MainActivityHandler.Instance.CurrentProject.Api.ExecuteCommand("perform_on_device", "trigger_device_event", data);
+            await XB.H.U.Api.ExecuteCommand("perform_on_device", "trigger_device_event", data);
         }
 
         public override void OnBackPressed()
         {
             // The fragment gets the first chance to consume Back. The activity handles it only
             // when the fragment declines.
-            if (alarmFragment.HandleBackPressed())
+            if (alarmFragment.BoHistoryModeChanged())
                 return;
             base.OnBackPressed();
         }
@@ -696,13 +699,13 @@ namespace IrasBasic.Activitys
             if(MainActivity._instance != null)
             {
                 // Stop alarmpolling
-                IRASBasicApp.Instantiate().Stop();
+                MB.get_C().K();
 
                 bool result = MainActivity._instance.StopService(new Intent(MainActivity._instance, typeof(IrasBackgroundService)));
                 
                 // Runs one second after StopService, so notifications posted while the service
                 // shuts down are cleared as well. CancelAll then removes anything left.
-                AppHelper.RunDelayed(1000, () => {
+                Common.Do(1000, () => {
                     NotificationManager nMgr = (NotificationManager)MainActivity._instance.ApplicationContext.GetSystemService(Context.NotificationService);
                     nMgr.Cancel((int)NotificationTypes.NotificationIdPersistent);
                     nMgr.Cancel((int)NotificationTypes.NotificationIdIndividual);
@@ -753,19 +756,19 @@ namespace IrasBasic.Activitys
 
         private void ProjectListChangedCall()
         {
-            projectList.Adapter = new ProjectListAdapter(this, MainActivityHandler.Instance.GetProjectList());
+            projectList.Adapter = new IrasListAdapter(this, XB.H.Y());
             projectList.ItemClick += (object sender, AdapterView.ItemClickEventArgs e) => {
-                IrasProject project = ((ProjectListAdapter)projectList.Adapter)[e.Position];
+                IrasProject project = ((IrasListAdapter)projectList.Adapter)[e.Position];
                 
                 // A tap only sets CurrentProject on the handler. The fragment and list highlight
                 // are updated through SelectedProjectChanged.
-                MainActivityHandler.Instance.CurrentProject = project;
+                XB.H.U = project;
             };
         }
 
         private void UpdateProjectListCall()
         {
-            (projectList.Adapter as ProjectListAdapter).UpdateProjects(MainActivityHandler.Instance.GetProjectList());
+            (projectList.Adapter as IrasListAdapter).SetNewListAndRefresh(XB.H.Y());
         }
     }
 }

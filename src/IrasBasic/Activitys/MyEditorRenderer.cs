@@ -4,6 +4,8 @@ using Xamarin.Forms.Platform.Android;
 using Android.Graphics.Drawables;
 using IrasBasic.Utility;
 
+[assembly: ExportRenderer(typeof(IrasBasic.MyEditor), typeof(IrasBasic.Activitys.MyEditorRenderer))]
+
 namespace IrasBasic.Activitys
 {
 	/// <summary>

@@ -5,6 +5,8 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using IrasBasic.Utility;
 
+[assembly: ExportRenderer(typeof(IrasBasic.MyEntry), typeof(IrasBasic.Activitys.MyEntryRenderer))]
+
 namespace IrasBasic.Activitys
 {
 	public class MyEntryRenderer : EntryRenderer {

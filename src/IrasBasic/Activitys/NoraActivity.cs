@@ -9,11 +9,9 @@ using System;
 using System.Diagnostics;
 using IrasBasic.Api;
 using IrasBasic.Utility;
-using IrasBasic.Notifications;
-using IrasBasic.Notifications.ProjectFilter;
-using IrasBasic.Utility.TTS;
 using Xamarin.Forms;
 using NoRA;
+using Application = Android.App.Application;
 
 namespace IrasBasic.Activitys
 {
@@ -34,12 +32,12 @@ namespace IrasBasic.Activitys
             Bundle extras = Intent.Extras;	
 			// The project name arrives as an intent extra under a resource-defined key; a missing
 			// extra bundle would throw here before the fallback below is reached.
-			IrasProject irasProject = ProjectStore.Instance.GetProject (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
+			IrasProject irasProject = A.XB.H.V (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
 			// An unknown or missing project name falls back to the shared default project instead
 			// of failing.
 			if (irasProject == null)
 			{
-                irasProject = IrasProject.Instance;
+                irasProject = IrasProject.EmptyProject;
 			}
 
 			LoadApplication (new XamarinFormsApp(CreateMainPage(irasProject.Api, this)));								

@@ -14,7 +14,7 @@ using IrasBasic.Api;
 using IrasBasic.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
-using IrasBasic.Elements;
+using Application = Android.App.Application;
 
 namespace IrasBasic.Activitys
 {
@@ -40,12 +40,12 @@ namespace IrasBasic.Activitys
 			// The same project key as the display activity, so both resolve the project the same
 			// way.
 			string sProjectName = extras.GetString(Application.Context.Resources.GetString(Resource.String.general_key_irasproject));
-			irasProject = ProjectStore.Instance.GetProject (sProjectName);
+			irasProject = A.XB.H.V (sProjectName);
 			// Falls back to the default project, so the note editor always receives a non-null
 			// project.
 			if (irasProject == null)
 			{
-				irasProject = IrasProject.Instance;
+				irasProject = IrasProject.EmptyProject;
 			}			
 
 			// Missing extras read as 0 for the ints and long, so an event without these values
@@ -56,7 +56,7 @@ namespace IrasBasic.Activitys
 			// Read but not passed on; the editor only receives number, time and address.
 			string event_text = extras.GetString (Application.Context.Resources.GetString(Resource.String.notifier_event_key_event_text));
 
-			Page page = new NavigationPage(new NoteEdit(this, display_nr, event_time, event_addr, irasProject));					
+			Page page = new NavigationPage(new A.NoteEditPage(this, display_nr, event_time, event_addr, irasProject));					
 
 			LoadApplication (new XamarinFormsApp(page));				
 		}		

@@ -13,6 +13,7 @@ using IrasBasic.Utility;
 using System.Diagnostics;
 using Android.Net;
 using Android.Graphics;
+using A;
 
 namespace IrasBasic.Activitys
 {
@@ -119,7 +120,7 @@ namespace IrasBasic.Activitys
 				// For example, a shutdown of 42 ms appends "42 ms" to the localised exit message.
 				closeMessage = Resources.GetString(Resource.String.general_beende_hinweis_ende_nachricht) + stopWatch.ElapsedMilliseconds + " ms";
 
-				IrasLogger.Log(LogCategory.Preferences, closeMessage);
+				Logger.W(LogCategory.Preferences, closeMessage);
 			}
 
 			if (header.Id == Resource.Id.headerimport) {
@@ -170,7 +171,7 @@ namespace IrasBasic.Activitys
 			{
 				try 
 				{
-					ISharedPreferences prefs = MainActivity.Instance.Preferences;
+					ISharedPreferences prefs = MB.get_C().Preferences;
 
 					if (key == MainActivity.Instance.Resources.GetString(Resource.String.irasbasic_key_debuginformations)) {
 						bool b = prefs.GetBoolean(MainActivity.Instance.Resources.GetString(Resource.String.irasbasic_key_debuginformations), false);
@@ -204,7 +205,7 @@ namespace IrasBasic.Activitys
 			{
 				try
 				{
-					ISharedPreferences prefs = MainActivity.Instance.Preferences;
+					ISharedPreferences prefs = MB.get_C().Preferences;
 
 					if (key == MainActivity.Instance.Resources.GetString(Resource.String.irasbasic_key_start_boot))
 					{
@@ -280,14 +281,14 @@ namespace IrasBasic.Activitys
 			    // parsing fails.
 			    SummaryRefresh();
 
-				ISharedPreferences prefs = MainActivity.Instance.Preferences;
+				ISharedPreferences prefs = MB.get_C().Preferences;
 				if (key == MainActivity.Instance.GetString(Resource.String.temper_prefs_telnet)) {
 					Int32 telnetport;
 
 					// A non-numeric entry makes TryParse leave 0, which is stored as the telnet
 					// port; success is not checked.
 					Boolean success = Int32.TryParse(prefs.GetString(MainActivity.Instance.GetString(Resource.String.temper_prefs_telnet), Application.Context.Resources.GetString(Resource.String.tmp_default_telnet_port)), out telnetport);
-					ProjectStore.Instance.TelnetPort = telnetport;
+					XB.H.TelnetPort = telnetport;
 				}
 
 				if (key == MainActivity.Instance.GetString(Resource.String.temper_prefs_https)) {
@@ -296,7 +297,7 @@ namespace IrasBasic.Activitys
 					// Falls back to the telnet default resource when unset, and a failed parse
 					// stores 0 as the https port.
 					Boolean success = Int32.TryParse(prefs.GetString(MainActivity.Instance.GetString(Resource.String.temper_prefs_https), Application.Context.Resources.GetString(Resource.String.tmp_default_telnet_port)), out _port);
-                    ProjectStore.Instance.HttpsPort = _port;
+                    XB.H.HttpsPort = _port;
 				}
 			}
 		}

@@ -12,6 +12,7 @@ using IrasBasic.Forms;
 using Xamarin.Forms;
 using AppLauncherLib;
 using Android.Net;
+using Application = Android.App.Application;
 
 namespace IrasBasic.Activitys
 {
@@ -30,9 +31,9 @@ namespace IrasBasic.Activitys
 
 			Bundle extras = Intent.Extras;
 			// No fallback here, so the settings page may receive a null project.
-			IrasProject irasProject = ProjectStore.Instance.GetProject (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
+			IrasProject irasProject = A.XB.H.V (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
 
-			Page page = new NavigationPage(new ProjectSettings(this, irasProject));				
+			Page page = new NavigationPage(new A.ProjectSettingsPage(this, irasProject));				
 			LoadApplication (new XamarinFormsApp(page));		
 		}		
 

@@ -5,6 +5,8 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using IrasBasic.Utility;
 
+[assembly: ExportRenderer(typeof(IrasBasic.MyButton), typeof(IrasBasic.Activitys.ZeroPaddingRenderer))]
+
 namespace IrasBasic.Activitys {
 	/// <summary>
 	/// Removes native button padding so text can use the full button area.

@@ -46,7 +46,7 @@ namespace IrasBasic.Api
         }
         public void printobj()
         {
-            Log.E(LogTag.Debug, bmzNr + "|" + gruppe + "|" + melder);
+            Logger.W(LogCategory.Debug, bmzNr + "|" + gruppe + "|" + melder);
         }
     }
 

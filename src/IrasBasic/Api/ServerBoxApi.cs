@@ -11,7 +11,9 @@ namespace IrasBasic.Api
     public enum ErrorCodes
     {
         IsConnected,
-        ConnectionLost
+        ConnectionLost,
+        NO_ERROR,
+        ERROR
     };
 
     /// <summary>
@@ -30,7 +32,50 @@ namespace IrasBasic.Api
         BMZRueckstellen = 5,
         UEEAb = 6,
         UEENrPruefen = 7,
-        BedienfeldInBetrieb = 8
+        BedienfeldInBetrieb = 8,
 
+        FBF_LF_UEAUS,
+        FBF_LF_LAUS,
+        FBF_LT_BSTOP,
+        FBF_LT_AKSTOP,
+        FBF_LT_BMRS,
+        FBF_LT_UEAB,
+        FBF_TASTER_ESTOP,
+        FBF_TASTER_ÜPR,
+
+        Key_Cell_BrandfallsteuerungAb,
+        Key_Cell_BmzRueckstellen,
+        Key_Cell_UeAb,
+        Key_Cell_UePruefen,
+        Key_Cell_AkkustischeSignaleAb,
+        _KeyCellAkkustischeSignaleAbOhneProgrammierung,
+        _KeyCellLedBetrieb,
+        _KeyCellLedBrandfallsteuerung,
+        _KeyCellLedLoeschanlageAusgeloest,
+        _KeyCellLedRueckstellen,
+        _KeyCellLedUeAb,
+        _KeyCellLedUePruefen,
+        _KeyCellLedUeAusgeloest,
+
+        APPLE,
+        GOOGLE,
+        HDMI,
+        CABLE,
+        DISC,
+        INTERNET,
+        SATELLITE,
+        POWER,
+        SPLASH,
+        KEY_1,
+        KEY_2,
+        BUTTON_1,
+        BUTTON_2,
+        BUTTON_3,
+        BUTTON_4,
+        BUTTON_5,
+        BUTTON_6,
+        BUTTON_7,
+        BUTTON_8,
+        BUTTON_9
     };
 }

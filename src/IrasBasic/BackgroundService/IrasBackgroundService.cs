@@ -20,6 +20,8 @@ using Newtonsoft.Json;
 using System.Diagnostics;
 using IrasBasic.Activitys;
 using System.Runtime.CompilerServices;
+using ZenteRen;
+using A;
 
 namespace IrasBasic.BackgroundService
 {
@@ -75,7 +77,7 @@ namespace IrasBasic.BackgroundService
 			Console.WriteLine ("BackgroundServiceGotCalled OnStartCommand");
 			InitInsights ();
 			Console.WriteLine ("OnStartCommand Notifications.DeleteOldNotifaction_S");
-			Notifications.DeleteOldNotifaction_S ();
+			MB.DeleteOldNotifaction_S ();
 			Console.WriteLine ("OnStartCommand Ini");
 			// This is assigned after InitInsights has run, so on the very first start InitInsights
 			// can use the service path only if an earlier start already set this field.
@@ -106,15 +108,15 @@ namespace IrasBasic.BackgroundService
                 // Polling runs off the main thread and loops until _serviceIsRunning is cleared.
                 _pollingTask = Task.Factory.StartNew(doPolling);
 
-                Settings.PollingEnabled=true;
+                XB.H.M=true;
 
 				bool otherProjectFound = false;
 
 				// Every project gets its forced logout reset. otherProjectFound becomes true as
 				// soon as any project differs from the current one.
-				foreach (IrasProject p in Settings.ProjectSettings.ListOfProjectSettings) {
+				foreach (IrasProject p in XB.H.Y()) {
 
-					if (p != IrasProject.CurrentProject)
+					if (p != XB.H.U)
 						otherProjectFound = true;
 
 					p.Api.ResetForcedLogout ();
@@ -125,7 +127,7 @@ namespace IrasBasic.BackgroundService
 				// The started message is shown only when the list holds nothing but the current
 				// project, or is empty.
 				if (!otherProjectFound) {
-					var build = Notifications.Instance.BuildNotification (this.ApplicationContext.ApplicationContext, Txt.Get (Text.AppTitle), Txt.Get (Text.ServiceStartedMessage), false, 314159, Notifications.NotificationIcon (), null, null,false,false);
+					var build = MB.get_C().Q (this.ApplicationContext.ApplicationContext, Txt.Get (Text.AppTitle), Txt.Get (Text.ServiceStartedMessage), false, 314159, MB.NotificationIcon (), null, null,false,false);
 				}
 			}
 
@@ -171,20 +173,20 @@ namespace IrasBasic.BackgroundService
 	            var sw = new Stopwatch();
 	            sw.Start();
 	            
-                // Each pass restarts the idle stopwatch while the reports screen is open or any
+                // Each pass restarts the idle stopwatch while the app is in the foreground or any
                 // project polls always or needs polling. After BACKGROUND_TIMEROUT_MS with none of
                 // these, it clears the flag, cancels the notifications and stops the service.
                 while (_serviceIsRunning)
                 {
 
-                	if (!ReportsActivity.isOpened && Settings.ProjectSettings.ListOfProjectSettings.Count (p =>p.UserSettings.AllwaysPolling|| p.NeedsPolling ()) == 0)
+                	if (!IrasBasic.Database.IsForeground && XB.H.Y().Count (p =>p.UserSettings.AllwaysPolling|| p.NeedsPolling ()) == 0)
 		                {
 			                var break_time = EnableInsights.BACKGROUND_TIMEROUT_MS;
 			                if (sw.ElapsedMilliseconds > break_time)
 			                {			                
 				                _serviceIsRunning = false;
 
-				                var notificationManager = (NotificationManager) ApplicationContext.GetSystemService(Notifications.NotificationService);
+				                var notificationManager = (NotificationManager) ApplicationContext.GetSystemService(Android.Content.Context.NotificationService);
 				                notificationManager.Cancel(1);
 				                notificationManager.CancelAll();
 				                StopSelf();
@@ -195,7 +197,7 @@ namespace IrasBasic.BackgroundService
 					
                     // PollProjects still runs once on the pass that triggers the idle stop,
                     // because the flag is checked only at the top of the loop.
-                    Settings.ProjectSettings.PollProjects ();
+                    XB.H.S ();
                     try
                     {
                         // The pulse sets the poll interval. An exception during the sleep is
@@ -264,11 +266,11 @@ namespace IrasBasic.BackgroundService
 				Txt.CurrentLanguage = "en";
 			}
 
-			PendingIntent pendingIntentNewIras = PendingIntent.GetActivity(this.ApplicationContext.ApplicationContext, 0, Notifications.Instance.NewIrasStartedIntend (this.ApplicationContext.ApplicationContext, null), PendingIntentFlags.UpdateCurrent);
+			PendingIntent pendingIntentNewIras = PendingIntent.GetActivity(this.ApplicationContext.ApplicationContext, 0, MB.get_C().N (this.ApplicationContext.ApplicationContext, null), PendingIntentFlags.UpdateCurrent);
 
 			builder
 				.SetOngoing(true)
-					.SetSmallIcon(Notifications.NotificationIcon ())
+					.SetSmallIcon(MB.NotificationIcon ())
 					.SetTicker(Txt.Get(Text.ServiceTicker))
 					.SetContentTitle(Txt.Get(Text.ServiceTitle))
 					.SetContentText(Txt.Get(Text.ServiceText))

@@ -6,7 +6,7 @@ namespace IrasBasic.Db
     /// One configuration row per box, keyed by its MAC address; saving the same MAC again targets
     /// the same row.
     /// </summary>
-    [Table("ConfigID")]
+    [Table("ConfigurationID")]
     public class ConfigurationID
     {
         [PrimaryKey]
@@ -45,7 +45,7 @@ namespace IrasBasic.Db
     /// Cached file content per URL and box; the ID is assigned by SQLite on insert, so leave it 0
     /// for new rows.
     /// </summary>
-    [Table("FileDBEntrys")]
+    [Table("FileStore")]
     public class FileDBEntry
     {
         [PrimaryKey, AutoIncrement]

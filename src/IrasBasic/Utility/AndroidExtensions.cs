@@ -14,9 +14,8 @@ using static Android.Views.View;
 using Color = Android.Graphics.Color;
 using Plugin.TextToSpeech;
 using TTS = Android.Speech.Tts.TextToSpeech;
-using AlarmRulesWin.Droid.Translation;
 using Android.Speech.Tts;
-using IrasBasic.Api.Service;
+using IrasBasic.Api;
 using Android.Preferences;
 using IrasBasic.Utility;
 using Android.Content.Res;
@@ -37,6 +36,9 @@ namespace IrasBasic.Utility {
 			small = 0,
 			medium,
 			large,
+			Small = small,
+			MEDIUM = medium,
+			Big = large,
 		}
 
 		public static void SetFBFTextSize (this TextView _view, FBFTextSize_e _size, int _fbfwidth) {
@@ -66,6 +68,13 @@ namespace IrasBasic.Utility {
 			} else {
 				_view.SetBackgroundDrawable (_drawable);
 			}
+		}
+
+		/// <summary>
+		/// Gives an activity the app's skin, the theme the main screens use.
+		/// </summary>
+		public static void ApplySkin (this MainActivity _main, Activity _activity) {
+			_activity.SetTheme (IrasBasic.Resource.Style.CustomTheme_IFAMIOS);
 		}
 
 		public static void SpeakForApi (this TTS _tts, string _text) {

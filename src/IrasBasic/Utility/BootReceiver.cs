@@ -1,5 +1,4 @@
 using System;
-using AlarmRulesWin.Droid.Translation;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;

@@ -13,6 +13,7 @@ using Android.Support.V4.App;
 using IrasBasic.Activitys;
 using IrasBasic.BackgroundService;
 using ModernHttpClient;
+using A;
 
 namespace IrasBasic.Utility {
 	public class Download {
@@ -107,7 +108,7 @@ namespace IrasBasic.Utility {
 					Notify (pendingIntent, "Done");
 					NotifyComplete ();
 				} catch (Exception _ex) {
-					Log.L.E (Log.LEO.PROCESS_DATA, "DOWNLOAD Exception: " + _ex.Message);
+					Logger.W (LogCategory.Download, "DOWNLOAD Exception: " + _ex.Message);
 				}
 			}
 		}
@@ -115,9 +116,9 @@ namespace IrasBasic.Utility {
 		void Notify (PendingIntent _pendingIntent, string _text) {
 			// Ausgelagert, verschiedene Versionsabfragen.
             if (m_builder == null) {
-				m_builder = NotifyUtility.Instance.NewDefaultNotification (IrasBackgroundService.ServiceContext, m_title, m_exportname + _text, true, m_notifcationid, AppData.DefaultNotificationChannelNewAlarm, _pendingIntent, null, null, false, false);
+				m_builder = MB.get_C().Q (IrasBackgroundService.ServiceContext, m_title, m_exportname + _text, true, m_notifcationid, MB.NotificationIcon(), _pendingIntent, null, null, false, false);
             } else {
-				NotifyUtility.Instance.Update (IrasBackgroundService.ServiceContext, m_builder, m_title, m_exportname + _text, m_notifcationid, _pendingIntent);
+				MB.get_C().S (IrasBackgroundService.ServiceContext, m_builder, m_title, m_exportname + _text, m_notifcationid, _pendingIntent);
             }
 		}
 
@@ -132,7 +133,7 @@ namespace IrasBasic.Utility {
 		}
 
 		void ProgressChanged (object _sender, DownloadProgressChangedEventArgs _args) {
-			Log.L.S ("XXXXXXXXX DownloadProgressChanged: " + _args.BytesReceived + "/" + _args.TotalBytesToReceive);
+			Logger.W (LogCategory.Download, "XXXXXXXXX DownloadProgressChanged: " + _args.BytesReceived + "/" + _args.TotalBytesToReceive);
 			Notify (null, _args.BytesReceived + "/" + _args.TotalBytesToReceive + "B");
 		}
 

@@ -1,7 +1,8 @@
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
-using AlarmRulesWin.Droid.Translation;
+using A;
+using ZenteRen;
 
 namespace IrasBasic.Utility {
 	[IntentFilter(new[] { Intent.ActionLocaleChanged}, Categories = new[] {Intent.CategoryDefault})]
@@ -22,7 +23,7 @@ namespace IrasBasic.Utility {
 				}
                 // Each project's connection is forced to reconnect so that it picks up the new
                 // language.
-                foreach (var _proj in AppData.H.Projectlist)
+                foreach (var _proj in XB.H.Y())
                 {
 				    _proj.Api.ForceReconnect ();
                 }

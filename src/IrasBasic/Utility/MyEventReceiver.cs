@@ -10,7 +10,6 @@ using Plugin.TextToSpeech;
 using Plugin.TextToSpeech.Abstractions;
 using TTS = Android.Speech.Tts.TextToSpeech;
 using Java.Util;
-using AlarmRulesWin.Droid.Translation;
 using Android.Graphics;
 using IrasBasic.Activitys;
 using Android.Support.V4.Widget;
@@ -22,7 +21,6 @@ using Java.Lang;
 using IrasBasic.Api;
 using Android.Views;
 using Java.Nio.Channels;
-using IrasBasic.Api.Service;
 
 namespace IrasBasic.Utility {
 	#region IntentFilter

@@ -7,6 +7,7 @@ using IrasBasic.Api;
 using NoRA.Model;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.Util;
 
 namespace NoRA.Controller
 {
@@ -181,9 +182,7 @@ namespace NoRA.Controller
 				_view.DisplayShowInput = false;
 
 				EventDisplayPrinter printer = new EventDisplayPrinter(e.Ereignis, e.EreignisIndex, e.AnzahlEreignisse, e.AnzahlGruppen, DisplayColumns);
-				// The status line here gets the event's Ebene where the other printers get
-				// DisplayColumns.
-				StatusLinePrinter status = new StatusLinePrinter(e.EreignisListe, e.AnzeigeEbenen, e.Ereignis.Ebene, false, 0);
+				StatusLinePrinter status = new StatusLinePrinter(e.EreignisListe, e.AnzeigeEbenen, DisplayColumns, false, 0);
 
 				var display = printer.PrintDisplay();
 				_view.DisplayZeile1 = display.GetLine(0);

@@ -4,6 +4,7 @@ using NoRA.Helper;
 using NoRA.Model;
 using SimpleEventBroker;
 using System.Linq;
+using Range = NoRA.Helper.Range;
 
 namespace NoRA.Controller
 {

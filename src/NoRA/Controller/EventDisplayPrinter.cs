@@ -1,4 +1,5 @@
 using ZenteRen;
+using IrasBasic;
 using NoRA.Model;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,8 @@
 using ZenteRen;
-using ZenteRen.Api;
-using ZenteRen.Plattform;
+using IrasBasic;
+using IrasBasic.Api;
+using NoRA.Util;
+using Logger = NoRA.Util.Logger;
 using NoRA.Model;
 using System;
 using System.Collections.Generic;

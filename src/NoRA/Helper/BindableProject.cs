@@ -202,13 +202,13 @@ namespace NoRA.Helper
                 // Each assignment goes through the setter, so every property raises
                 // PropertyChanged, and NotificationJump also writes its value back to the
                 // settings.
-                IsConnected = m_IrasProj.IsConnected;
+                IsConnected = m_IrasProj.Connected;
 
                 ProjectName = m_IrasProj.ProjectName;
                 // Throws if the project has no UserSettings.
                 Url = m_IrasProj.UserSettings.ServerUrl;
-                IsAlarm = m_IrasProj.IsAlarm;
-                IsOtherEvent = m_IrasProj.IsOtherEvent;
+                IsAlarm = m_IrasProj.HasUnacknowledgedPersistentAlarm;
+                IsOtherEvent = m_IrasProj.HasUnacknowledgedPermanentAlarm;
                 NotificationJump = m_IrasProj.UserSettings.NotificationJump;
                 UserName = m_IrasProj.UserSettings.UserName;
                 UseHttps = m_IrasProj.UserSettings.IsHttpsEnabled;

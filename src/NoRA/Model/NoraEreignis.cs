@@ -37,7 +37,7 @@ namespace NoRA.Model
             GruppenText = "";
             MelderText = text;
         }
-        public NoraEreignis(Api.Ereignis ereignis) : this(ereignis.Objekt.typ, ereignis.Code, ereignis.Objekt.bmz, ereignis.Objekt.gruppe, ereignis.Objekt.melder){}
+        public NoraEreignis(IrasBasic.Api.Ereignis ereignis) : this(ereignis.Objekt.typ, ereignis.Code, ereignis.Objekt.bmz, ereignis.Objekt.gruppe, ereignis.Objekt.melder){}
 
         public override string ToString() => string.Format("[{0}-{1}] ZT{2} G{3} M{4} [{5}]/[{6}]", Typ, Code, Zentrale, Gruppe, Melder, GruppenText, MelderText);
 

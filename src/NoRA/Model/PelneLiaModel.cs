@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using IrasBasic;
 using System.Threading;
 using IrasBasic.Api;
+using Logger = NoRA.Util.Logger;
 
 namespace NoRA.Model
 {

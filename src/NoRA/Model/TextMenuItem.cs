@@ -21,6 +21,7 @@ namespace NoRA.Model
         /// An item with an empty name and no command.
         /// </summary>
         public TextMenuItem() : this ("", null, null){}
+        public TextMenuItem(string name) : this(name, null, null) { }
         public TextMenuItem(string name, System.Action<TextMenuItem> command) : this(name, command, null) { }
         public TextMenuItem(string name, System.Action<TextMenuItem> command, object tag)
         {

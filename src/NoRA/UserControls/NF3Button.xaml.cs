@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Xamarin.Forms;
 using XFControls;
+using ImageButton = XFControls.ImageButton;
 
 namespace NoRA.UserControls
 {

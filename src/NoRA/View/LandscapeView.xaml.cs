@@ -17,6 +17,14 @@ namespace NoRA.View
         {
             InitializeComponent();
 
+            // XAML cannot name the nested DirektSchaltKommando enum, so the direct keys get their
+            // command parameters here.
+            keySummerAus.CommandParameter = DisplayController.DirektSchaltKommando.SummerAus;
+            keyAkustikAb.CommandParameter = DisplayController.DirektSchaltKommando.AkustikAb;
+            keyBmzRuecksetzen.CommandParameter = DisplayController.DirektSchaltKommando.BmzRuecksetzen;
+            keyUeAb.CommandParameter = DisplayController.DirektSchaltKommando.UeAb;
+            keyBfstAb.CommandParameter = DisplayController.DirektSchaltKommando.BfstAb;
+
             _viewModel = viewModel;
 
             BindingContext = _viewModel;

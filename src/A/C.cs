@@ -1,0 +1,42 @@
+namespace A
+{
+	using System.Collections.Generic;
+
+	/// <summary>
+	/// Two-part key with value equality, used to group events by (BMZ, Gruppe) in GroupBy.
+	/// </summary>
+	internal class C<T1, T2>
+	{
+		private readonly T1 first;
+		private readonly T2 second;
+
+		internal C(T1 first, T2 second)
+		{
+			this.first = first;
+			this.second = second;
+		}
+
+		public override bool Equals(object obj)
+		{
+			C<T1, T2> other = obj as C<T1, T2>;
+			return other != null && other.GetType() == this.GetType()
+				&& EqualityComparer<T1>.Default.Equals(this.first, other.first)
+				&& EqualityComparer<T2>.Default.Equals(this.second, other.second);
+		}
+
+		public override int GetHashCode()
+		{
+			return EqualityComparer<T1>.Default.GetHashCode(this.first) * 31 + EqualityComparer<T2>.Default.GetHashCode(this.second);
+		}
+	}
+
+	/// <summary>
+	/// The same key under the name the revision overview uses (MG).
+	/// </summary>
+	internal sealed class D<T1, T2> : C<T1, T2>
+	{
+		internal D(T1 first, T2 second) : base(first, second)
+		{
+		}
+	}
+}

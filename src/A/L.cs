@@ -1,0 +1,14 @@
+namespace A
+{
+	/// <summary>
+	/// Channel of a log line for Logger.W; most callers cast the channel from a number.
+	/// </summary>
+	internal enum L
+	{
+		Debug,
+		Error,
+		i,
+		j,
+		MB
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for Xamarin.Forms.Platform.Android: ExportRendererAttribute, which names the renderer of a Forms element type.
+using System;
+
+namespace Xamarin.Forms
+{
+	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+	public sealed class ExportRendererAttribute : HandlerAttribute
+	{
+		public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
+
+		public ExportRendererAttribute(Type handler, Type target, Type[] supportedVisuals) : base(handler, target, supportedVisuals) { }
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the Android host: Android.Telephony (the app only imports the namespace).
+namespace Android.Telephony
+{
+	public class TelephonyManager : Java.Lang.Object
+	{
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using System.Linq;
+using A;
+using IrasBasic;
+using Xunit;
+using ZenteRen;
+
+namespace IrasBasic.Tests
+{
+	public class ProjectStoreTests
+	{
+		[Fact]
+		public void AddedProjectIsSavedInSqliteAndReadBack()
+		{
+			Txt.CurrentLanguage = Txt.CurrentLanguageEN; // as MainActivity sets it at start
+			string folder = Path.Combine(Path.GetTempPath(), "iras-store-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
+			AF.D();
+
+			var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "user", Password = "secret"};
+			XB.H.CB(new IrasProject(settings));
+
+			var reloaded = XB.H.X();
+			var project = Assert.Single(reloaded, p => p.UserSettings.ServerUrl == "127.0.0.1:9");
+			Assert.Equal("user", project.UserSettings.UserName);
+			Assert.Contains(AF.P(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
+		}
+	}
+}
