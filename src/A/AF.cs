@@ -67,7 +67,8 @@ namespace A
                                 if (typeof(T).Name == "ConfigurationID")
                                 {
                                     var result = Database.Connection.DropTable<T>();
-                                    var result2 = Database.Connection.CreateTable<T>(CreateFlags.ImplicitPK);
+                                    // BoxMac is its key; ImplicitPK would make ID a second primary key and the table would fail.
+                                    var result2 = Database.Connection.CreateTable<T>();
                                     break;
                                 }
                             }

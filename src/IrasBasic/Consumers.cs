@@ -15,6 +15,11 @@ namespace IrasBasic
 		void CachedMediaItemsProgessChanged();
 	}
 
+	internal interface IDownloadFinishedConsumer
+	{
+		void DownloadFinished(Download dl);
+	}
+
 	/// <summary>
 	/// The category tags each entry for Logger.W.
 	/// </summary>

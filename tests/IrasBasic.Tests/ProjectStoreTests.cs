@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using A;
 using IrasBasic;
 using Xunit;
@@ -11,8 +12,11 @@ namespace IrasBasic.Tests
 	public class ProjectStoreTests
 	{
 		[Fact]
-		public void AddedProjectIsSavedInSqliteAndReadBack()
+		public Task AddedProjectIsSavedInSqliteAndReadBack()
 		{
+			// Off xunit's context: the store's own poll loop (async void) is not awaited by the test.
+			return Task.Run(() =>
+			{
 			Txt.CurrentLanguage = Txt.CurrentLanguageEN; // as MainActivity sets it at start
 			string folder = Path.Combine(Path.GetTempPath(), "iras-store-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
@@ -26,6 +30,7 @@ namespace IrasBasic.Tests
 			var project = Assert.Single(reloaded, p => p.UserSettings.ServerUrl == "127.0.0.1:9");
 			Assert.Equal("user", project.UserSettings.UserName);
 			Assert.Contains(AF.P(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
+			});
 		}
 	}
 }

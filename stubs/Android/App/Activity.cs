@@ -110,6 +110,18 @@ namespace Android.App
 			ExitAnimation = exitAnim;
 		}
 
+		/// <summary>The lifecycle as the system drives it (the device calls these in Android's order).</summary>
+		public void PerformCreate(Bundle savedInstanceState) { OnCreate(savedInstanceState); }
+		public void PerformStart() { OnStart(); }
+		public void PerformPostCreate(Bundle savedInstanceState) { OnPostCreate(savedInstanceState); }
+		public void PerformRestart() { OnRestart(); }
+		public void PerformResume() { OnResume(); }
+		public void PerformPause() { OnPause(); }
+		public void PerformStop() { OnStop(); }
+		public void PerformDestroy() { OnDestroy(); }
+		public void PerformNewIntent(Intent intent) { OnNewIntent(intent); }
+		public void PerformActivityResult(int requestCode, Result resultCode, Intent data) { OnActivityResult(requestCode, resultCode, data); }
+
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 		protected virtual void OnPostCreate(Bundle savedInstanceState) { }
 		protected virtual void OnStart() { }

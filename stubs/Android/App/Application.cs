@@ -52,9 +52,12 @@ namespace Android.App
 				action();
 		}
 
-		/// <summary>Runs the action on the main thread: in place when already on it (or when there is none), else queued.</summary>
+		/// <summary>Runs the action on the main thread: in place when already on it (or when there is none), else queued.
+		/// Like every call into Java, it throws StackOverflowError when the thread's stack is (nearly) used up.</summary>
 		internal static void RunOnMainThread(Action action)
 		{
+			if (!System.Runtime.CompilerServices.RuntimeHelpers.TryEnsureSufficientExecutionStack())
+				throw new Java.Lang.StackOverflowError("stack size exhausted in runOnUiThread");
 			var main = SynchronizationContext;
 			if (main == null || main == SynchronizationContext.Current)
 				action();

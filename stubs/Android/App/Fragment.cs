@@ -66,6 +66,9 @@ namespace Android.App
 		/// <summary>Raised when a transaction puts a fragment into a container (the device runs its lifecycle).</summary>
 		public event EventHandler<Fragment> FragmentPlaced;
 
+		/// <summary>Raised when a transaction takes a fragment out of its container (the device ends its lifecycle).</summary>
+		public event EventHandler<Fragment> FragmentRemoved;
+
 		public IEnumerable<Fragment> Fragments { get { return placed.Values; } }
 
 		public Fragment FindFragmentById(int id) { return placed.TryGetValue(id, out Fragment fragment) ? fragment : null; }
@@ -76,6 +79,7 @@ namespace Android.App
 		{
 			lock (pending)
 				pending.AddRange(operations);
+			Application.PostToMainThread(() => ExecutePendingTransactions());
 		}
 
 		internal void Place(int containerViewId, Fragment fragment)
@@ -90,6 +94,7 @@ namespace Android.App
 		{
 			if (placed.TryGetValue(fragment.ContainerId, out Fragment current) && current == fragment)
 				placed.Remove(fragment.ContainerId);
+			FragmentRemoved?.Invoke(this, fragment);
 			fragment.Activity = null;
 		}
 
@@ -140,7 +145,7 @@ namespace Android.App
 			return this;
 		}
 
-		/// <summary>Queues the transaction; it runs at ExecutePendingTransactions (or when the device next runs the main thread's work).</summary>
+		/// <summary>Queues the transaction; it runs at ExecutePendingTransactions, or from the main thread's queue.</summary>
 		public int Commit()
 		{
 			manager.Enqueue(operations);

@@ -28,6 +28,9 @@ namespace Android.App
 		/// <summary>Raised when a service stops itself (the device then destroys it).</summary>
 		public static event EventHandler StopSelfRequested;
 
+		/// <summary>Raised when a service goes into the foreground (the device prints its notification).</summary>
+		public static event EventHandler ForegroundStarted;
+
 		/// <summary>The notification the service runs in the foreground with, and its id; null when not in the foreground.</summary>
 		public Notification ForegroundNotification { get; private set; }
 		public int ForegroundId { get; private set; }
@@ -47,6 +50,7 @@ namespace Android.App
 		{
 			ForegroundId = id;
 			ForegroundNotification = notification;
+			ForegroundStarted?.Invoke(this, EventArgs.Empty);
 		}
 
 		public void StopForeground(bool removeNotification)

@@ -1,5 +1,9 @@
-// Stand-in for the Android host: Android.Content.ISharedPreferences, kept in memory (the device persists them).
+// Stand-in for the Android host: Android.Content.ISharedPreferences, kept in an XML file in the device's data folder.
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace Android.Content
 {
@@ -43,11 +47,57 @@ namespace Android.Content
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		readonly List<ISharedPreferencesOnSharedPreferenceChangeListener> listeners = new List<ISharedPreferencesOnSharedPreferenceChangeListener>();
 
-		public SharedPreferences(string name) { Name = name; }
+		/// <summary>The store of that name: data/data/&lt;package&gt;/shared_prefs/&lt;name&gt;.xml in the device's folder, read if it is there.</summary>
+		public SharedPreferences(string name)
+		{
+			Name = name;
+			FilePath = Path.Combine(Android.OS.Environment.DataDirectory.Path, "data", Context.AppPackageName, "shared_prefs", name + ".xml");
+			if (File.Exists(FilePath))
+				foreach (var element in XDocument.Load(FilePath).Root.Elements())
+					values[(string)element.Attribute("name")] = Read(element);
+		}
 
 		public string Name { get; private set; }
 
-		/// <summary>Raised after a commit, with the keys it changed (the device persists the store then).</summary>
+		public string FilePath { get; private set; }
+
+		static object Read(XElement element)
+		{
+			string value = (string)element.Attribute("value");
+			switch (element.Name.LocalName)
+			{
+				case "int": return int.Parse(value, CultureInfo.InvariantCulture);
+				case "long": return long.Parse(value, CultureInfo.InvariantCulture);
+				case "float": return float.Parse(value, CultureInfo.InvariantCulture);
+				case "boolean": return bool.Parse(value);
+				case "set": return element.Elements().Select(e => e.Value).ToList();
+				default: return element.Value;
+			}
+		}
+
+		static XElement Write(string key, object value)
+		{
+			string kind = value is int ? "int" : value is long ? "long" : value is float ? "float" : value is bool ? "boolean" : value is string ? "string" : "set";
+			var element = new XElement(kind, new XAttribute("name", key));
+			if (value is string text)
+				element.Value = text;
+			else if (value is ICollection<string> set)
+				element.Add(set.Select(v => new XElement("string", v)));
+			else
+				element.Add(new XAttribute("value", System.Convert.ToString(value, CultureInfo.InvariantCulture).ToLowerInvariant()));
+			return element;
+		}
+
+		void Save()
+		{
+			XDocument document;
+			lock (values)
+				document = new XDocument(new XElement("map", values.Select(v => Write(v.Key, v.Value))));
+			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+			document.Save(FilePath);
+		}
+
+		/// <summary>Raised after a commit (the store is saved by then), with the keys it changed.</summary>
 		public event System.EventHandler<ICollection<string>> Committed;
 
 		public IDictionary<string, object> All
@@ -105,6 +155,7 @@ namespace Android.Content
 						changed.Add(change.Key);
 				}
 			}
+			Save();
 			Committed?.Invoke(this, changed);
 			ISharedPreferencesOnSharedPreferenceChangeListener[] toTell;
 			lock (listeners)

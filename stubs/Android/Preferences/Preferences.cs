@@ -34,6 +34,23 @@ namespace Android.Preferences
 		public PreferenceManager PreferenceManager { get; internal set; }
 	}
 
+	/// <summary>A preference that is on or off: its key's stored boolean.</summary>
+	public class TwoStatePreference : Preference
+	{
+		public TwoStatePreference(Context context) : base(context) { }
+
+		public bool Checked
+		{
+			get { return PreferenceManager != null && PreferenceManager.SharedPreferences.GetBoolean(Key, false); }
+			set { PreferenceManager?.SharedPreferences.Edit().PutBoolean(Key, value).Commit(); }
+		}
+	}
+
+	public class CheckBoxPreference : TwoStatePreference
+	{
+		public CheckBoxPreference(Context context) : base(context) { }
+	}
+
 	public class DialogPreference : Preference
 	{
 		public DialogPreference(Context context) : base(context) { }
@@ -95,6 +112,36 @@ namespace Android.Preferences
 
 	public abstract class PreferenceActivity : ListActivity
 	{
+		/// <summary>The extra that makes the activity show one fragment instead of its headers (as a header click does).</summary>
+		public const string ExtraShowFragment = ":android:show_fragment";
+
+		readonly List<Header> headers = new List<Header>();
+
+		/// <summary>The headers the screen lists (OnBuildHeaders fills them in OnCreate).</summary>
+		public IList<Header> Headers { get { return headers; } }
+
+		/// <summary>Builds the header list, or, when started for one fragment, shows that fragment.</summary>
+		protected override void OnCreate(Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			string fragmentName = Intent?.GetStringExtra(ExtraShowFragment);
+			if (fragmentName == null)
+			{
+				headers.Clear();
+				OnBuildHeaders(headers);
+				return;
+			}
+			if (!IsValidFragment(fragmentName))
+				throw new ArgumentException("Invalid fragment for this activity: " + fragmentName);
+			Type type = null;
+			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (var candidate in assembly.GetTypes())
+					if (typeof(Fragment).IsAssignableFrom(candidate) && Java.Lang.Class.FromType(candidate).Name == fragmentName)
+						type = candidate;
+			var fragment = (Fragment)Activator.CreateInstance(type);
+			FragmentManager.BeginTransaction().Replace(0, fragment).Commit();
+		}
+
 		/// <summary>Reads a preference-headers XML resource into headers (the device sets it).</summary>
 		public static Func<Context, int, IEnumerable<Header>> HeaderFactory { get; set; }
 
@@ -108,13 +155,15 @@ namespace Android.Preferences
 				target.Add(header);
 		}
 
-		/// <summary>Opens what the header points at: its intent, else its fragment (if IsValidFragment allows it).</summary>
+		/// <summary>Opens what the header points at: its fragment (in this activity started anew for it, as on a
+		/// phone, if IsValidFragment allows it), else its intent.</summary>
 		public virtual void OnHeaderClick(Header header, int position)
 		{
 			if (header.Fragment != null)
 			{
 				if (!IsValidFragment(header.Fragment))
 					throw new ArgumentException("Invalid fragment for this activity: " + header.Fragment);
+				StartActivity(new Intent(this, GetType()).PutExtra(ExtraShowFragment, header.Fragment));
 				return;
 			}
 			if (header.Intent != null)

@@ -76,6 +76,10 @@ namespace Android.Views
 		public event EventHandler Click;
 		public event EventHandler<LongClickEventArgs> LongClick;
 
+		public bool HasOnClickListeners { get { return Click != null; } }
+
+		public bool HasOnLongClickListeners { get { return LongClick != null; } }
+
 		/// <summary>Does what a user's tap does: raises Click.</summary>
 		public virtual bool PerformClick()
 		{

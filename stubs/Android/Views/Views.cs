@@ -125,3 +125,12 @@ namespace Android.Views
 		}
 	}
 }
+
+namespace Android.Views
+{
+	/// <summary>What LayoutInflater throws for a layout element it cannot make a view of.</summary>
+	public class InflateException : Exception
+	{
+		public InflateException(string message) : base(message) { }
+	}
+}

@@ -43,6 +43,13 @@ namespace Java.Lang
 		public Error(string message) : base(message) { }
 	}
 
+	/// <summary>What the VM throws when a thread's stack runs out.</summary>
+	public class StackOverflowError : Error
+	{
+		public StackOverflowError() { }
+		public StackOverflowError(string message) : base(message) { }
+	}
+
 	public class AbstractMethodError : Error
 	{
 		public AbstractMethodError() { }

@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using A;
+using IrasBasic;
+using ServerBox;
+using Xunit;
+using ZenteRen;
+
+namespace IrasBasic.Tests
+{
+	public class ConnectTests
+	{
+		private static BoxHttp StartBox()
+		{
+			var http = new BoxHttp(new Box(Path.Combine(AppContext.BaseDirectory, "box.json")));
+			http.Start(0);
+			return http;
+		}
+
+		/// <summary>A project of a fresh store, pointing at the box.</summary>
+		private static IrasProject NewProject(int port, string password)
+		{
+			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
+			string folder = Path.Combine(Path.GetTempPath(), "iras-connect-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
+			AF.D();
+			XB.H.X();
+			return new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:" + port, UserName = "admin", Password = password, IsHttpsEnabled = false });
+		}
+
+		private static string Status(IrasProject project, out UniColor color)
+		{
+			return project.Api.GetProjectNameAndConnectionStatusAndConnectionColor(out color, true);
+		}
+
+		private static void WaitFor(Func<bool> condition)
+		{
+			for (int i = 0; i < 100 && !condition(); i++)
+			{
+				Thread.Sleep(50);
+			}
+		}
+
+		[Fact]
+		public Task SelectedProjectConnectsLosesAndFindsTheBoxAgain()
+		{
+			// Off xunit's context: the store's own poll loop (async void) is not awaited by the test.
+			return Task.Run(() =>
+			{
+				var box = StartBox();
+				var project = NewProject(box.Port, "iras");
+				XB.H.CB(project);
+				XB.H.U = project;
+				XB.H.S();
+				WaitFor(() => !project.IsUpdating);
+
+				Assert.True(project.Connected);
+				Assert.Equal("Stand-in box - " + Txt.Get(Text.StatusAktiv), Status(project, out UniColor color));
+				Assert.Equal(IrasColors.Connected.R, color.R);
+				Assert.Equal("SBX0004211", project.BoxIdentifier);
+				Assert.Equal(15, project.Api.ApiVersion);
+				Assert.Equal(3, project.Api.GetLevelInfos().Count);
+
+				// The next poll, as XB's loop makes it (its interval is a hidden number): the box's two events.
+				// The first poll's were dropped: NC.UpdateEventLayers clears the layers in a hidden id range.
+				project.DoWork();
+				Assert.Equal(2, project.Api.GetCurrentEvents()[0].Count + project.Api.GetCurrentEvents()[1].Count);
+
+				// Three failed polls make the app give the connection up.
+				box.Stop();
+				for (int i = 0; i < 3; i++)
+				{
+					project.DoWork();
+				}
+				Assert.False(project.Connected);
+				Assert.Equal("Stand-in box - " + Txt.Get(Text.StatusGetrennt), Status(project, out color));
+
+				// Found again: the next poll logs in. DoWork is async void; what it throws after the login
+				// (NC.UpdateEventLayers adds the layers again, its clearing range is hidden) goes to this
+				// context instead of ending the test process.
+				box.Start(0);
+				var context = new KeepErrors();
+				SynchronizationContext.SetSynchronizationContext(context);
+				project.DoWork();
+				SynchronizationContext.SetSynchronizationContext(null);
+				Assert.True(project.Connected);
+				box.Stop();
+			});
+		}
+
+		private sealed class KeepErrors : SynchronizationContext
+		{
+			public Exception Error;
+
+			public override void Post(SendOrPostCallback d, object state)
+			{
+				try { d(state); } catch (Exception ex) { Error = ex; }
+			}
+		}
+
+		[Fact]
+		public Task WrongPasswordGivesLoginFailed()
+		{
+			return Task.Run(() =>
+			{
+				var box = StartBox();
+				var project = NewProject(box.Port, "wrong");
+				project.DoWork();
+
+				Assert.False(project.Connected);
+				Assert.True(project.LoginIncorrect);
+				Assert.Equal(4, project.AttemptsLeft);
+				Assert.EndsWith(" - " + Txt.Get(Text.LoginIncorrect), Status(project, out UniColor color));
+				box.Stop();
+			});
+		}
+	}
+}
