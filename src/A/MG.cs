@@ -291,6 +291,8 @@ groups = xxx;
                         // The flag icon carries the entry as its tag, so a click handler can
                         // recover which entry the row shows, even after the view is recycled.
                         flagIcon.Tag = new Holder<JSONRevisionOverviewElement>(item);
+                        // The click handlers (OnIconClick, test, test2) sit on the clickable icon and read its tag.
+                        clickableIcon.Tag = flagIcon.Tag;
 
 
                         // Flags take precedence over notes when choosing the flag icon.

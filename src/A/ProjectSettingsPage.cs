@@ -300,9 +300,8 @@ namespace A
             // Projects are compared by server URL only, using the text as typed, with no trimming
             // or case folding.
             var sameServer = (from r in XB.H.Y() where HasSameServerUrl(r) select r).ToList();
-            // A match on currentProject itself is treated as a duplicate, which also blocks
-            // re-saving an existing project whose URL is unchanged.
-            var existing = (from r in sameServer where IsCurrentProject(r) select r).FirstOrDefault();
+            // Another project on that server is a duplicate; currentProject itself is not.
+            var existing = (from r in sameServer where !IsCurrentProject(r) select r).FirstOrDefault();
 
             if (existing != null)
             {

@@ -136,7 +136,7 @@ namespace IrasBasic
             fbfWPLesen = new Dictionary<FBFCellID_e, LedState_e>();
             foreach (FBFCellID_e id in Enum.GetValues(typeof(FBFCellID_e)))
             {
-                fbfWPLesen.Add(id, LedState_e.LedLeuchtetNicht);
+                fbfWPLesen[id] = LedState_e.LedLeuchtetNicht;
             }
         }
 
@@ -146,7 +146,7 @@ namespace IrasBasic
             fbfWPSchreiben = new Dictionary<FBFCellID_e, LedState_e>();
             foreach (FBFCellID_e id in Enum.GetValues(typeof(FBFCellID_e)))
             {
-                fbfWPSchreiben.Add(id, LedState_e.LedLeuchtetNicht);
+                fbfWPSchreiben[id] = LedState_e.LedLeuchtetNicht;
             }
         }
 

@@ -25,18 +25,19 @@ namespace IrasBasic
         Invisible,
         Pending,
         Blink,
-        LedLeuchtet,
-        LedLeuchtetNicht,
-        LedLeuchtetBlinkt
+        LedLeuchtet = On,
+        LedLeuchtetNicht = Off,
+        LedLeuchtetBlinkt = Blink
     }
 
     /// <summary>
-    /// Display mode of an FBF LED beside the steady light, which is mode 0.
+    /// Display mode of an FBF LED beside the steady light, which is mode 0 (LedState_e.On):
+    /// FbfActivity compares the model's LedState_e with these by value.
     /// </summary>
     public enum FBFLedMode_e
     {
-        BLINK = 1,
-        OFF
+        BLINK = (int)LedState_e.Blink,
+        OFF = (int)LedState_e.Off
     }
 
     /// <summary>
@@ -52,9 +53,9 @@ namespace IrasBasic
         Grün,
         Weiss,
         FBF_LEDCOLOR_NONE,
-        LEDColorRed,
         RED,
         GREEN,
-        BLUE
+        BLUE,
+        LEDColorRed = RED
     }
 }

@@ -358,6 +358,8 @@ namespace ValvaVik
                 using (var client = GetClient())
                 {
 
+                    // 0 (the file cache's call, AF.E) keeps the client's own timeout: HttpClient refuses a zero one.
+                    if (milliSecondsTimeout > 0)
                     client.Timeout = TimeSpan.FromMilliseconds(milliSecondsTimeout);
 
 

@@ -216,6 +216,7 @@ namespace AndroidDevice
 				&& ((intent.Flags & ActivityFlags.SingleTop) != 0 || type.GetCustomAttribute<ActivityAttribute>()?.LaunchMode == LaunchMode.SingleTop))
 			{
 				below.Activity.Intent = intent;
+				print("* new intent " + type.Name + ExtrasText(intent));
 				Step(() => below.Activity.PerformNewIntent(intent));
 				return;
 			}
@@ -462,6 +463,58 @@ namespace AndroidDevice
 				Main.Run(() => listener.OnCreate());
 				listener.OnMessageReceived(from, bundle);
 			}).Wait();
+		}
+
+		/// <summary>Google Play services renews the app's instance id: its tokens are dropped and the app's
+		/// InstanceIDListenerService hears of it, on a worker thread.</summary>
+		public void RefreshToken()
+		{
+			var type = App.GetTypes().FirstOrDefault(t => typeof(Android.Gms.Iid.InstanceIDListenerService).IsAssignableFrom(t) && !t.IsAbstract);
+			if (type == null)
+			{
+				print("* token: the app has no InstanceIDListenerService");
+				return;
+			}
+			Android.Gms.Iid.InstanceID.GetInstance(Application).DeleteInstanceID();
+			var listener = (Android.Gms.Iid.InstanceIDListenerService)Activator.CreateInstance(type);
+			Main.Run(() => listener.OnCreate());
+			System.Threading.Tasks.Task.Run(() => listener.OnTokenRefresh()).Wait();
+		}
+
+		/// <summary>A broadcast the system sends (as `am broadcast -a ACTION -d URI`): the app's registered receivers
+		/// get it on the main thread.</summary>
+		public void Broadcast(string action, string data)
+		{
+			var intent = new Intent(action);
+			if (data != null)
+				intent.SetData(Android.Net.Uri.Parse(data));
+			print("* broadcast " + intent);
+			Main.Run(() => Step(() => Application.SendBroadcast(intent)));
+		}
+
+		/// <summary>The user picks another system language: the configuration changes, then LOCALE_CHANGED is broadcast.</summary>
+		public void SetLocale(string language)
+		{
+			var locale = new Java.Util.Locale(language);
+			Android.Content.Res.Resources.System.Configuration.Locale = locale;
+			Application.Resources.Configuration.Locale = locale;
+			Broadcast(Intent.ActionLocaleChanged, null);
+		}
+
+		/// <summary>The user touches a notification (or a foreground service's): its content intent is sent; an auto-cancel
+		/// one goes away.</summary>
+		public void OpenNotification(int id)
+		{
+			var manager = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
+			if (!manager.Active.TryGetValue(id, out Notification notification))
+				notification = Services.Values.FirstOrDefault(s => s.ForegroundId == id)?.ForegroundNotification
+					?? throw new ArgumentException("no notification #" + id);
+			if (notification.AutoCancel)
+				manager.Cancel(id);
+			if (notification.ContentIntent == null)
+				print("* notification #" + id + " has no intent");
+			else
+				notification.ContentIntent.Send();
 		}
 	}
 }

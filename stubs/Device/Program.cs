@@ -10,7 +10,7 @@ namespace AndroidDevice
 {
 	public static class Program
 	{
-		const string Help = "commands: tap N | longtap N | type N TEXT | item N POS | back | menu | wait MS | start ACTIVITY [key=value…] | push key=value… | screen | quit";
+		const string Help = "commands: tap N | longtap N | type N TEXT | item N POS | back | menu | wait MS | start ACTIVITY [key=value…] [--ei|--el KEY N] [-a ACTION] [-d URI] | push key=value… | token | broadcast ACTION [-d URI] | locale LANG | notification N | screen | quit";
 
 		public static int Main(string[] args)
 		{
@@ -71,6 +71,10 @@ namespace AndroidDevice
 				case "screen": break;
 				case "start": Start(phone, words); break;
 				case "push": phone.Push(Pairs(words.Skip(1))); break;
+				case "token": phone.RefreshToken(); break;
+				case "broadcast": phone.Broadcast(words[1], words.Length > 3 && words[2] == "-d" ? words[3] : null); break;
+				case "locale": phone.SetLocale(words[1]); break;
+				case "notification": phone.OpenNotification(Number(1)); break;
 				default: print("! " + Help); break;
 			}
 		}
@@ -80,13 +84,37 @@ namespace AndroidDevice
 			return words.Select(w => w.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
 		}
 
-		/// <summary>As `am start -n`: the activity of that (simple or full) class name, with string extras.</summary>
+		/// <summary>As `am start -n`: the activity of that (simple or full) class name, with string extras;
+		/// `--ei KEY N` and `--el KEY N` give an int and a long extra, `-a ACTION` and `-d URI` the action and
+		/// the data, as am's options do.</summary>
 		static void Start(Phone phone, string[] words)
 		{
 			var type = phone.App.GetTypes().FirstOrDefault(t => typeof(Android.App.Activity).IsAssignableFrom(t) && (t.Name == words[1] || t.FullName == words[1]))
 				?? throw new ArgumentException("the app has no activity " + words[1]);
 			var intent = new Android.Content.Intent(phone.Application, type);
-			foreach (var pair in Pairs(words.Skip(2)))
+			var rest = new List<string>();
+			for (int i = 2; i < words.Length; i++)
+			{
+				if ((words[i] == "--ei" || words[i] == "--el") && i + 2 < words.Length)
+				{
+					if (words[i] == "--ei")
+						intent.PutExtra(words[i + 1], int.Parse(words[i + 2]));
+					else
+						intent.PutExtra(words[i + 1], long.Parse(words[i + 2]));
+					i += 2;
+				}
+				else if ((words[i] == "-a" || words[i] == "-d") && i + 1 < words.Length)
+				{
+					if (words[i] == "-a")
+						intent.SetAction(words[i + 1]);
+					else
+						intent.SetData(Android.Net.Uri.Parse(words[i + 1]));
+					i += 1;
+				}
+				else
+					rest.Add(words[i]);
+			}
+			foreach (var pair in Pairs(rest))
 				intent.PutExtra(pair.Key, pair.Value);
 			phone.Main.Run(() => phone.Launch(intent, null, null, -1));
 		}

@@ -3,6 +3,7 @@
 // changes it, so the next read shows the change.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -167,18 +168,49 @@ namespace ServerBox
 			lock (s) { return Envelope("overviewForRevision", Page(A("revision.overview"), I(q, "offset"), q.ContainsKey("count") ? I(q, "count") : int.MaxValue)).ToString(Formatting.None); }
 		}
 
-		/// <summary>History, newest first; a page starts below the id given as offset (0: from the newest).</summary>
+		/// <summary>History, newest first; a page starts below the id given as offset (0: from the newest); only the entries the request's filter lets through.</summary>
 		public string History(Dictionary<string, string> q)
 		{
 			lock (s)
 			{
 				int offset = I(q, "offset");
-				var page = A("history").Where(h => offset == 0 || (int)h["id"] < offset).OrderByDescending(h => (int)h["id"]).Take(Math.Max(I(q, "count"), 1));
+				JObject filter = Filter(q);
+				var page = A("history").Where(h => (offset == 0 || (int)h["id"] < offset) && Passes(h, filter)).OrderByDescending(h => (int)h["id"]).Take(Math.Max(I(q, "count"), 1));
 				return Envelope("history", new JArray(page.Select(h => h.DeepClone()))).ToString(Formatting.None);
 			}
 		}
 
-		/// <summary>Details of a current event, or else of a history entry, by id.</summary>
+		/// <summary>The request's filter: base64 of the app's ExportFilter JSON (null: none). The app puts it in the query unescaped, so a '+' arrives as a space.</summary>
+		private static JObject Filter(Dictionary<string, string> q)
+		{
+			return q != null && q.TryGetValue("filter", out string f) && f.Length > 0
+				? JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(f.Replace(' ', '+')))) : null;
+		}
+
+		/// <summary>
+		/// TimeArea: From/To as RFC 1123 text (empty: open). Levels: when given, an entry passes only when
+		/// the row of its level (Id = ebene) has its direction on (InComing for incoming, OutGoing for outgoing; 0 is off).
+		/// </summary>
+		private static bool Passes(JToken h, JObject filter)
+		{
+			if (filter == null)
+			{
+				return true;
+			}
+			DateTime at = DateTime.Parse((string)h["dateTime"], CultureInfo.InvariantCulture);
+			string from = (string)filter["TimeArea"]?["From"], to = (string)filter["TimeArea"]?["To"];
+			if (!string.IsNullOrEmpty(from) && at < DateTime.ParseExact(from, "r", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal)
+				|| !string.IsNullOrEmpty(to) && at > DateTime.ParseExact(to, "r", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal))
+			{
+				return false;
+			}
+			var levels = filter["Levels"] as JArray;
+			string direction = (string)h["isOutGoing"] == "1" ? "OutGoing" : "InComing";
+			return levels == null || levels.Count == 0
+				|| levels.Any(l => l["Id"].ToString() == h["ebene"]?.ToString() && (int)l[direction] != 0);
+		}
+
+		/// <summary>Details of a current event, or else of a history entry, by id; the app reads the object text only from four text lines (the panel's).</summary>
 		public string Details(int id)
 		{
 			lock (s)
@@ -202,12 +234,23 @@ namespace ServerBox
 					["melder"] = (e ?? h)["melder"].ToString(),
 					["typ"] = (e ?? h)["typ"],
 					["freeText"] = "",
-					["text"] = new JArray((string)(e ?? h)["text"], "", ""),
+					["text"] = new JArray((string)(e ?? h)["text"], "", "", ""),
 					["camLink"] = "",
-					["mapKey"] = "",
+					["mapKey"] = (string)(e ?? h)["mapKey"] ?? "",
 					["pathName"] = ""
 				};
 				return Envelope("detailsForEvent", d).ToString(Formatting.None);
+			}
+		}
+
+		/// <summary>A map file by its resource key, "<mapKey>.pdf" or "<mapKey>.jpg" (null: none).</summary>
+		public byte[] Map(string key)
+		{
+			lock (s)
+			{
+				int dot = key == null ? -1 : key.LastIndexOf('.');
+				string data = dot < 0 ? null : (string)s["maps"]?[key.Substring(0, dot)]?[key.Substring(dot + 1)];
+				return data == null ? null : Convert.FromBase64String(data);
 			}
 		}
 
@@ -217,7 +260,7 @@ namespace ServerBox
 			{
 				["id"] = Next("nextHistoryId"), ["isOutGoing"] = outgoing, ["dateTime"] = Now, ["eventCode"] = e["eventcode"],
 				["bmzNr"] = e["bmz"], ["gruppe"] = e["gruppe"], ["eventCodeName"] = e["eventCodeName"], ["text"] = e["text"],
-				["melder"] = e["melder"], ["typ"] = e["typ"], ["systemText"] = ""
+				["melder"] = e["melder"], ["typ"] = e["typ"], ["systemText"] = "", ["ebene"] = e["ebene"]
 			};
 			A("history").Add(h);
 			// While a revision runs, the box records what happens in it.
@@ -358,6 +401,16 @@ namespace ServerBox
 				var p = c["param"] as JObject ?? new JObject();
 				A("operations").Add(new JObject { ["time"] = Now, ["name"] = c["name"], ["value"] = c["value"], ["param"] = p });
 				string name = (string)c["name"];
+				// While a revision runs, an operation is one of its items too.
+				if ((int)s["revision"]["mode"] == 1)
+				{
+					A("revision.items").Add(new JObject
+					{
+						["id"] = Next("nextHistoryId"), ["isOutGoing"] = "0", ["dateTime"] = Now, ["eventCode"] = 0, ["bmzNr"] = 0, ["gruppe"] = 0,
+						["melder"] = 0, ["eventCodeName"] = name, ["text"] = (string)c["value"], ["typ"] = 0, ["systemText"] = "", ["isNote"] = 0,
+						["mapKey"] = "", ["pathName"] = "", ["setedFlags"] = new JArray(new int[10])
+					});
+				}
 				if (name == "SendBedienung" && (string)c["value"] == "3")
 				{
 					// Panel reset (BEF_ZENTRALE_RUECKSETZEN): every event goes.
@@ -383,7 +436,8 @@ namespace ServerBox
 			}
 		}
 
-		/// <summary>An FBF key press toggles the LED and the button the key belongs to.</summary>
+		/// <summary>An FBF key press toggles the LED and the button the key belongs to (the box's
+		/// LED and BUTTON ids are numbered apart).</summary>
 		public string FbfKey(int key)
 		{
 			lock (s)
@@ -393,11 +447,11 @@ namespace ServerBox
 				{
 					return null;
 				}
-				foreach (var x in A("fbf.LED").Where(x => (int)x["id"] == (int)id))
+				foreach (var x in A("fbf.LED").Where(x => (int)x["id"] == ((int?)id["LED"] ?? 0)))
 				{
 					x["LedOn"] = 1 - (int)x["LedOn"];
 				}
-				foreach (var x in A("fbf.BUTTON").Where(x => (int)x["id"] == (int)id))
+				foreach (var x in A("fbf.BUTTON").Where(x => (int)x["id"] == ((int?)id["BUTTON"] ?? 0)))
 				{
 					x["Pressed"] = 1 - (int)x["Pressed"];
 				}
@@ -425,13 +479,14 @@ namespace ServerBox
 			}
 		}
 
-		/// <summary>Export of the history or of the revision items as CSV lines.</summary>
-		public string Export(bool revision)
+		/// <summary>Export of the history (only the entries the request's filter lets through) or of the revision items as CSV lines.</summary>
+		public string Export(bool revision, Dictionary<string, string> q = null)
 		{
 			lock (s)
 			{
 				var sb = new StringBuilder("id;dateTime;isOutGoing;bmz;gruppe;melder;eventCodeName;text\n");
-				foreach (var h in A(revision ? "revision.items" : "history"))
+				JObject filter = revision ? null : Filter(q);
+				foreach (var h in A(revision ? "revision.items" : "history").Where(h => Passes(h, filter)))
 				{
 					sb.Append($"{h["id"]};{h["dateTime"]};{h["isOutGoing"]};{h["bmzNr"]};{h["gruppe"]};{h["melder"]};{h["eventCodeName"]};{h["text"]}\n");
 				}

@@ -16,6 +16,7 @@ namespace ServerBox
 		private const string Exec = "/api_v3/wss/exec/user/sessions/";
 		private const string Page = "/api_v3/page/user/sessions/";
 		private const string Reaction = "/api_v3/wss/reaction";
+		private const string Resource = "/api/private/resource/";
 		private readonly Box box;
 		private HttpListener listener;
 
@@ -100,6 +101,17 @@ namespace ServerBox
 					int at = cluster.IndexOf("/user/sessions/");
 					body = at < 0 ? null : Call(cluster.Substring(at + "/user/sessions/".Length), "", form, ref status);
 				}
+				else if (path == Resource)
+				{
+					// A map file (ServerBoxApi.GetPicUrlForPathAndKey, GetPdfUrlForMapKey): bytes, not JSON.
+					byte[] file = box.Map(Query(query).GetValueOrDefault("key"));
+					c.Response.StatusCode = file == null ? 404 : 200;
+					c.Response.ContentType = query.EndsWith(".pdf") ? "application/pdf" : "image/jpeg";
+					c.Response.ContentLength64 = file == null ? 0 : file.Length;
+					c.Response.OutputStream.Write(file ?? new byte[0], 0, file == null ? 0 : file.Length);
+					c.Response.Close();
+					return;
+				}
 				else if (path.StartsWith(Exec) || path.StartsWith(Page))
 				{
 					body = Call(path.Substring(path.StartsWith(Exec) ? Exec.Length : Page.Length), query, form, ref status);
@@ -174,7 +186,7 @@ namespace ServerBox
 				case "resource" when parts.Length > 1 && parts[1] == "fbf-key": return box.FbfKey(int.Parse(q.GetValueOrDefault("key") ?? "0"));
 				case "resource" when parts.Length > 1 && parts[1] == "fat-key": return box.FatKey(int.Parse(q.GetValueOrDefault("key") ?? "0"));
 				case "app" when parts.Length > 1 && parts[1] == "actors": return box.FbfActors();
-				case "1.3.4" when call.Contains("/expo/"): return box.Export(false);
+				case "1.3.4" when call.Contains("/expo/"): return box.Export(false, q);
 				case "expo": return box.Export(true);
 				default: return null;
 			}

@@ -81,6 +81,31 @@ namespace IrasBasic.Tests
 					Assert.Equal("Fault 2/2", display.DisplayZeile1);
 					Assert.StartsWith(Arrow.UP + " Fault ", display.DisplayZeile2);
 					Assert.EndsWith(" 40", display.DisplayZeile2);
+
+					// Up pages back to the newest event.
+					display.UpCommand.Execute(null);
+					WaitFor(() => display.DisplayZeile1 == "Alarm 2/2");
+					Assert.EndsWith(" 41:2", display.DisplayZeile2);
+
+					// An event of level 2 arrives; NextLevel moves from level 1 on to it.
+					int door = box.NewEvent(2, 1, 50, 0, "Door");
+					project.DoWork();
+					WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:2 Disablement:1");
+					display.NextLevelCommand.Execute(null);
+					WaitFor(() => display.DisplayZeile1 == "Alarm 1/1");
+					Assert.Equal("Alarm 1/1", display.DisplayZeile1);
+					Assert.EndsWith(" 50", display.DisplayZeile2);
+
+					// The panel is cleared: with no events left the display shows the logo.
+					foreach (int id in new[] { 1, 2, 3, door })
+					{
+						Assert.True(box.Clear(id));
+					}
+					project.DoWork();
+					WaitFor(() => display.DisplayShowLogo);
+					Assert.True(display.DisplayShowLogo);
+					Assert.False(display.DisplayShowTextlines);
+					Assert.Equal("", display.DisplayZeile6);
 				}
 				finally
 				{

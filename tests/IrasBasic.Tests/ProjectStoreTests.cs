@@ -17,19 +17,19 @@ namespace IrasBasic.Tests
 			// Off xunit's context: the store's own poll loop (async void) is not awaited by the test.
 			return Task.Run(() =>
 			{
-			Txt.CurrentLanguage = Txt.CurrentLanguageEN; // as MainActivity sets it at start
-			string folder = Path.Combine(Path.GetTempPath(), "iras-store-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-			AF.D();
+				Txt.CurrentLanguage = Txt.CurrentLanguageEN; // as MainActivity sets it at start
+				string folder = Path.Combine(Path.GetTempPath(), "iras-store-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
+				AF.D();
 
-			var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "user", Password = "secret"};
-			XB.H.CB(new IrasProject(settings));
+				var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "user", Password = "secret"};
+				XB.H.CB(new IrasProject(settings));
 
-			var reloaded = XB.H.X();
-			var project = Assert.Single(reloaded, p => p.UserSettings.ServerUrl == "127.0.0.1:9");
-			Assert.Equal("user", project.UserSettings.UserName);
-			Assert.Contains(AF.P(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
+				var reloaded = XB.H.X();
+				var project = Assert.Single(reloaded, p => p.UserSettings.ServerUrl == "127.0.0.1:9");
+				Assert.Equal("user", project.UserSettings.UserName);
+				Assert.Contains(AF.P(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
 			});
 		}
 	}

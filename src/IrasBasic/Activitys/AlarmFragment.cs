@@ -930,7 +930,6 @@ namespace IrasBasic.Activitys
 			else
 			{
 				CheckedTextView revisionAccess = v.FindViewById<CheckedTextView>(Resource.Id.revisionAccess);
-				revisionAccess.Click += checkBoxClick;
 				revisionAccess.Click += onRevisionAccess;
 				revisionAccess.Checked = false;
 				AndroidExtensions.SetTextSizeDirect(revisionAccess, 14f);

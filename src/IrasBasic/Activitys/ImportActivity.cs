@@ -252,8 +252,8 @@ namespace IrasBasic.Activitys
 								try
 								{
 									var time = passget.Text;
-									var path2 = Android.OS.Environment.DataDirectory.AbsolutePath +
-										Android.OS.Environment.DirectoryDownloads + "/iras_projects_exported_" + time + ".xml";
+									var path2 = Android.OS.Environment.GetExternalStoragePublicDirectory(
+										Android.OS.Environment.DirectoryDownloads).AbsolutePath + "/iras_projects_exported_" + time + ".xml";
 									var sw = new StringWriter();
 									serializer.Serialize(sw, (listView.Adapter as AG).D);
 
@@ -265,9 +265,9 @@ namespace IrasBasic.Activitys
 									var projectsEncriptedBase64String = System.Convert.ToBase64String(projectsEnrypted);
 
 									string xtxt = Txt.Get(Text.ProjectExportXmlHeader);
-									xtxt += "<Projects x:xd=\"" + projectsEncriptedBase64String +
+									xtxt += "<Projects d=\"" + projectsEncriptedBase64String +
 									"\" >" +
-									"<x:xd>" + "</x:xd>" + "</Projects>";
+									"<d>" + "</d>" + "</Projects>";
 									System.IO.File.WriteAllText(path2, xtxt);
 
 									var intenddd = new Intent();
@@ -310,7 +310,7 @@ namespace IrasBasic.Activitys
 					aesAlg.Padding = PaddingMode.PKCS7;
 
 					//Create an encryptor to perform the stream transform.
-					using (CryptoStream cryptoStream = new CryptoStream(msEncrypt, aesAlg.CreateEncryptor(), CryptoStreamMode.Write))
+					using (CryptoStream cryptoStream = new CryptoStream(msEncrypt, aesAlg.CreateEncryptor(key, initializationVector), CryptoStreamMode.Write))
 					{
 						cryptoStream.Write(input, 0, input.Length);
 						cryptoStream.Close();

@@ -34,29 +34,6 @@ namespace IrasBasic.Api
         UEENrPruefen = 7,
         BedienfeldInBetrieb = 8,
 
-        FBF_LF_UEAUS,
-        FBF_LF_LAUS,
-        FBF_LT_BSTOP,
-        FBF_LT_AKSTOP,
-        FBF_LT_BMRS,
-        FBF_LT_UEAB,
-        FBF_TASTER_ESTOP,
-        FBF_TASTER_ÜPR,
-
-        Key_Cell_BrandfallsteuerungAb,
-        Key_Cell_BmzRueckstellen,
-        Key_Cell_UeAb,
-        Key_Cell_UePruefen,
-        Key_Cell_AkkustischeSignaleAb,
-        _KeyCellAkkustischeSignaleAbOhneProgrammierung,
-        _KeyCellLedBetrieb,
-        _KeyCellLedBrandfallsteuerung,
-        _KeyCellLedLoeschanlageAusgeloest,
-        _KeyCellLedRueckstellen,
-        _KeyCellLedUeAb,
-        _KeyCellLedUePruefen,
-        _KeyCellLedUeAusgeloest,
-
         APPLE,
         GOOGLE,
         HDMI,
@@ -76,6 +53,34 @@ namespace IrasBasic.Api
         BUTTON_6,
         BUTTON_7,
         BUTTON_8,
-        BUTTON_9
+        BUTTON_9,
+        FBF_TASTER_ESTOP,
+
+        // The box's names of the cells above (ServerBoxApi.RFC0 reads its LED list with them).
+        FBF_LF_UEAUS = UEEAusgeloest,
+        FBF_LF_LAUS = LoeschanlageAusgeloest,
+        FBF_LT_BSTOP = BrandfallSteuerungAb,
+        FBF_LT_AKSTOP = AkustischeSignaleAb,
+        FBF_LT_BMRS = BMZRueckstellen,
+        FBF_LT_UEAB = UEEAb,
+        FBF_TASTER_ÜPR = UEENrPruefen,
+
+        // CommunicationIf_FBF's LED store: the LED cells, as RFC0 maps the box's LED ids.
+        _KeyCellLedUeAusgeloest = UEEAusgeloest,
+        _KeyCellLedLoeschanlageAusgeloest = LoeschanlageAusgeloest,
+        _KeyCellLedBrandfallsteuerung = BrandfallSteuerungAb,
+        _KeyCellAkkustischeSignaleAbOhneProgrammierung = AkustischeSignaleAb,
+        _KeyCellLedRueckstellen = BMZRueckstellen,
+        _KeyCellLedUeAb = UEEAb,
+        _KeyCellLedUePruefen = UEENrPruefen,
+        _KeyCellLedBetrieb = BedienfeldInBetrieb,
+
+        // CommunicationIf_FBF's key store: the box's BUTTON ids, as RFC0 maps them to the keys
+        // and GetKeyValueFor to the key codes sent.
+        Key_Cell_BrandfallsteuerungAb = FBF_LF_UEAUS,
+        Key_Cell_AkkustischeSignaleAb = FBF_LF_LAUS,
+        Key_Cell_BmzRueckstellen = FBF_LT_BSTOP,
+        Key_Cell_UeAb = FBF_LT_AKSTOP,
+        Key_Cell_UePruefen = FBF_LT_BMRS
     };
 }

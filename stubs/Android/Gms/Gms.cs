@@ -88,5 +88,12 @@ namespace Android.Gms.Iid
 			lock (tokens)
 				tokens.Remove(authorizedEntity + "|" + scope);
 		}
+
+		/// <summary>Drops the instance id's tokens: the next GetToken makes a new one.</summary>
+		public void DeleteInstanceID()
+		{
+			lock (tokens)
+				tokens.Clear();
+		}
 	}
 }

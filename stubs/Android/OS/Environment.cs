@@ -26,7 +26,8 @@ namespace Android.OS
 
 		public static Java.IO.File DataDirectory { get { return Folder("data"); } }
 
-		public static Java.IO.File ExternalStorageDirectory { get { return Folder("sdcard"); } }
+		/// <summary>The external storage, with its standard Download folder, as a phone has it.</summary>
+		public static Java.IO.File ExternalStorageDirectory { get { Folder(Path.Combine("sdcard", DirectoryDownloads)); return Folder("sdcard"); } }
 
 		public static string ExternalStorageState { get { return MediaMounted; } }
 

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using A;
+using Android.Content;
+using IrasBasic;
+using ServerBox;
+using Xunit;
+using ZenteRen;
+
+namespace IrasBasic.Tests
+{
+	public class LiveAlarmTests
+	{
+		/// <summary>A fresh store's selected project, logged in to the box with its layers set up by the first poll.</summary>
+		private static IrasProject Connect(BoxHttp http)
+		{
+			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
+			string folder = Path.Combine(Path.GetTempPath(), "iras-alarm-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
+			AF.D();
+			XB.H.X();
+			var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:" + http.Port, UserName = "admin", Password = "iras", IsHttpsEnabled = false });
+			XB.H.CB(project);
+			XB.H.U = project;
+			project.DoWork();
+			return project;
+		}
+
+		[Fact]
+		public Task NewBoxEventLandsInTheSelectedProjectsAlarmLayer()
+		{
+			// Off xunit's context, as in ConnectTests: the app's poll runs async void.
+			return Task.Run(() =>
+			{
+				var box = new Box(Path.Combine(AppContext.BaseDirectory, "box.json"));
+				var http = new BoxHttp(box);
+				http.Start(0);
+				var project = Connect(http);
+
+				// XB's next poll (its interval is a hidden number) is the program's own call, DoWork.
+				int id = box.NewEvent(0, 2, 7, 1, "Lobby smoke");
+				project.DoWork();
+
+				NC alarms = XB.H.U.AlarmModel;
+				DF fire = alarms.TB[0];
+				Assert.Equal("Fire", fire.Name);
+				EventInfo ev = fire.C.Single(e => e.EventId == id);
+				Assert.Equal(2, ev.BMZ);
+				Assert.Equal(7, ev.Gruppe);
+				Assert.DoesNotContain(alarms.TB[1].C, e => e.EventId == id);
+				// The details NC.EC loads for a selected event (object/<id>).
+				Assert.Contains("Lobby smoke", project.Api.GetEventInfoDetail(ev).ToString());
+
+				// Cleared on the box: it leaves the layer with the next poll.
+				box.Clear(id);
+				project.DoWork();
+				Assert.DoesNotContain(alarms.TB[0].C, e => e.EventId == id);
+				Assert.Single(alarms.TB[0].C);
+				http.Stop();
+			});
+		}
+
+		[Fact]
+		public Task OpeningAnEventsPdfDownloadsItForAViewer()
+		{
+			return Task.Run(() =>
+			{
+				var http = new BoxHttp(new Box(Path.Combine(AppContext.BaseDirectory, "box.json")));
+				http.Start(0);
+				var project = Connect(http);
+				project.DoWork();
+				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.TB[0].C.Single(e => e.EventId == 1));
+
+				// What AlarmFragment.OnMapPreviewClick does with the selected event.
+				Intent viewer = null;
+				EventHandler<Intent> started = (sender, intent) => viewer = intent;
+				Context.ActivityStartRequested += started;
+				MB.get_C().L();
+				MB.get_C().T(project.Api.GetPdfUrlForEvent((EventInfo)selected), selected.MediaKey, Android.App.Application.Context, project);
+				for (int i = 0; i < 100 && viewer == null; i++)
+				{
+					Thread.Sleep(20);
+				}
+				Context.ActivityStartRequested -= started;
+
+				Assert.Equal(Intent.ActionView, viewer.Action);
+				Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(MB.get_E(), MB.IrasX_Downloaded_FileName)));
+				http.Stop();
+			});
+		}
+	}
+}
