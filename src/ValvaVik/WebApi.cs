@@ -53,6 +53,20 @@ namespace ValvaVik
         /// </summary>
         internal string Get(string url, int milliSecondsTimeout, ServerBoxApi srvr)
         {
+            return Send(HttpMethod.Get, url, null, milliSecondsTimeout, srvr);
+        }
+
+        /// <summary>
+        /// Form POST (application/x-www-form-urlencoded), read synchronously like Get; an empty
+        /// string stands for any error.
+        /// </summary>
+        internal string Post(string url, List<KeyValuePair<string, string>> formData, int milliSecondsTimeout, ServerBoxApi srvr)
+        {
+            return Send(HttpMethod.Post, url, new FormUrlEncodedContent(formData), milliSecondsTimeout, srvr);
+        }
+
+        private string Send(HttpMethod method, string url, HttpContent content, int milliSecondsTimeout, ServerBoxApi srvr)
+        {
             // While _AlwaysTrust is set, no request is made and the caller gets the same empty
             // string as after a failure.
             if (_AlwaysTrust)
@@ -69,10 +83,11 @@ namespace ValvaVik
                 using (var client = GetClient())
                 {
                     // Clients don't work well when run as separate threads - that's why we HAVE to use the .Result in the following line
-                    using (var req = new HttpRequestMessage(HttpMethod.Get, url))
+                    using (var req = new HttpRequestMessage(method, url))
                     {
                         client.Timeout = TimeSpan.FromMilliseconds(milliSecondsTimeout);
                         req.Headers.Add("Cookie", Project.Api.SessionString);
+                        req.Content = content;
                         
                         var responseMessageTask = client.SendAsync(req);
                         // Blocks on the send and on the body read; a failure surfaces as an
@@ -81,7 +96,7 @@ namespace ValvaVik
                         answer = responseMessageTask.Result.Content.ReadAsStringAsync().Result;
                         responseMessageTask.Dispose();
 
-                        Logger.W("new GET", url, answer);
+                        Logger.W("new " + method.Method, url, answer);
                     }
                 }
 
@@ -108,7 +123,7 @@ namespace ValvaVik
             }
             catch (Exception e)
             {
-                Logger.W("new GET ERROR", url + Environment.NewLine + "Message: " + e.Message);
+                Logger.W("new " + method.Method + " ERROR", url + Environment.NewLine + "Message: " + e.Message);
 
                 // Only a TrustFailure wrapped directly inside an AggregateException sets the flag;
                 // any other exception shape leaves it unchanged.
@@ -256,73 +271,6 @@ namespace ValvaVik
                 srvr.ErrorCounter += 1;
 
                 return false;
-            }
-        }
-
-        /// <summary>
-        /// Form POST (application/x-www-form-urlencoded), read synchronously like Get; an empty
-        /// string stands for any error.
-        /// </summary>
-        internal string Post(string url, List<KeyValuePair<string, string>> formData, int milliSecondsTimeout, ServerBoxApi srvr)
-        {
-            try
-            {
-                Stopwatch stw = new Stopwatch();
-                stw.Start();
-
-                string answer = string.Empty;
-
-                using (var client = GetClient())
-                {
-                    using (var req = new HttpRequestMessage(HttpMethod.Post, url))
-                    {
-                        client.Timeout = TimeSpan.FromMilliseconds(milliSecondsTimeout);
-                        req.Headers.Add("Cookie", Project.Api.SessionString);
-                        req.Content = new FormUrlEncodedContent(formData);
-
-                        var responseMessageTask = client.SendAsync(req);
-                        answer = responseMessageTask.Result.Content.ReadAsStringAsync().Result;
-                        responseMessageTask.Dispose();
-
-                        Logger.W("new POST", url, answer);
-                    }
-                }
-
-                Project.Api.IsTrustFailure = false;
-
-                stw.Stop();
-                countAll += 1;
-                this.msAll += stw.ElapsedMilliseconds;
-
-                if (srvr != null)
-                {
-                    srvr.ErrorCounter = 0;
-                }
-
-                return answer;
-            }
-            catch (Exception e)
-            {
-                Logger.W("new POST ERROR", url + Environment.NewLine + "Message: " + e.Message);
-
-                if (e is AggregateException)
-                {
-                    AggregateException ae = e as AggregateException;
-                    if (ae.InnerException is WebException)
-                    {
-                        if ((ae.InnerException as WebException).Status == WebExceptionStatus.TrustFailure)
-                        {
-                            Project.Api.IsTrustFailure = true;
-                        }
-                    }
-                }
-
-                if (srvr != null)
-                {
-                    srvr.ErrorCounter += 1;
-                }
-
-                return string.Empty;
             }
         }
 

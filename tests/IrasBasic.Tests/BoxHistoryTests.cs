@@ -10,7 +10,6 @@ using IrasBasic.Api;
 using IrasBasic.Utility;
 using ServerBox;
 using Xunit;
-using ZenteRen;
 
 namespace IrasBasic.Tests
 {
@@ -19,22 +18,11 @@ namespace IrasBasic.Tests
 		/// <summary>The box (history: 1 "Kitchen smoke" level 0 at 08:00, 2 "Loop fault" level 1 at 08:05) and a connected project.</summary>
 		private static IrasProject Connect(out BoxHttp box, out string folder)
 		{
-			box = new BoxHttp(new Box(Path.Combine(AppContext.BaseDirectory, "box.json")));
-			box.Start(0);
-			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
-			folder = Path.Combine(Path.GetTempPath(), "iras-history-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-			AF.D();
-			XB.H.X();
-			var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:" + box.Port, UserName = "admin", Password = "iras", IsHttpsEnabled = false });
-			XB.H.CB(project);
-			XB.H.U = project;
+			box = TestHost.StartBox();
+			folder = TestHost.NewStore(true);
+			var project = TestHost.Selected(TestHost.Project(box.Port));
 			XB.H.S();
-			for (int i = 0; i < 100 && (project.IsUpdating || !project.Connected); i++)
-			{
-				Thread.Sleep(50);
-			}
+			TestHost.WaitFor(() => !project.IsUpdating && project.Connected);
 			Assert.True(project.Connected);
 			return project;
 		}

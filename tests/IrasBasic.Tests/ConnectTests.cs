@@ -1,10 +1,6 @@
-using System;
-using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using A;
 using IrasBasic;
-using ServerBox;
 using Xunit;
 using ZenteRen;
 
@@ -12,36 +8,9 @@ namespace IrasBasic.Tests
 {
 	public class ConnectTests
 	{
-		private static BoxHttp StartBox()
-		{
-			var http = new BoxHttp(new Box(Path.Combine(AppContext.BaseDirectory, "box.json")));
-			http.Start(0);
-			return http;
-		}
-
-		/// <summary>A project of a fresh store, pointing at the box.</summary>
-		private static IrasProject NewProject(int port, string password)
-		{
-			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
-			string folder = Path.Combine(Path.GetTempPath(), "iras-connect-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-			AF.D();
-			XB.H.X();
-			return new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:" + port, UserName = "admin", Password = password, IsHttpsEnabled = false });
-		}
-
 		private static string Status(IrasProject project, out UniColor color)
 		{
 			return project.Api.GetProjectNameAndConnectionStatusAndConnectionColor(out color, true);
-		}
-
-		private static void WaitFor(Func<bool> condition)
-		{
-			for (int i = 0; i < 100 && !condition(); i++)
-			{
-				Thread.Sleep(50);
-			}
 		}
 
 		[Fact]
@@ -50,12 +19,10 @@ namespace IrasBasic.Tests
 			// Off xunit's context: the store's own poll loop (async void) is not awaited by the test.
 			return Task.Run(() =>
 			{
-				var box = StartBox();
-				var project = NewProject(box.Port, "iras");
-				XB.H.CB(project);
-				XB.H.U = project;
+				var box = TestHost.StartBox();
+				var project = TestHost.Selected(TestHost.NewProject(box.Port));
 				XB.H.S();
-				WaitFor(() => !project.IsUpdating);
+				TestHost.WaitFor(() => !project.IsUpdating);
 
 				Assert.True(project.Connected);
 				Assert.Equal("Stand-in box - " + Txt.Get(Text.StatusAktiv), Status(project, out UniColor color));
@@ -82,23 +49,10 @@ namespace IrasBasic.Tests
 				// (NC.UpdateEventLayers adds the layers again, its clearing range is hidden) goes to this
 				// context instead of ending the test process.
 				box.Start(0);
-				var context = new KeepErrors();
-				SynchronizationContext.SetSynchronizationContext(context);
-				project.DoWork();
-				SynchronizationContext.SetSynchronizationContext(null);
+				TestHost.Poll(project);
 				Assert.True(project.Connected);
 				box.Stop();
 			});
-		}
-
-		private sealed class KeepErrors : SynchronizationContext
-		{
-			public Exception Error;
-
-			public override void Post(SendOrPostCallback d, object state)
-			{
-				try { d(state); } catch (Exception ex) { Error = ex; }
-			}
 		}
 
 		[Fact]
@@ -106,8 +60,8 @@ namespace IrasBasic.Tests
 		{
 			return Task.Run(() =>
 			{
-				var box = StartBox();
-				var project = NewProject(box.Port, "wrong");
+				var box = TestHost.StartBox();
+				var project = TestHost.NewProject(box.Port, "wrong");
 				project.DoWork();
 
 				Assert.False(project.Connected);

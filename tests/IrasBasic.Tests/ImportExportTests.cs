@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Widget;
 using IrasBasic.Activitys;
 using Xunit;
-using ZenteRen;
 
 namespace IrasBasic.Tests
 {
@@ -22,11 +21,7 @@ namespace IrasBasic.Tests
 			// Off xunit's context: the store's own poll loop (async void) is not awaited by the test.
 			return Task.Run(() =>
 			{
-				Txt.CurrentLanguage = Txt.CurrentLanguageEN; // as MainActivity sets it at start
-				string folder = Path.Combine(Path.GetTempPath(), "iras-import-" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(folder);
-				AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-				AF.D();
+				string folder = TestHost.NewStore();
 				string deviceFolder = Android.OS.Environment.DeviceFolder;
 				var layouts = Android.Views.LayoutInflater.LayoutFactory;
 				var dialogs = new List<AlertDialog>();

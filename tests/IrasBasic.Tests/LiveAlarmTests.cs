@@ -1,14 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using A;
 using Android.Content;
 using IrasBasic;
 using ServerBox;
 using Xunit;
-using ZenteRen;
 
 namespace IrasBasic.Tests
 {
@@ -17,15 +15,7 @@ namespace IrasBasic.Tests
 		/// <summary>A fresh store's selected project, logged in to the box with its layers set up by the first poll.</summary>
 		private static IrasProject Connect(BoxHttp http)
 		{
-			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
-			string folder = Path.Combine(Path.GetTempPath(), "iras-alarm-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-			AF.D();
-			XB.H.X();
-			var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:" + http.Port, UserName = "admin", Password = "iras", IsHttpsEnabled = false });
-			XB.H.CB(project);
-			XB.H.U = project;
+			var project = TestHost.Selected(TestHost.NewProject(http.Port));
 			project.DoWork();
 			return project;
 		}
@@ -36,9 +26,7 @@ namespace IrasBasic.Tests
 			// Off xunit's context, as in ConnectTests: the app's poll runs async void.
 			return Task.Run(() =>
 			{
-				var box = new Box(Path.Combine(AppContext.BaseDirectory, "box.json"));
-				var http = new BoxHttp(box);
-				http.Start(0);
+				var http = TestHost.StartBox(out Box box);
 				var project = Connect(http);
 
 				// XB's next poll (its interval is a hidden number) is the program's own call, DoWork.
@@ -69,8 +57,7 @@ namespace IrasBasic.Tests
 		{
 			return Task.Run(() =>
 			{
-				var http = new BoxHttp(new Box(Path.Combine(AppContext.BaseDirectory, "box.json")));
-				http.Start(0);
+				var http = TestHost.StartBox();
 				var project = Connect(http);
 				project.DoWork();
 				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.TB[0].C.Single(e => e.EventId == 1));
@@ -81,10 +68,7 @@ namespace IrasBasic.Tests
 				Context.ActivityStartRequested += started;
 				MB.get_C().L();
 				MB.get_C().T(project.Api.GetPdfUrlForEvent((EventInfo)selected), selected.MediaKey, Android.App.Application.Context, project);
-				for (int i = 0; i < 100 && viewer == null; i++)
-				{
-					Thread.Sleep(20);
-				}
+				TestHost.WaitFor(() => viewer != null, 20);
 				Context.ActivityStartRequested -= started;
 
 				Assert.Equal(Intent.ActionView, viewer.Action);

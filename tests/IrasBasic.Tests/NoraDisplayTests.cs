@@ -1,28 +1,15 @@
-using System;
-using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
-using A;
 using IrasBasic.Activitys;
 using NoRA.Helper;
 using NoRA.View;
 using ServerBox;
 using Xunit;
-using ZenteRen;
 
 namespace IrasBasic.Tests
 {
 	/// <summary>The NoRA display as NoraActivity builds it, fed by the project's polls of the box stand-in.</summary>
 	public class NoraDisplayTests
 	{
-		private static void WaitFor(Func<bool> condition)
-		{
-			for (int i = 0; i < 100 && !condition(); i++)
-			{
-				Thread.Sleep(50);
-			}
-		}
-
 		[Fact]
 		public Task EventsOfALevelShowOnTheDisplayLinesAndDownPagesOn()
 		{
@@ -30,25 +17,14 @@ namespace IrasBasic.Tests
 			return Task.Run(() =>
 			{
 				Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
-				var box = new Box(Path.Combine(AppContext.BaseDirectory, "box.json"));
-				var http = new BoxHttp(box);
-				http.Start(0);
-				Txt.CurrentLanguage = Txt.CurrentLanguageEN;
-				string folder = Path.Combine(Path.GetTempPath(), "iras-nora-" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(folder);
-				AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-				AF.D();
-				// Push off (a project setting): registering a push token needs the background service,
-				// which only the device starts.
-				var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:" + http.Port, UserName = "admin", Password = "iras", IsHttpsEnabled = false, PushNotificationOff = true });
+				var http = TestHost.StartBox(out Box box);
 				try
 				{
-					// A connected project, as the store's polls leave it. The first poll's events are
+					// A connected project (push off), as the store's polls leave it. The first poll's events are
 					// dropped here: the box's configuration announcement makes the alarm model (NC)
 					// add its layer lists again, whose removal loop runs on hidden bounds (A.II), so
 					// it throws and RequestEvents drops that answer; the next poll brings them.
-					project.DoWork();
-					project.DoWork();
+					var project = TestHost.Connected(http, 2);
 
 					// The page NoraActivity loads; the app opens it behind the NoRA licence check
 					// (AlarmFragment), which the box refuses.
@@ -59,7 +35,7 @@ namespace IrasBasic.Tests
 					// Level 0 ("Fire", one "Alarm") counts on the status line but is not paged: the
 					// display machine searches from level 1. The lines come with the display's next
 					// tick; the status line is written last.
-					WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:1");
+					TestHost.WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:1");
 					Assert.False(display.DisplayShowLogo);
 					Assert.Equal("Fault 1/1", display.DisplayZeile1);
 					Assert.StartsWith(Arrow.SPACE + " Fault ", display.DisplayZeile2);
@@ -69,7 +45,7 @@ namespace IrasBasic.Tests
 					// A second event of level 1 arrives with the next poll and shows first (newest).
 					box.NewEvent(1, 1, 41, 2, "Store room");
 					project.DoWork();
-					WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:2");
+					TestHost.WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:2");
 					Assert.Equal("Alarm 2/2", display.DisplayZeile1);
 					Assert.EndsWith(" 41:2", display.DisplayZeile2);
 					Assert.StartsWith(Arrow.DOWN + " ", display.DisplayZeile5);
@@ -77,22 +53,22 @@ namespace IrasBasic.Tests
 
 					// Down pages on to the older event of the level, with the arrow up before it.
 					display.DownCommand.Execute(null);
-					WaitFor(() => display.DisplayZeile1 == "Fault 2/2" && display.DisplayZeile2.StartsWith(Arrow.UP));
+					TestHost.WaitFor(() => display.DisplayZeile1 == "Fault 2/2" && display.DisplayZeile2.StartsWith(Arrow.UP));
 					Assert.Equal("Fault 2/2", display.DisplayZeile1);
 					Assert.StartsWith(Arrow.UP + " Fault ", display.DisplayZeile2);
 					Assert.EndsWith(" 40", display.DisplayZeile2);
 
 					// Up pages back to the newest event.
 					display.UpCommand.Execute(null);
-					WaitFor(() => display.DisplayZeile1 == "Alarm 2/2");
+					TestHost.WaitFor(() => display.DisplayZeile1 == "Alarm 2/2");
 					Assert.EndsWith(" 41:2", display.DisplayZeile2);
 
 					// An event of level 2 arrives; NextLevel moves from level 1 on to it.
 					int door = box.NewEvent(2, 1, 50, 0, "Door");
 					project.DoWork();
-					WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:2 Disablement:1");
+					TestHost.WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:2 Disablement:1");
 					display.NextLevelCommand.Execute(null);
-					WaitFor(() => display.DisplayZeile1 == "Alarm 1/1");
+					TestHost.WaitFor(() => display.DisplayZeile1 == "Alarm 1/1");
 					Assert.Equal("Alarm 1/1", display.DisplayZeile1);
 					Assert.EndsWith(" 50", display.DisplayZeile2);
 
@@ -102,7 +78,7 @@ namespace IrasBasic.Tests
 						Assert.True(box.Clear(id));
 					}
 					project.DoWork();
-					WaitFor(() => display.DisplayShowLogo);
+					TestHost.WaitFor(() => display.DisplayShowLogo);
 					Assert.True(display.DisplayShowLogo);
 					Assert.False(display.DisplayShowTextlines);
 					Assert.Equal("", display.DisplayZeile6);

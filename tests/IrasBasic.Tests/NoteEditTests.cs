@@ -37,7 +37,7 @@ namespace IrasBasic.Tests
 		private static NoteEditPage Open(NoteEditActivity activity, IrasProject project, int bmz, long group, int detector)
 		{
 			var page = new NoteEditPage(activity, bmz, group, detector, project);
-			RevisionTests.WaitFor(() => Tree(page).OfType<Label>().Any(l => l.StyleId == "CloseThisPage" && l.Text != null));
+			TestHost.WaitFor(() => Tree(page).OfType<Label>().Any(l => l.StyleId == "CloseThisPage" && l.Text != null));
 			return page;
 		}
 
@@ -54,12 +54,10 @@ namespace IrasBasic.Tests
 			return Task.Run(() =>
 			{
 				Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
-				var box = new Box(Path.Combine(AppContext.BaseDirectory, "box.json"));
-				var http = new BoxHttp(box);
-				http.Start(0);
+				var http = TestHost.StartBox(out Box box);
 				try
 				{
-					var project = RevisionTests.ConnectedProject(http);
+					var project = TestHost.Connected(http, 2);
 
 					// No note yet: the page's own answer is an empty one for the object.
 					var activity = new NoteEditActivity();
@@ -70,7 +68,7 @@ namespace IrasBasic.Tests
 					Tree(page).OfType<Switch>().Last().IsToggled = true;
 					TapIcon(page, 0);
 					Assert.True(activity.IsFinishing);
-					RevisionTests.WaitFor(() => ((JArray)JObject.Parse(box.State())["notes"]).Count == 1);
+					TestHost.WaitFor(() => ((JArray)JObject.Parse(box.State())["notes"]).Count == 1);
 
 					// Opened again, the page reads the note back from the box.
 					page = Open(new NoteEditActivity(), project, 1, 12, 3);
@@ -90,9 +88,7 @@ namespace IrasBasic.Tests
 		{
 			return Task.Run(() =>
 			{
-				var box = new Box(Path.Combine(AppContext.BaseDirectory, "box.json"));
-				var http = new BoxHttp(box);
-				http.Start(0);
+				var http = TestHost.StartBox();
 				var layouts = Android.Views.LayoutInflater.LayoutFactory;
 				var started = new List<Android.Content.Intent>();
 				EventHandler<Android.Content.Intent> start = (s, intent) => started.Add(intent);
@@ -100,10 +96,10 @@ namespace IrasBasic.Tests
 				Android.Content.Context.ActivityStartRequested += start;
 				try
 				{
-					var project = RevisionTests.ConnectedProject(http);
+					var project = TestHost.Connected(http, 2);
 					List<Api.JSONRevisionOverviewElement> overview = null;
 					project.Api.GetRevisionOverviewAsync(list => overview = list);
-					RevisionTests.WaitFor(() => overview != null);
+					TestHost.WaitFor(() => overview != null);
 					var activity = new MainActivity();
 					var tree = new MG(activity, project, overview, new Android.Widget.ExpandableListView(activity));
 
@@ -140,27 +136,25 @@ namespace IrasBasic.Tests
 				data["login"]["maintenance-box"]["status"] = "enabled";
 				string file = Path.Combine(Path.GetTempPath(), "iras-box-" + Guid.NewGuid().ToString("N") + ".json");
 				File.WriteAllText(file, data.ToString());
-				var box = new Box(file);
-				var http = new BoxHttp(box);
-				http.Start(0);
+				var http = TestHost.StartBox(out Box box, file);
 				try
 				{
-					var project = RevisionTests.ConnectedProject(http);
+					var project = TestHost.Connected(http, 2);
 					Assert.True(project.Api._boIsWartungsBox);
 					// A revision runs (see RevisionTests); the revision tree's group row, whose icon
 					// opens the page (MG), holds the group's overview element.
 					project.AlarmModel.OC();
-					RevisionTests.WaitFor(() => RevisionTests.BoxRevisionMode(box) == 1);
+					TestHost.WaitFor(() => TestHost.BoxRevisionMode(box) == 1);
 					project.DoWork();
 					project.DoWork();
 					List<Api.JSONRevisionOverviewElement> overview = null;
 					project.Api.GetRevisionOverviewAsync(list => overview = list);
-					RevisionTests.WaitFor(() => overview != null);
+					TestHost.WaitFor(() => overview != null);
 					Common.revisionElement = overview.Single(o => o.gruppe == 40 && o.melder == 0);
 
 					var page = Open(new NoteEditActivity(), project, 1, 40, 0);
 					Tree(page).OfType<Switch>().ElementAt(2).IsToggled = true;
-					RevisionTests.WaitFor(() => (bool)JObject.Parse(box.State())["revision"]["overview"][1]["boTestModeAktiv"]);
+					TestHost.WaitFor(() => (bool)JObject.Parse(box.State())["revision"]["overview"][1]["boTestModeAktiv"]);
 					Assert.True((bool)JObject.Parse(box.State())["revision"]["overview"][1]["boTestModeAktiv"]);
 				}
 				finally

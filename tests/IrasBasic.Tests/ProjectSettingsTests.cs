@@ -1,11 +1,8 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using A;
 using IrasBasic.Activitys;
-using ServerBox;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
@@ -36,14 +33,8 @@ namespace IrasBasic.Tests
 			return Task.Run(() =>
 			{
 				Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
-				Txt.CurrentLanguage = Txt.CurrentLanguageEN;
-				string folder = Path.Combine(Path.GetTempPath(), "iras-settings-" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(folder);
-				AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-				AF.D();
-				XB.H.X();
-				var box = new BoxHttp(new Box(Path.Combine(AppContext.BaseDirectory, "box.json")));
-				box.Start(0);
+				TestHost.NewStore(true);
+				var box = TestHost.StartBox();
 				string url = "127.0.0.1:" + box.Port;
 				// A stored project of an earlier test on a box that had this port would be a duplicate.
 				foreach (IrasProject old in XB.H.Y().Where(p => p.UserSettings.ServerUrl == url).ToList())

@@ -1,11 +1,8 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using A;
 using IrasBasic;
 using Xunit;
-using ZenteRen;
 
 namespace IrasBasic.Tests
 {
@@ -17,11 +14,7 @@ namespace IrasBasic.Tests
 			// Off xunit's context: the store's own poll loop (async void) is not awaited by the test.
 			return Task.Run(() =>
 			{
-				Txt.CurrentLanguage = Txt.CurrentLanguageEN; // as MainActivity sets it at start
-				string folder = Path.Combine(Path.GetTempPath(), "iras-store-" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(folder);
-				AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-				AF.D();
+				TestHost.NewStore();
 
 				var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "user", Password = "secret"};
 				XB.H.CB(new IrasProject(settings));

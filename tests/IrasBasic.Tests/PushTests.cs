@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using A;
 using Android.App;
@@ -19,23 +17,6 @@ namespace IrasBasic.Tests
 	/// <summary>Push: the token GCM gives the app reaches the box; a push message becomes a notification that opens the project.</summary>
 	public class PushTests
 	{
-		private static void WaitFor(Func<bool> condition)
-		{
-			for (int i = 0; i < 100 && !condition(); i++)
-			{
-				Thread.Sleep(50);
-			}
-		}
-
-		/// <summary>What runs after DoWork's awaits (it is async void) stays on this context instead of the pool.</summary>
-		private sealed class InPlace : SynchronizationContext
-		{
-			public override void Post(SendOrPostCallback d, object state)
-			{
-				try { d(state); } catch (Exception) { }
-			}
-		}
-
 		/// <summary>The system's part for the one service the app starts itself: MyRegistrationService gets the token.</summary>
 		private static void NewToken(Action start)
 		{
@@ -47,26 +28,14 @@ namespace IrasBasic.Tests
 			};
 			Context.ServiceStartRequested += system;
 			start();
-			WaitFor(() => XB.H.L.Length > 0 && XB.H.L != old);
+			TestHost.WaitFor(() => XB.H.L.Length > 0 && XB.H.L != old);
 			Context.ServiceStartRequested -= system;
-		}
-
-		/// <summary>A poll, as XB's loop makes it: what DoWork runs after its awaits stays on this thread.</summary>
-		private static void Poll(IrasProject project)
-		{
-			SynchronizationContext.SetSynchronizationContext(new InPlace());
-			project.DoWork();
-			SynchronizationContext.SetSynchronizationContext(null);
 		}
 
 		/// <summary>The background service started as the phone starts it, then a project of a fresh store, logged in at the box.</summary>
 		private static IrasProject StartAndConnect(Box box, int port)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "iras-push-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-			AF.D();
-			XB.H.X();
+			TestHost.NewStore(true);
 			var service = new IrasBackgroundService();
 			NewToken(() =>
 			{
@@ -76,11 +45,12 @@ namespace IrasBasic.Tests
 			// Its poll loop ends after the first pass: the test polls the project itself.
 			service.OnDestroy();
 
+			// The service sets the phone's language.
 			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
-			var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:" + port, UserName = "admin", Password = "iras", IsHttpsEnabled = false });
+			var project = TestHost.Project(port);
 			XB.H.CB(project);
-			Poll(project);
-			WaitFor(() => Tokens(box).Count > 0);
+			TestHost.Poll(project);
+			TestHost.WaitFor(() => Tokens(box).Count > 0);
 			return project;
 		}
 
@@ -94,9 +64,7 @@ namespace IrasBasic.Tests
 		{
 			return Task.Run(() =>
 			{
-				var box = new Box(Path.Combine(AppContext.BaseDirectory, "box.json"));
-				var http = new BoxHttp(box);
-				http.Start(0);
+				var http = TestHost.StartBox(out Box box);
 				try
 				{
 					var project = StartAndConnect(box, http.Port);
@@ -110,14 +78,14 @@ namespace IrasBasic.Tests
 					Android.Gms.Iid.InstanceID.GetInstance(Application.Context).DeleteInstanceID();
 					NewToken(() => new MyInstanceIDListenerService().OnTokenRefresh());
 					Assert.NotEqual((string)token["key"], XB.H.L);
-					Poll(project);
-					WaitFor(() => Tokens(box).Any(t => (string)t["key"] == XB.H.L));
+					TestHost.Poll(project);
+					TestHost.WaitFor(() => Tokens(box).Any(t => (string)t["key"] == XB.H.L));
 					Assert.Contains(Tokens(box), t => (string)t["key"] == XB.H.L);
 
 					// Deactivated, the project logs out (LoggedAsync): its token is unregistered first. What the
 					// disconnection then runs fails in NC.UpdateEventLayers (hidden layer ids), and LoggedAsync logs it.
 					XB.H.EB(project);
-					WaitFor(() => Tokens(box).All(t => (string)t["key"] != XB.H.L));
+					TestHost.WaitFor(() => Tokens(box).All(t => (string)t["key"] != XB.H.L));
 					Assert.DoesNotContain(Tokens(box), t => (string)t["key"] == XB.H.L);
 				}
 				finally
@@ -133,9 +101,7 @@ namespace IrasBasic.Tests
 		{
 			return Task.Run(() =>
 			{
-				var box = new Box(Path.Combine(AppContext.BaseDirectory, "box.json"));
-				var http = new BoxHttp(box);
-				http.Start(0);
+				var http = TestHost.StartBox(out Box box);
 				var notifications = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
 				Notification shown = null;
 				EventHandler<System.Collections.Generic.KeyValuePair<int, Notification>> seen = (s, n) =>
@@ -149,14 +115,14 @@ namespace IrasBasic.Tests
 					var project = StartAndConnect(box, http.Port);
 					// Logged out, the app polls the box no more: the box's push message is what tells it.
 					LoggedAsync.Do(project.Api.Logout);
-					WaitFor(() => !project.Connected);
+					TestHost.WaitFor(() => !project.Connected);
 
 					var data = new Bundle();
 					data.PutString("nachricht", "SBX0004211");
 					data.PutString("gcm.notification.title", "Fire");
 					data.PutString("gcm.notification.body", "Kitchen smoke");
 					new MyGcmListenerService().OnMessageReceived("gcm", data);
-					WaitFor(() => shown != null);
+					TestHost.WaitFor(() => shown != null);
 
 					Assert.NotNull(shown);
 					Assert.Equal("Stand-in box", shown.Title);
