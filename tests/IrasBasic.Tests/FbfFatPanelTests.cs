@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Android.Views;
+using Android.Widget;
+using A;
+using IrasBasic.Activitys;
 using IrasBasic.Api;
 using Newtonsoft.Json.Linq;
 using ServerBox;
@@ -57,6 +63,53 @@ namespace IrasBasic.Tests
 				finally
 				{
 					http.Stop();
+				}
+			});
+		}
+
+		/// <summary>The main thread, as a queue the test runs once the views are measured.</summary>
+		private sealed class MainThread : SynchronizationContext
+		{
+			public readonly Queue<Action> Work = new Queue<Action>();
+
+			public override void Post(SendOrPostCallback d, object state) { Work.Enqueue(() => d(state)); }
+		}
+
+		[Fact]
+		public Task FbfScreenFitsItsOverlayAlsoForAProjectWithoutPanelModel()
+		{
+			return Task.Run(() =>
+			{
+				TestHost.NewStore(true);
+				var layouts = LayoutInflater.LayoutFactory;
+				var main = new MainThread();
+				LayoutInflater.LayoutFactory = new AndroidDevice.AppResources(typeof(MainActivity).Assembly).Inflate;
+				Android.App.Application.SynchronizationContext = main;
+				// Its models not loaded, as the settings-string constructor builds it: FbfModel is null.
+				var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = "127.0.0.1:1", UserName = "admin", Password = "iras", PushNotificationOff = true }, false);
+				try
+				{
+					// Its identity and name as the login answer brings them.
+					string id = Guid.NewGuid().ToString("N");
+					project.UpdateByInfo(new Dictionary<string, string> { { "BOXIDENTIFIER", id }, { "PROJEKTNAME", "Hall C" } });
+					XB.H.CB(project);
+					var activity = new FbfActivity { Intent = new Android.Content.Intent().PutExtra("a", id) };
+					activity.PerformCreate(null);
+					// Laid out at 480 by 410: the 464 by 390 panel scaled by 440/464, its button row 421 wide, 54 high.
+					var overlay = activity.FindViewById<View>(Resource.Id.fbf_overlay);
+					overlay.Width = 480;
+					overlay.Height = 410;
+					while (main.Work.Count > 0)
+						main.Work.Dequeue()();
+					Assert.Equal(29, activity.FindViewById<View>(Resource.Id.view_numpad_left).LayoutParameters.Width);
+					Assert.Equal(178, activity.FindViewById<View>(Resource.Id.view_btoppress).LayoutParameters.Height);
+					Assert.EndsWith(": Hall C", activity.FindViewById<TextView>(Resource.Id.text_source).Text);
+				}
+				finally
+				{
+					XB.H.EB(project);
+					Android.App.Application.SynchronizationContext = null;
+					LayoutInflater.LayoutFactory = layouts;
 				}
 			});
 		}

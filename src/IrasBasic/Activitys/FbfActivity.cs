@@ -239,7 +239,7 @@ namespace IrasBasic.Activitys
 			{
 					RunOnUiThread(() =>
 					{
-						var text = Model.FbfWpIsLesenTextGet(key);
+						var text = Model?.FbfWpIsLesenTextGet(key);
 						if(text != null)
 						{
 							FBFTexts[key].Text = text;
@@ -248,7 +248,7 @@ namespace IrasBasic.Activitys
 						txt = FindViewById<TextView>(Resource.Id.text_source);
 
 
-						if(Model.fbfKonfiguration != null)
+						if(Model?.fbfKonfiguration != null)
 						{
 							if(Model.fbfKonfiguration.active != 0)
 							{
@@ -286,14 +286,14 @@ namespace IrasBasic.Activitys
 			var scaleFactor = 1.0d;
 			// Picks the tighter of the two ratios so that a 464 by 390 panel fits inside the
 			// overlay less its 40 by 20 margin.
-			if(maxHeight/390 >= maxWidth/464)
+			if(maxHeight/390d >= maxWidth/464d)
 			{
-				scaleFactor = maxWidth / 464;
+				scaleFactor = maxWidth / 464d;
 
 			}
 			else
 			{
-				scaleFactor = maxHeight / 390;
+				scaleFactor = maxHeight / 390d;
 			}
 
 			var buttonW = (int)Math.Round((scaleFactor * 444), 0, MidpointRounding.ToEven);
