@@ -47,15 +47,17 @@ namespace IrasBasic.Tests
 					var chooser = (AG)export.FindViewById<ListView>(Resource.Id.list_projects).Adapter;
 					Assert.Equal(2, Enumerable.Range(0, chooser.Count).Count(i => chooser[i].ServerUrl.EndsWith("/" + id)));
 					export.FindViewById<Button>(Resource.Id.btnImport_lablesOk).PerformClick();
-					((EditText)dialogs.Last().ContentView).Text = "test" + id;
+					// The name as offered: a text and today's short date (with slashes in the invariant and US cultures).
+					string name = ((EditText)dialogs.Last().ContentView).Text;
 					dialogs.Last().Click(AlertDialog.ButtonPositive);
 					((EditText)dialogs.Last().ContentView).Text = "secret";
 					dialogs.Last().Click(AlertDialog.ButtonPositive);
 
-					// The file is written to the Download folder and handed to a share chooser.
+					// The file is written to the Download folder and handed to a share chooser, one file to send.
 					var sent = (Intent)Assert.Single(started).Extras.Get(Intent.ExtraIntent);
 					string file = ((Android.Net.Uri)sent.Extras.Get(Intent.ExtraStream)).Path;
-					Assert.Equal(Path.Combine(folder, "sdcard", "Download", "iras_projects_exported_test" + id + ".xml"), file);
+					Assert.Equal(Intent.ActionSend, sent.Action);
+					Assert.Equal(Path.Combine(folder, "sdcard", "Download", "iras_projects_exported_" + name.Replace('/', '-') + ".xml"), file);
 					// The chosen projects (AG.D), encrypted with the password: the store stand-in's keys
 					// make AG's loops (A.II bounds) choose none, so this list is empty here.
 					List<IrasProjectUserSettings> chosen = chooser.D;

@@ -251,7 +251,7 @@ namespace IrasBasic.Activitys
 							{
 								try
 								{
-									var time = passget.Text;
+									var time = passget.Text.Replace('/', '-');
 									var path2 = Android.OS.Environment.GetExternalStoragePublicDirectory(
 										Android.OS.Environment.DirectoryDownloads).AbsolutePath + "/iras_projects_exported_" + time + ".xml";
 									var sw = new StringWriter();
@@ -271,7 +271,7 @@ namespace IrasBasic.Activitys
 									System.IO.File.WriteAllText(path2, xtxt);
 
 									var intenddd = new Intent();
-									var intend2 = intenddd.SetAction(Intent.ActionSendMultiple);
+									var intend2 = intenddd.SetAction(Intent.ActionSend);
 									var uri = Android.Net.Uri.Parse("file://" + path2);
 									var intend6 = intenddd.PutExtra(Intent.ExtraStream, uri);
 									var intend3 = intenddd.SetType("text/plain");
