@@ -461,8 +461,9 @@ namespace IrasBasic.Activitys
 			float width = options.OutWidth;
 			double inSampleSize = 1D;
 
-			// An image already inside the requested bounds keeps a sample size of 1.
-			if (height > reqHeight || width > reqWidth)
+			// An image already inside the requested bounds, or a view not measured yet (0 by 0),
+			// keeps a sample size of 1.
+			if ((reqWidth > 0 || reqHeight > 0) && (height > reqHeight || width > reqWidth))
 			{
 				int halfHeight = (int)(height / 2);
 				int halfWidth = (int)(width / 2);
@@ -1280,7 +1281,7 @@ namespace IrasBasic.Activitys
 					// Leaving history mode switches polling back to the table with ID 0 and
 					// empties the history list.
 					project.Api.SetRevisionPollMode(RevisionRequestType_e.REQUESTTYPE_BMZ_TABELLE, 0);
-					(revisionhistoryTV.Adapter as RevisionsListAdapter).SetNewListAndRefresh(new List<RevisionHistory>());
+					(revisionhistoryTV.Adapter as RevisionsListAdapter)?.SetNewListAndRefresh(new List<RevisionHistory>());
 					FillRevisionView();
 				}
 			}
@@ -1704,8 +1705,7 @@ namespace IrasBasic.Activitys
 						{
 							BitmapFactory.Options options = GetScaledDimensions(revisionImageFile.Data);
 							// The revision image is scaled to the map preview's current size.
-							// Before layout that size is 0, which drives the sample factor up as
-							// far as the image halves allow.
+							// Before layout that size is 0, and the image is decoded unscaled.
 							using (Bitmap b = LoadScaledDownBitmapForDisplay(revisionImageFile.Data, options, mapPreviewImage.Width, mapPreviewImage.Height))
 							{
 								if (b != null)
