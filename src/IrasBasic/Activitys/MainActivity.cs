@@ -390,6 +390,7 @@ namespace IrasBasic.Activitys
         
         protected override void OnDestroy ()
 		{
+            AndroidEnvironment.UnhandledExceptionRaiser -= UnhandledExceptionHandler;
             base.OnDestroy ();
 		}
 
