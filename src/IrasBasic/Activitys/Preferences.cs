@@ -285,10 +285,10 @@ namespace IrasBasic.Activitys
 				if (key == MainActivity.Instance.GetString(Resource.String.temper_prefs_telnet)) {
 					Int32 telnetport;
 
-					// A non-numeric entry makes TryParse leave 0, which is stored as the telnet
-					// port; success is not checked.
+					// A non-numeric entry makes TryParse fail, and the telnet port in use is kept.
 					Boolean success = Int32.TryParse(prefs.GetString(MainActivity.Instance.GetString(Resource.String.temper_prefs_telnet), Application.Context.Resources.GetString(Resource.String.tmp_default_telnet_port)), out telnetport);
-					XB.H.TelnetPort = telnetport;
+					if (success)
+						XB.H.TelnetPort = telnetport;
 				}
 
 				if (key == MainActivity.Instance.GetString(Resource.String.temper_prefs_https)) {
