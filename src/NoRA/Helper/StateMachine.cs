@@ -51,6 +51,9 @@ namespace NoRA.Helper
          //event data parameter that gets transmitted to the target function
         object _eventData;
 
+        //actions of the events not yet processed, with their data, oldest first
+        System.Collections.Generic.Queue<Tuple<Action<object>, object>> _pending = new System.Collections.Generic.Queue<Tuple<Action<object>, object>>();
+
         //state machine may be called from different threads.
         //but we prefere to handle them scerializable.
         bool _busy;
@@ -308,9 +311,9 @@ namespace NoRA.Helper
              //make the whole proccess thread save
              lock (_threadLock)
              {
-                 // event_ overwrites _currentAction and _eventData. An Event call made from inside
-                 // an action re-enters here on the same thread, because the lock is reentrant, and
-                 // replaces the pending action before the loop reads it.
+                 // event_ queues the action and its data. An Event call made from inside an
+                 // action re-enters here on the same thread, because the lock is reentrant, and
+                 // queues its action behind the pending ones.
                  event_(ev, data);            //call event
 
                  //In a separate if, to hide full release of BUSY in 
@@ -321,33 +324,38 @@ namespace NoRA.Helper
                  //    Unable to handle new events, because BUSY == true
                  if (!_busy)            //if we are no more in an event call (_busy == 0)
                  {
-                     // _busy turns later nested calls into pure table updates. Only the outermost
+                     // _busy makes later nested calls only queue their actions. Only the outermost
                      // caller drains the loop, so actions never nest.
                      _busy = true;  //we hide further events demands by setting BUSY, because we want a
                                   //serializable, ordered execution.
 
                       //As in a mainloop, wait for new events.
-                      while (_loopNeeded)   
+                      try
                       {
-                          //remember new attributes
-                          object newData = _eventData;
-		                  // Clearing the data means a later action never receives the payload of a
-		                  // previous event.
-		                  _eventData = null;            //new wisible event data
-                          // This must be cleared before the invoke, so that an event raised inside
-                          // the action sets it again and the loop runs once more.
-                          _loopNeeded = false;          //for start initialization, BUSY is set
+                          while (_loopNeeded)   
+                          {
+                              //remember new attributes: the oldest pending action and its data
+                              var pending = _pending.Dequeue();
+                              _currentAction = pending.Item1;
+                              object newData = pending.Item2;
+    		                  // Clearing the data means a later action never receives the payload of a
+    		                  // previous event.
+    		                  _eventData = null;            //new wisible event data
+                              // Set before the invoke, so that an event raised inside the action
+                              // queues its action and the loop runs once more.
+                              _loopNeeded = _pending.Count > 0;
 
-                          //call the function but check first for NULL.
-                          //maybe someone generates an event in an init action
-                          _currentAction?.Invoke(newData);
+                              //call the function but check first for NULL.
+                              //maybe someone generates an event in an init action
+                              _currentAction?.Invoke(newData);
 
-                      } //end of while
-
-                      // If an action throws, the exception escapes before this line. _busy then
-                      // stays true, and every later event only updates the table and never runs
-                      // its action.
-                      _busy = false;		// free, ready for inputs
+                          } //end of while
+                      }
+                      finally
+                      {
+                          // Also when an action throws, so later events still run their actions.
+                          _busy = false;		// free, ready for inputs
+                      }
                  } //end of if
             } //end of locking scope
         } // end of function Event
@@ -388,9 +396,9 @@ namespace NoRA.Helper
            _currentState = finalState(ns);
  
 
-           //if an event occures later, it overwrites the old data, if the function pointer, currentAction,
-           //was called in a serialized loop. Otherwise the event data is stored until the next event comes.
+           //the action waits with its data in the queue until the serialized loop calls it.
            _eventData = data;
+           _pending.Enqueue(Tuple.Create(_currentAction, data));
 
            //for a new time check if there is an event through the state machine:
            _event = ev.ToInt32(null);
