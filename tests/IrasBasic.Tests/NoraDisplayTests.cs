@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Threading.Tasks;
 using IrasBasic.Activitys;
+using Newtonsoft.Json.Linq;
 using NoRA.Helper;
 using NoRA.View;
 using ServerBox;
@@ -30,6 +33,12 @@ namespace IrasBasic.Tests
 					// (AlarmFragment), which the box refuses.
 					var page = (MainPage)NoraActivity.CreateMainPage(project.Api, new NoraActivity());
 					var display = (MainViewModel)page.GetMainViewModel();
+
+					// The page shows the view of its orientation.
+					page.Layout(new Xamarin.Forms.Rectangle(0, 0, 360, 640));
+					Assert.IsType<PortraitView>(page.Content);
+					page.Layout(new Xamarin.Forms.Rectangle(0, 0, 640, 360));
+					Assert.IsType<LandscapeView>(page.Content);
 
 					// The box's data: "Loop fault" (group 40, "Fault") is the one event of level 1.
 					// Level 0 ("Fire", one "Alarm") counts on the status line but is not paged: the
@@ -86,6 +95,47 @@ namespace IrasBasic.Tests
 				finally
 				{
 					http.Stop();
+				}
+			});
+		}
+
+		[Fact]
+		public Task AFireBlinksTheFireIndicatorRedAndATypeInTheDetectorNumberShowsNoAddress()
+		{
+			return Task.Run(() =>
+			{
+				Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
+				// The box's new events are fires (code 0) of type 0x2F, which carry their device type
+				// in the detector number.
+				var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "box.json")));
+				data["eventDefaults"]["typ"] = 0x2F;
+				data["eventDefaults"]["eventcode"] = 0;
+				string file = Path.GetTempFileName();
+				File.WriteAllText(file, data.ToString());
+				var http = TestHost.StartBox(out Box box, file);
+				try
+				{
+					var project = TestHost.Connected(http, 2);
+					var display = (MainViewModel)((MainPage)NoraActivity.CreateMainPage(project.Api, new NoraActivity())).GetMainViewModel();
+					TestHost.WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:1");
+					var dark = display.SammelFeuerColor;
+
+					// A mains failure (device type 250) in group 41: the mains has no address to show.
+					box.NewEvent(1, 1, 41, (int)DeviceType.DEV_NETZ, "Mains");
+					project.DoWork();
+					TestHost.WaitFor(() => display.DisplayZeile6 == "Fire:1 Fault:2");
+					Assert.StartsWith(Arrow.SPACE + " Alarm ", display.DisplayZeile2);
+					Assert.DoesNotContain("41", display.DisplayZeile2);
+
+					// The collective fire indicator blinks between dark and bright red.
+					TestHost.WaitFor(() => display.SammelFeuerColor != dark);
+					var bright = display.SammelFeuerColor;
+					Assert.True(bright.R > dark.R && bright.G < 0.5 && bright.B < 0.5, bright.ToString());
+				}
+				finally
+				{
+					http.Stop();
+					File.Delete(file);
 				}
 			});
 		}

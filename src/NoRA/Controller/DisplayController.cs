@@ -24,7 +24,7 @@ namespace NoRA.Controller
 
 		#region Line3DisplayMessages
 
-		private readonly Color BrightRed = Color.FromRgb(194, 194, 194);
+		private readonly Color BrightRed = Color.FromRgb(255, 0, 0);
 		private readonly Color DarkRed = Color.FromRgb(128, 0, 0);
 
 		private readonly Color BrightYellow = Color.FromRgb(255, 255, 128);
@@ -44,11 +44,11 @@ namespace NoRA.Controller
 			_model.TestStatusChanged += _model_TestStatusChanged;
 
 			// The callback runs on a thread-pool thread every 500 ms, starting 500 ms after
-			// construction. UpdateDisplay is therefore also reached from that thread, not only
-			// from the UI.
+			// construction. It hands UpdateDisplay to the UI thread, where the buttons and
+			// SetView reach the display machine and the view too.
 			_updateTimer = new System.Threading.Timer(state =>
 			{
-				UpdateDisplay();
+				Device.BeginInvokeOnMainThread(UpdateDisplay);
 			}, null, 500, 500);
 
 			// The display machine is created after the timer. A tick arriving before this

@@ -63,9 +63,9 @@ namespace NoRA.Model
         /// <param name="melder">the current index</param>
         private static DeviceType ParseDeviceType(int type, ref int melder)
         {
-            // Types below 21 become 0x7FFF. Other values are cast unchanged to the DeviceType with
-            // that number.
-            if (type < 21)
+            // Types below 21 become 0x7FFF, and type 0x2F takes its type from melder. Other values
+            // are cast unchanged to the DeviceType with that number.
+            if (type < 21 || type == 0x2F)
             {
                 if (type == 0x2F)
                 {

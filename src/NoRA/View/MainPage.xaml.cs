@@ -28,9 +28,8 @@ namespace NoRA.View
             _landscapeView = new LandscapeView(_viewModel);
             _portraitView = new PortraitView(_viewModel);
 
-            // Every size change sets the landscape view, whatever the orientation; the portrait
-            // view is built but never shown.
-            SizeChanged += (sender, e) => { Content = _landscapeView; };
+            // Every size change shows the view of the page's orientation.
+            SizeChanged += (sender, e) => { Content = IsPortrait(this) ? _portraitView : _landscapeView; };
         }
 
         private async void ShowSettingsPage()
