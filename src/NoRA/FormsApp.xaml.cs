@@ -150,6 +150,9 @@ namespace NoRA
     {
         private bool _isSleeping;
 
+        /// <summary>Counts the loops started; only the newest one goes on.</summary>
+        private int _updateLoop;
+
         private IActivityState activityState;
 
         public IrasFormsApp(IActivityState activityState)
@@ -159,14 +162,15 @@ namespace NoRA
 
         /// <summary>
         /// The loop checks the flag only after each 10 s delay, so one more refresh can run after
-        /// OnSleep. StartNew with an async lambda returns at the first await, and exceptions in the
-        /// loop are not observed.
+        /// OnSleep; a loop that a later start replaced ends there too. StartNew with an async
+        /// lambda returns at the first await, and exceptions in the loop are not observed.
         /// </summary>
         private void UpdateData()
         {
+            int loop = ++_updateLoop;
             var task = Task.Factory.StartNew(async () =>
             {
-                while (!_isSleeping)
+                while (!_isSleeping && loop == _updateLoop)
                 {
                     await Task.Delay(10000);
                     A.XB.H.S();
@@ -188,8 +192,7 @@ namespace NoRA
         }
 
         /// <summary>
-        /// Each resume starts a new loop; one still waiting in its delay may also keep running,
-        /// giving overlapping refreshes.
+        /// Each resume starts a new loop; one still waiting in its delay ends after it.
         /// </summary>
         protected override void OnResume()
         {
