@@ -77,16 +77,16 @@ namespace NoRA.Controller
 
 				Model.TextMenuItem.BuildMenu (mainMenu.SubItem ("Erweitertes Menü"), new TextMenuItem[] {
 					new TextMenuItem ("Modulauslösung", DirektModulausloesung2),
-					new TextMenuItem ("Modulrückstellung", DirektModulCheck),
+					new TextMenuItem ("Modulrückstellung", DirektModulrueckstellung2),
 					new TextMenuItem ("Klingeln", DirektKlingeln2),
-					new TextMenuItem ("Ruhe", DirektBetrAus)
+					new TextMenuItem ("Ruhe", DirektRuhe2)
 				});
 
 				Model.TextMenuItem.BuildMenu (mainMenu.SubItem ("Einstellungen"), new TextMenuItem[] {
-					new TextMenuItem ("Modulauslösung", DirektModulrueckstellung2),
-					new TextMenuItem ("Modulrückstellung", DirektSammelBefehl),
-					new TextMenuItem ("Klingeln", DirektRuhe2),
-					new TextMenuItem ("Ruhe", DirektBetrAn)
+					new TextMenuItem ("Modulcheck", DirektModulCheck),
+					new TextMenuItem ("Sammelbefehl", DirektSammelBefehl),
+					new TextMenuItem ("Betrieb aus", DirektBetrAus),
+					new TextMenuItem ("Betrieb an", DirektBetrAn)
 				});
 
 			}
