@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using XFControls;
 
@@ -26,6 +27,12 @@ namespace XFControls
                     {
                         int count = groupInfo.List.RemoveAll(
                             item => item == autoSizeControl);
+                        // The smallest control is gone: the smallest of the others sets the size.
+                        if (groupInfo.SmallestCtrl == autoSizeControl && groupInfo.List.Count > 0)
+                        {
+                            groupInfo.SmallestCtrl = groupInfo.List.OrderBy(item => item.PreferredFontSize).First();
+                            groupInfo.PreferredFontSize = groupInfo.SmallestCtrl.PreferredFontSize;
+                        }
                         // Marks the group so the next update reapplies the size even if the
                         // smallest value did not move.
                         groupInfo.Change = true;

@@ -266,9 +266,9 @@ namespace XFControls
             double fontSize = 0;
             if (!string.IsNullOrEmpty (text)) {
                 int textLen = text.Length;
-                // Text of 3 characters or fewer, or a parent of 10 units or less in either
-                // dimension, leaves fontSize at 0.
-                if (textLen > 3 && parent != null
+                // Text of 3 characters or fewer, text of separators only, or a parent of 10 units
+                // or less in either dimension, leaves fontSize at 0.
+                if (textLen > 3 && text.Trim (' ', '-', '/').Length > 0 && parent != null
                     && parent.Width > 10 && parent.Height > 10) {
                     // A ContentView parent's own Padding replaces the default inset of 5 on every
                     // side.
@@ -310,7 +310,8 @@ namespace XFControls
 
                     fontSize = fontReq;                                       
                     padding = 4;
-                    fontSize = fontSize - padding;                            
+                    // A parent too small for the padding gives 0, not a negative size.
+                    fontSize = Math.Max (0, fontSize - padding);
                 }
             }
             // Always assigned, including 0, so the group is updated even when no size could be

@@ -191,7 +191,7 @@ namespace XFControls
 
 		public string FontSize
 		{
-			set { SetValue(FontSizeProperty, ConvertFontSize(value)); }
+			set { SetValue(FontSizeProperty, value); }
 			get { return (string)GetValue(FontSizeProperty); }
 		}
 

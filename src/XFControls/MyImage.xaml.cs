@@ -66,7 +66,7 @@ namespace XFControls
 
 				// This is an ordinal, case-sensitive substring match and the first hit wins, so a
 				// short value can match a longer, unrelated resource name.
-				var embededResource = ResourcePaths.FirstOrDefault(res => res.Contains(value));
+				var embededResource = value == null ? null : ResourcePaths.FirstOrDefault(res => res.Contains(value));
 				if (embededResource != null)
 					source = ImageSource.FromResource(embededResource, typeof(MyImage).GetTypeInfo().Assembly);
 

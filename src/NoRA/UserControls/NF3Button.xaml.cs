@@ -167,7 +167,10 @@ namespace NoRA.UserControls
                     ImageButton.HasShadow = (bool)GetValue(HasShadowProperty);
                     break;
                 case nameof(ShadowColor):
-                    ImageButton.BackgroundColor = (Color)GetValue(ShadowColorProperty);
+                    ImageButton.ShadowColor = (Color)GetValue(ShadowColorProperty);
+                    break;
+                case nameof(VerticalOptions):
+                    base.VerticalOptions = (LayoutOptions)GetValue(VerticalOptionsProperty);
                     break;
                 case nameof(HasGloss):
                     ImageButton.HasGloss = (bool)GetValue(HasGlossProperty);
