@@ -72,7 +72,7 @@ namespace NoRA.Controller
             this.menuSubitemPos = 0;
             this.selectedMenuItem = null;
             this.timeoutTimeStamp = DateTime.MinValue;
-            this.stateMachine.Event(Events.EventExists);
+            this.CheckEventList();
         }
 
         private void CreateTransitions()

@@ -46,10 +46,10 @@ namespace NoRA.Controller
 		private string ShortCodename()
 		{
 			string name = this.ereignis.Codename;
-			// Only names longer than eight characters change, and only their first letter is
-			// upper-cased; nothing is cut to eight.
+			// Only names longer than eight characters change: cut to eight, the first letter
+			// upper-cased.
 			if (name.Length > 8)
-				name = string.Format("{0}{1}", name.ToUpper()[0], name.Remove(0,1));
+				name = string.Format("{0}{1}", name.ToUpper()[0], name.Substring(1, 7));
 
 			return name;
 		}
