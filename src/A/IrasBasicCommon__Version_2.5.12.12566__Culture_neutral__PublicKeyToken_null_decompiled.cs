@@ -593,8 +593,9 @@ namespace A
 
 		/// <summary>
 		/// Steps downward from the current layer and wraps to the highest layer in range. The loop
-		/// stops when it arrives back at the start layer, so it always terminates. Only layers
-		/// within the filtered key range are considered.
+		/// stops when it arrives back at the start layer, or at its second wrap when the start layer
+		/// lies outside the range, so it always terminates. Only layers within the filtered key
+		/// range are considered.
 		/// </summary>
 		internal void PreviousLayer()
 		{
@@ -612,6 +613,7 @@ namespace A
 					// itself is examined last.
 					int i = startLayer - II.C(5589);
 					bool found = II.C(5593) != 0;
+					bool wrapped = false;
 					while (i != startLayer)
 					{
 						if (source.ContainsKey(i))
@@ -625,6 +627,11 @@ namespace A
 						i -= II.C(5601);
 						if (i < II.C(5605))
 						{
+							if (wrapped)
+							{
+								break;
+							}
+							wrapped = true;
 							i = highestLayer;
 						}
 					}
