@@ -152,8 +152,7 @@ namespace A
             {
                 if (project == null || project.Api == null)
                 {
-                    // Returning here leaves note null. OnSave would then fail in ApplyInputToNote,
-                    // while OnDelete checks for null.
+                    // Returning here leaves note null. OnSave and OnDelete check for null.
                     return;
                 }
                 // The frame state is set here before the fetch, and UpdateView sets it again after
@@ -166,8 +165,8 @@ namespace A
             }
             catch (Exception ex)
             {
+                // Not rethrown: nothing awaits this method, so a rethrow would end the app.
                 Console.WriteLine("RevisionNotizenSeitePage: " + ex.Message + " " + ex.StackTrace);
-                throw;
             }
         }
 
@@ -297,6 +296,11 @@ namespace A
 
         private void OnSave(object sender, EventArgs e)
         {
+            // Nothing to save until the note has been loaded.
+            if (note == null)
+            {
+                return;
+            }
             ApplyInputToNote();
             // Also not awaited; the page closes regardless of the result.
             project.Api.SetNoteAsync(note.bmz, (uint)note.gruppe, note.melder, note.text, note.Flags, note.id);

@@ -84,6 +84,29 @@ namespace IrasBasic.Tests
 		}
 
 		[Fact]
+		public Task SaveBeforeTheNoteHasComeLeavesThePageOpen()
+		{
+			return Task.Run(() =>
+			{
+				Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
+				// A box that has taken the connection but not answered yet.
+				var slow = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+				slow.Start();
+				try
+				{
+					var activity = new NoteEditActivity();
+					var page = new NoteEditPage(activity, 1, 12, 3, TestHost.Project(((System.Net.IPEndPoint)slow.LocalEndpoint).Port));
+					TapIcon(page, 0);
+					Assert.False(activity.IsFinishing);
+				}
+				finally
+				{
+					slow.Stop();
+				}
+			});
+		}
+
+		[Fact]
 		public Task NoteIconOfARevisionTreeRowOpensTheNotePageForItsObject()
 		{
 			return Task.Run(() =>
