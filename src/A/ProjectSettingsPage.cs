@@ -236,10 +236,13 @@ namespace A
             // A fresh source is needed because Deactivate and Close cancel the previous one, and a
             // cancelled source would make WaitForConnection stop on its first pass.
             connectCancellation = new CancellationTokenSource();
-            // SaveProject is async void, so it returns at its first await; on a duplicate server
-            // or empty fields the alert is shown while WaitForConnection still runs against
-            // whatever savedProject held before, or returns at once if it is null.
-            SaveProject(null, null);
+            // On a duplicate server or empty fields SaveProject shows its alert and returns false;
+            // the page then stays open with the input as typed.
+            if (!await SaveProject(null, null))
+            {
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(HideConnecting);
+                return;
+            }
 
             // Blocks until the saved project reports its push token as sent, the connect source is
             // cancelled, or forever if neither happens; the safeguard in WaitForConnection only
@@ -291,7 +294,7 @@ namespace A
 
         }
 
-        async void SaveProject(object sender, EventArgs e)
+        async Task<bool> SaveProject(object sender, EventArgs e)
         {
             serverUrlEntry.Unfocus();
             userNameEntry.Unfocus();
@@ -306,7 +309,7 @@ namespace A
             if (existing != null)
             {
                 await DisplayAlert(Txt.Get(Text.Error), Txt.Get(Text.ProjectAlreadyExists), Txt.Get(Text.OK));
-                return;
+                return false;
             }
 
             if (!string.IsNullOrEmpty(serverUrlEntry.Text) && !string.IsNullOrEmpty(userNameEntry.Text) && !string.IsNullOrEmpty(passwordEntry.Text))
@@ -330,10 +333,11 @@ namespace A
                 // Later saves, deactivate and clear-cache act on the newly stored project from
                 // here on.
                 currentProject = savedProject;
-                return;
+                return true;
             }
 
             await DisplayAlert(Txt.Get(Text.Error), Txt.Get(Text.FillAllFields), HI.C(19202));
+            return false;
         }
 
         async void OnChooseSoundClicked(object sender, EventArgs e)

@@ -45,12 +45,14 @@ namespace IrasBasic.Tests
 				MessagingCenter.Subscribe<Page, AlertArguments>(alerts, "Xamarin.SendAlert", (p, a) => { alerts.Add(a.Message); a.SetResult(true); });
 				try
 				{
-					// Add: the headline opens the page with an empty boxid. Saved empty, the page answers itself.
+					// Add: the headline opens the page with an empty boxid. Saved empty, the page answers itself
+					// and stays open.
 					var page = Open(string.Empty);
 					Field<Button>(page, "saveButton").SendClicked();
 					Assert.Equal(new[] { Txt.Get(Text.FillAllFields) }, alerts);
-					// Opened again (the page closes after its answer), filled in and saved.
-					page = Open(string.Empty);
+					TestHost.WaitFor(() => Field<ProjectSettingsActivity>(page, "launcher").IsFinishing, 10);
+					Assert.False(Field<ProjectSettingsActivity>(page, "launcher").IsFinishing);
+					// Filled in and saved.
 					Field<MyEntry>(page, "serverUrlEntry").Text = url;
 					Field<MyEntry>(page, "userNameEntry").Text = "admin";
 					Field<MyEntry>(page, "passwordEntry").Text = "iras";
