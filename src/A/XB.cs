@@ -89,7 +89,7 @@ namespace A {
 		internal string L {
 			set {
 				// The new token is copied into every loaded project's Api. Projects added later
-				// get it in BB and CB.
+				// get it in BB and CB, projects loaded later in Y.
 				if (pushToken!=value) {
 					if (this.projects!=null) {
 						foreach (IrasProject i in this.projects) {
@@ -115,6 +115,11 @@ namespace A {
 					// instead of starting a second loop.
 					if (polling) {
 						this.pollCounter=II.C(4097);
+						// A token cancelled by U's setter would end the running loop on its next
+						// step; a fresh one keeps it going for this request.
+						if (this.mt.IsCancellationRequested) {
+							this.mt=new CancellationTokenSource();
+						}
 					} else {
 						// A fresh token is needed because U's setter may have cancelled the
 						// previous one, and a cancelled source cannot be reused.
@@ -201,6 +206,9 @@ namespace A {
 						project.FinishUpdate();
 					} catch (Exception ex) {
 						IrasBasic.Logger.W(A.L.i,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
+						// Finished here too, or IsUpdating would stay set and S would skip the
+						// project from then on.
+						project.FinishUpdate();
 						// The exception is rethrown after logging so that LoggedAsync still sees
 						// the failure.
 						throw;
@@ -372,9 +380,13 @@ namespace A {
 		}
 
 		internal List<IrasProject> X() {
-			// Clearing the field forces a reload of the projects from the stored settings.
-			this.projects=null;
-			return Y();
+			// Under the lock, so that no other thread finds the list cleared between its null check
+			// and its use.
+			lock (syncRoot) {
+				// Clearing the field forces a reload of the projects from the stored settings.
+				this.projects=null;
+				return Y();
+			}
 		}
 
 		/// <summary>
@@ -385,6 +397,7 @@ namespace A {
 			bool listLoaded=II.C(4193)!=0;
 			bool selectionChanged=false;
 			List<IrasProjectUserSettings> usersettingsList=null;
+			List<IrasProject> loaded;
 			if (this.projects==null) {
 				// The settings are read outside the lock. If another thread has already filled the
 				// list, the result is thrown away.
@@ -395,10 +408,17 @@ namespace A {
 					projects=new List<IrasProject>();
 					foreach (IrasProjectUserSettings usersettings in usersettingsList) {
 						IrasProject project=new IrasProject(usersettings);
+						project.Api.PushToken=this.L;
 						// Entries without a server URL are skipped, so the list only holds usable
 						// servers.
 						if (!string.IsNullOrEmpty(usersettings.ServerUrl)) {
 							this.projects.Add(project);
+							// On a reload (X) the selection moves to the new project of its server, so
+							// it stays one of the list's projects.
+							if (this.selectedProject!=null&&this.selectedProject.UserSettings.ServerUrl==usersettings.ServerUrl) {
+								this.selectedProject=project;
+								selectionChanged=true;
+							}
 						}
 					}
 
@@ -414,16 +434,18 @@ namespace A {
 					}
 					listLoaded=II.C(4217)!=0;
 				}
+				// Taken under the lock: a reload (X) on another thread may clear the field after it.
+				loaded=projects;
 			}
-			// The listeners are called after the lock is released, so their callbacks can use this
-			// class again.
+			// The listeners are called after the lock is released (in a reload, X still holds it on
+			// this thread), so their callbacks can use this class again.
 			if (listLoaded) {
 				this.OnProjectListChanged(false);
 			}
 			if (selectionChanged) {
 				this.OnSelectedProjectChanged(this.U);
 			}
-			return projects;
+			return loaded;
 		}
 
 		internal List<IrasProjectUserSettings> Z() {
@@ -552,9 +574,11 @@ namespace A {
 						}
 					});
 					this.projects.Remove(oldProject);
-					// After a removal, the selection always falls back to the first project, or to
-					// P if the list is empty.
-					this.selectedProject=this.projects.Count>0?this.projects[0]:IrasProject.EmptyProject;
+					// After the selected project's removal, the selection falls back to the first
+					// project, or to the empty project if the list is empty.
+					if (oldProject==this.selectedProject) {
+						this.selectedProject=this.projects.Count>0?this.projects[0]:IrasProject.EmptyProject;
+					}
 				}
 			}
 			// Runs even when oldProject was not in the list.

@@ -25,5 +25,25 @@ namespace IrasBasic.Tests
 				Assert.Contains(AF.P(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
 			});
 		}
+
+		[Fact]
+		public Task SelectionStaysOnItsProjectWhenAnotherIsRemovedOrTheListIsReadAgain()
+		{
+			return Task.Run(() =>
+			{
+				TestHost.NewStore(true);
+				var first = TestHost.Project(1);
+				XB.H.CB(first);
+				XB.H.CB(TestHost.Project(2));
+				var third = TestHost.Selected(TestHost.Project(3));
+
+				XB.H.EB(first);
+				Assert.Same(third, XB.H.U);
+
+				var reloaded = XB.H.X();
+				Assert.Contains(XB.H.U, reloaded);
+				Assert.Equal("127.0.0.1:3", XB.H.U.UserSettings.ServerUrl);
+			});
+		}
 	}
 }

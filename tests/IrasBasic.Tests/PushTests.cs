@@ -97,6 +97,38 @@ namespace IrasBasic.Tests
 		}
 
 		[Fact]
+		public Task TokenThatCameBeforeTheProjectsWereReadReachesTheBox()
+		{
+			return Task.Run(() =>
+			{
+				var http = TestHost.StartBox(out Box box);
+				try
+				{
+					TestHost.NewStore(true);
+					XB.H.CB(TestHost.Project(http.Port));
+					var service = new IrasBackgroundService();
+					NewToken(() =>
+					{
+						service.OnCreate();
+						service.OnStartCommand(new Intent(Application.Context, typeof(IrasBackgroundService)), 0, 1);
+					});
+					service.OnDestroy();
+					Txt.CurrentLanguage = Txt.CurrentLanguageEN;
+
+					// The projects read again from the store (as NoRA's start does), the next poll registers the token.
+					TestHost.Poll(XB.H.X().Single(p => p.UserSettings.ServerUrl == "127.0.0.1:" + http.Port));
+					TestHost.WaitFor(() => Tokens(box).Count > 0);
+					Assert.Equal(XB.H.L, (string)Assert.Single(Tokens(box))["key"]);
+				}
+				finally
+				{
+					XB.H.L = "";
+					http.Stop();
+				}
+			});
+		}
+
+		[Fact]
 		public Task PushMessageBecomesNotificationThatOpensTheProject()
 		{
 			return Task.Run(() =>
