@@ -270,6 +270,13 @@ namespace A
                             // keeps a pair from being inserted twice.
                             int result = Database.Connection.Insert(f);
                         }
+                        else
+                        {
+                            // A stored pair gets the new data, so a refetch replaces a stale or
+                            // empty row.
+                            f.ID = (int)iMatches;
+                            Database.Connection.Update(f);
+                        }
                         // The counter grows even when the row already existed, so repeated calls
                         // for one entry count its size more than once. f.Data must not be null.
                         currentProjectRef.CachedMediaFileSize += f.Data.Length;

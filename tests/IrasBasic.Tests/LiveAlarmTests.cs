@@ -76,5 +76,27 @@ namespace IrasBasic.Tests
 				http.Stop();
 			});
 		}
+
+		[Fact]
+		public Task PdfStoredWithoutDataIsStoredAgainWhenOpened()
+		{
+			return Task.Run(() =>
+			{
+				var http = TestHost.StartBox();
+				var project = Connect(http);
+				project.DoWork();
+				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.TB[0].C.Single(e => e.EventId == 1));
+				string url = project.Api.GetPdfUrlForEvent((EventInfo)selected);
+				// The cache keeps a row without data when it is handed none (AF.H then fails at its size).
+				AF.H(new Db.FileDBEntry(selected.MediaKey, project.BoxIdentifier, null), project);
+
+				MB.get_C().L();
+				MB.get_C().T(url, selected.MediaKey, Android.App.Application.Context, project);
+				TestHost.WaitFor(() => AF.E(project, selected.MediaKey, false, url).Data != null, 20);
+
+				Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(AF.E(project, selected.MediaKey, false, url).Data));
+				http.Stop();
+			});
+		}
 	}
 }
