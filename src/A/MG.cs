@@ -60,10 +60,9 @@ foreach (
 if(jsonRevisionOverviewElement.melder == 0){
 xxx.Add(jsonRevisionOverviewElement);
 }else{
-// The lookup for an existing header matches on gruppe only, not on bmz. A melder-0 entry under
-// another control panel with the same zone number therefore serves as the header here, and no row
-// is synthesized.
-var x10 = this.elements.FirstOrDefault(x => x.gruppe == jsonRevisionOverviewElement.gruppe && x.melder == 0);
+// The lookup for an existing header matches on bmz and gruppe, so a melder-0 entry under another
+// control panel with the same zone number does not serve as the header here.
+var x10 = this.elements.FirstOrDefault(x => x.bmz == jsonRevisionOverviewElement.bmz && x.gruppe == jsonRevisionOverviewElement.gruppe && x.melder == 0);
 if (x10 == null)
 {
 JSONRevisionOverviewElement jsonRevisionOverviewElement1;
@@ -221,10 +220,9 @@ groups = xxx;
 
                             int Progress = 0;
 
-                            // Progress is taken over every non-header entry in the same zone,
-                            // across all control panels, while the children shown for the group
-                            // are limited to one bmz.
-                            var xx = this.elements.Where(x => x.gruppe == item.gruppe && x.melder != 0).ToList();
+                            // Progress is taken over every non-header entry in the same zone of
+                            // the same control panel, the children shown for the group.
+                            var xx = this.elements.Where(x => x.bmz == item.bmz && x.gruppe == item.gruppe && x.melder != 0).ToList();
                             {
                                 if (xx.Count >= 1)
                                 {
@@ -236,16 +234,16 @@ groups = xxx;
                                             jsonRevisionOverviewElement.gruppe,
                                             jsonRevisionOverviewElement.melder))
                                         {
-                                            // Each inspected entry adds 25 to Progress. With no
+                                            // Each inspected entry adds 1 to Progress. With no
                                             // inspected entry, namin is 0 and the empty-progress
                                             // icon is shown.
-                                            Progress = Progress + 25;
+                                            Progress = Progress + 1;
 
                                         }
                                     }
 
-                                    // Integer division is used. Example: Progress 50 over 4
-                                    // entries gives 5000 / 4 = 1250.
+                                    // Integer division is used. Example: Progress 2 over 4
+                                    // entries gives 200 / 4 = 50.
                                     int namin = (Progress * 100) / xx.Count;
 
                                     // The bands are checked in order, and a value that falls in
@@ -412,7 +410,7 @@ groups = xxx;
             }
 
             var xx = this.elements.FirstOrDefault(x1 => x1.gruppe == element.gruppe && x1.bmz == element.bmz && x1.melder == element.melder);
-            if (xx != null)
+            if (xx != null && x != null)
             {
                 // The child index is looked up in the same filtered list that GetChildView uses,
                 // so it can be passed straight back to it.

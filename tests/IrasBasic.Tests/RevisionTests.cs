@@ -1,5 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
+using A;
+using Android.Widget;
 using IrasBasic;
+using IrasBasic.Activitys;
+using IrasBasic.Api;
+using Newtonsoft.Json.Linq;
 using ServerBox;
 using Xunit;
 
@@ -57,6 +65,41 @@ namespace IrasBasic.Tests
 				}
 				finally
 				{
+					http.Stop();
+				}
+			});
+		}
+
+		[Fact]
+		public Task TreeShowsTheDetectorOfASecondPanelInAZoneNumberThatTheFirstHasToo()
+		{
+			return Task.Run(() =>
+			{
+				// Panel 2's detector in zone 40; the zone's own row (1/40, "Basement") is panel 1's.
+				var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "box.json")));
+				((JArray)data["revision"]["overview"]).Add(new JObject { ["orderID"] = 3, ["buttonName"] = "Cellar", ["bmz"] = 2, ["gruppe"] = 40, ["melder"] = 5, ["Flags"] = new JArray(0, 0, 0, 0) });
+				string file = Path.Combine(Path.GetTempPath(), "iras-box-" + Guid.NewGuid().ToString("N") + ".json");
+				File.WriteAllText(file, data.ToString());
+				var http = TestHost.StartBox(out Box box, file);
+				var layouts = Android.Views.LayoutInflater.LayoutFactory;
+				Android.Views.LayoutInflater.LayoutFactory = new AndroidDevice.AppResources(typeof(MainActivity).Assembly).Inflate;
+				try
+				{
+					var project = TestHost.Connected(http, 2);
+					List<JSONRevisionOverviewElement> overview = null;
+					project.Api.GetRevisionOverviewAsync(list => overview = list);
+					TestHost.WaitFor(() => overview != null);
+					var activity = new MainActivity();
+					var tree = new MG(activity, project, overview, new ExpandableListView(activity));
+
+					// Rows by panel, then zone: 1/12 (Kitchen's), 1/40 (Basement), 2/40 (Cellar's).
+					Assert.Equal(3, tree.GroupCount);
+					var row = tree.GetChildView(2, 0, true, null, null);
+					Assert.Equal("Cellar", row.FindViewById<CheckedTextView>(Resource.Id.activity_einstellungen_adapterText).Text);
+				}
+				finally
+				{
+					Android.Views.LayoutInflater.LayoutFactory = layouts;
 					http.Stop();
 				}
 			});
