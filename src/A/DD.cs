@@ -72,7 +72,8 @@ namespace A
       if (requestValue != value)
       {
         dataPending = II.C(7117) != 0;
-        revisionEvents.Clear();
+        lock (eventsLock)
+          revisionEvents.Clear();
       }
       requestValue = value;
     }
@@ -185,6 +186,7 @@ namespace A
     private bool UpdateFlags(int bmzNr, uint gruppe, int melder, bool isNote, int[] setedFlags)
     {
       bool flag = II.C(7169) != 0;
+      lock (eventsLock)
       using (List<JSONRevisionEvent>.Enumerator enumerator = revisionEvents.GetEnumerator())
       {
         while (enumerator.MoveNext())
@@ -567,6 +569,7 @@ namespace A
               foreach (JSONRevisionOverviewElement elements in m_CurrentRevisionOverview)
               {
                 bool found = II.C(7485) != 0;
+                lock (eventsLock)
                 foreach (JSONRevisionEvent jsonRevisionEvent in revisionEvents)
                 {
                   JSONRevisionEvent rev = jsonRevisionEvent;
