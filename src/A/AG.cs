@@ -173,17 +173,20 @@ namespace A
                         
                         (view.FindViewById<LinearLayout>(II.C(17322))).Click += delegate
                         {//срабатывает при нажатии на элемент списка
+                            // The row the view shows now (its tag), not the one it was inflated
+                            // for: list views reuse row views.
+                            int row = (int)view.Tag;
                             // Entries can be toggled when allowAll is set, or when availability
                             // for that entry is false.
-                            if (allowAll || !availability[position])
+                            if (allowAll || !availability[row])
                             {
                                 checkBoxisItemSelected = view.FindViewById<CheckBox>(II.C(26476));
                                 
                                 // Flips the stored state by comparing it to a constant, then
                                 // mirrors it onto the checkbox.
-                                checkedStates[position] = (checkedStates[position] ? 1 : 0) == II.C(26480);
+                                checkedStates[row] = (checkedStates[row] ? 1 : 0) == II.C(26480);
                                 
-                                checkBoxisItemSelected.Checked = checkedStates[position];
+                                checkBoxisItemSelected.Checked = checkedStates[row];
                             }
                         };
                     }
@@ -199,6 +202,7 @@ namespace A
                 if (position < this.settingsList.Count)
                 {
                     IrasProjectUserSettings irasProjectUserSettings = this[position];
+                    view.Tag = position;
                     
                     checkBoxisItemSelected = view.FindViewById<CheckBox>(II.C(17326));
                     
