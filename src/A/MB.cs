@@ -258,9 +258,9 @@ namespace A
         /// </summary>
         internal static int O ()
         {
-            // At SDK level 32 and above this returns 0x40000000 (special use); below that it
-            // returns 1 (data sync).
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 32)
+            // At SDK level 34 and above, where the type exists, this returns 0x40000000 (special
+            // use); below that it returns 1 (data sync).
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 34)
             {
                 return 0x40000000; // special use
             }

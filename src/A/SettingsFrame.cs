@@ -288,7 +288,7 @@ namespace A
                     absoluteLayout.Children.Add(
                         indicator,
                         new Rectangle(0.5, 0, 0.2, 0.2),
-                        AbsoluteLayoutFlags.SizeProportional
+                        AbsoluteLayoutFlags.All
                         );
                 else
                     absoluteLayout.Children.Remove(indicator);
