@@ -92,8 +92,8 @@ namespace ValvaVik
                         var responseMessageTask = client.SendAsync(req);
                         // Blocks on the send and on the body read; a failure surfaces as an
                         // AggregateException, which is what the catch block inspects for a
-                        // TrustFailure.
-                        answer = responseMessageTask.Result.Content.ReadAsStringAsync().Result;
+                        // TrustFailure. An error status is a failure too, whatever its body.
+                        answer = responseMessageTask.Result.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
                         responseMessageTask.Dispose();
 
                         Logger.W("new " + method.Method, url, answer);
@@ -177,8 +177,9 @@ namespace ValvaVik
                         var responseMessageTask = client.SendAsync(req);
                         // The send task is read through .Result, so this line blocks until the
                         // response headers arrive and only the body read is awaited. An exception
-                        // from the send therefore arrives wrapped in an AggregateException.
-                        string worker = await responseMessageTask.Result.Content.ReadAsStringAsync();
+                        // from the send therefore arrives wrapped in an AggregateException. An
+                        // error status is a failure too, whatever its body.
+                        string worker = await responseMessageTask.Result.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         responseMessageTask.Dispose();
 
                         answer = worker;

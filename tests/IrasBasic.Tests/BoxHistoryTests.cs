@@ -90,6 +90,16 @@ namespace IrasBasic.Tests
 				Assert.Equal(2, lines.Length);
 				Assert.StartsWith("1;2026-12-14 08:00:00;0;1;12;3;Alarm;Kitchen smoke", lines[1]);
 				Assert.Equal("text/csv", finished.Done.Task.Result.MimeType);
+
+				// Restarted, the box answers the old session's export with 401: no file, nothing done.
+				box.Stop();
+				box.Start(0);
+				File.Delete(Path.Combine(folder, "DeviceEvents.csv"));
+				finished = new Finished();
+				DownloadHelper.Register(finished);
+				DownloadHelper.StartDownload(UriHelper.Create(url), "DeviceEvents." + format.extension, "export", format.mime, folder);
+				Assert.False(finished.Done.Task.Wait(2000));
+				Assert.False(File.Exists(Path.Combine(folder, "DeviceEvents.csv")));
 				box.Stop();
 			});
 		}

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using A;
 using IrasBasic;
@@ -49,6 +50,31 @@ namespace IrasBasic.Tests
 				// (NC.UpdateEventLayers adds the layers again, its clearing range is hidden) goes to this
 				// context instead of ending the test process.
 				box.Start(0);
+				TestHost.Poll(project);
+				Assert.True(project.Connected);
+				box.Stop();
+			});
+		}
+
+		[Fact]
+		public Task BoxThatForgotTheSessionIsLoggedInAgain()
+		{
+			return Task.Run(() =>
+			{
+				var box = TestHost.StartBox();
+				var project = TestHost.Connected(box, 1);
+				Assert.True(project.Connected);
+
+				// Restarted, the box answers the old session's requests with 401: three of them (the
+				// details NC.EC loads for a selected event) make the app log in anew. The connection's
+				// end runs NC.UpdateEventLayers, which throws (its clearing range is hidden).
+				box.Stop();
+				box.Start(0);
+				for (int i = 0; i < 3; i++)
+				{
+					try { project.Api.GetEventDetails(1); } catch (ArgumentException) { }
+				}
+				Assert.False(project.Connected);
 				TestHost.Poll(project);
 				Assert.True(project.Connected);
 				box.Stop();

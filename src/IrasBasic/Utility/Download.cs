@@ -91,8 +91,9 @@ namespace IrasBasic.Utility {
 
 					HttpRequestMessage httpMessage = new HttpRequestMessage (HttpMethod.Get, m_url);
 					var response = await _httpclient.SendAsync (httpMessage);
-					// The whole body is buffered in memory and written without checking the status
-					// code, so an error page is saved as the file.
+					// An error status ends here like any failure; otherwise the whole body is
+					// buffered in memory and written.
+					response.EnsureSuccessStatusCode ();
 					byte [] data = await response.Content.ReadAsByteArrayAsync ();
 					File.WriteAllBytes (m_path + "/" + m_exportname, data);
 					Intent intentOpenFolder = new Intent (Intent.ActionView);
