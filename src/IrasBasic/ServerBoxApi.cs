@@ -2369,7 +2369,7 @@ namespace IrasBasic
 			// file link is built. A path, when given, takes the place of the key parameter name.
 			if (Settings.IsRelayed == true)
 			{
-				return Settings.UrlPrefix
+				return Settings.ServerUrl
 					+ "/r/api/private/api/resource/"
 					+ ( (pathname != string.Empty) ? "?path=" + pathname : "?key=")
 					+ mediakey
@@ -2429,7 +2429,7 @@ namespace IrasBasic
 			{
 				if (Settings.IsRelayed == true)
 				{
-					return Settings.UrlPrefix
+					return Settings.ServerUrl
 						+ "/r/api/private/api/resource/"
 						+ ((_pathName != string.Empty) ? "?path=" + _pathName : "?key=")
 						+ _mapKey

@@ -112,7 +112,8 @@ namespace IrasBasic
 
         /// <summary>
         /// ServerUrl is expected to carry no scheme. The scheme comes only from IsHttpsEnabled and
-        /// is prepended here.
+        /// is prepended here. A relayed ServerUrl ("https://relays…") carries its own, so the
+        /// relayed URLs start with ServerUrl instead.
         /// </summary>
         public string UrlPrefix
         {
@@ -144,11 +145,11 @@ namespace IrasBasic
             if (ServerUrl != null && ServerUrl != string.Empty)
             {
 
-                // Relayed URLs are built from the prefix and session path only. ServerUrl is not
-                // part of them.
+                // Relayed URLs are built from the relay server (ServerUrl, with its scheme) and the
+                // session path only.
                 if (IsRelayed)
                 {
-                    return UrlPrefix + "/user/sessions/" + session + "/service";
+                    return this.ServerUrl + "/user/sessions/" + session + "/service";
                 }
                 else
                 {
@@ -174,7 +175,7 @@ namespace IrasBasic
 
                 if (IsRelayed)
                 {
-                    return UrlPrefix + "/user/sessions/" + session + "/service";
+                    return this.ServerUrl + "/user/sessions/" + session + "/service";
                 }
                 else
                 {
@@ -212,7 +213,7 @@ namespace IrasBasic
 
                 if (IsRelayed)
                 {
-                    return UrlPrefix + "/user/sessions/" + session + "/service";
+                    return this.ServerUrl + "/user/sessions/" + session + "/service";
                 }
                 else
                 {
@@ -238,7 +239,7 @@ namespace IrasBasic
             {
                 if (IsRelayed)
                 {
-                    return UrlPrefix + "relays" + "/user/sessions/" + session + "/service";
+                    return this.ServerUrl + "/user/sessions/" + session + "/service";
                 }
                 else
                 {
@@ -263,7 +264,7 @@ namespace IrasBasic
             {
                 if (IsRelayed)
                 {
-                    return UrlPrefix + "/user/sessions/" + session + "/service";
+                    return this.ServerUrl + "/user/sessions/" + session + "/service";
                 }
                 else
                 {

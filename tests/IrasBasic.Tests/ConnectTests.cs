@@ -82,6 +82,16 @@ namespace IrasBasic.Tests
 		}
 
 		[Fact]
+		public void RelayedProjectAddressesItsRelayServer()
+		{
+			string relay = "https://relays.example.com/sbx7";
+			var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = relay, UserName = "admin", Password = "iras", IsHttpsEnabled = true });
+			Assert.StartsWith(relay + "/user/sessions/", project.Api.GetHistoryExportURL("csv", null));
+			Assert.StartsWith(relay + "/user/sessions/", project.Api.GetRevisionExportURL("csv", null, 1));
+			Assert.StartsWith(relay + "/r/api/", project.Api.GetPdfUrlForMapKey("kitchen", ""));
+		}
+
+		[Fact]
 		public Task WrongPasswordGivesLoginFailed()
 		{
 			return Task.Run(() =>
