@@ -194,17 +194,20 @@ namespace IrasBasic
 		}
 
         /// <summary>
-        /// Resets only the event state. The box identity, the revision id and the error count are
-        /// kept, so a restart after a pause does not fire a new configuration request.
+        /// Resets only the event state. The box identity, the revision id, the error count and the
+        /// levels of the level request are kept, so a restart after a pause does not fire a new
+        /// configuration request and still fills its levels.
         /// </summary>
         private void initValues()
 		{
 			LastKnownEventID = 0;
             currentEventLevelview = 0;
 			presenteventIds = new Dictionary<uint, ServerBoxIsNewEvent>();
-			currentEvents = new Dictionary<int, List<EventInfo>>();
+			if (currentEvents == null)
+				currentEvents = new Dictionary<int, List<EventInfo>>();
             lastEvents = new Dictionary<int, List<EventInfo>>();
-            levelInfos = new List<IrasBasic.Api.ServerBoxCountedLevelEvent>();
+            if (levelInfos == null)
+                levelInfos = new List<IrasBasic.Api.ServerBoxCountedLevelEvent>();
 			
 		}
 

@@ -283,10 +283,9 @@ namespace IrasBasic
 					}
 					catch (Exception ex)
 					{
+						// GetRevisionOverviewAsync is async void: a rethrow here would reach no caller
+						// and end the app, so the failure is only logged.
 						Project.AppLogging.LogException($"EXOV: revov failed {ex.Message}\n{ex.StackTrace}");
-						// GetRevisionOverviewAsync is async void, so this rethrow cannot be caught
-						// by the caller. It surfaces on the synchronization context.
-						throw;
 					}
 				}
 			}
@@ -1633,6 +1632,7 @@ namespace IrasBasic
 					catch (Exception ex)
 					{
 						Project.AppLogging.Log($"EXOV: overview {ex.Message}\n{ex.StackTrace}");
+						m_overviewpollingstarted = false;
 						throw;
 					}
 				}

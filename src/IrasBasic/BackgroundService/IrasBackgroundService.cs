@@ -211,6 +211,8 @@ namespace IrasBasic.BackgroundService
             }
             catch (Exception e)
             {
+                // Polling has ended: the next start request starts it again.
+                _serviceIsRunning = false;
                 errorHandling(e, "BackgroundService.doPolling");
             }
 
