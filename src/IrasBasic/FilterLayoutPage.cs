@@ -68,7 +68,7 @@ namespace IrasBasic
                 }
             }
 
-            var page = new StackLayout { Orientation = StackOrientation.Horizontal, BackgroundColor = new Color(237.0 / 255.0, 237.0 / 255.0, 237.0 / 255.0), Padding = new Thickness(0, 20, 0, 20) };
+            var page = new StackLayout { Orientation = StackOrientation.Vertical, BackgroundColor = new Color(237.0 / 255.0, 237.0 / 255.0, 237.0 / 255.0), Padding = new Thickness(0, 20, 0, 20) };
 
             var area = new StackLayout() { Orientation = StackOrientation.Vertical, Padding = p };
 
@@ -227,14 +227,15 @@ namespace IrasBasic
 
             // Android display metrics are read directly, so this constructor runs only on Android
             // even though iOS and UWP fonts are chosen above.
-            var width = Android.App.Application.Context.Resources.DisplayMetrics.WidthPixels;
+            var width = Android.App.Application.Context.Resources.DisplayMetrics.WidthPixels / Android.App.Application.Context.Resources.DisplayMetrics.Density;
 
             var zusment = _zusment = new Button { Text = "Suchen",  Font = f };
             zusment.TextColor = Color.FromRgb(237.0, 237.0, 237.0);
             zusment.BackgroundColor = new Color(48.0 / 255.0, 156.0 / 255.0, 200.0 / 255.0);
             zusment.HorizontalOptions = LayoutOptions.Start;
-            // Each button gets half the screen width minus 40 pixels of padding and spacing; on a
-            // 1080 px screen that is (1080 - 40) / 2 = 520.
+            // Each button gets half the screen width minus 40 units of padding and spacing, in the
+            // device-independent units Forms lays out in; on a 1080 px screen of density 3 that is
+            // (360 - 40) / 2 = 160.
             zusment.WidthRequest = (width - 40) / 2;
             footer.Children.Add(zusment, 0, 0);
             zusment.Clicked += Zusment;

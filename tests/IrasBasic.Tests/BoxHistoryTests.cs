@@ -6,9 +6,11 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using A;
+using IrasBasic.Activitys;
 using IrasBasic.Api;
 using IrasBasic.Utility;
 using ServerBox;
+using Xamarin.Forms;
 using Xunit;
 
 namespace IrasBasic.Tests
@@ -45,6 +47,14 @@ namespace IrasBasic.Tests
 			return Task.Run(() =>
 			{
 				var project = Connect(out BoxHttp box, out string folder);
+				// The filter form as FilterSettingsActivity shows it: its buttons below the form, side
+				// by side within the screen's width (in the units Forms lays out in).
+				Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
+				var form = (StackLayout)new FilterLayoutPage(new FilterSettingsActivity(), project.HistorySettings).Content;
+				var screen = Android.App.Application.Context.Resources.DisplayMetrics;
+				Assert.Equal(StackOrientation.Vertical, form.Orientation);
+				Assert.True(((Grid)form.Children.Last()).Children.Sum(button => button.WidthRequest) + 40 <= screen.WidthPixels / screen.Density);
+
 				// As FilterLayoutPage.Apply writes it: the level switch on, level 1 incoming only.
 				project.HistorySettings.Layerused = true;
 				project.HistorySettings.Layerfilter = new List<LevelFilter> { new LevelFilter { Id = 1, InComing = LayerFilter.InComingOnly, OutGoing = LayerFilter.Neutral } };
