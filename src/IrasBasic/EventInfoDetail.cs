@@ -148,7 +148,7 @@ namespace IrasBasic
 
 
             // The text lines are used only when at least four are present; fewer, or a null first
-            // line, gives an empty Text.
+            // line, gives an empty Text. A null later line counts as an empty one.
             if (details.text != null && details.text.Length >= 4)
             {
                 if (details.text[0] != null)
@@ -156,7 +156,7 @@ namespace IrasBasic
                     for (int zi = 0; zi < details.text.Length; zi++)
                     {
                         string SingleText = "";
-                        for (int ipos = 0; ipos < details.text[zi].Length; ipos++)
+                        for (int ipos = 0; details.text[zi] != null && ipos < details.text[zi].Length; ipos++)
                         {
                             // Control characters below 32 are dropped from each line before it is
                             // used.

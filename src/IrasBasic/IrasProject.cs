@@ -51,15 +51,15 @@ namespace IrasBasic
 		{
 			var settings = new IrasProjectUserSettings();
 			var tmp = serializedSettings;
-			settings.UserName = serializedSettings.Substring(0, serializedSettings.IndexOf(','));
+			settings.UserName = serializedSettings.Substring(0, serializedSettings.IndexOf(",password:"));
 			// Skips the 10 characters of ",password:" that follow the user name.
-			tmp = tmp.Substring(serializedSettings.IndexOf(',') + 10 /* ,password: */);
-			// The password ends at the next comma, so a password containing a comma is cut short
-			// here and the rest leaks into the URL step.
-			settings.Password = tmp.Substring(0, tmp.IndexOf(','));
+			tmp = tmp.Substring(serializedSettings.IndexOf(",password:") + 10 /* ,password: */);
+			// The password ends at the last ",http\", so a comma in the user name or the password
+			// is kept.
+			settings.Password = tmp.Substring(0, tmp.LastIndexOf(",http\\"));
 			// Skips the 6 characters of ",http\" so the remainder is the server URL exactly as
 			// stored.
-			tmp = tmp.Substring(tmp.IndexOf(',') + 6 /* ,http\ */);
+			tmp = tmp.Substring(tmp.LastIndexOf(",http\\") + 6 /* ,http\ */);
 			settings.ServerUrl = tmp;
 			this.Init(settings, loadModels);
 		}

@@ -25,5 +25,13 @@ namespace IrasBasic.Tests
 				Assert.Contains(AF.P(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
 			});
 		}
+
+		[Fact]
+		public void SettingsStringReadsBackCommasAndAll()
+		{
+			var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "ops, hall 2", Password = "se,cret" };
+			var project = new IrasProject(new IrasProject(settings).SerializeSettings);
+			Assert.Equal(new[] { "ops, hall 2", "se,cret", "127.0.0.1:9" }, new[] { project.UserSettings.UserName, project.UserSettings.Password, project.UserSettings.ServerUrl });
+		}
 	}
 }
