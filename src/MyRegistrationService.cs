@@ -19,7 +19,7 @@ using A;
 [Service]
 public class MyRegistrationService : IntentService
 {
-    public static string GCM_SENDER_ID;
+    public static string GCM_SENDER_ID = "YOUR_GCM_SENDER_ID";
 
     static Action<string> mOnTokenRefreshed;
 
@@ -70,7 +70,7 @@ public class MyRegistrationService : IntentService
         try
         {
             InstanceID instanceID = InstanceID.GetInstance(Android.App.Application.Context);
-            string token = instanceID.GetToken("YOUR_GCM_SENDER_ID", GoogleCloudMessaging.InstanceIdScope);
+            string token = instanceID.GetToken(GCM_SENDER_ID, GoogleCloudMessaging.InstanceIdScope);
 
             // The token is stored before subscribers are told, so a handler that reads the store
             // sees the new value.

@@ -185,6 +185,7 @@ internal sealed class Database
             if (File.Exists(A.MB.get_H() + "/" + name))
             {
                 Android.Net.Uri soundFileUri = Android.Net.Uri.Parse("file://" + A.MB.get_H() + "/" + name);
+                p.Release();
                 p = MediaPlayer.Create(Xamarin.Forms.Forms.Context, soundFileUri);
             }
         }
@@ -202,6 +203,7 @@ internal sealed class Database
                 len -= 100;
             }
             p.Stop();
+            p.Release();
         });
     }
 

@@ -10,7 +10,8 @@ namespace IrasBasic.Api {
         #region Konstructor
         public ZustandsBereich () {
             // The constructor sets no event limit; ResetState must run before RegisterEvent,
-            // otherwise the limit stays 0 and FullyActive is never reached.
+            // otherwise the limit stays 0 and the first matching event already counts as
+            // FullyActive.
             Code = (Codes)100;
             From = new EreignisObject();
             To = new EreignisObject ();
@@ -150,7 +151,7 @@ namespace IrasBasic.Api {
             if (_EventCount == 0) {
                 State = ActivityState.Inactive;
                 return inRange;
-            } else if (_EventCount == _MaxEvents) {
+            } else if (_EventCount >= _MaxEvents) {
                 State = ActivityState.FullyActive;
                 return inRange;
             } else {
