@@ -40,7 +40,7 @@ namespace IrasBasic
             {
                 if(SiId != 0)
                 {
-                    return Txt.Get(Text.EventIdSiIdeventflags ) + ": SiId=" + SiId + " ("+"Id="+Id;
+                    return Txt.Get(Text.EventId) + ": SiId=" + SiId + " ("+"Id="+Id+")";
                 }
                 else
                 {

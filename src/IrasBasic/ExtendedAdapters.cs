@@ -376,6 +376,9 @@ namespace IrasBasic
                         // background.
                         if (m_Items[position].state == "ACTIVE")
                             stateActiveRevision = true;
+                        // The revision picked last in this list (its map button click).
+                        if (m_Items[position].revisionID == RevisionDialogs.PollId.ToString())
+                            stateIsSelectedRevision = true;
 
                         texts.imgBtnShowMap.Tag = new Holder<RevisionHistory>(m_Items[position]);
                     }
