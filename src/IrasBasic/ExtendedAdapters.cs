@@ -376,7 +376,7 @@ namespace IrasBasic
                         // background.
                         if (m_Items[position].state == "ACTIVE")
                             stateActiveRevision = true;
-                        // The revision picked last in this list (its map button click).
+                        // The revision last picked for the export (RevisionDialogs.PollId).
                         if (m_Items[position].revisionID == RevisionDialogs.PollId.ToString())
                             stateIsSelectedRevision = true;
 
