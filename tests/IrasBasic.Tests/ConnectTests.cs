@@ -61,15 +61,14 @@ namespace IrasBasic.Tests
 		{
 			return Task.Run(() =>
 			{
-				var box = TestHost.StartBox();
-				var project = TestHost.Connected(box, 1);
+				var http = TestHost.StartBox(out ServerBox.Box box);
+				var project = TestHost.Connected(http, 1);
 				Assert.True(project.Connected);
 
-				// Restarted, the box answers the old session's requests with 401: three of them (the
+				// The box has ended the session and answers its requests with 401: three of them (the
 				// details NC.EC loads for a selected event) make the app log in anew. The connection's
 				// end runs NC.UpdateEventLayers, which throws (its clearing range is hidden).
-				box.Stop();
-				box.Start(0);
+				box.DropSessions();
 				for (int i = 0; i < 3; i++)
 				{
 					try { project.Api.GetEventDetails(1); } catch (ArgumentException) { }
@@ -77,7 +76,7 @@ namespace IrasBasic.Tests
 				Assert.False(project.Connected);
 				TestHost.Poll(project);
 				Assert.True(project.Connected);
-				box.Stop();
+				http.Stop();
 			});
 		}
 
