@@ -376,6 +376,9 @@ namespace IrasBasic
                         // background.
                         if (m_Items[position].state == "ACTIVE")
                             stateActiveRevision = true;
+                        // The revision last picked for the export (RevisionDialogs.PollId).
+                        if (m_Items[position].revisionID == RevisionDialogs.PollId.ToString())
+                            stateIsSelectedRevision = true;
 
                         texts.imgBtnShowMap.Tag = new Holder<RevisionHistory>(m_Items[position]);
                     }

@@ -283,10 +283,9 @@ namespace IrasBasic
 					}
 					catch (Exception ex)
 					{
+						// GetRevisionOverviewAsync is async void: a rethrow here would reach no caller
+						// and end the app, so the failure is only logged.
 						Project.AppLogging.LogException($"EXOV: revov failed {ex.Message}\n{ex.StackTrace}");
-						// GetRevisionOverviewAsync is async void, so this rethrow cannot be caught
-						// by the caller. It surfaces on the synchronization context.
-						throw;
 					}
 				}
 			}
@@ -1633,6 +1632,7 @@ namespace IrasBasic
 					catch (Exception ex)
 					{
 						Project.AppLogging.Log($"EXOV: overview {ex.Message}\n{ex.StackTrace}");
+						m_overviewpollingstarted = false;
 						throw;
 					}
 				}
@@ -2369,7 +2369,7 @@ namespace IrasBasic
 			// file link is built. A path, when given, takes the place of the key parameter name.
 			if (Settings.IsRelayed == true)
 			{
-				return Settings.UrlPrefix
+				return Settings.ServerUrl
 					+ "/r/api/private/api/resource/"
 					+ ( (pathname != string.Empty) ? "?path=" + pathname : "?key=")
 					+ mediakey
@@ -2429,7 +2429,7 @@ namespace IrasBasic
 			{
 				if (Settings.IsRelayed == true)
 				{
-					return Settings.UrlPrefix
+					return Settings.ServerUrl
 						+ "/r/api/private/api/resource/"
 						+ ((_pathName != string.Empty) ? "?path=" + _pathName : "?key=")
 						+ _mapKey

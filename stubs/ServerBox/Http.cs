@@ -132,11 +132,18 @@ namespace ServerBox
 				body = null;
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
-			c.Response.StatusCode = status;
-			c.Response.ContentType = "application/json; charset=utf-8";
-			c.Response.ContentLength64 = bytes.Length;
-			c.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			c.Response.Close();
+			try
+			{
+				c.Response.StatusCode = status;
+				c.Response.ContentType = "application/json; charset=utf-8";
+				c.Response.ContentLength64 = bytes.Length;
+				c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				c.Response.Close();
+			}
+			catch (Exception)
+			{
+				// Stopped (or the caller gone) while answering: the answer is dropped, as a box taken offline drops it.
+			}
 		}
 
 		/// <summary>rest is "<session>/service<call>"; the call's own query is in query (or in rest for the reaction path).</summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using A;
 using IrasBasic;
@@ -53,6 +54,40 @@ namespace IrasBasic.Tests
 				Assert.True(project.Connected);
 				box.Stop();
 			});
+		}
+
+		[Fact]
+		public Task BoxThatForgotTheSessionIsLoggedInAgain()
+		{
+			return Task.Run(() =>
+			{
+				var http = TestHost.StartBox(out ServerBox.Box box);
+				var project = TestHost.Connected(http, 1);
+				Assert.True(project.Connected);
+
+				// The box has ended the session and answers its requests with 401: three of them (the
+				// details NC.EC loads for a selected event) make the app log in anew. The connection's
+				// end runs NC.UpdateEventLayers, which throws (its clearing range is hidden).
+				box.DropSessions();
+				for (int i = 0; i < 3; i++)
+				{
+					try { project.Api.GetEventDetails(1); } catch (ArgumentException) { }
+				}
+				Assert.False(project.Connected);
+				TestHost.Poll(project);
+				Assert.True(project.Connected);
+				http.Stop();
+			});
+		}
+
+		[Fact]
+		public void RelayedProjectAddressesItsRelayServer()
+		{
+			string relay = "https://relays.example.com/sbx7";
+			var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = relay, UserName = "admin", Password = "iras", IsHttpsEnabled = true });
+			Assert.StartsWith(relay + "/user/sessions/", project.Api.GetHistoryExportURL("csv", null));
+			Assert.StartsWith(relay + "/user/sessions/", project.Api.GetRevisionExportURL("csv", null, 1));
+			Assert.StartsWith(relay + "/r/api/", project.Api.GetPdfUrlForMapKey("kitchen", ""));
 		}
 
 		[Fact]
