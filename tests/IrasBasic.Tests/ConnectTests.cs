@@ -81,13 +81,17 @@ namespace IrasBasic.Tests
 		}
 
 		[Fact]
-		public void RelayedProjectAddressesItsRelayServer()
+		public Task RelayedProjectAddressesItsRelayServer()
 		{
-			string relay = "https://relays.example.com/sbx7";
-			var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = relay, UserName = "admin", Password = "iras", IsHttpsEnabled = true });
-			Assert.StartsWith(relay + "/user/sessions/", project.Api.GetHistoryExportURL("csv", null));
-			Assert.StartsWith(relay + "/user/sessions/", project.Api.GetRevisionExportURL("csv", null, 1));
-			Assert.StartsWith(relay + "/r/api/", project.Api.GetPdfUrlForMapKey("kitchen", ""));
+			return Task.Run(() =>
+			{
+				TestHost.NewStore();
+				string relay = "https://relays.example.com/sbx7";
+				var project = new IrasProject(new IrasProjectUserSettings { ServerUrl = relay, UserName = "admin", Password = "iras", IsHttpsEnabled = true });
+				Assert.StartsWith(relay + "/user/sessions/", project.Api.GetHistoryExportURL("csv", null));
+				Assert.StartsWith(relay + "/user/sessions/", project.Api.GetRevisionExportURL("csv", null, 1));
+				Assert.StartsWith(relay + "/r/api/", project.Api.GetPdfUrlForMapKey("kitchen", ""));
+			});
 		}
 
 		[Fact]

@@ -47,11 +47,15 @@ namespace IrasBasic.Tests
 		}
 
 		[Fact]
-		public void SettingsStringReadsBackCommasAndAll()
+		public Task SettingsStringReadsBackCommasAndAll()
 		{
-			var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "ops, hall 2", Password = "se,cret" };
-			var project = new IrasProject(new IrasProject(settings).SerializeSettings);
-			Assert.Equal(new[] { "ops, hall 2", "se,cret", "127.0.0.1:9" }, new[] { project.UserSettings.UserName, project.UserSettings.Password, project.UserSettings.ServerUrl });
+			return Task.Run(() =>
+			{
+				TestHost.NewStore();
+				var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "ops, hall 2", Password = "se,cret" };
+				var project = new IrasProject(new IrasProject(settings).SerializeSettings);
+				Assert.Equal(new[] { "ops, hall 2", "se,cret", "127.0.0.1:9" }, new[] { project.UserSettings.UserName, project.UserSettings.Password, project.UserSettings.ServerUrl });
+			});
 		}
 	}
 }
