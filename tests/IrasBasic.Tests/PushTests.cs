@@ -32,10 +32,9 @@ namespace IrasBasic.Tests
 			Context.ServiceStartRequested -= system;
 		}
 
-		/// <summary>The background service started as the phone starts it, then a project of a fresh store, logged in at the box.</summary>
-		private static IrasProject StartAndConnect(Box box, int port)
+		/// <summary>The background service started as the phone starts it: it asks for the token.</summary>
+		private static void StartService()
 		{
-			TestHost.NewStore(true);
 			var service = new IrasBackgroundService();
 			NewToken(() =>
 			{
@@ -47,6 +46,13 @@ namespace IrasBasic.Tests
 
 			// The service sets the phone's language.
 			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
+		}
+
+		/// <summary>The background service started as the phone starts it, then a project of a fresh store, logged in at the box.</summary>
+		private static IrasProject StartAndConnect(Box box, int port)
+		{
+			TestHost.NewStore(true);
+			StartService();
 			var project = TestHost.Project(port);
 			XB.H.CB(project);
 			TestHost.Poll(project);
@@ -106,14 +112,7 @@ namespace IrasBasic.Tests
 				{
 					TestHost.NewStore(true);
 					XB.H.CB(TestHost.Project(http.Port));
-					var service = new IrasBackgroundService();
-					NewToken(() =>
-					{
-						service.OnCreate();
-						service.OnStartCommand(new Intent(Application.Context, typeof(IrasBackgroundService)), 0, 1);
-					});
-					service.OnDestroy();
-					Txt.CurrentLanguage = Txt.CurrentLanguageEN;
+					StartService();
 
 					// The projects read again from the store (as NoRA's start does), the next poll registers the token.
 					TestHost.Poll(XB.H.X().Single(p => p.UserSettings.ServerUrl == "127.0.0.1:" + http.Port));
