@@ -380,13 +380,13 @@ namespace A {
 		}
 
 		internal List<IrasProject> X() {
-			// Under the lock, so that no other thread finds the list cleared between its null check
-			// and its use.
+			// The reload (Y) runs under the lock too, so that no other thread finds the list cleared
+			// between its null check and its use.
 			lock (syncRoot) {
 				// Clearing the field forces a reload of the projects from the stored settings.
 				this.projects=null;
+				return Y();
 			}
-			return Y();
 		}
 
 		/// <summary>
@@ -437,8 +437,8 @@ namespace A {
 				// Taken under the lock: a reload (X) on another thread may clear the field after it.
 				loaded=projects;
 			}
-			// The listeners are called after the lock is released, so their callbacks can use this
-			// class again.
+			// The listeners are called after the lock is released (in a reload, X still holds it on
+			// this thread), so their callbacks can use this class again.
 			if (listLoaded) {
 				this.OnProjectListChanged(false);
 			}

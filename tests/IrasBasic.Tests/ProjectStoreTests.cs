@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using A;
@@ -43,6 +44,30 @@ namespace IrasBasic.Tests
 				var reloaded = XB.H.X();
 				Assert.Contains(XB.H.U, reloaded);
 				Assert.Equal("127.0.0.1:3", XB.H.U.UserSettings.ServerUrl);
+			});
+		}
+
+		[Fact]
+		public Task LookupWhileTheListIsReadAgainNeverFindsItCleared()
+		{
+			return Task.Run(() =>
+			{
+				TestHost.NewStore(true);
+				XB.H.CB(TestHost.Project(1));
+				Exception failure = null;
+				var reloads = Task.Run(() =>
+				{
+					for (int i = 0; i < 200; i++)
+					{
+						XB.H.X();
+					}
+				});
+				while (!reloads.IsCompleted && failure == null)
+				{
+					try { XB.H.V("none"); XB.H.W("none"); XB.H.S(); } catch (Exception ex) { failure = ex; }
+				}
+				reloads.Wait();
+				Assert.Null(failure);
 			});
 		}
 
