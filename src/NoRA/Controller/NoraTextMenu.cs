@@ -62,7 +62,7 @@ namespace NoRA.Controller
 					// The "Sammelbefehle" entry appears only when SammelTest is set; the other two
 					// entries are always offered.
 					Model.TextMenuItem.BuildMenu (mainMenu.SubItem ("Direkte Bedienung"), new TextMenuItem[] {
-						new TextMenuItem ("Sammelcheck", DirektSammelCheck2),
+						new TextMenuItem ("Sammelcheck", DirektSammelCheckAuswahl),
 						new TextMenuItem ("Einzelmelder", DirektEinzelCheck),
 						new TextMenuItem ("Sammelbefehle", DirektSammelCheck)
 					});
@@ -70,16 +70,16 @@ namespace NoRA.Controller
 				else
 				{
 					Model.TextMenuItem.BuildMenu (mainMenu.SubItem ("Direkte Bedienung"), new TextMenuItem[] {
-						new TextMenuItem ("Sammelcheck", DirektSammelCheck2),
+						new TextMenuItem ("Sammelcheck", DirektSammelCheckAuswahl),
 						new TextMenuItem ("Einzelmelder", DirektEinzelCheck)
 					});
 				}
 
 				Model.TextMenuItem.BuildMenu (mainMenu.SubItem ("Erweitertes Menü"), new TextMenuItem[] {
-					new TextMenuItem ("Modulauslösung", DirektModulausloesung2),
-					new TextMenuItem ("Modulrückstellung", DirektModulrueckstellung2),
-					new TextMenuItem ("Klingeln", DirektKlingeln2),
-					new TextMenuItem ("Ruhe", DirektRuhe2)
+					new TextMenuItem ("Modulauslösung", DirektModulausloesungAuswahl),
+					new TextMenuItem ("Modulrückstellung", DirektModulrueckstellungAuswahl),
+					new TextMenuItem ("Klingeln", DirektKlingelnAuswahl),
+					new TextMenuItem ("Ruhe", DirektRuheAuswahl)
 				});
 
 				Model.TextMenuItem.BuildMenu (mainMenu.SubItem ("Einstellungen"), new TextMenuItem[] {
@@ -97,25 +97,25 @@ namespace NoRA.Controller
 
 		}
 
-		private void Enter (String t, String p1, String p4, Bedienung.Command cmd, DeviceType deviceType)
+		private void Enter (String title, String label1, String label2, Bedienung.Command cmd, DeviceType deviceType)
 		{
 			// These overloads leave both prefilled values empty; the first one also has no back
 			// action.
-			Enter (t, p1, p4, cmd, deviceType, "", "", null);
+			Enter (title, label1, label2, cmd, deviceType, "", "", null);
 		}
 
-		private void Enter (String t, String p1, String p4, Bedienung.Command cmd, DeviceType deviceType, System.Action backAction)
+		private void Enter (String title, String label1, String label2, Bedienung.Command cmd, DeviceType deviceType, System.Action backAction)
 		{
-			Enter (t, p1, p4, cmd, deviceType, "", "", backAction);
+			Enter (title, label1, label2, cmd, deviceType, "", "", backAction);
 		}
 
-		private void Enter (String t, String p1, String p4, Bedienung.Command cmd, DeviceType deviceType, String p2, String p3, System.Action backAction)
+		private void Enter (String title, String label1, String label2, Bedienung.Command cmd, DeviceType deviceType, String entry1, String entry2, System.Action backAction)
 		{
 			// The panel receives nothing until the input is completed. The callback gets the two
 			// entered numbers, logs them and sends them with 100 and the given device type.
-			parent.EnterInput (t, p1, p4, p2, p3, async (l, a) =>
+			parent.EnterInput (title, label1, label2, entry1, entry2, async (l, a) =>
 			 {
-				 Logger.Log (LogLevel.Debug, string.Format ("{0}{1} {2}{3}{4}", t, p1, l, p4, a));
+				 Logger.Log (LogLevel.Debug, string.Format ("{0}{1} {2}{3}{4}", title, label1, l, label2, a));
 				 await controller.SendBedienung (cmd, new EreignisObject (100, l, a, deviceType));
 			 }, backAction);
 		}
@@ -187,7 +187,7 @@ namespace NoRA.Controller
 			);
 		}
 
-		private void rueckstellungSelectLocation (TextMenuItem menuItem, List<TextMenuItem> menuList, System.Action<TextMenuItem> onClickAction, System.Action<TextMenuItem> redoAction = null)
+		private void selectGruppe (TextMenuItem menuItem, List<TextMenuItem> menuList, System.Action<TextMenuItem> onClickAction, System.Action<TextMenuItem> redoAction = null)
 		{
 			// One menu entry per distinct group number, in the order in which the groups first
 			// appear in AlleObjekte. Each entry gets its own copy of the group's devices, so
@@ -197,14 +197,14 @@ namespace NoRA.Controller
 			{
 				foreach (var grouped in groupedItems)
 				{
-					var melderMelder = grouped.MelderListe.Find (x => x.Melder == 0);
-					var melderText = melderMelder != null ? melderMelder.MelderText : null;
+					var gruppenMelder = grouped.MelderListe.Find (x => x.Melder == 0);
+					var melderText = gruppenMelder != null ? gruppenMelder.MelderText : null;
 					String text = String.Format ("{0} = {1}", grouped.Nummer, melderText);
 					// The device with number 0 is taken out of the group's list after its text has
 					// labelled the group entry, so it never shows up as a selectable device in the
 					// next level. If the group has no device 0, the label ends in an empty text
 					// and nothing is removed.
-					var isRemoved = grouped.MelderListe.Remove (melderMelder);
+					grouped.MelderListe.Remove (gruppenMelder);
 					TextMenuItem item = new TextMenuItem ()
 					{
 						Name = text,
@@ -232,7 +232,7 @@ namespace NoRA.Controller
 
 		}
 
-		private void rueckstellungSelectLoop (TextMenuItem menuItem, Action<TextMenuItem> confirmAction, Action<TextMenuItem> onClickAction)
+		private void selectMelder (TextMenuItem menuItem, Action<TextMenuItem> confirmAction, Action<TextMenuItem> onClickAction)
 		{
 			var tag = menuItem.Tag as ModelTag;
 			if (tag != null)
@@ -264,48 +264,48 @@ namespace NoRA.Controller
 
 		}
 
-		private void DirektModulrueckstellung2 (TextMenuItem menuItem)
+		private void DirektModulrueckstellungAuswahl (TextMenuItem menuItem)
 		{
 			// When there are no groups, the input-based single command is used as the fallback.
-			rueckstellungSelectLocation (menuItem, new List<TextMenuItem> (), GruppeRueckstellung_OnClick, DirektModulrueckstellung);
+			selectGruppe (menuItem, new List<TextMenuItem> (), GruppeRueckstellung_OnClick, DirektModulrueckstellung);
 		}
 
-		private void DirektModulausloesung2 (TextMenuItem menuItem)
+		private void DirektModulausloesungAuswahl (TextMenuItem menuItem)
 		{
-			rueckstellungSelectLocation (menuItem, new List<TextMenuItem> (), GruppeAusloesung_OnClick, DirektModulausloesung);
+			selectGruppe (menuItem, new List<TextMenuItem> (), GruppeAusloesung_OnClick, DirektModulausloesung);
 		}
 
-		private void DirektSammelCheck2 (TextMenuItem menuItem)
+		private void DirektSammelCheckAuswahl (TextMenuItem menuItem)
 		{
 			var firstItems = new List<TextMenuItem> ();
 			// The leading "Bestätigen" entry runs the collective check without choosing a group;
 			// the group entries that follow send it to just one group.
 			firstItems.Add (new TextMenuItem () { Name = "Bestätigen", Command = DirektModuleSammelCheck, ShowNumber = true });
-			rueckstellungSelectLocation (menuItem, firstItems, GruppeSammelCheck_OnClick, DirektModuleSammelCheck);
+			selectGruppe (menuItem, firstItems, GruppeSammelCheck_OnClick, DirektModuleSammelCheck);
 		}
 
-		private void DirektRuhe2 (TextMenuItem menuItem)
+		private void DirektRuheAuswahl (TextMenuItem menuItem)
 		{
 			var firstItems = new List<TextMenuItem> ();
 			firstItems.Add (new TextMenuItem () { Name = "Bestätigen", Command = DirektRuhe, ShowNumber = true });
-			rueckstellungSelectLocation (menuItem, firstItems, rueckstellungSelectGruppeRuhe, DirektRuhe);
+			selectGruppe (menuItem, firstItems, selectMelderRuhe, DirektRuhe);
 		}
 
-		private void DirektKlingeln2 (TextMenuItem menuItem)
+		private void DirektKlingelnAuswahl (TextMenuItem menuItem)
 		{
 			var firstItems = new List<TextMenuItem> ();
 			firstItems.Add (new TextMenuItem () { Name = "Bestätigen", Command = DirektKlingeln, ShowNumber = true });
-			rueckstellungSelectLocation (menuItem, firstItems, rueckstellungSelectGruppeKlingeln, DirektKlingeln);
+			selectGruppe (menuItem, firstItems, selectMelderKlingeln, DirektKlingeln);
 		}
 
-		private void rueckstellungSelectGruppeRuhe (TextMenuItem menuItem)
+		private void selectMelderRuhe (TextMenuItem menuItem)
 		{
-			rueckstellungSelectLoop (menuItem, DirektRuhe, GRu_OnClick);
+			selectMelder (menuItem, DirektRuhe, MelderRuhe_OnClick);
 		}
 
-		private void rueckstellungSelectGruppeKlingeln (TextMenuItem menuItem)
+		private void selectMelderKlingeln (TextMenuItem menuItem)
 		{
-			rueckstellungSelectLoop (menuItem, DirektKlingeln, GKl_OnClick);
+			selectMelder (menuItem, DirektKlingeln, MelderKlingeln_OnClick);
 		}
 
 		private void GruppeRueckstellung_OnClick (TextMenuItem menuItem)
@@ -342,33 +342,33 @@ namespace NoRA.Controller
 
 		/**
 		* Sendet die Bedienung an die Zentrale
-		* <param name="menuItem">Ein Objekt, das Deviceadresse und Loop enthält</param>
+		* <param name="objekt">Ein Objekt, das Deviceadresse und Loop enthält</param>
 		* <param name="cmdId">Der Command</param>
 		* <param name="goBack">Legt fest, ob nach Senden des Kommandos der übergeordnete Menüeintrag aktiviert wird (true) oder keine Navigation stattfindet (false)</param>
 		*/
-		private async void sendBedienung (Model.NoraObjekt menuItem, Bedienung.Command cmdId, Boolean goBack)
+		private async void sendBedienung (Model.NoraObjekt objekt, Bedienung.Command cmdId, Boolean goBack)
 		{
-			if (menuItem == null)
+			if (objekt == null)
 			{
 				return;
 			}
-			Logger.Log (LogLevel.Debug, string.Format ("{0} {1} {2}", cmdId, menuItem.Loop, menuItem.DeviceAdresse));
+			Logger.Log (LogLevel.Debug, string.Format ("{0} {1} {2}", cmdId, objekt.Loop, objekt.DeviceAdresse));
 			// A single-device command is addressed by loop and device address, not by group and
 			// device number.
-			await controller.SendBedienung (cmdId, new EreignisObject (200, menuItem.Loop, menuItem.DeviceAdresse, menuItem.Typ));
+			await controller.SendBedienung (cmdId, new EreignisObject (200, objekt.Loop, objekt.DeviceAdresse, objekt.Typ));
 			if (goBack)
 			{
 				parent.ButtonLeft ();
 			}
 		}
 
-		private void GKl_OnClick (TextMenuItem menuItem)
+		private void MelderKlingeln_OnClick (TextMenuItem menuItem)
 		{
 			var adr = menuItem.Tag as Model.NoraObjekt;
 			sendBedienung (adr, Bedienung.Command.DirektKlingeln, true);
 		}
 
-		private void GRu_OnClick (TextMenuItem menuItem)
+		private void MelderRuhe_OnClick (TextMenuItem menuItem)
 		{
 			var adr = menuItem.Tag as Model.NoraObjekt;
 			sendBedienung (adr, Bedienung.Command.DirektRuhe, true);
