@@ -16,9 +16,9 @@ namespace NoRA.Controller
     /// </summary>
     public class DisplayMachine
     {
-        private int menuItemPos;
+        private int listPosition;
         private int menuSubitemPos;
-        private int buttonDownCount;
+        private int currentLevelId;
         private DateTime timeoutTimeStamp;
         private TextMenuItem selectedMenuItem;
         private InputData inputData;
@@ -173,20 +173,20 @@ namespace NoRA.Controller
                 // Menu Path holen bevor Menu aktualisiert wird
                 var path = this.selectedMenuItem.Path;
 
-                // Alte Menustruktur
-                var oldMenu = this.displayController.GetNoraTextMenu().MainMenu;
-                // oldMenu is fetched after the path was read, so the path describes the old
+                // Neue Menustruktur
+                var newMenu = this.displayController.GetNoraTextMenu().MainMenu;
+                // newMenu is fetched after the path was read, so the path describes the old
                 // selection while the walk runs against the current menu structure.
-                var oldSelect = oldMenu;
+                var newSelect = newMenu;
 
                 // Durchlaufe Pfad
                 foreach (var pathstep in path)
                 {
                     // Wenn TextElement oder Unterpunkt unbekannt
                     // dann nicht weiter navigieren
-                    if ((pathstep < oldSelect.Subitems.Count) && (oldSelect.Subitems[pathstep].Subitems.Count > 0))
+                    if ((pathstep < newSelect.Subitems.Count) && (newSelect.Subitems[pathstep].Subitems.Count > 0))
                     {
-                        oldSelect = oldSelect.Subitems[pathstep];
+                        newSelect = newSelect.Subitems[pathstep];
                     }
                     else
                     {
@@ -195,10 +195,10 @@ namespace NoRA.Controller
                 }
 
                 // Neues MainMenu
-                this.currentMenu = oldMenu;
+                this.currentMenu = newMenu;
 
                 // Neue ausgewähltes Menu und Item
-                this.selectedMenuItem = oldSelect;
+                this.selectedMenuItem = newSelect;
             }
         }
 
@@ -209,13 +209,13 @@ namespace NoRA.Controller
 
         private void CheckEventList(object o)
         {
-            // FindFirstListElement returns a display level id, not a button count. Id 1 is the
+            // FindFirstListElement returns a display level id. Id 1 is the
             // lowest level searched here, and int.MaxValue means no level holds any event.
-            this.buttonDownCount = this.FindFirstListElement(1);
+            this.currentLevelId = this.FindFirstListElement(1);
 
-            if (this.buttonDownCount >= 0)
+            if (this.currentLevelId >= 0)
             {
-                if (this.buttonDownCount < int.MaxValue)
+                if (this.currentLevelId < int.MaxValue)
                 {
                     this.stateMachine.Event(Events.EventExists);
                     return;
@@ -229,16 +229,16 @@ namespace NoRA.Controller
             // Moves to the next display level that has events, e.g. from level 2 it searches from
             // id 3. Past the last level it returns int.MaxValue, and NoEvents then shows the logo,
             // even when lower levels still hold events.
-            this.buttonDownCount = this.FindFirstListElement(this.buttonDownCount + 1);
+            this.currentLevelId = this.FindFirstListElement(this.currentLevelId + 1);
 
-            if (this.buttonDownCount >= 0)
+            if (this.currentLevelId >= 0)
             {
-                if (this.buttonDownCount < int.MaxValue)
+                if (this.currentLevelId < int.MaxValue)
                 {
                     // The position is reset only when the level changes. A plain EventExists from
-                    // CheckEventList keeps menuItemPos, which SetListPosition then clamps to the
+                    // CheckEventList keeps listPosition, which SetListPosition then clamps to the
                     // new group size.
-                    this.menuItemPos = 0;
+                    this.listPosition = 0;
                     this.stateMachine.Event(Events.EventExists);
                     return;
                 }
@@ -255,9 +255,8 @@ namespace NoRA.Controller
         {
             this.eventListDisplayFull = this.pelneLiaModel.CloneEreignisse();
 
-            foreach (var item in this.pelneLiaModel.AnzeigeEbenen)
+            foreach (var itemLevel in this.pelneLiaModel.AnzeigeEbenen)
             {
-                var itemLevel = item;
                 if (itemLevel.Id >= start)
                 {
                     var eventIdMatchList = this.eventListDisplayFull.Where(arg => arg.Ebene == itemLevel.Id);
@@ -357,12 +356,12 @@ namespace NoRA.Controller
 
         private void PositionDown(object o)
         {
-            this.SetListPosition(this.menuItemPos + 1);
+            this.SetListPosition(this.listPosition + 1);
         }
 
         private void PositionUp(object o)
         {
-            this.SetListPosition(this.menuItemPos - 1);
+            this.SetListPosition(this.listPosition - 1);
         }
 
         private void MenuChangeInto(object o)
@@ -465,18 +464,18 @@ namespace NoRA.Controller
         {
             // Range.Count bounds the new position by the group size. The check below still guards
             // the index, so an empty group shows nothing.
-            this.menuItemPos = Range.Count(newPosition, this.eventListDisplayGroup.Count);
+            this.listPosition = Range.Count(newPosition, this.eventListDisplayGroup.Count);
 
-            if (this.menuItemPos < this.eventListDisplayGroup.Count)
+            if (this.listPosition < this.eventListDisplayGroup.Count)
             {
-                var ereignis = this.eventListDisplayGroup[this.menuItemPos];
+                var ereignis = this.eventListDisplayGroup[this.listPosition];
                 // AnzahlGruppen is the number of distinct Gruppe values in the current level's
                 // events, e.g. five events in groups 7, 7, 9 give 2.
                 var groups = this.eventListDisplayGroup.GroupBy(item => item.Gruppe).Select(item => new Tuple<long, List<NoraEreignis>>(item.Key, item.ToList()));
                 this.OnShowEvent(this, new ShowEventEventArgs
                 {
                     Ereignis = ereignis,
-                    EreignisIndex = this.menuItemPos,
+                    EreignisIndex = this.listPosition,
                     AnzahlEreignisse = this.eventListDisplayGroup.Count,
                     AnzahlGruppen = groups.Count(),
                     EreignisListe = this.eventListDisplayFull,
@@ -503,13 +502,13 @@ namespace NoRA.Controller
 
         private void ShowCurrentEvent(object o)
         {
-            this.SetListPosition(this.menuItemPos);
+            this.SetListPosition(this.listPosition);
         }
 
         private void ShowFirstEvent(object o)
         {
-            this.menuItemPos = 0;
-            this.SetListPosition(this.menuItemPos);
+            this.listPosition = 0;
+            this.SetListPosition(this.listPosition);
         }
 
         private void ShowMainMenu(object o)
@@ -584,9 +583,9 @@ namespace NoRA.Controller
             {
                 // Alle Eingaben sind strings, konvertieren sofern nur numerische Eingaben zulässig sind
                 long value1;
-                var result1 = long.TryParse(this.inputData.EntryText1, out value1);
+                long.TryParse(this.inputData.EntryText1, out value1);
                 int value2;
-                var result2 = int.TryParse(this.inputData.EntryText2, out value2);
+                int.TryParse(this.inputData.EntryText2, out value2);
 
                 this.inputData.AcceptAction?.Invoke(value1, value2);
                 this.inputData.ReworkAction?.Invoke();
@@ -649,7 +648,7 @@ namespace NoRA.Controller
         {
             // Indexes the current group directly. An empty group, or a position that was never
             // clamped to the group, throws here.
-            this.OnToggleObjectState(this, new ToggleObjectStateEventArgs { Ereignis = this.eventListDisplayGroup[this.menuItemPos] });
+            this.OnToggleObjectState(this, new ToggleObjectStateEventArgs { Ereignis = this.eventListDisplayGroup[this.listPosition] });
         }
 
         /// <summary>
@@ -659,8 +658,7 @@ namespace NoRA.Controller
 
         protected virtual void OnShowEvent(object sender, ShowEventEventArgs args)
         {
-            var handler = this.ShowEvent;
-            handler?.Invoke(sender, args);
+            this.ShowEvent?.Invoke(sender, args);
         }
         /// <summary>
         /// fires whenever a Menu is expected to be shown; additional information from DisplayController for whole Program and UI Control (enable/disable buttons & focus) 
@@ -669,8 +667,7 @@ namespace NoRA.Controller
 
         protected virtual void OnShowMenu(object sender, ShowMenuEventArgs args)
         {
-            var handler = this.ShowMenu;
-            handler?.Invoke(sender, args);
+            this.ShowMenu?.Invoke(sender, args);
         }
         /// <summary>
         /// Fires when an input dialog should be shown
@@ -678,8 +675,7 @@ namespace NoRA.Controller
         public event EventHandler<ShowInputEventArgs> ShowInput;
         protected virtual void OnShowInput(object sender, ShowInputEventArgs args)
         {
-            var handler = this.ShowInput;
-            handler?.Invoke(sender, args);
+            this.ShowInput?.Invoke(sender, args);
         }
         /// <summary>
         /// Fires when the State of an notifier object should be switched
@@ -687,8 +683,7 @@ namespace NoRA.Controller
         public event EventHandler<ToggleObjectStateEventArgs> ToggleObjectState;
         protected virtual void OnToggleObjectState(object sender, ToggleObjectStateEventArgs args)
         {
-            var handler = this.ToggleObjectState;
-            handler?.Invoke(sender, args);
+            this.ToggleObjectState?.Invoke(sender, args);
         }
 
         /// <summary>
