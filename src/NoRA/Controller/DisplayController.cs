@@ -22,7 +22,7 @@ namespace NoRA.Controller
 		private INoraIras _noraIrasInterface;
 		private readonly IrasBasic.IrasBasicCommon.ServerBox.BedienungSender _bedienungSender;
 
-		#region Line3DisplayMessages
+		#region Sammelanzeigen
 
 		private readonly Color BrightRed = Color.FromRgb(255, 0, 0);
 		private readonly Color DarkRed = Color.FromRgb(128, 0, 0);
@@ -237,9 +237,9 @@ namespace NoRA.Controller
 		{
 			// Only status messages for device type MGSI offer a toggle. All other codes and types
 			// are ignored without feedback.
-			if ((Codes)args.Ereignis.Code == Codes.StatusMsg)
+			if (args.Ereignis.Code == Codes.StatusMsg)
 			{
-				switch ((DeviceType)args.Ereignis.Typ)
+				switch (args.Ereignis.Typ)
 				{
 					case DeviceType.MGSI:
 						string text = string.Format("Meldergruppe {0} aktivieren", args.Ereignis.Gruppe);
@@ -266,7 +266,7 @@ namespace NoRA.Controller
 						_displayMachine.EnterInput(text, "", "", async (item, index) =>
 						{
 							Log.Debug("Displaymachine", text);
-							var result = await SendBedienung(bedienung);
+							await SendBedienung(bedienung);
 						});
 						break;
 				}	
@@ -473,30 +473,30 @@ namespace NoRA.Controller
 				// send builds a fresh Bedienung covering only Bereich.From.
 				string melderStr = DeviceTypeToString.Get(info.Bedienung.Bereich.From.typ);
 				Bedienung.Command status = info.Bedienung.Befehl;
-				string pralserSilent = "";
+				string zusatz = "";
 				// On/off commands get "sofort", activate/deactivate get "unverzögert", and any
 				// other command gets no qualifier. For example, type MA with Abschalten becomes
 				// "<type name> sofort schalten".
 				if ((status == Bedienung.Command.Einschalten) || (status == Bedienung.Command.Abschalten))
 				{
-					pralserSilent = "sofort";
+					zusatz = "sofort";
 				}
 				else if ((status == Bedienung.Command.Aktivieren) || (status == Bedienung.Command.Deaktivieren))
 				{
-					pralserSilent = "unverzögert";
+					zusatz = "unverzögert";
 				}
 
-				string text = String.Format("{0} {1} schalten", melderStr, pralserSilent);
+				string text = String.Format("{0} {1} schalten", melderStr, zusatz);
 				
 				_displayMachine.EnterInput(text, "", "", async (item, index) =>
 				{
 					Log.Debug("Displaymachine", text);
-					var result = await SendBedienung(status, info.Bedienung.Bereich.From);
+					await SendBedienung(status, info.Bedienung.Bereich.From);
 				});
 			}
 			else
 			{
-				var result = await SendBedienung(info.Bedienung);
+				await SendBedienung(info.Bedienung);
 			}
 		}
 
