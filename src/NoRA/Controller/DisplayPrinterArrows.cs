@@ -22,7 +22,7 @@ namespace NoRA.Controller
         /// <summary>
         /// Marks the first shown entry when entries above it are scrolled out.
         /// </summary>
-        private string leftArrow = Arrow.UP;
+        private string arrowUp = Arrow.UP;
 
         /// <summary>
         /// Marks the last shown entry when entries below it are scrolled out.

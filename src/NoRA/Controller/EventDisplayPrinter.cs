@@ -63,15 +63,15 @@ namespace NoRA.Controller
 		{
 			string name = this.ShortCodename();
 			string type = DeviceTypeToString.Get(ereignis.Typ);
-			string meldDesc = this.AddressText();
+			string address = this.AddressText();
 
-			return string.Format("{0} {1} {2}", name, type, meldDesc);
+			return string.Format("{0} {1} {2}", name, type, address);
 		}
 
 		private string AddressText()
 		{
-			string zeil = string.Format("{0}", this.ereignis.Gruppe);
-			string mela = string.Format("{0}", this.ereignis.Melder);
+			string gruppe = string.Format("{0}", this.ereignis.Gruppe);
+			string melder = string.Format("{0}", this.ereignis.Melder);
 
 			// Types without an address show no group or detector numbers at all.
 			if (this.IsWithoutAddress())
@@ -80,8 +80,8 @@ namespace NoRA.Controller
 			{
 				// Detector 0 means the whole group, so "5" is shown instead of "5:0".
 				if (this.ereignis.Melder == 0)
-					return string.Format("{0}", zeil);
-				else return string.Format("{0}:{1}", zeil, mela);
+					return string.Format("{0}", gruppe);
+				else return string.Format("{0}:{1}", gruppe, melder);
 			}
 		}
 

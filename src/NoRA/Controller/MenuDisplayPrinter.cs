@@ -84,7 +84,7 @@ namespace NoRA.Controller
 				// The marker slot holds at most one sign; a later rule overwrites an earlier one,
 				// so the selection marker wins.
 				if (i == 0 && startIndex > 0)
-					leftArrow = string.Format("{0}", this.leftArrow);
+					leftArrow = string.Format("{0}", this.arrowUp);
 
 				if (i == dispCount - 1)
 				{
