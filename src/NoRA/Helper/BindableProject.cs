@@ -265,9 +265,9 @@ namespace NoRA.Helper
 
                 do{
                     ptrNew = ptrOriginal;
-                    PropertyChangedEventHandler blubb = (PropertyChangedEventHandler)System.Delegate.Combine(ptrNew, value);
+                    PropertyChangedEventHandler ptrUpdated = (PropertyChangedEventHandler)System.Delegate.Combine(ptrNew, value);
                     ptrOriginal =
-                        System.Threading.Interlocked.CompareExchange(ref m_ptrOnPropertyChanged, blubb, ptrNew);
+                        System.Threading.Interlocked.CompareExchange(ref m_ptrOnPropertyChanged, ptrUpdated, ptrNew);
                 }
                 while (ptrOriginal != ptrNew);
             }
@@ -279,9 +279,9 @@ namespace NoRA.Helper
 
                 do{
                     ptrNew = ptrOriginal;
-                    PropertyChangedEventHandler blubb = (PropertyChangedEventHandler)System.Delegate.Remove(ptrNew, value);
+                    PropertyChangedEventHandler ptrUpdated = (PropertyChangedEventHandler)System.Delegate.Remove(ptrNew, value);
                     ptrOriginal =
-                        System.Threading.Interlocked.CompareExchange(ref m_ptrOnPropertyChanged, blubb, ptrNew);
+                        System.Threading.Interlocked.CompareExchange(ref m_ptrOnPropertyChanged, ptrUpdated, ptrNew);
                 }
                 while (ptrOriginal != ptrNew);            
             }

@@ -23,7 +23,7 @@ namespace NoRA.Model
         private List<NoraEreignis> m_AbstractNotifierEventList = new List<NoraEreignis>();
 
         /// <summary>Liste aller aktuellen Bildschirmmenü-Einträge</summary>
-        private List<NoraAnzeigeEbene> m_NotifierMTD;
+        private List<NoraAnzeigeEbene> m_AnzeigeEbenen;
 
         /// <summary>Flag: System abgeschaltet</summary>
         private bool m_blSammelAbschaltung;
@@ -52,7 +52,7 @@ namespace NoRA.Model
         public PelneLiaModel(ServerBoxApi serverBoxApi)
         {
             m_ServerBoxApi = serverBoxApi;
-            m_NotifierMTD = new List<NoraAnzeigeEbene>();
+            m_AnzeigeEbenen = new List<NoraAnzeigeEbene>();
             // The model registers itself as consumer before the first UpdateMMi, so no level
             // change is missed after construction.
             m_ServerBoxApi.AddCompleteEventConsumer(this);
@@ -64,13 +64,13 @@ namespace NoRA.Model
         {
             // The level list is locked during Clear and refill, so AnzeigeEbenen never copies a
             // half-built list.
-            lock (m_NotifierMTD)
+            lock (m_AnzeigeEbenen)
             {
                 var levels = m_ServerBoxApi.GetLevelInfos();
-                m_NotifierMTD.Clear();
+                m_AnzeigeEbenen.Clear();
                 foreach (ServerBoxCountedLevelEvent level in levels)
                 {
-                    m_NotifierMTD.Add(new NoraAnzeigeEbene()
+                    m_AnzeigeEbenen.Add(new NoraAnzeigeEbene()
                     {
                         Id = level.ebene,
                         Name = level.levelName
@@ -165,9 +165,9 @@ namespace NoRA.Model
         {
             get
             {
-                lock(m_NotifierMTD)
+                lock(m_AnzeigeEbenen)
                 {
-                    return new List<NoraAnzeigeEbene>(m_NotifierMTD);
+                    return new List<NoraAnzeigeEbene>(m_AnzeigeEbenen);
                 }
             }
         }
@@ -216,9 +216,9 @@ namespace NoRA.Model
                 // between the read and the swap.
                 do{
                     ptrNew = ptrOriginal;
-                    EventHandler blubb = (EventHandler)System.Delegate.Combine(ptrNew, value);
+                    EventHandler ptrUpdated = (EventHandler)System.Delegate.Combine(ptrNew, value);
                     ptrOriginal =
-                        Interlocked.CompareExchange(ref m_ptrOnModelNewData, blubb, ptrNew);
+                        Interlocked.CompareExchange(ref m_ptrOnModelNewData, ptrUpdated, ptrNew);
                 }
                 while (ptrOriginal != ptrNew);
                
@@ -231,9 +231,9 @@ namespace NoRA.Model
                 // Same compare-and-swap loop as add, so concurrent removals are not lost.
                 do{
                     ptrNew = ptrOriginal;
-                    EventHandler blubb = (EventHandler)System.Delegate.Remove(ptrNew, value);
+                    EventHandler ptrUpdated = (EventHandler)System.Delegate.Remove(ptrNew, value);
                     ptrOriginal =
-                        Interlocked.CompareExchange(ref m_ptrOnModelNewData, blubb, ptrNew);
+                        Interlocked.CompareExchange(ref m_ptrOnModelNewData, ptrUpdated, ptrNew);
                 }
                 while (ptrOriginal != ptrNew);
             }
@@ -309,9 +309,9 @@ namespace NoRA.Model
 
                 do{
                     ptrNew = ptrOriginal;
-                    EventHandler blubb = (EventHandler)System.Delegate.Combine(ptrNew, value);
+                    EventHandler ptrUpdated = (EventHandler)System.Delegate.Combine(ptrNew, value);
                     ptrOriginal =
-                        Interlocked.CompareExchange(ref m_ptrOnTestStatusChanged, blubb, ptrNew);
+                        Interlocked.CompareExchange(ref m_ptrOnTestStatusChanged, ptrUpdated, ptrNew);
                 }
                 while (ptrOriginal != ptrNew);
             }
@@ -323,9 +323,9 @@ namespace NoRA.Model
 
                 do{
                     ptrNew = ptrOriginal;
-                    EventHandler blubb = (EventHandler)System.Delegate.Remove(ptrNew, value);
+                    EventHandler ptrUpdated = (EventHandler)System.Delegate.Remove(ptrNew, value);
                     ptrOriginal =
-                        Interlocked.CompareExchange(ref m_ptrOnTestStatusChanged, blubb, ptrNew);
+                        Interlocked.CompareExchange(ref m_ptrOnTestStatusChanged, ptrUpdated, ptrNew);
                 }
                 while (ptrOriginal != ptrNew);
             }
@@ -434,10 +434,10 @@ namespace NoRA.Model
 
                 do{
                     ptrNew = ptrOriginal;
-                    EventHandler blubb = (EventHandler)System.Delegate.Combine(ptrNew, value);
+                    EventHandler ptrUpdated = (EventHandler)System.Delegate.Combine(ptrNew, value);
                     ptrOriginal =
                         Interlocked.CompareExchange(ref m_ptrOnBoxConfigurationChanged,
-                                                              blubb,
+                                                              ptrUpdated,
                                                               ptrNew);
                 }
                 while (ptrOriginal != ptrNew);
@@ -449,10 +449,10 @@ namespace NoRA.Model
 
                 do{
                     ptrNew = ptrOriginal;
-                    EventHandler blubb = (EventHandler)System.Delegate.Remove(ptrNew, value);
+                    EventHandler ptrUpdated = (EventHandler)System.Delegate.Remove(ptrNew, value);
                     ptrOriginal =
                         Interlocked.CompareExchange(ref m_ptrOnBoxConfigurationChanged,
-                                                              blubb,
+                                                              ptrUpdated,
                                                               ptrNew);
                 }
                 while (ptrOriginal != ptrNew);
