@@ -83,13 +83,13 @@ namespace NoRA.Model
         /// <summary>
         /// customcodes such as inactiv, statusoff etc can be hidden in the type.. we do something about that
         /// </summary>
-        /// <param name="code">the code</param>
+        /// <param name="info">the info</param>
         /// <returns> the actual type</returns>
-        private static Codes ParseCodes(EventInfo code)
+        private static Codes ParseCodes(EventInfo info)
         {
-            if (code.Code == Codes.Multiple)
+            if (info.Code == Codes.Multiple)
             {
-                switch (code.LayerId)
+                switch (info.LayerId)
                 {
                     case 0:return Codes.On;
                     case 1:return Codes.StatusOff;
@@ -97,7 +97,7 @@ namespace NoRA.Model
                     default: return Codes.Off;
                 }
             }
-            return code.Code;    // okay  that's not special at all..
+            return info.Code;    // okay  that's not special at all..
         }
 
         /// <summary>

@@ -35,8 +35,7 @@ namespace NoRA.View
 
         private void OnPropertyChanged(string info)
         {
-            PropertyChangedEventHandler handler = PropertyChanged;
-            handler?.Invoke(this, new PropertyChangedEventArgs(info));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(info));
         }
 
         #region bedienung
@@ -136,20 +135,16 @@ namespace NoRA.View
             }
         }
 
-        /// <summary>
-        /// The field name differs from the property; the event raised uses the property name, which
-        /// bindings need.
-        /// </summary>
-        private bool _displayShowEvents;
+        private bool _displayShowTextlines;
 
         public bool DisplayShowTextlines
         {
-            get { return _displayShowEvents; }
+            get { return _displayShowTextlines; }
             set
             {
-                if (_displayShowEvents != value)
+                if (_displayShowTextlines != value)
                 {
-                    _displayShowEvents = value;
+                    _displayShowTextlines = value;
                     OnPropertyChanged("DisplayShowTextlines");
                 }
             }
