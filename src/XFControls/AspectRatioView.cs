@@ -14,8 +14,7 @@ namespace XFControls
         public AspectRatioView() : base()
         {
             Padding = new Thickness(0.3);
-            AspectRatio = new Xamarin.Forms.Size((30 as IConvertible).ToDouble(CultureInfo.InvariantCulture.NumberFormat),
-                                       (30 as IConvertible).ToDouble(CultureInfo.InvariantCulture.NumberFormat));
+            AspectRatio = new Xamarin.Forms.Size(30, 30);
 
             this.SizeChanged += (object sender, EventArgs e) => {
                 var widthRatio = (this.Width / this.AspectRatio.Width);

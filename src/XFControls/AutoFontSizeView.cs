@@ -25,7 +25,7 @@ namespace XFControls
                     AutoFontSize groupInfo;
                     if (autoSizeGroup.TryGetValue(agName, out groupInfo))
                     {
-                        int count = groupInfo.List.RemoveAll(
+                        groupInfo.List.RemoveAll(
                             item => item == autoSizeControl);
                         // The smallest control is gone: the smallest of the others sets the size.
                         if (groupInfo.SmallestCtrl == autoSizeControl && groupInfo.List.Count > 0)
@@ -39,7 +39,7 @@ namespace XFControls
                         // An empty group is dropped, so a later add starts with a fresh NaN size.
                         if (groupInfo.List.Count == 0)
                         {
-                            bool b = autoSizeGroup.Remove(agName);
+                            autoSizeGroup.Remove(agName);
                         }
                     }
                 }

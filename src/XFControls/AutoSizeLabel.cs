@@ -273,37 +273,35 @@ namespace XFControls
                     // A ContentView parent's own Padding replaces the default inset of 5 on every
                     // side.
                     if (parent is ContentView) {
-                        Thickness pad2 = (parent as ContentView).Padding;
-                        pt = pad2;
+                        pt = (parent as ContentView).Padding;
                     }
                     double AveCharHeight = Device.OnPlatform<double>(
                         iOS: 16,
                         Android: 17,
                         WinPhone: 18);
-                    // Despite the name, these are words. Runs of separators produce no empty
-                    // entries.
-                    string[] lines = text.Split (new char[3] {' ', '-', '/'},
+                    // Runs of separators produce no empty entries.
+                    string[] words = text.Split (new char[3] {' ', '-', '/'},
                                         System.StringSplitOptions.RemoveEmptyEntries);
-                    int longestWord = lines.Max(ln => ln.Length);
+                    int longestLength = words.Max(word => word.Length);
                     // When several words share the longest length, the first one is used.
-                    string longestLine = lines.Where(w => w.Length == longestWord).FirstOrDefault();
-                    int numCap = longestLine.Count(c => char.IsUpper(c) || char.IsDigit(c));
-                    int numLow = longestLine.Count(c => char.IsLower(c));
-                    int numPun = longestLine.Count(c => char.IsPunctuation(c));
+                    string longestWord = words.Where(w => w.Length == longestLength).FirstOrDefault();
+                    int numCap = longestWord.Count(c => char.IsUpper(c) || char.IsDigit(c));
+                    int numLow = longestWord.Count(c => char.IsLower(c));
+                    int numPun = longestWord.Count(c => char.IsPunctuation(c));
                     // Weighted mean of the per-class widths. Characters outside these classes
                     // count in neither sum. For "Hello": (1*0.721 + 4*0.557) / 5 = 0.5898.
                     double aveCharWidth = (((double)numCap * 0.721d) + ((double)numLow * 0.557d)
                                          + ((double)numPun * 0.277d)) / ((double)numCap + (double)numLow + (double)numPun);
                     // A LineCount of zero or less means one line per word.
-                    int lineCount = (LineCount <= 0) ? lines.Length : LineCount;
+                    int lineCount = (LineCount <= 0) ? words.Length : LineCount;
                     double calcHeight = (parent.Height - pt.VerticalThickness) 
-                                      / ((double)lineCount * AveCharHeight);
+                                      / (lineCount * AveCharHeight);
                     padding = 2d;
                     calcHeight -= padding;
                     // For "Hello" in a width of 200 with an inset of 5 each side: 190 / (5 *
                     // 0.5898) = 64.43, then 62.43 after the subtraction below.
                     double calcWidth = (parent.Width - pt.HorizontalThickness)
-                                       / ((double)longestWord * aveCharWidth);
+                                       / (longestLength * aveCharWidth);
                     padding = 2;
                     calcWidth -= padding;
                     double fontReq = Math.Min (calcHeight, calcWidth);

@@ -14,7 +14,7 @@ namespace XFControls
 		/// Last padding spec applied; it is re-parsed on every resize, so a proportional "Np" value
 		/// follows the current size. The default "8" gives a fixed padding of 8 on all sides.
 		/// </summary>
-		string YourString = "8";
+		string paddingString = "8";
 		FontSizeConverter fontSizeConverter = new FontSizeConverter();
 
 		public ImageButton()
@@ -27,7 +27,7 @@ namespace XFControls
 
 		void ImageButton_SizeChanged(object sender, EventArgs e)
 		{
-			var thickness = ParseThickness(YourString);
+			var thickness = ParseThickness(paddingString);
 			contentView.Padding = thickness;
 		}
 
@@ -262,8 +262,8 @@ namespace XFControls
 
 				case "ImagePadding":
 					// Stored so later resizes re-parse the same spec.
-					YourString = GetValue(ImagePaddingProperty) as string;
-					var thickness = ParseThickness(YourString);
+					paddingString = GetValue(ImagePaddingProperty) as string;
+					var thickness = ParseThickness(paddingString);
 					contentView.Padding = thickness;
 					break;
 
@@ -338,7 +338,7 @@ namespace XFControls
 					// \d+ can match a number too large for int. TryParse then fails and control
 					// falls through to the throw.
 					if (int.TryParse(match.Groups[1].Value, out padd))
-						return new Thickness((double)padd);
+						return new Thickness(padd);
 				}
 
 				else if ((match = Regex.Match((string)value, @"^\s*(\d+)p\s*$")).Success)

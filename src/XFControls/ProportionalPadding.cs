@@ -63,7 +63,7 @@ namespace XFControls
 					int padd = 0;
 
 					if (int.TryParse(match.Groups[1].Value, out padd))
-						return new Thickness((double)padd);
+						return new Thickness(padd);
 				} else if ((match = Regex.Match((string)value, @"^\s*(\d+)p\s*$")).Success)
 				{
 					int padd = 0;
