@@ -90,11 +90,11 @@ namespace NoRA
 
             ProjectSettingsController = controller;
 
-            var ebene0Seite = new ProjectSettingsPage(view);
+            var einstellungsSeite = new ProjectSettingsPage(view);
             // Update runs only after the view model is attached, so the first data lands in a
             // view.
             controller.Update();
-            return ebene0Seite;
+            return einstellungsSeite;
         }
 
         private void InitStartseite()
@@ -103,7 +103,7 @@ namespace NoRA
             store.T = this;
             // The returned list is not used here; the call matters for reading the projects and
             // for the store now knowing this App.
-            List<IrasProject> projects = store.X();
+            store.X();
         }
 
         private void InitLogging()
@@ -168,7 +168,7 @@ namespace NoRA
         private void UpdateData()
         {
             int loop = ++_updateLoop;
-            var task = Task.Factory.StartNew(async () =>
+            Task.Factory.StartNew(async () =>
             {
                 while (!_isSleeping && loop == _updateLoop)
                 {
