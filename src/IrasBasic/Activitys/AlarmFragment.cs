@@ -873,8 +873,8 @@ namespace IrasBasic.Activitys
 
 		private void onLongTextClickEvent(object sender, View.LongClickEventArgs e)
 		{
-			MainActivity.Instance.RemoveDialog(5);
-			MainActivity.Instance.ShowDialog(5);
+			MainActivity.Instance.RemoveDialog(MainActivity.DIALOG_BUILDNR);
+			MainActivity.Instance.ShowDialog(MainActivity.DIALOG_BUILDNR);
 		}
 		private void OnHistoryFilterClick(object sender, System.EventArgs e)
 		{

@@ -44,13 +44,13 @@ namespace IrasBasic.Activitys
 	public class MainActivity : Activity, IProjectStoreConsumer, IDownloadFinished
 	{
         // rev
-        public static int DIALOG_REVISONITEM = 0;
-        public static int DIALOG_START_REVSION = 1;
-        public static int DIALOG_EXPORTREVISION = 3;           
-        public static int DIALOG_EXPORTHISTORY = 4;        
-        public static int DIALOG_BUILDNR = 5;
-        public static int DIALOG_RESETBMZ = 6;
-        public static int DIALOG_FIRE = 7;
+        public const int DIALOG_REVISONITEM = 0;
+        public const int DIALOG_START_REVSION = 1;
+        public const int DIALOG_EXPORTREVISION = 3;           
+        public const int DIALOG_EXPORTHISTORY = 4;        
+        public const int DIALOG_BUILDNR = 5;
+        public const int DIALOG_RESETBMZ = 6;
+        public const int DIALOG_FIRE = 7;
         public static string DIALOG_PROJECT_ARG_BOXIDENTIFIER = "boxid";
         public static string DIALOG_NOTE_ARG_TITLE = "title";
         public static string DIALOG_NOTE_ARG_BMZ = "bmz";
@@ -403,9 +403,9 @@ namespace IrasBasic.Activitys
         {
             switch (id)
             {
-                // Case 0 is DIALOG_REVISONITEM, the note editor. Its values come from the args
-                // bundle under the DIALOG_NOTE_ARG keys.
-                case 0:                                        
+                // The note editor. Its values come from the args bundle under the DIALOG_NOTE_ARG
+                // keys.
+                case DIALOG_REVISONITEM:                                        
 
                     Android.Views.View view = LayoutInflater.From(this).Inflate(Resource.Layout.layout_input_dialog, null);
                     TextView textEditor = view.FindViewById<TextView>(Resource.Id.alert_text);
@@ -487,7 +487,7 @@ namespace IrasBasic.Activitys
                         Android.App.AlertDialog.Builder notedialognegative = notedialog.SetNegativeButton(Txt.Get(Text.NoteCancel), AlertDialogOk);
                         return notedialog.Create();
 
-                case 1:
+                case DIALOG_START_REVSION:
                     Android.App.AlertDialog.Builder builder1 = new Android.App.AlertDialog.Builder(this);
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder dialog1 = builder1.SetIconAttribute(Resource.Drawable.Warning);
@@ -501,7 +501,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder dialog1negative = builder1.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
                     // 3. Get the AlertDialog from create()
                     return builder1.Create();
-                case 3:
+                case DIALOG_EXPORTREVISION:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder3 = new Android.App.AlertDialog.Builder(this);
 
@@ -512,7 +512,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder dialog3 = builderdialog3.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder3.Create();
-                case 4:
+                case DIALOG_EXPORTHISTORY:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder4 = new Android.App.AlertDialog.Builder(this);
 
@@ -524,7 +524,7 @@ namespace IrasBasic.Activitys
                     // 4. Get the AlertDialog from create()
                     return builder4.Create();
 
-                case 5:
+                case DIALOG_BUILDNR:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder5 = new Android.App.AlertDialog.Builder(this);
 
@@ -542,7 +542,7 @@ namespace IrasBasic.Activitys
                     // 3. Get the AlertDialog from create()
                     return builder5.Create();
 
-                case 6:
+                case DIALOG_RESETBMZ:
                     // Reset BMZ Dialog
                     Android.App.AlertDialog.Builder restartbmz = new Android.App.AlertDialog.Builder(this);
                     // 1. Instantiate an AlertDialog.Builder with its constructor
@@ -553,7 +553,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder restartbmzdialognegative = restartbmz.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
                     // 3. Get the AlertDialog from create()
                     return restartbmz.Create();
-                case 7:
+                case DIALOG_FIRE:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder7 = new Android.App.AlertDialog.Builder(this);
                         
