@@ -118,7 +118,7 @@ namespace IrasBasic.Activitys
 
         /// <summary>
         /// Called by the model whenever indicator states change, possibly off the UI thread, so
-        /// each view update is marshalled with RunOnUiThread. Mode 0 shows the colour, BLINK shows
+        /// each view update is marshalled with RunOnUiThread. Mode On shows the colour, BLINK shows
         /// the blink drawable and OFF removes the view from the layout. Any other mode leaves the
         /// view as it was.
         /// </summary>
@@ -130,7 +130,7 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.FbfWpislLesenLedStateGet(key) == 0)
+							if(Model.FbfWpislLesenLedStateGet(key) == LedState_e.On)
 							{
 								LedButtons[key].Visibility = ViewStates.Visible;
 								var color = Model.FbfWPLesenColorGet(key);
@@ -184,7 +184,7 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.FbfWpislLesenLedSet(key) == 0)
+							if(Model.FbfWpislLesenLedSet(key) == LedState_e.On)
 							{
 								KeyButtons[key].Visibility = ViewStates.Visible;
 								var color = Model.FbfWPLesenColorBlinkGet(key);

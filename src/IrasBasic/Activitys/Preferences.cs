@@ -38,7 +38,7 @@ namespace IrasBasic.Activitys
             {
                 // The device-default light theme with dark action bar is only selected from API 17
                 // onwards; older devices keep the skin theme.
-                if ((int)Build.VERSION.SdkInt >= 17)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
                 {
                     SetTheme(global::Android.Resource.Style.ThemeDeviceDefaultLightDarkActionBar);
                 }
