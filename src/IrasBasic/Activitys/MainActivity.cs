@@ -146,10 +146,10 @@ namespace IrasBasic.Activitys
             alarmFragment = new AlarmFragment();
             // The commit allows state loss, so replacing the fragment does not throw if the
             // activity state has already been saved.
-            var count = FragmentManager.BeginTransaction().Replace(Resource.Id.root_frame, alarmFragment).CommitAllowingStateLoss();
+            FragmentManager.BeginTransaction().Replace(Resource.Id.root_frame, alarmFragment).CommitAllowingStateLoss();
             // Runs the transaction right away so alarmFragment is attached before UpdateLanguage
             // calls into it at the end of OnCreate.
-            var loaded = FragmentManager.ExecutePendingTransactions();
+            FragmentManager.ExecutePendingTransactions();
             alarmFragments = new Dictionary<string, AlarmFragment>();
 
             // Create ProjectBar
@@ -171,7 +171,7 @@ namespace IrasBasic.Activitys
                 SharedFiles.Delete();
 
                 // Start Notifictaion Service
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
 
                 // Load saved Preferences
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
@@ -188,7 +188,7 @@ namespace IrasBasic.Activitys
             }
             else if (!IsMyServiceRunning())
             {
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
             // Refreshed on every creation so the handler always points at the live activity,
             // including after recreation.
@@ -228,7 +228,7 @@ namespace IrasBasic.Activitys
             }
             if (!IsMyServiceRunning())
             {
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
         }
 
@@ -239,7 +239,7 @@ namespace IrasBasic.Activitys
             var work = IsMyServiceRunning();
             if (!IsMyServiceRunning())
             {
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
 
             if (XB.H != null)
@@ -328,7 +328,7 @@ namespace IrasBasic.Activitys
         public void OpenProjectDialog(string _identifier)
         {
             Intent openform = new Intent(this, typeof(ProjectSettingsActivity));
-            Intent boxId = openform.PutExtra(DIALOG_PROJECT_ARG_BOXIDENTIFIER, _identifier);
+            openform.PutExtra(DIALOG_PROJECT_ARG_BOXIDENTIFIER, _identifier);
             StartActivity(openform);
         }
 
@@ -484,7 +484,7 @@ namespace IrasBasic.Activitys
                         {
                         }
                         });
-                        Android.App.AlertDialog.Builder notedialognegative = notedialog.SetNegativeButton(Txt.Get(Text.NoteCancel), AlertDialogOk);
+                        notedialog.SetNegativeButton(Txt.Get(Text.NoteCancel), AlertDialogOk);
                         return notedialog.Create();
 
                 case DIALOG_START_REVSION:
@@ -497,8 +497,8 @@ namespace IrasBasic.Activitys
                     else
                         dialog1.SetTitle(Txt.Get(Text.RevisionStartConfirm));
                     // Add the buttons
-                    Android.App.AlertDialog.Builder dialog1positive = builder1.SetPositiveButton(Txt.Get(Text.Ok), confirm_SetRevstatus);
-                    Android.App.AlertDialog.Builder dialog1negative = builder1.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
+                    builder1.SetPositiveButton(Txt.Get(Text.Ok), confirm_SetRevstatus);
+                    builder1.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
                     // 3. Get the AlertDialog from create()
                     return builder1.Create();
                 case DIALOG_EXPORTREVISION:
@@ -509,7 +509,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog3 = builder3.SetTitle(Txt.Get(Text.RevisionHistoryExportOptions));
 
                     // 3. Add Options
-                    Android.App.AlertDialog.Builder dialog3 = builderdialog3.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
+                    builderdialog3.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder3.Create();
                 case DIALOG_EXPORTHISTORY:
@@ -520,7 +520,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog4 = builder4.SetTitle(Txt.Get(Text.HistoryExportOptions));
 
                     // 3. Add Options
-                    Android.App.AlertDialog.Builder dialog4 = builderdialog4.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsHistory), ExportHistory_Clicked);
+                    builderdialog4.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsHistory), ExportHistory_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder4.Create();
 
@@ -529,16 +529,16 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builder5 = new Android.App.AlertDialog.Builder(this);
 
                     // 2. Chain together various setter methods to set the dialog characteristics
-                    Android.App.AlertDialog.Builder builderdialog5 = builder5.SetTitle("");
+                    builder5.SetTitle("");
 
                     Context mContext = ApplicationContext;
                     int Build = mContext.PackageManager.GetPackageInfo(mContext.PackageName, 0).VersionCode;
 
                     // 2. Chain together various setter methods to set the dialog characteristics
-                    Android.App.AlertDialog.Builder dialog5 = builder5.SetPositiveButton(Txt.Get(Text.Ok), delegate
+                    builder5.SetPositiveButton(Txt.Get(Text.Ok), delegate
                     {                        
                     });
-                    Android.App.AlertDialog.Builder dialog5m = builder5.SetMessage(Build.ToString());
+                    builder5.SetMessage(Build.ToString());
                     // 3. Get the AlertDialog from create()
                     return builder5.Create();
 
@@ -546,11 +546,11 @@ namespace IrasBasic.Activitys
                     // Reset BMZ Dialog
                     Android.App.AlertDialog.Builder restartbmz = new Android.App.AlertDialog.Builder(this);
                     // 1. Instantiate an AlertDialog.Builder with its constructor
-                    Android.App.AlertDialog.Builder restartbmzdialog1 = restartbmz.SetIconAttribute(Resource.Drawable.Warning);
-                    Android.App.AlertDialog.Builder restartbmzdialog2 = restartbmz.SetTitle(Txt.Get(Text.ResetBmzConfirm));
+                    restartbmz.SetIconAttribute(Resource.Drawable.Warning);
+                    restartbmz.SetTitle(Txt.Get(Text.ResetBmzConfirm));
                     // Add the buttons
-                    Android.App.AlertDialog.Builder restartbmzdialogpositive = restartbmz.SetPositiveButton(Txt.Get(Text.Ok), Restart_CompleteBMZ);
-                    Android.App.AlertDialog.Builder restartbmzdialognegative = restartbmz.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
+                    restartbmz.SetPositiveButton(Txt.Get(Text.Ok), Restart_CompleteBMZ);
+                    restartbmz.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
                     // 3. Get the AlertDialog from create()
                     return restartbmz.Create();
                 case DIALOG_FIRE:
@@ -558,10 +558,10 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builder7 = new Android.App.AlertDialog.Builder(this);
                         
                     // 2. Chain together various setter methods to set the dialog characteristics
-                    Android.App.AlertDialog.Builder builderdialog7 = builder7.SetTitle(Txt.Get(Text.FireMessage));                                        
-                    Android.App.AlertDialog.Builder builderdialog7positive = builder7.SetPositiveButton(Txt.Get(Text.Ok), delegate {
+                    builder7.SetTitle(Txt.Get(Text.FireMessage));                                        
+                    builder7.SetPositiveButton(Txt.Get(Text.Ok), delegate {
                     });
-                    Android.App.AlertDialog.Builder builderdialog7m = builder7.SetMessage(args.GetString(DIALOG_NOTE_ARG_TITLE));
+                    builder7.SetMessage(args.GetString(DIALOG_NOTE_ARG_TITLE));
                     return builder7.Create();
 
                 default:
@@ -619,7 +619,7 @@ namespace IrasBasic.Activitys
 
                     // IrasDownloadManager reports completion through DownloadFinished, because
                     // this activity was passed to Init.
-                    Download downloader = DownloadHelper.StartDownload(UriHelper.Create(protocolUri), fileName, Txt.Get(Text.ExportOptionDownloadNotification), mimeType, downloadPath);
+                    DownloadHelper.StartDownload(UriHelper.Create(protocolUri), fileName, Txt.Get(Text.ExportOptionDownloadNotification), mimeType, downloadPath);
                    
                 }
             }
@@ -665,11 +665,11 @@ namespace IrasBasic.Activitys
         public void openrevisionDialog(String _text, int _bmz, long _zone, int _det, string _uniqueurl)
         {            
             Intent openform = new Intent(this, typeof(NoteEditActivity));
-            Intent text = openform.PutExtra(DIALOG_NOTE_ARG_TITLE, _text);
-            Intent bmz = openform.PutExtra(DIALOG_NOTE_ARG_BMZ, _bmz);
-            Intent zone = openform.PutExtra(DIALOG_NOTE_ARG_ZONE, _zone);
-            Intent det = openform.PutExtra(DIALOG_NOTE_ARG_DET, _det);
-            Intent uniqueurl = openform.PutExtra(DIALOG_NOTE_ARG_UNIQUEURL, _uniqueurl);
+            openform.PutExtra(DIALOG_NOTE_ARG_TITLE, _text);
+            openform.PutExtra(DIALOG_NOTE_ARG_BMZ, _bmz);
+            openform.PutExtra(DIALOG_NOTE_ARG_ZONE, _zone);
+            openform.PutExtra(DIALOG_NOTE_ARG_DET, _det);
+            openform.PutExtra(DIALOG_NOTE_ARG_UNIQUEURL, _uniqueurl);
             
             StartActivity(openform);
         }
@@ -702,7 +702,7 @@ namespace IrasBasic.Activitys
                 // Stop alarmpolling
                 MB.get_C().K();
 
-                bool result = MainActivity._instance.StopService(new Intent(MainActivity._instance, typeof(IrasBackgroundService)));
+                MainActivity._instance.StopService(new Intent(MainActivity._instance, typeof(IrasBackgroundService)));
                 
                 // Runs one second after StopService, so notifications posted while the service
                 // shuts down are cleared as well. CancelAll then removes anything left.
@@ -749,9 +749,9 @@ namespace IrasBasic.Activitys
 		public void DownloadFinished (Download dl)
 		{
 			var sendIntent = new Intent();
-			var msg = sendIntent.SetAction(Intent.ActionSend);
-			var text = sendIntent.PutExtra(Intent.ExtraStream, dl.FileUri);
-			var type = sendIntent.SetType(dl.MimeType);
+			sendIntent.SetAction(Intent.ActionSend);
+			sendIntent.PutExtra(Intent.ExtraStream, dl.FileUri);
+			sendIntent.SetType(dl.MimeType);
 			StartActivity(Intent.CreateChooser(sendIntent, Txt.Get(Text.ChooserForOpen)));
 		}
 
