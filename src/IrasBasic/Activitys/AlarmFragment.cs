@@ -149,7 +149,7 @@ namespace IrasBasic.Activitys
 			SetInfoText(string.Empty);
 			// Setup is posted so that it runs after the view has been laid out, once the container
 			// is attached.
-			bool ret = containerView.Post(new System.Action(Setup));
+			containerView.Post(new System.Action(Setup));
 			alarmListModel = project.AlarmModel;
 			UpdateLanguage();
 			return v;
@@ -388,8 +388,8 @@ namespace IrasBasic.Activitys
 						}
 						else
 						{
-							bool b1 = expandWorkaroundList.ExpandGroup(gpos);
-							bool setCh = expandWorkaroundList.SetSelectedChild(gpos, cpos, true);
+							expandWorkaroundList.ExpandGroup(gpos);
+							expandWorkaroundList.SetSelectedChild(gpos, cpos, true);
 							ptopos = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForChild(gpos, cpos));
 						}
 						// Flat positions count both groups and expanded children, so the position
@@ -443,9 +443,7 @@ namespace IrasBasic.Activitys
 		private BitmapFactory.Options GetScaledDimensions(byte[] _bmp)
 		{
 			BitmapFactory.Options options = new BitmapFactory.Options() { InJustDecodeBounds = true };
-			Bitmap myBitmap_ = BitmapFactory.DecodeByteArray(_bmp, 0, _bmp.Length, options);
-			int imageHeight = options.OutHeight;
-			int imageWidth = options.OutWidth;
+			BitmapFactory.DecodeByteArray(_bmp, 0, _bmp.Length, options);
 			return options;
 		}
 
@@ -510,7 +508,7 @@ namespace IrasBasic.Activitys
 
 		private void SetLayerButtonText(CheckedTextView button, string name, List<EventInfo> events)
 		{
-			bool ret = button.Post(() =>
+			button.Post(() =>
 			{
 				if (events != null && events.Count > 0)
 				{
@@ -771,7 +769,7 @@ namespace IrasBasic.Activitys
 			View focus = MainActivity.Instance.CurrentFocus;
 			if (focus != null)
 			{
-				bool result = imm.HideSoftInputFromWindow(focus.WindowToken, HideSoftInputFlags.None);
+				imm.HideSoftInputFromWindow(focus.WindowToken, HideSoftInputFlags.None);
 			}
 			alarmListModel.FC();
 			if (expandableListAdapter != null)
@@ -801,8 +799,8 @@ namespace IrasBasic.Activitys
 					}
 					else
 					{
-						bool b1 = expandWorkaroundList.ExpandGroup(gpos);
-						bool setCh = expandWorkaroundList.SetSelectedChild(gpos, cpos, true);
+						expandWorkaroundList.ExpandGroup(gpos);
+						expandWorkaroundList.SetSelectedChild(gpos, cpos, true);
 						ptopos = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForChild(gpos, cpos));
 					}
 					expandWorkaroundList.SetItemChecked(ptopos, true);
@@ -822,7 +820,7 @@ namespace IrasBasic.Activitys
 			View focus = MainActivity.Instance.CurrentFocus;
 			if (focus != null)
 			{
-				bool result = imm.HideSoftInputFromWindow(focus.WindowToken, HideSoftInputFlags.None);
+				imm.HideSoftInputFromWindow(focus.WindowToken, HideSoftInputFlags.None);
 			}
 			if (RevisionOverview_expl != null)
 			{
@@ -849,8 +847,8 @@ namespace IrasBasic.Activitys
 					}
 					else
 					{
-						bool b1 = RevisionOverviewExplVw.ExpandGroup(gpos);
-						bool setCh = RevisionOverviewExplVw.SetSelectedChild(gpos, cpos, true);
+						RevisionOverviewExplVw.ExpandGroup(gpos);
+						RevisionOverviewExplVw.SetSelectedChild(gpos, cpos, true);
 						ptopos = RevisionOverviewExplVw.GetFlatListPosition(ExpandableListView.GetPackedPositionForChild(gpos, cpos));
 						// A single match is also loaded into the detail list directly, since there
 						// is no further match to step to.
@@ -879,7 +877,7 @@ namespace IrasBasic.Activitys
 		private void OnHistoryFilterClick(object sender, System.EventArgs e)
 		{
 			Intent intent = new Intent(MainActivity.Instance, typeof(FilterSettingsActivity));
-			Intent myIntent = intent.PutExtra("fileofProject", "Im FILTER Fragment aufgerufen");
+			intent.PutExtra("fileofProject", "Im FILTER Fragment aufgerufen");
 			StartActivityForResult(intent, 100);
 		}
 		private void OnboxresetClick(object sender, System.EventArgs e)
@@ -901,7 +899,7 @@ namespace IrasBasic.Activitys
 		private void togglebmzSortieren(object sender, System.EventArgs e)
 		{
 			Intent intent = new Intent(MainActivity.Instance, typeof(FilterSettingsActivity));
-			Intent myIntent = intent.PutExtra("fileofProject", "Im FILTER Fragment aufgerufen");
+			intent.PutExtra("fileofProject", "Im FILTER Fragment aufgerufen");
 			StartActivityForResult(intent, 100);
 		}
 		private void OnListScroll(object sender, AbsListView.ScrollEventArgs e)
@@ -1310,10 +1308,10 @@ namespace IrasBasic.Activitys
 			{
 				if (RevisionOverviewExplVw.IsGroupExpanded(e.GroupPosition))
 				{
-					bool b0 = RevisionOverviewExplVw.CollapseGroup(e.GroupPosition);
+					RevisionOverviewExplVw.CollapseGroup(e.GroupPosition);
 					return;
 				}
-				bool a1 = RevisionOverviewExplVw.ExpandGroup(e.GroupPosition);
+				RevisionOverviewExplVw.ExpandGroup(e.GroupPosition);
 				return;
 			}
 			RevisionOverviewExplVw.SetItemChecked(ptopos, true);
@@ -1355,12 +1353,12 @@ namespace IrasBasic.Activitys
 			{
 				if (expandWorkaroundList.IsGroupExpanded(e.GroupPosition))
 				{
-					bool b0 = expandWorkaroundList.CollapseGroup(e.GroupPosition);
+					expandWorkaroundList.CollapseGroup(e.GroupPosition);
 					return;
 				}
 				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
 				{
-					bool b1 = expandWorkaroundList.ExpandGroup(e.GroupPosition);
+					expandWorkaroundList.ExpandGroup(e.GroupPosition);
 					return;
 				}
 			}
@@ -1388,7 +1386,7 @@ namespace IrasBasic.Activitys
 				{
 					if (alarmListModel.SelectedEvent != null)
 					{
-						string pdfUrl = project.Api.GetPdfUrlForEvent((EventInfo)alarmListModel.SelectedEvent);
+						string pdfUrl = project.Api.GetPdfUrlForEvent(alarmListModel.SelectedEvent);
 						MB.get_C().T(pdfUrl, alarmListModel.SelectedEvent.MediaKey, MainActivity.Instance, project);
 					}
 				}
@@ -1534,7 +1532,7 @@ namespace IrasBasic.Activitys
 		{
 			if (expandWorkaroundList != null)
 			{
-				bool ret = expandWorkaroundList.Post(new Action(ReselectCurrentItem));
+				expandWorkaroundList.Post(new Action(ReselectCurrentItem));
 			}
 		}
 
@@ -1548,10 +1546,10 @@ namespace IrasBasic.Activitys
 			{
 				expandWorkaroundList.SetSelection(expandWorkaroundList.SelectedItemPosition);
 				expandWorkaroundList.Selected = true;
-				bool focused = expandWorkaroundList.RequestFocus();
+				expandWorkaroundList.RequestFocus();
 				expandWorkaroundList.SoundEffectsEnabled = false;
 				expandWorkaroundList.ItemClick -= MapViewListClickEvenHandler;
-				bool clicked = expandWorkaroundList.PerformItemClick(expandWorkaroundList.Adapter.GetView(expandWorkaroundList.SelectedItemPosition, null, expandWorkaroundList), 0, 0L);
+				expandWorkaroundList.PerformItemClick(expandWorkaroundList.Adapter.GetView(expandWorkaroundList.SelectedItemPosition, null, expandWorkaroundList), 0, 0L);
 				expandWorkaroundList.ItemClick += MapViewListClickEvenHandler;
 				expandWorkaroundList.SoundEffectsEnabled = true;
 			}
@@ -1610,7 +1608,7 @@ namespace IrasBasic.Activitys
 					{
 						filterTabBar.RemoveView(cbdict[layerId]);
 					}
-					bool removed = cbdict.Remove(layerId);
+					cbdict.Remove(layerId);
 				}
 				InitializeLayerButtons();
 
@@ -2020,7 +2018,7 @@ namespace IrasBasic.Activitys
 			if (project.Api.FatIsReadable)
 			{
 				Intent intent = new Intent(MainActivity.Instance, typeof(FatActivity));
-				Intent myIntent = intent.PutExtra("ProjectId", project.BoxIdentifier);
+				intent.PutExtra("ProjectId", project.BoxIdentifier);
 				StartActivity(intent);
 			}
 		}
@@ -2030,21 +2028,21 @@ namespace IrasBasic.Activitys
 			if (project.FbfModel.fbfKonfiguration == null || project.FbfModel.fbfKonfiguration.active != 0)
 			{
 				Intent intent = new Intent(MainActivity.Instance, typeof(FbfActivity));
-				Intent myIntent = intent.PutExtra("a", project.BoxIdentifier);
+				intent.PutExtra("a", project.BoxIdentifier);
 				StartActivity(intent);
 			}
 		}
 		private void onSettings(object sender, System.EventArgs e)
 		{
 			Intent nextScreen = new Intent(MainActivity.Instance, typeof(Preferences));
-			Intent intent4 = nextScreen.SetAction("android.intent.action.MAIN");
-			Intent intent3 = nextScreen.AddCategory("android.intent.category.PREFERENCE");
+			nextScreen.SetAction("android.intent.action.MAIN");
+			nextScreen.AddCategory("android.intent.category.PREFERENCE");
 			StartActivity(nextScreen);
 		}
 		private void onNora(object sender, System.EventArgs e)
 		{
 			Intent intent = new Intent(MainActivity.Instance, typeof(NoraActivity));
-			Intent myIntent = intent.PutExtra(Application.Context.Resources.GetString(Resource.String.general_key_irasproject), project.BoxIdentifier);
+			intent.PutExtra(Application.Context.Resources.GetString(Resource.String.general_key_irasproject), project.BoxIdentifier);
 			StartActivity(intent);
 		}
 		private void onclose_Map_layer(object sender, System.EventArgs e)
@@ -2060,8 +2058,7 @@ namespace IrasBasic.Activitys
 			try
 			{
 				revEvent = (revisionTV.Adapter as RevisionEventListAdapter)[position];
-				MainActivity main = MainActivity.Instance;
-				main.openrevisionDialog(revEvent.ObjectName, revEvent.bmzNr, (long)revEvent.gruppe, revEvent.melder, project.BoxIdentifier);
+				MainActivity.Instance.openrevisionDialog(revEvent.ObjectName, revEvent.bmzNr, revEvent.gruppe, revEvent.melder, project.BoxIdentifier);
 			}
 			catch
 			{
@@ -2077,7 +2074,7 @@ namespace IrasBasic.Activitys
 					List<RevisionHistory> revHisLI = project.Api.GetRevisionHistoryList();
 					if (revHisLI != null && revHisLI.Count > 0)
 					{
-						bool posted = revisionhistoryTV.Post(() =>
+						revisionhistoryTV.Post(() =>
 						{
 							if (revisionhistoryTV.Adapter == null)
 							{
@@ -2112,7 +2109,7 @@ namespace IrasBasic.Activitys
 					if (project.Api.GetRevisionOverviewReceived())
 					{
 						List<JSONRevisionOverviewElement> overview = project.Api.GetRevisionOverviewList();
-						bool posted = RevisionOverviewExplVw.Post(() =>
+						RevisionOverviewExplVw.Post(() =>
 						{
 							if (RevisionOverviewExplVw.Adapter == null)
 							{
@@ -2134,12 +2131,12 @@ namespace IrasBasic.Activitys
 					{
 						// The loading state is posted through revisionTV but changes only the
 						// overview list and its progress bar.
-						bool posted = revisionTV.Post(new Action(ShowRevisionOverviewLoading));
+						revisionTV.Post(new Action(ShowRevisionOverviewLoading));
 					}
 					List<RevisionHistory> PollLogs = project.Api.GetRevisionHistoryList();
 					if (PollLogs != null && PollLogs.Count > 0)
 					{
-						bool posted = revisionhistoryTV.Post(() =>
+						revisionhistoryTV.Post(() =>
 						{
 							if (revisionhistoryTV.Adapter == null)
 							{
@@ -2179,7 +2176,7 @@ namespace IrasBasic.Activitys
 					if (project.Api.GetRevisionDataReceived())
 					{
 						List<JSONRevisionEvent> revEvents = project.Api.GetCurrentRevisionEvents();
-						bool posted = revisionTV.Post(() =>
+						revisionTV.Post(() =>
 						{
 							if (revisionTV.Adapter == null)
 							{
@@ -2198,7 +2195,7 @@ namespace IrasBasic.Activitys
 					}
 					else
 					{
-						bool posted = revisionTV.Post(new Action(ShowRevisionEventsLoading));
+						revisionTV.Post(new Action(ShowRevisionEventsLoading));
 					}
 				}
 			}
@@ -2233,7 +2230,7 @@ namespace IrasBasic.Activitys
 				{
 					LinearLayout connectionStatusBar = v.FindViewById<LinearLayout>(Resource.Id.connection_bar);
 					connectionColor = color;
-					connectionStatusBar.SetBackgroundColor((Color)color);
+					connectionStatusBar.SetBackgroundColor(color);
 				}
 				// The Tag changes only on a state transition, not on every refresh.
 				if (project.Api.IsConnected)
