@@ -258,16 +258,13 @@ namespace IrasBasic.Activitys{
         protected override Dialog OnCreateDialog(int id)
         {
             AlertDialog.Builder builder = new AlertDialog.Builder(this, Resource.Style.AlertDialog_Theme);
-            AlertDialog.Builder builder2 = builder.SetIconAttribute(Android.Resource.Attribute.AlertDialogIcon);
-            AlertDialog.Builder builder3 = builder;
+            builder.SetIconAttribute(Android.Resource.Attribute.AlertDialogIcon);
 
-            string pPositive = Txt.Get(Text.Cancel);
-
-            AlertDialog.Builder builder4 = builder3.SetNegativeButton(pPositive, delegate {
+            builder.SetNegativeButton(Txt.Get(Text.Cancel), delegate {
             });
             if (id == 1){
-                AlertDialog.Builder builder5 = builder.SetTitle(Txt.Get(Text.FatSilenceQuestion));
-                AlertDialog.Builder builder6 = builder.SetPositiveButton(Txt.Get(Text.FatSilence), new EventHandler<DialogClickEventArgs>(this.dialog_silence_clicked));
+                builder.SetTitle(Txt.Get(Text.FatSilenceQuestion));
+                builder.SetPositiveButton(Txt.Get(Text.FatSilence), new EventHandler<DialogClickEventArgs>(this.dialog_silence_clicked));
                 return builder.Create();
             }
             return null;

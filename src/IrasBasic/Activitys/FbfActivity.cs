@@ -219,7 +219,7 @@ namespace IrasBasic.Activitys
 						}
 		
 
-					});;
+					});
 			}
         }
 

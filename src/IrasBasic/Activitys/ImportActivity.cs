@@ -118,7 +118,7 @@ namespace IrasBasic.Activitys
 
 					var x = new XmlSerializer(typeof(List<IrasProjectUserSettings>));
 
-					var ss = istream.Read(projectsEncripted, 0, projectsEncripted.Length);
+					istream.Read(projectsEncripted, 0, projectsEncripted.Length);
 					var passwHash = new byte[16];
 
 					var xmlInput = Encoding.Default.GetString(projectsEncripted);
@@ -140,7 +140,7 @@ namespace IrasBasic.Activitys
 						;
 					var passget = new EditText(this);
 
-					var passgetBuilder = alert.SetView(passget);
+					alert.SetView(passget);
 					passget.Text = "";
 					alert.SetPositiveButton(Txt.Get(Text.BtnOkText),
 						(s, e) =>
@@ -163,7 +163,7 @@ namespace IrasBasic.Activitys
 								finally
 								{
 									if (reader != null)
-										((IDisposable)reader).Dispose();
+										reader.Dispose();
 								}
 
 								btnOk.Click += Export_Click;
@@ -176,7 +176,7 @@ namespace IrasBasic.Activitys
 							catch (Exception ex)
 							{
 								var builder2 = new AlertDialog.Builder(this);
-								var alert2 = builder2
+								builder2
 									.SetTitle(Txt.Get(Text.ProjectImportPasswordIncorrectTitle))
 									.SetMessage(Txt.Get(Text.ProjectImportPasswordIncorrectMessage))
 									.SetPositiveButton(Txt.Get(Text.OkBtn), (s2, e2) => { })
@@ -191,7 +191,7 @@ namespace IrasBasic.Activitys
 				catch (Exception e)
 				{
 					var builder = new AlertDialog.Builder(this);
-					var alert = builder
+					builder
 						.SetTitle(Txt.Get(Text.ProjectImportErrorTitle))
 						.SetMessage(Txt.Get(Text.ProjectImportErrorMessage))
 						.SetPositiveButton(Txt.Get(Text.ProjectImportErrorOkButton), (s, e2) => { })
@@ -230,9 +230,9 @@ namespace IrasBasic.Activitys
 					;
 				var passget = new EditText(this);
 
-				var passgetBuilder = alert.SetView(passget);
+				alert.SetView(passget);
 				passget.Text = Txt.Get(Text.ProjectExportPasswordDefault) + DateTime.Now.ToShortDateString();
-				var passBtnsetBuilder = alert
+				alert
 					.SetPositiveButton(Txt.Get(Text.ProjectExportPasswordYestButton),
 					(s, e2) =>
 					{
@@ -243,7 +243,7 @@ namespace IrasBasic.Activitys
 							;
 						var passwordInput = new EditText(this);
 
-						var passwordInputBuilder = passwordAlert.SetView(passwordInput);
+						passwordAlert.SetView(passwordInput);
 						passwordInput.Text = string.Empty;
 						passwordAlert
 							.SetPositiveButton(Txt.Get(Text.BtnOkText),
@@ -271,10 +271,10 @@ namespace IrasBasic.Activitys
 									System.IO.File.WriteAllText(path2, xtxt);
 
 									var intenddd = new Intent();
-									var intend2 = intenddd.SetAction(Intent.ActionSend);
+									intenddd.SetAction(Intent.ActionSend);
 									var uri = Android.Net.Uri.Parse("file://" + path2);
-									var intend6 = intenddd.PutExtra(Intent.ExtraStream, uri);
-									var intend3 = intenddd.SetType("text/plain");
+									intenddd.PutExtra(Intent.ExtraStream, uri);
+									intenddd.SetType("text/plain");
 
 									StartActivity(Intent.CreateChooser(intenddd, Txt.Get(Text.ProjectExportSnedDialogTitle)));
 								}

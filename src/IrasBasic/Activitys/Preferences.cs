@@ -125,9 +125,7 @@ namespace IrasBasic.Activitys
 
 			if (header.Id == Resource.Id.headerimport) {
 				Intent i = new Intent(this, typeof(ImportActivity));				
-				// PutExtra returns the same intent, so i already carries the referrer package
-				// name.
-				Intent j = i.PutExtra(Intent.ExtraReferrer, Resources.GetString(Resource.String.general_packagename));
+				i.PutExtra(Intent.ExtraReferrer, Resources.GetString(Resource.String.general_packagename));
 				StartActivity(i);
 			}			
 			if (header.Id == Resource.Id.headerlicenses) {
