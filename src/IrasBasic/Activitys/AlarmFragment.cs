@@ -68,8 +68,8 @@ namespace IrasBasic.Activitys
 
 		private TextView infoTV, projectName;
 		private static AlarmFragment instance;
-		private JSONRevisionOverviewElement currentButtonIndex;
-		private int olded_image_layer;
+		private JSONRevisionOverviewElement selectedOverviewElement;
+		private int lastShownLayer;
 		private NC alarmListModel;
 		private Dictionary<int, CheckedTextView> cbdict;
 		private object eventImageLock = new object();
@@ -330,7 +330,7 @@ namespace IrasBasic.Activitys
 		private void FillHistoryView()
 		{
 			cbdict[alarmListModel.RB].Checked = true;
-			if (olded_image_layer != LayerCodes.BOXHISTORY_LAYER)
+			if (lastShownLayer != LayerCodes.BOXHISTORY_LAYER)
 			{
 				layerNameTV.Text = alarmListModel.TB[alarmListModel.RB].Name;
 				MoveContainers(ContainerState.History);
@@ -503,7 +503,7 @@ namespace IrasBasic.Activitys
 			{
 				FillAlarmView();
 			}
-			olded_image_layer = alarmListModel.RB;
+			lastShownLayer = alarmListModel.RB;
 		}
 
 		private void SetLayerButtonText(CheckedTextView button, string name, List<EventInfo> events)
@@ -915,7 +915,7 @@ namespace IrasBasic.Activitys
 		/// </summary>
 		private void InitializeLayerButtons()
 		{
-			olded_image_layer = LayerCodes.ILLEGAL_vLAYER;
+			lastShownLayer = LayerCodes.ILLEGAL_vLAYER;
 			cbdict = new Dictionary<int, CheckedTextView>();
 			cbdict.Add(LayerCodes.EXTERNALRESPONSE_LAYER, v.FindViewById<CheckedTextView>(Resource.Id.cb_external_response));
 			cbdict.Add(LayerCodes.BOXHISTORY_LAYER, v.FindViewById<CheckedTextView>(Resource.Id.cb_boxhistory));
@@ -966,7 +966,7 @@ namespace IrasBasic.Activitys
 			int LayerID = (int)(sender as View).Tag;
 			if (LayerID != LayerCodes.REVISION_vLAYER || (project != null && project.Api != null && project.Api.RevisionIsAllowed))
 			{
-				olded_image_layer = LayerCodes.ILLEGAL_vLAYER;
+				lastShownLayer = LayerCodes.ILLEGAL_vLAYER;
 				alarmListModel.LC(LayerID, true);
 			}
 		}
@@ -1323,7 +1323,7 @@ namespace IrasBasic.Activitys
 			{
 				try
 				{
-					currentButtonIndex = jSONRevisionOverviewElement;
+					selectedOverviewElement = jSONRevisionOverviewElement;
 					LoadCurrentRevisionEvents();
 				}
 				catch
@@ -2007,7 +2007,7 @@ namespace IrasBasic.Activitys
 				{
 					if (project.Api.RevisionIsAllowed)
 					{
-						olded_image_layer = LayerCodes.ILLEGAL_vLAYER;
+						lastShownLayer = LayerCodes.ILLEGAL_vLAYER;
 						alarmListModel.LC(LayerCodes.REVISION_vLAYER, true);
 					}
 				}
@@ -2180,11 +2180,11 @@ namespace IrasBasic.Activitys
 						{
 							if (revisionTV.Adapter == null)
 							{
-								revisionTV.Adapter = new RevisionEventListAdapter(MainActivity.Instance, project, revEvents, currentButtonIndex);
+								revisionTV.Adapter = new RevisionEventListAdapter(MainActivity.Instance, project, revEvents, selectedOverviewElement);
 							}
 							else
 							{
-								(revisionTV.Adapter as RevisionEventListAdapter).SetNewListAndRefresh(revEvents, currentButtonIndex);
+								(revisionTV.Adapter as RevisionEventListAdapter).SetNewListAndRefresh(revEvents, selectedOverviewElement);
 							}
 							revisionTV.DeferNotifyDataSetChanged();
 							System.Threading.Thread.Sleep(100);

@@ -116,7 +116,7 @@ namespace IrasBasic.Activitys
 
 					btnCancel.Click += Cancel_Click;
 
-					var x = new XmlSerializer(typeof(List<IrasProjectUserSettings>));
+					var serializer = new XmlSerializer(typeof(List<IrasProjectUserSettings>));
 
 					istream.Read(projectsEncripted, 0, projectsEncripted.Length);
 					var passwHash = new byte[16];
@@ -158,7 +158,7 @@ namespace IrasBasic.Activitys
 								TextReader reader = new StringReader(xmlDecripted);
 								try
 								{
-									projects = (List<IrasProjectUserSettings>)x.Deserialize(reader);
+									projects = (List<IrasProjectUserSettings>)serializer.Deserialize(reader);
 								}
 								finally
 								{
@@ -270,13 +270,13 @@ namespace IrasBasic.Activitys
 									"<d>" + "</d>" + "</Projects>";
 									System.IO.File.WriteAllText(path2, xtxt);
 
-									var intenddd = new Intent();
-									intenddd.SetAction(Intent.ActionSend);
+									var sendIntent = new Intent();
+									sendIntent.SetAction(Intent.ActionSend);
 									var uri = Android.Net.Uri.Parse("file://" + path2);
-									intenddd.PutExtra(Intent.ExtraStream, uri);
-									intenddd.SetType("text/plain");
+									sendIntent.PutExtra(Intent.ExtraStream, uri);
+									sendIntent.SetType("text/plain");
 
-									StartActivity(Intent.CreateChooser(intenddd, Txt.Get(Text.ProjectExportSnedDialogTitle)));
+									StartActivity(Intent.CreateChooser(sendIntent, Txt.Get(Text.ProjectExportSnedDialogTitle)));
 								}
 								catch (Exception ex)
 								{
@@ -322,7 +322,7 @@ namespace IrasBasic.Activitys
 
 		public static byte[] Decrypt(byte[] input, byte[] key, byte[] initializationVector)
 		{
-			using (MemoryStream msEncrypt = new MemoryStream())
+			using (MemoryStream msDecrypt = new MemoryStream())
 			{
 				using (Aes aesAlg = Aes.Create())
 				{
@@ -333,11 +333,11 @@ namespace IrasBasic.Activitys
 					aesAlg.Padding = PaddingMode.PKCS7;
 
 					// Create a decryptor to perform the stream transform.
-					using (CryptoStream cryptoStream = new CryptoStream(msEncrypt, aesAlg.CreateDecryptor(key, initializationVector), CryptoStreamMode.Write))
+					using (CryptoStream cryptoStream = new CryptoStream(msDecrypt, aesAlg.CreateDecryptor(key, initializationVector), CryptoStreamMode.Write))
 					{
 						cryptoStream.Write(input, 0, input.Length);
 						cryptoStream.Close();
-						return msEncrypt.ToArray();
+						return msDecrypt.ToArray();
 					}
 				}
 			}

@@ -532,13 +532,13 @@ namespace IrasBasic.Activitys
                     builder5.SetTitle("");
 
                     Context mContext = ApplicationContext;
-                    int Build = mContext.PackageManager.GetPackageInfo(mContext.PackageName, 0).VersionCode;
+                    int buildNumber = mContext.PackageManager.GetPackageInfo(mContext.PackageName, 0).VersionCode;
 
                     // 2. Chain together various setter methods to set the dialog characteristics
                     builder5.SetPositiveButton(Txt.Get(Text.Ok), delegate
                     {                        
                     });
-                    builder5.SetMessage(Build.ToString());
+                    builder5.SetMessage(buildNumber.ToString());
                     // 3. Get the AlertDialog from create()
                     return builder5.Create();
 
@@ -674,7 +674,7 @@ namespace IrasBasic.Activitys
             StartActivity(openform);
         }
         
-        public void createFireDialog(String _bla)
+        public void createFireDialog(String _message)
         {
             // Marshalled to the UI thread because fire messages may arrive from background work.
             Instance.RunOnUiThread(() =>{
@@ -683,7 +683,7 @@ namespace IrasBasic.Activitys
             // run again so the new message is shown.
             RemoveDialog(DIALOG_FIRE);
             Bundle args = new Bundle();
-            args.PutString(DIALOG_NOTE_ARG_TITLE, _bla);
+            args.PutString(DIALOG_NOTE_ARG_TITLE, _message);
             ShowDialog(DIALOG_FIRE, args);
 
                 });                  
