@@ -33,8 +33,8 @@ namespace IrasBasic.Activitys
             MB.get_C().J(this);
 			OverridePendingTransition(Resource.Animation.fade_in,Resource.Animation.fade_out);
 			SetContentView(Resource.Layout.fbf);
-			// A missing project id becomes empty, which makes GetPresetApi fall through to
-			// IrasProject.InputProject when it returns null.
+			// A missing project id becomes empty; an id that finds no project falls back to the
+			// selected project.
 			var _projectID = Intent.GetStringExtra("a") ?? string.Empty;
 
 			_project = XB.H.V(_projectID) ?? XB.H.U;

@@ -215,8 +215,8 @@ namespace IrasBasic.Activitys
                 {
                     string url = extra.GetString("pushurl");
                     IrasProject target = XB.H.V(url);
-                    // GetProject may return null or the IrasProject.Null placeholder. Both mean no
-                    // matching project, and the push URL is then ignored.
+                    // The lookup may return null or the IrasProject.EmptyProject placeholder. Both
+                    // mean no matching project, and the push URL is then ignored.
                     if (target != null && target != IrasProject.EmptyProject)
 
                     {
@@ -457,7 +457,7 @@ namespace IrasBasic.Activitys
                                     // get project by url
                                     string uniqueUrl = args.GetString(DIALOG_NOTE_ARG_UNIQUEURL);
                                     // A missing URL becomes empty and a missing project becomes
-                                    // IrasProject.Null, so SetNoteAsync always has an object to
+                                    // IrasProject.EmptyProject, so SetNoteAsync always has an object to
                                     // call on.
                                     if (uniqueUrl == null)
                                         uniqueUrl = string.Empty;
@@ -617,8 +617,8 @@ namespace IrasBasic.Activitys
                         else
                             downloadPath = Android.OS.Environment.ExternalStorageDirectory.Path + "/" + Android.OS.Environment.DirectoryDownloads;
 
-                    // IrasDownloadManager reports completion through DownloadFinished, because
-                    // this activity was passed to Init.
+                    // DownloadHelper reports completion through DownloadFinished, because this
+                    // activity was passed to Register.
                     DownloadHelper.StartDownload(UriHelper.Create(protocolUri), fileName, Txt.Get(Text.ExportOptionDownloadNotification), mimeType, downloadPath);
                    
                 }
@@ -761,7 +761,7 @@ namespace IrasBasic.Activitys
             projectList.ItemClick += (object sender, AdapterView.ItemClickEventArgs e) => {
                 IrasProject project = ((IrasListAdapter)projectList.Adapter)[e.Position];
                 
-                // A tap only sets CurrentProject on the handler. The fragment and list highlight
+                // A tap only sets the selected project in the store. The fragment and list highlight
                 // are updated through SelectedProjectChanged.
                 XB.H.U = project;
             };
