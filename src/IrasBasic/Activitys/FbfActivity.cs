@@ -33,8 +33,8 @@ namespace IrasBasic.Activitys
             MB.get_C().J(this);
 			OverridePendingTransition(Resource.Animation.fade_in,Resource.Animation.fade_out);
 			SetContentView(Resource.Layout.fbf);
-			// A missing project id becomes empty, which makes GetPresetApi fall through to
-			// IrasProject.InputProject when it returns null.
+			// A missing project id becomes empty; an id that finds no project falls back to the
+			// selected project.
 			var _projectID = Intent.GetStringExtra("a") ?? string.Empty;
 
 			_project = XB.H.V(_projectID) ?? XB.H.U;
@@ -118,7 +118,7 @@ namespace IrasBasic.Activitys
 
         /// <summary>
         /// Called by the model whenever indicator states change, possibly off the UI thread, so
-        /// each view update is marshalled with RunOnUiThread. Mode 0 shows the colour, BLINK shows
+        /// each view update is marshalled with RunOnUiThread. Mode On shows the colour, BLINK shows
         /// the blink drawable and OFF removes the view from the layout. Any other mode leaves the
         /// view as it was.
         /// </summary>
@@ -130,7 +130,7 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.FbfWpislLesenLedStateGet(key) == 0)
+							if(Model.FbfWpislLesenLedStateGet(key) == LedState_e.On)
 							{
 								LedButtons[key].Visibility = ViewStates.Visible;
 								var color = Model.FbfWPLesenColorGet(key);
@@ -184,7 +184,7 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.FbfWpislLesenLedSet(key) == 0)
+							if(Model.FbfWpislLesenLedSet(key) == LedState_e.On)
 							{
 								KeyButtons[key].Visibility = ViewStates.Visible;
 								var color = Model.FbfWPLesenColorBlinkGet(key);
@@ -219,7 +219,7 @@ namespace IrasBasic.Activitys
 						}
 		
 
-					});;
+					});
 			}
         }
 

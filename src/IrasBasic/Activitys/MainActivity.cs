@@ -44,13 +44,13 @@ namespace IrasBasic.Activitys
 	public class MainActivity : Activity, IProjectStoreConsumer, IDownloadFinished
 	{
         // rev
-        public static int DIALOG_REVISONITEM = 0;
-        public static int DIALOG_START_REVSION = 1;
-        public static int DIALOG_EXPORTREVISION = 3;           
-        public static int DIALOG_EXPORTHISTORY = 4;        
-        public static int DIALOG_BUILDNR = 5;
-        public static int DIALOG_RESETBMZ = 6;
-        public static int DIALOG_FIRE = 7;
+        public const int DIALOG_REVISONITEM = 0;
+        public const int DIALOG_START_REVSION = 1;
+        public const int DIALOG_EXPORTREVISION = 3;           
+        public const int DIALOG_EXPORTHISTORY = 4;        
+        public const int DIALOG_BUILDNR = 5;
+        public const int DIALOG_RESETBMZ = 6;
+        public const int DIALOG_FIRE = 7;
         public static string DIALOG_PROJECT_ARG_BOXIDENTIFIER = "boxid";
         public static string DIALOG_NOTE_ARG_TITLE = "title";
         public static string DIALOG_NOTE_ARG_BMZ = "bmz";
@@ -146,10 +146,10 @@ namespace IrasBasic.Activitys
             alarmFragment = new AlarmFragment();
             // The commit allows state loss, so replacing the fragment does not throw if the
             // activity state has already been saved.
-            var count = FragmentManager.BeginTransaction().Replace(Resource.Id.root_frame, alarmFragment).CommitAllowingStateLoss();
+            FragmentManager.BeginTransaction().Replace(Resource.Id.root_frame, alarmFragment).CommitAllowingStateLoss();
             // Runs the transaction right away so alarmFragment is attached before UpdateLanguage
             // calls into it at the end of OnCreate.
-            var loaded = FragmentManager.ExecutePendingTransactions();
+            FragmentManager.ExecutePendingTransactions();
             alarmFragments = new Dictionary<string, AlarmFragment>();
 
             // Create ProjectBar
@@ -171,7 +171,7 @@ namespace IrasBasic.Activitys
                 SharedFiles.Delete();
 
                 // Start Notifictaion Service
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
 
                 // Load saved Preferences
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
@@ -188,7 +188,7 @@ namespace IrasBasic.Activitys
             }
             else if (!IsMyServiceRunning())
             {
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
             // Refreshed on every creation so the handler always points at the live activity,
             // including after recreation.
@@ -215,8 +215,8 @@ namespace IrasBasic.Activitys
                 {
                     string url = extra.GetString("pushurl");
                     IrasProject target = XB.H.V(url);
-                    // GetProject may return null or the IrasProject.Null placeholder. Both mean no
-                    // matching project, and the push URL is then ignored.
+                    // The lookup may return null or the IrasProject.EmptyProject placeholder. Both
+                    // mean no matching project, and the push URL is then ignored.
                     if (target != null && target != IrasProject.EmptyProject)
 
                     {
@@ -228,7 +228,7 @@ namespace IrasBasic.Activitys
             }
             if (!IsMyServiceRunning())
             {
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
         }
 
@@ -239,7 +239,7 @@ namespace IrasBasic.Activitys
             var work = IsMyServiceRunning();
             if (!IsMyServiceRunning())
             {
-                ComponentName cn = Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
+                Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
 
             if (XB.H != null)
@@ -328,7 +328,7 @@ namespace IrasBasic.Activitys
         public void OpenProjectDialog(string _identifier)
         {
             Intent openform = new Intent(this, typeof(ProjectSettingsActivity));
-            Intent boxId = openform.PutExtra(DIALOG_PROJECT_ARG_BOXIDENTIFIER, _identifier);
+            openform.PutExtra(DIALOG_PROJECT_ARG_BOXIDENTIFIER, _identifier);
             StartActivity(openform);
         }
 
@@ -403,9 +403,9 @@ namespace IrasBasic.Activitys
         {
             switch (id)
             {
-                // Case 0 is DIALOG_REVISONITEM, the note editor. Its values come from the args
-                // bundle under the DIALOG_NOTE_ARG keys.
-                case 0:                                        
+                // The note editor. Its values come from the args bundle under the DIALOG_NOTE_ARG
+                // keys.
+                case DIALOG_REVISONITEM:                                        
 
                     Android.Views.View view = LayoutInflater.From(this).Inflate(Resource.Layout.layout_input_dialog, null);
                     TextView textEditor = view.FindViewById<TextView>(Resource.Id.alert_text);
@@ -457,7 +457,7 @@ namespace IrasBasic.Activitys
                                     // get project by url
                                     string uniqueUrl = args.GetString(DIALOG_NOTE_ARG_UNIQUEURL);
                                     // A missing URL becomes empty and a missing project becomes
-                                    // IrasProject.Null, so SetNoteAsync always has an object to
+                                    // IrasProject.EmptyProject, so SetNoteAsync always has an object to
                                     // call on.
                                     if (uniqueUrl == null)
                                         uniqueUrl = string.Empty;
@@ -484,10 +484,10 @@ namespace IrasBasic.Activitys
                         {
                         }
                         });
-                        Android.App.AlertDialog.Builder notedialognegative = notedialog.SetNegativeButton(Txt.Get(Text.NoteCancel), AlertDialogOk);
+                        notedialog.SetNegativeButton(Txt.Get(Text.NoteCancel), AlertDialogOk);
                         return notedialog.Create();
 
-                case 1:
+                case DIALOG_START_REVSION:
                     Android.App.AlertDialog.Builder builder1 = new Android.App.AlertDialog.Builder(this);
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder dialog1 = builder1.SetIconAttribute(Resource.Drawable.Warning);
@@ -497,11 +497,11 @@ namespace IrasBasic.Activitys
                     else
                         dialog1.SetTitle(Txt.Get(Text.RevisionStartConfirm));
                     // Add the buttons
-                    Android.App.AlertDialog.Builder dialog1positive = builder1.SetPositiveButton(Txt.Get(Text.Ok), confirm_SetRevstatus);
-                    Android.App.AlertDialog.Builder dialog1negative = builder1.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
+                    builder1.SetPositiveButton(Txt.Get(Text.Ok), confirm_SetRevstatus);
+                    builder1.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
                     // 3. Get the AlertDialog from create()
                     return builder1.Create();
-                case 3:
+                case DIALOG_EXPORTREVISION:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder3 = new Android.App.AlertDialog.Builder(this);
 
@@ -509,10 +509,10 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog3 = builder3.SetTitle(Txt.Get(Text.RevisionHistoryExportOptions));
 
                     // 3. Add Options
-                    Android.App.AlertDialog.Builder dialog3 = builderdialog3.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
+                    builderdialog3.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder3.Create();
-                case 4:
+                case DIALOG_EXPORTHISTORY:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder4 = new Android.App.AlertDialog.Builder(this);
 
@@ -520,48 +520,48 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog4 = builder4.SetTitle(Txt.Get(Text.HistoryExportOptions));
 
                     // 3. Add Options
-                    Android.App.AlertDialog.Builder dialog4 = builderdialog4.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsHistory), ExportHistory_Clicked);
+                    builderdialog4.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsHistory), ExportHistory_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder4.Create();
 
-                case 5:
+                case DIALOG_BUILDNR:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder5 = new Android.App.AlertDialog.Builder(this);
 
                     // 2. Chain together various setter methods to set the dialog characteristics
-                    Android.App.AlertDialog.Builder builderdialog5 = builder5.SetTitle("");
+                    builder5.SetTitle("");
 
                     Context mContext = ApplicationContext;
-                    int Build = mContext.PackageManager.GetPackageInfo(mContext.PackageName, 0).VersionCode;
+                    int buildNumber = mContext.PackageManager.GetPackageInfo(mContext.PackageName, 0).VersionCode;
 
                     // 2. Chain together various setter methods to set the dialog characteristics
-                    Android.App.AlertDialog.Builder dialog5 = builder5.SetPositiveButton(Txt.Get(Text.Ok), delegate
+                    builder5.SetPositiveButton(Txt.Get(Text.Ok), delegate
                     {                        
                     });
-                    Android.App.AlertDialog.Builder dialog5m = builder5.SetMessage(Build.ToString());
+                    builder5.SetMessage(buildNumber.ToString());
                     // 3. Get the AlertDialog from create()
                     return builder5.Create();
 
-                case 6:
+                case DIALOG_RESETBMZ:
                     // Reset BMZ Dialog
                     Android.App.AlertDialog.Builder restartbmz = new Android.App.AlertDialog.Builder(this);
                     // 1. Instantiate an AlertDialog.Builder with its constructor
-                    Android.App.AlertDialog.Builder restartbmzdialog1 = restartbmz.SetIconAttribute(Resource.Drawable.Warning);
-                    Android.App.AlertDialog.Builder restartbmzdialog2 = restartbmz.SetTitle(Txt.Get(Text.ResetBmzConfirm));
+                    restartbmz.SetIconAttribute(Resource.Drawable.Warning);
+                    restartbmz.SetTitle(Txt.Get(Text.ResetBmzConfirm));
                     // Add the buttons
-                    Android.App.AlertDialog.Builder restartbmzdialogpositive = restartbmz.SetPositiveButton(Txt.Get(Text.Ok), Restart_CompleteBMZ);
-                    Android.App.AlertDialog.Builder restartbmzdialognegative = restartbmz.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
+                    restartbmz.SetPositiveButton(Txt.Get(Text.Ok), Restart_CompleteBMZ);
+                    restartbmz.SetNegativeButton(Txt.Get(Text.Cancel), AlertDialogOk);
                     // 3. Get the AlertDialog from create()
                     return restartbmz.Create();
-                case 7:
+                case DIALOG_FIRE:
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder builder7 = new Android.App.AlertDialog.Builder(this);
                         
                     // 2. Chain together various setter methods to set the dialog characteristics
-                    Android.App.AlertDialog.Builder builderdialog7 = builder7.SetTitle(Txt.Get(Text.FireMessage));                                        
-                    Android.App.AlertDialog.Builder builderdialog7positive = builder7.SetPositiveButton(Txt.Get(Text.Ok), delegate {
+                    builder7.SetTitle(Txt.Get(Text.FireMessage));                                        
+                    builder7.SetPositiveButton(Txt.Get(Text.Ok), delegate {
                     });
-                    Android.App.AlertDialog.Builder builderdialog7m = builder7.SetMessage(args.GetString(DIALOG_NOTE_ARG_TITLE));
+                    builder7.SetMessage(args.GetString(DIALOG_NOTE_ARG_TITLE));
                     return builder7.Create();
 
                 default:
@@ -617,9 +617,9 @@ namespace IrasBasic.Activitys
                         else
                             downloadPath = Android.OS.Environment.ExternalStorageDirectory.Path + "/" + Android.OS.Environment.DirectoryDownloads;
 
-                    // IrasDownloadManager reports completion through DownloadFinished, because
-                    // this activity was passed to Init.
-                    Download downloader = DownloadHelper.StartDownload(UriHelper.Create(protocolUri), fileName, Txt.Get(Text.ExportOptionDownloadNotification), mimeType, downloadPath);
+                    // DownloadHelper reports completion through DownloadFinished, because this
+                    // activity was passed to Register.
+                    DownloadHelper.StartDownload(UriHelper.Create(protocolUri), fileName, Txt.Get(Text.ExportOptionDownloadNotification), mimeType, downloadPath);
                    
                 }
             }
@@ -665,16 +665,16 @@ namespace IrasBasic.Activitys
         public void openrevisionDialog(String _text, int _bmz, long _zone, int _det, string _uniqueurl)
         {            
             Intent openform = new Intent(this, typeof(NoteEditActivity));
-            Intent text = openform.PutExtra(DIALOG_NOTE_ARG_TITLE, _text);
-            Intent bmz = openform.PutExtra(DIALOG_NOTE_ARG_BMZ, _bmz);
-            Intent zone = openform.PutExtra(DIALOG_NOTE_ARG_ZONE, _zone);
-            Intent det = openform.PutExtra(DIALOG_NOTE_ARG_DET, _det);
-            Intent uniqueurl = openform.PutExtra(DIALOG_NOTE_ARG_UNIQUEURL, _uniqueurl);
+            openform.PutExtra(DIALOG_NOTE_ARG_TITLE, _text);
+            openform.PutExtra(DIALOG_NOTE_ARG_BMZ, _bmz);
+            openform.PutExtra(DIALOG_NOTE_ARG_ZONE, _zone);
+            openform.PutExtra(DIALOG_NOTE_ARG_DET, _det);
+            openform.PutExtra(DIALOG_NOTE_ARG_UNIQUEURL, _uniqueurl);
             
             StartActivity(openform);
         }
         
-        public void createFireDialog(String _bla)
+        public void createFireDialog(String _message)
         {
             // Marshalled to the UI thread because fire messages may arrive from background work.
             Instance.RunOnUiThread(() =>{
@@ -683,7 +683,7 @@ namespace IrasBasic.Activitys
             // run again so the new message is shown.
             RemoveDialog(DIALOG_FIRE);
             Bundle args = new Bundle();
-            args.PutString(DIALOG_NOTE_ARG_TITLE, _bla);
+            args.PutString(DIALOG_NOTE_ARG_TITLE, _message);
             ShowDialog(DIALOG_FIRE, args);
 
                 });                  
@@ -702,7 +702,7 @@ namespace IrasBasic.Activitys
                 // Stop alarmpolling
                 MB.get_C().K();
 
-                bool result = MainActivity._instance.StopService(new Intent(MainActivity._instance, typeof(IrasBackgroundService)));
+                MainActivity._instance.StopService(new Intent(MainActivity._instance, typeof(IrasBackgroundService)));
                 
                 // Runs one second after StopService, so notifications posted while the service
                 // shuts down are cleared as well. CancelAll then removes anything left.
@@ -749,9 +749,9 @@ namespace IrasBasic.Activitys
 		public void DownloadFinished (Download dl)
 		{
 			var sendIntent = new Intent();
-			var msg = sendIntent.SetAction(Intent.ActionSend);
-			var text = sendIntent.PutExtra(Intent.ExtraStream, dl.FileUri);
-			var type = sendIntent.SetType(dl.MimeType);
+			sendIntent.SetAction(Intent.ActionSend);
+			sendIntent.PutExtra(Intent.ExtraStream, dl.FileUri);
+			sendIntent.SetType(dl.MimeType);
 			StartActivity(Intent.CreateChooser(sendIntent, Txt.Get(Text.ChooserForOpen)));
 		}
 
@@ -761,7 +761,7 @@ namespace IrasBasic.Activitys
             projectList.ItemClick += (object sender, AdapterView.ItemClickEventArgs e) => {
                 IrasProject project = ((IrasListAdapter)projectList.Adapter)[e.Position];
                 
-                // A tap only sets CurrentProject on the handler. The fragment and list highlight
+                // A tap only sets the selected project in the store. The fragment and list highlight
                 // are updated through SelectedProjectChanged.
                 XB.H.U = project;
             };
