@@ -13,9 +13,9 @@ namespace A
     internal static class AF
     {
         static object syncObject = new Object();
-        internal static void C(string b)
+        internal static void C(string fileName)
         {
-            Database.FileName = b;
+            Database.FileName = fileName;
         }
         internal static void D()
         {
@@ -25,7 +25,7 @@ namespace A
                 checkTableObject<FileDBEntry>();
                 checkTableObject<IrasProjectUserSettings>();
                 checkTableObject<EventInfoDB>();
-                checkTableObject<CF>();
+                checkTableObject<CachePreferences>();
                 checkTableObject<MacAndUDIDMap>();
             }
             catch (Exception ex)
@@ -182,10 +182,10 @@ namespace A
         }
 
         /// <summary>
-        /// Background-task form of E. Unlike E, an existing row with null Data is not refetched
-        /// here.
+        /// Background-task form of GetFileIfNeeded. Unlike GetFileIfNeeded, an existing row with
+        /// null Data is not refetched here.
         /// </summary>
-        internal static async Task<FileDBEntry> F(IrasProject projectRef, string sURL, bool bDownloadIfNecessary, string snapshotURL)
+        internal static async Task<FileDBEntry> GetFileIfNeededAsync(IrasProject projectRef, string sURL, bool bDownloadIfNecessary, string snapshotURL)
         {
             if (string.IsNullOrEmpty(sURL)) return null;
             return await Task.Factory.StartNew<FileDBEntry>(() =>
@@ -321,7 +321,7 @@ namespace A
         /// Bytes of Data stored for this box. SUM over no rows yields NULL, which parses to 0.
         /// Example: two entries of 1200 and 800 bytes give 2000.
         /// </summary>
-        internal static long J(IrasProject currentProjectRef)
+        internal static long CachedFileSize(IrasProject currentProjectRef)
         {
             lock (Database.Connection)
             {
@@ -348,7 +348,7 @@ namespace A
         /// before the event delete, so a failure there leaves the counter at 0 with files already
         /// gone.
         /// </summary>
-        internal static void K(IrasProject currentProjectRef)
+        internal static void ClearProjectCache(IrasProject currentProjectRef)
         {
             lock (Database.Connection)
             {
@@ -367,7 +367,7 @@ namespace A
 
         }
         /// <summary>
-        /// Same deletion as K for a bare box identifier, with no project counter to reset.
+        /// Same deletion as ClearProjectCache for a bare box identifier, with no project counter to reset.
         /// </summary>
         internal static void L(string sBoxMac)
         {
@@ -563,7 +563,7 @@ namespace A
         /// Replaces all settings with the given list. Drop, create and insert share one transaction
         /// so a failure rolls back to the old rows.
         /// </summary>
-        internal static void Q(List<IrasProjectUserSettings> list)
+        internal static void SaveUserSettings(List<IrasProjectUserSettings> list)
         {
             lock (Database.Connection)
             {
@@ -607,11 +607,11 @@ namespace A
         /// <summary>
         /// Returns the cache preferences for a box, or null when none are stored or reading fails.
         /// </summary>
-        internal static CF T(string sBoxUrl)
+        internal static CachePreferences GetCachePreferences(string sBoxUrl)
         {
             lock (Database.Connection)
             {
-                CF cachePreferences = null;
+                CachePreferences cachePreferences = null;
                 try
                 {
                     var query = Database.Connection.CreateCommand("SELECT rowid FROM [CacheStore] WHERE [BoxMAC] = ?", sBoxUrl).ExecuteScalar<string>();
@@ -619,7 +619,7 @@ namespace A
                     var itemExists = Int64.TryParse(query, out matches);
                     if (matches != 0)
                     {
-                        cachePreferences = Database.Connection.Get<CF>(sBoxUrl);
+                        cachePreferences = Database.Connection.Get<CachePreferences>(sBoxUrl);
                     }
                 }
                 catch (Exception ex)
@@ -635,7 +635,7 @@ namespace A
         /// <summary>
         /// Delete-then-insert keeps at most one preferences row per box.
         /// </summary>
-        internal static void U(CF cacheResult)
+        internal static void SetCachePreferences(CachePreferences cacheResult)
         {
             lock (Database.Connection)
             {
@@ -727,7 +727,7 @@ namespace A
             static SQLite.SQLiteConnection connection;
 
             /// <summary>
-            /// Must be set through C before the first Connection access; later changes have no
+            /// Must be set through SetFileName before the first Connection access; later changes have no
             /// effect once the connection exists.
             /// </summary>
             public static string FileName = "";

@@ -27,37 +27,37 @@ namespace A
         //состояния чекбоксов элементов списка
         private List<bool> checkedStates;
         
-        internal AG(object b, List<IrasBasic.IrasProjectUserSettings> e, bool g)
+        internal AG(object context, List<IrasBasic.IrasProjectUserSettings> settingsList, bool allowAll)
         {
-            if (b != null)
+            if (context != null)
             {
-                if (b is Activity)
+                if (context is Activity)
                 {
-                    this.activity = (b as Activity);
+                    this.activity = (context as Activity);
                     
                     // settingsList is shared with the caller; the parallel lists are sized from it
                     // once, so adding items later makes them mismatch and index out of range.
-                    this.settingsList = e;
+                    this.settingsList = settingsList;
                     
                     this.checkedStates = new List<bool>();
 
                     this.availability = new List<bool>();
                     
-                    this.allowAll = g;
+                    this.allowAll = allowAll;
                     
-                    int state = II.C(17410);
+                    int i = II.C(17410);
                     
-                    while (state < this.settingsList.Count)
+                    while (i < this.settingsList.Count)
                     {
                         this.checkedStates.Add(II.C(17414) != 0);
                         
                         this.availability.Add(II.C(17418) != 0);
 
-                        state += II.C(17422);
+                        i += II.C(17422);
                     }
                     
                     // An account counts as a match only when ServerUrl, UserName and Password all
-                    // agree with an entry from AF.P(); duplicate entries mark the same index
+                    // agree with an entry from LocalStorage.LoadUserSettings(); duplicate entries mark the same index
                     // again.
                     using (List<IrasBasic.IrasProjectUserSettings>.Enumerator enumerator = AF.P().GetEnumerator())
                     {
@@ -65,25 +65,25 @@ namespace A
                         {
                             IrasBasic.IrasProjectUserSettings userSettings = enumerator.Current;
                             
-                            int num = II.C(17426);
+                            int index = II.C(17426);
 
-                            while (num < this.settingsList.Count)
+                            while (index < this.settingsList.Count)
                             {
                                 //если URL, имя пользователя и пароль совпадают
-                                if (userSettings.ServerUrl == this.settingsList[num].ServerUrl
-                                    && (userSettings.UserName == this.settingsList[num].UserName
-                                        && userSettings.Password == this.settingsList[num].Password))
+                                if (userSettings.ServerUrl == this.settingsList[index].ServerUrl
+                                    && (userSettings.UserName == this.settingsList[index].UserName
+                                        && userSettings.Password == this.settingsList[index].Password))
                                 {
-                                    this.availability[num] = (II.C(17430) != 0);
+                                    this.availability[index] = (II.C(17430) != 0);
                                     
                                     // Matched accounts are pre-checked only when allowAll is off.
-                                    if (!g)
+                                    if (!allowAll)
                                     {
-                                        this.checkedStates[num] = (II.C(17434) != 0);
+                                        this.checkedStates[index] = (II.C(17434) != 0);
                                     }
                                 }
                                 
-                                num += II.C(17438);
+                                index += II.C(17438);
                             }
                         }
                     }
@@ -100,7 +100,7 @@ namespace A
             }
         }
         /// <summary>
-        /// Exposes the live checked list, so changes made by the caller show up in D and in
+        /// Exposes the live checked list, so changes made by the caller show up in CheckedSettings and in
         /// GetView.
         /// </summary>
         public List<bool> C
@@ -119,15 +119,15 @@ namespace A
             {
                 List<IrasProjectUserSettings> list = new List<IrasProjectUserSettings>();
                 
-                int num3 = II.C(17310);
+                int i = II.C(17310);
 
-                while (num3 < this.settingsList.Count)
+                while (i < this.settingsList.Count)
                 {
-                    if (this.checkedStates[num3])
+                    if (this.checkedStates[i])
                     {
-                        list.Add(this.settingsList[num3]);
+                        list.Add(this.settingsList[i]);
                     }
-                    num3 += II.C(17314);
+                    i += II.C(17314);
                 }
 
                 return list;
@@ -209,40 +209,40 @@ namespace A
                     //устанавливаем выбран/не выбран
                     checkBoxisItemSelected.Checked = this.checkedStates[position];
 
-                    TextView textView = view.FindViewById<TextView>(II.C(17330));
+                    TextView serverUrlView = view.FindViewById<TextView>(II.C(17330));
                     
-                    textView.SetTextSizeDirect(II.E(17334));
+                    serverUrlView.SetTextSizeDirect(II.E(17334));
                     
-                    textView.Text = irasProjectUserSettings.ServerUrl;
+                    serverUrlView.Text = irasProjectUserSettings.ServerUrl;
                     
-                    TextView textView2 = view.FindViewById<TextView>(II.C(17338));
+                    TextView projectNameView = view.FindViewById<TextView>(II.C(17338));
                     
-                    textView2.SetTextSizeDirect(II.E(17342));
+                    projectNameView.SetTextSizeDirect(II.E(17342));
                     
-                    textView2.Text = irasProjectUserSettings.ProjectName;
+                    projectNameView.Text = irasProjectUserSettings.ProjectName;
 
-                    TextView textView3 = view.FindViewById<TextView>(II.C(17346));
+                    TextView userNameView = view.FindViewById<TextView>(II.C(17346));
                     
-                    textView3.SetTextSizeDirect(II.E(17350));
+                    userNameView.SetTextSizeDirect(II.E(17350));
                     
-                    textView3.Text = irasProjectUserSettings.UserName;//имя пользователя
+                    userNameView.Text = irasProjectUserSettings.UserName;//имя пользователя
                     
-                    TextView textView4 = view.FindViewById<TextView>(II.C(17354));
+                    TextView passwordView = view.FindViewById<TextView>(II.C(17354));
                     
-                    textView4.SetTextSizeDirect(II.E(17358));
+                    passwordView.SetTextSizeDirect(II.E(17358));
                     
-                    textView4.Text = this.E(irasProjectUserSettings.Password);//пароль
+                    passwordView.Text = this.MaskPassword(irasProjectUserSettings.Password);//пароль
                     
-                    TextView textView5 = view.FindViewById<TextView>(II.C(17362));
+                    TextView statusView = view.FindViewById<TextView>(II.C(17362));
                     
-                    textView5.SetTextSizeDirect(II.E(17366));
+                    statusView.SetTextSizeDirect(II.E(17366));
 
                     // The status text and its colour both follow availability, so the two always
                     // agree.
                     string userWoiOption = availability[position] ? Txt.Get(Text.Доступен) : Txt.Get(Text.Занят);
-                    textView5.Text = userWoiOption;
+                    statusView.Text = userWoiOption;
                     
-                    textView5.SetTextColor(availability[position] ? new Android.Graphics.Color(II.C(17390), II.C(17394), II.C(17398)) : new Android.Graphics.Color(II.C(17378), II.C(17382), II.C(17386)));
+                    statusView.SetTextColor(availability[position] ? new Android.Graphics.Color(II.C(17390), II.C(17394), II.C(17398)) : new Android.Graphics.Color(II.C(17378), II.C(17382), II.C(17386)));
                 }
             }
 
@@ -252,16 +252,16 @@ namespace A
         /// Masks a password with one character per step through its length, so only its length is
         /// shown; a null b throws.
         /// </summary>
-        private string E(string b)
+        private string MaskPassword(string password)
         {
             string text = "";
 
-            int num = II.C(17402);
+            int i = II.C(17402);
 
-            while (num < b.Length)
+            while (i < password.Length)
             {
                 text += HI.C(42312);
-                num += II.C(17406);
+                i += II.C(17406);
             }
             
             return text;

@@ -4,10 +4,11 @@ namespace A
 {
     /// <summary>
     /// Cache preferences of one box, stored in [CacheStore] and keyed by the box MAC, so there is
-    /// at most one row per box (AF.T reads it, AF.U replaces it).
+    /// at most one row per box (LocalStorage.GetCachePreferences reads it,
+    /// LocalStorage.SetCachePreferences replaces it).
     /// </summary>
     [Table("CacheStore")]
-    internal sealed class CF
+    internal sealed class CachePreferences
     {
         [PrimaryKey]
         public string BoxMac { get; set; }

@@ -9,8 +9,8 @@ using IrasBasic.BackgroundService;
 namespace A
 {
 	/// <summary>
-	/// The notification part of MB (called Notifications/NotifyUtility elsewhere) and the names
-	/// MB builds its paths, intents and notifications from.
+	/// The notification part of IrasBasicApp and the names it builds its paths, intents and
+	/// notifications from.
 	/// </summary>
 	internal sealed partial class MB
 	{
@@ -68,14 +68,14 @@ namespace A
 		{
 			if (!ServiceIsStarted)
 			{
-				activity.StartService(M(activity));
+				activity.StartService(CreateServiceIntent(activity));
 				ServiceIsStarted = true;
 			}
 		}
 
 		/// <summary>
 		/// Builds a notification, shows it under the id number and returns its builder for later
-		/// updates (S). When enabled, touching it opens pendingIntent, or MainActivity with the
+		/// updates (UpdateNotification). When enabled, touching it opens pendingIntent, or MainActivity with the
 		/// project selected, and removes it. firstOption sounds the project's notification sound
 		/// (an empty name is the built-in sound, "silent" none), secondOption vibrates.
 		/// </summary>

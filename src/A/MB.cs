@@ -25,25 +25,25 @@ namespace A
 		/// <summary>
 		/// Get the path to the folder of the program
 		/// </summary>
-		internal static string get_D() { return get_F() + Directory_Sep_Char + Applications_Dir_Name + Directory_Sep_Char; }
+		internal static string GetApplicationPath() { return GetStoragePath() + Directory_Sep_Char + Applications_Dir_Name + Directory_Sep_Char; }
 		/// <summary>
 		/// Get the path to the folder of the project
 		/// </summary>
-		internal static string get_E() { return get_F() + Directory_Sep_Char + Projects_Dir_Name + Directory_Sep_Char; }
+		internal static string get_E() { return GetStoragePath() + Directory_Sep_Char + Projects_Dir_Name + Directory_Sep_Char; }
 
         /// <summary>
         /// Get the path to the folder of the program on the external storage
         /// </summary>
-        internal static string get_F() { return Android.OS.Environment.ExternalStorageDirectory.Path + Directory_Sep_Char; }
+        internal static string GetStoragePath() { return Android.OS.Environment.ExternalStorageDirectory.Path + Directory_Sep_Char; }
         /// <summary>
         /// Get the path to the folder of the sounds
         /// </summary>
-        internal static string get_H() { return get_F() + Directory_Sep_Char + Sounds_Dir_Name + Directory_Sep_Char; }
+        internal static string get_H() { return GetStoragePath() + Directory_Sep_Char + Sounds_Dir_Name + Directory_Sep_Char; }
 
         /// <summary>
         /// Gets the name of the program
         /// </summary>
-        internal static string get_I()
+        internal static string GetProgramName()
         {
             return Txt.Get(Text.IrasX_String_Minus);
         }
@@ -62,7 +62,7 @@ namespace A
         internal static int me;
 
         /// <summary>
-        /// The single instance of the class MB
+        /// The single instance of the class IrasBasicApp
         /// </summary>
         private static MB instance;
         
@@ -85,7 +85,7 @@ namespace A
         /// <summary>
         /// List with the activities
         /// </summary>
-        internal List<Activity> mj = new List<Activity>();
+        internal List<Activity> activities = new List<Activity>();
 
         public MB()
         {
@@ -93,13 +93,13 @@ namespace A
         }
        
         /// <summary>
-        /// Get an instance of the class MB
+        /// Get an instance of the class IrasBasicApp
         /// </summary>
-        /// <returns>the object MB</returns>
+        /// <returns>the object IrasBasicApp</returns>
         public static MB get_C ()
         {
             // Lazy creation with no lock, so two threads calling this at once for the first time
-            // can each build their own MB. The public constructor also lets callers create
+            // can each build their own IrasBasicApp. The public constructor also lets callers create
             // instances outside this one.
             if (instance == null)
             {
@@ -159,10 +159,10 @@ namespace A
         /// </summary>
         internal void J(Activity activity)
         {
-            // Duplicates are ignored, so an activity registered twice is finished only once by K.
-            if (!mj.Contains(activity))
+            // Duplicates are ignored, so an activity registered twice is finished only once by CloseActivities.
+            if (!activities.Contains(activity))
             {
-                mj.Add(activity);
+                activities.Add(activity);
             }
         }
         
@@ -176,18 +176,18 @@ namespace A
             IsFinishing = true;
             // Always removes index 0 in the finally block, even when Finish throws, so the loop
             // ends and every activity leaves the list exactly once.
-            while (mj.Count > 0)
+            while (activities.Count > 0)
             {
                 try
                 {
-                    mj[0].Finish();
+                    activities[0].Finish();
                 }
                 catch
                 {
                 }
                 finally
                 {
-                    mj.RemoveAt(0);
+                    activities.RemoveAt(0);
                 }
             }
         }
@@ -199,19 +199,19 @@ namespace A
         {
             try
             {
-                // get_F is created first because the other three folders sit inside it. Any IO
+                // GetStoragePath is created first because the other three folders sit inside it. Any IO
                 // failure is swallowed, so later folders may be missing without notice.
-                if (!System.IO.Directory.Exists(get_F()))
+                if (!System.IO.Directory.Exists(GetStoragePath()))
                 {
-                        System.IO.Directory.CreateDirectory(get_F());
+                        System.IO.Directory.CreateDirectory(GetStoragePath());
                 }
                 if (!System.IO.Directory.Exists(get_H()))
                 {
                         System.IO.Directory.CreateDirectory(get_H());
                 }
-                if (!System.IO.Directory.Exists(get_D()))
+                if (!System.IO.Directory.Exists(GetApplicationPath()))
                 {
-                        System.IO.Directory.CreateDirectory(get_D());
+                        System.IO.Directory.CreateDirectory(GetApplicationPath());
                 }
                 if (!System.IO.Directory.Exists(get_E()))
                 {
@@ -226,7 +226,7 @@ namespace A
         /// <summary>
         /// Creates an intent for the service start of IrasBackgroundService
         /// </summary>
-        internal Intent M(Activity activity)
+        internal Intent CreateServiceIntent(Activity activity)
         {
             return new Intent(activity, typeof(IrasBackgroundService));
         }
@@ -256,7 +256,7 @@ namespace A
         /// <summary>
         /// Get the foreground service type by version of SDK
         /// </summary>
-        internal static int O ()
+        internal static int ForegroundServiceType ()
         {
             // At SDK level 34 and above, where the type exists, this returns 0x40000000 (special
             // use); below that it returns 1 (data sync).
@@ -272,7 +272,7 @@ namespace A
         /// <summary>
         /// Creates a foreground notification
         /// </summary>
-        internal void P(Context context)
+        internal void ShowForegroundNotification(Context context)
         {
 
             var intent = N(context, null);

@@ -121,25 +121,25 @@ namespace A
             // Row indices must follow the RowDefinitions above in order. Spacer rows from TU.AddHorizontalSeperator
             // take the star-sized heights.
             int row = 0;
-            TU.AddHorizontalSeperator(contentGrid, row++);
-            TU.AddHorizontalMyEditor(contentGrid, Txt.Get((Text)4), "Main", TU.MyFont, color, ref noteEditor, row++);
-            TU.AddHorizontalSeperator(contentGrid, row++);
-            TU.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)8), TU.MyFont, color, ref firstFlagSwitch, null, row++);
-            TU.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)9), TU.MyFont, color, ref secondFlagSwitch, null, row++);
-            TU.AddHorizontalSeperator(contentGrid, row++);
+            FormHelpers.AddHorizontalSeperator(contentGrid, row++);
+            FormHelpers.AddHorizontalMyEditor(contentGrid, Txt.Get((Text)4), "Main", FormHelpers.MyFont, color, ref noteEditor, row++);
+            FormHelpers.AddHorizontalSeperator(contentGrid, row++);
+            FormHelpers.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)8), FormHelpers.MyFont, color, ref firstFlagSwitch, null, row++);
+            FormHelpers.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)9), FormHelpers.MyFont, color, ref secondFlagSwitch, null, row++);
+            FormHelpers.AddHorizontalSeperator(contentGrid, row++);
             // The test-mode switch exists only for a real group (group > 0) on a maintenance box
             // in production online revision. Otherwise testModeSwitch stays null, and UpdateView
             // checks for that.
             if (group > 0L && detector == 0 && project.Api.GetRevisionState() == RevisionState.Running && project.Api._boIsWartungsBox)
             {
-                TU.AddLable(contentGrid, Txt.Get((Text)41), TU.MyFont, color, row++);
-                TU.AddHorizontalSeperator(contentGrid, row++);
-                TU.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)42), TU.MyFont, color, ref testModeSwitch, null, row++);
+                FormHelpers.AddLable(contentGrid, Txt.Get((Text)41), FormHelpers.MyFont, color, row++);
+                FormHelpers.AddHorizontalSeperator(contentGrid, row++);
+                FormHelpers.AddHorizontalSwithcLine(contentGrid, Txt.Get((Text)42), FormHelpers.MyFont, color, ref testModeSwitch, null, row++);
                 testModeSwitch.Toggled += new EventHandler<ToggledEventArgs>(this.OnTestModeToggled);
             }
             else if (group > 0L && detector == 0 && project.Api.GetRevisionState() != RevisionState.Running && project.Api._boIsWartungsBox)
             {
-                TU.AddLable(contentGrid, Txt.Get((Text)49), TU.MyFont, Color.Red, row++);
+                FormHelpers.AddLable(contentGrid, Txt.Get((Text)49), FormHelpers.MyFont, Color.Red, row++);
             }
             // Runs in the background, so the constructor returns before the note is loaded. Until
             // UpdateView runs, note is null.
@@ -174,30 +174,30 @@ namespace A
         {
             // Test-mode commands act on the element cached in Common.revisionElement, not on the note's bmz, group
             // or detector. They are sent only when that element is a zone (melder 0).
-            JSONRevisionOverviewElement aZa = Common.revisionElement;
-            if (aZa != null)
+            JSONRevisionOverviewElement element = Common.revisionElement;
+            if (element != null)
             {
-                if (aZa.melder == 0)
+                if (element.melder == 0)
                 {
                     if (project.Api._boIsWartungsBox)
                     {
                         // Sends a command only when the switch differs from the cached state. The
                         // programmatic set in UpdateView makes the two equal, so it sends nothing.
-                        if (testModeSwitch.IsToggled != aZa.boTestModeAktiv)
+                        if (testModeSwitch.IsToggled != element.boTestModeAktiv)
                         {
                             if (testModeSwitch.IsToggled)
                             {
                                 // The expected-confirmation flag is set before the await, so it is
                                 // already raised while the command is in flight. The stop branch
                                 // never sets or clears it.
-                                aZa.boInTestModeGeschaltetErwarteBestaetigung = true;
+                                element.boInTestModeGeschaltetErwarteBestaetigung = true;
                                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
                                 // Identifiers are sent as uppercase hex with no prefix: bmz and
                                 // melder padded to 8 digits, gruppe to 4. For example, gruppe 26
                                 // becomes "001A".
-                                dictionary.Add("bmz", string.Format("{0}", aZa.bmz.ToString("X08")));
-                                dictionary.Add("gruppe", string.Format("{0}", aZa.gruppe.ToString("X04")));
-                                dictionary.Add("melder", string.Format("{0}", aZa.melder.ToString("X08")));
+                                dictionary.Add("bmz", string.Format("{0}", element.bmz.ToString("X08")));
+                                dictionary.Add("gruppe", string.Format("{0}", element.gruppe.ToString("X04")));
+                                dictionary.Add("melder", string.Format("{0}", element.melder.ToString("X08")));
                                 dictionary.Add("parameter", "0x00");
                                 Dictionary<string, string> dictionary2 = dictionary;
                                 bool boOk = await project.Api.ExecuteCommand("TestMeldung", "TestMeldung", dictionary2);
@@ -205,9 +205,9 @@ namespace A
                             else
                             {
                                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                                dictionary.Add("bmz", string.Format("{0}", aZa.bmz.ToString("X08")));
-                                dictionary.Add("gruppe", string.Format("{0}", aZa.gruppe.ToString("X04")));
-                                dictionary.Add("melder", string.Format("{0}", aZa.melder.ToString("X08")));
+                                dictionary.Add("bmz", string.Format("{0}", element.bmz.ToString("X08")));
+                                dictionary.Add("gruppe", string.Format("{0}", element.gruppe.ToString("X04")));
+                                dictionary.Add("melder", string.Format("{0}", element.melder.ToString("X08")));
                                 dictionary.Add("parameter", "0x00");
                                 Dictionary<string, string> dictionary2 = dictionary;
                                 bool boOk = await project.Api.ExecuteCommand("StopMeldung", "StopMeldung", dictionary2);

@@ -112,65 +112,65 @@ namespace A
             // so the order of these calls sets the layout.
             var row = 0;
 
-            TU.AddHorizontalMyEntry(grid, Txt.Get(Text.ServerUrl), TU.MyFont, color, ref serverUrlEntry, "", false, row);
+            FormHelpers.AddHorizontalMyEntry(grid, Txt.Get(Text.ServerUrl), FormHelpers.MyFont, color, ref serverUrlEntry, "", false, row);
             row++;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            TU.AddHorizontalMyEntry(grid, Txt.Get(Text.UserName), TU.MyFont, color, ref userNameEntry, "", false, row);
+            FormHelpers.AddHorizontalMyEntry(grid, Txt.Get(Text.UserName), FormHelpers.MyFont, color, ref userNameEntry, "", false, row);
             row++;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            TU.AddHorizontalMyEntry(grid, Txt.Get(Text.Password), TU.MyFont, color, ref passwordEntry, "", false, row);
+            FormHelpers.AddHorizontalMyEntry(grid, Txt.Get(Text.Password), FormHelpers.MyFont, color, ref passwordEntry, "", false, row);
             row++;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.EnableHttps), TU.MyFont, color, ref httpsSwitch, HI.C(37178), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.EnableHttps), FormHelpers.MyFont, color, ref httpsSwitch, HI.C(37178), row);
             row++;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.ViewOnlySignalsOfAlarm), TU.MyFont, color, ref onlyAlarmSwitch, HI.C(37203), row);
-            row++;
-
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.ViewOnlySignalsOfRevise), TU.MyFont, color, ref onlyRevisionSwitch, HI.C(37228), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.ViewOnlySignalsOfAlarm), FormHelpers.MyFont, color, ref onlyAlarmSwitch, HI.C(37203), row);
             row++;
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.DeactivatePushNotifications), TU.MyFont, color, ref pushOffSwitch, HI.C(37259), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.ViewOnlySignalsOfRevise), FormHelpers.MyFont, color, ref onlyRevisionSwitch, HI.C(37228), row);
             row++;
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.AlarmOnLostConnection), TU.MyFont, color, ref notifyOnDisconnectSwitch, HI.C(37286), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.DeactivatePushNotifications), FormHelpers.MyFont, color, ref pushOffSwitch, HI.C(37259), row);
             row++;
 
-            TU.AddHorizontalLableAndButton(grid, Txt.Get(Text.NotyficationSound), TU.MyFont, color, ref soundLabel, ref soundButton, Txt.Get(Text.ChangeSound), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.AlarmOnLostConnection), FormHelpers.MyFont, color, ref notifyOnDisconnectSwitch, HI.C(37286), row);
+            row++;
+
+            FormHelpers.AddHorizontalLableAndButton(grid, Txt.Get(Text.NotyficationSound), FormHelpers.MyFont, color, ref soundLabel, ref soundButton, Txt.Get(Text.ChangeSound), row);
             row++;
             soundButton.Clicked += OnChooseSoundClicked;
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.DINFirePlaySound), TU.MyFont, color, ref fireSoundSwitch, HI.C(37323), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.DINFirePlaySound), FormHelpers.MyFont, color, ref fireSoundSwitch, HI.C(37323), row);
             row++;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.RevisionPlaySound), TU.MyFont, color, ref revisionSoundSwitch, HI.C(37346), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.RevisionPlaySound), FormHelpers.MyFont, color, ref revisionSoundSwitch, HI.C(37346), row);
             row++;
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.AlwaysPolling), TU.MyFont, color, ref pollingSwitch, HI.C(37409), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.AlwaysPolling), FormHelpers.MyFont, color, ref pollingSwitch, HI.C(37409), row);
             row++;
             pollingSwitch.Toggled += OnPollingToggled;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.CacheAllSounds), TU.MyFont, color, ref cacheAllSwitch, HI.C(37444), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.CacheAllSounds), FormHelpers.MyFont, color, ref cacheAllSwitch, HI.C(37444), row);
             row++;
 
-            TU.AddHorizontalSwithcLine(grid, Txt.Get(Text.CacheOnlyOverWifi), TU.MyFont, color, ref cacheOnlyWifiSwitch, HI.C(37477), row);
+            FormHelpers.AddHorizontalSwithcLine(grid, Txt.Get(Text.CacheOnlyOverWifi), FormHelpers.MyFont, color, ref cacheOnlyWifiSwitch, HI.C(37477), row);
             row++;
             // Disabled until UpdateSettings or the cache-all handler enables it from the cache-all
             // switch.
             cacheOnlyWifiSwitch.IsEnabled = false;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            TU.AddHorizontalLable(grid, Txt.Get(Text.CachesSizes), TU.MyFont, color, ref cacheSizeLabel, row);
+            FormHelpers.AddHorizontalLable(grid, Txt.Get(Text.CachesSizes), FormHelpers.MyFont, color, ref cacheSizeLabel, row);
             row++;
-            TU.AddHorizontalSeperator(grid, row++);
+            FormHelpers.AddHorizontalSeperator(grid, row++);
 
-            saveButton = TU.AddHorizontalButton(grid, Txt.Get(Text.SaveSettings), "", TU.MyFont, row);
+            saveButton = FormHelpers.AddHorizontalButton(grid, Txt.Get(Text.SaveSettings), "", FormHelpers.MyFont, row);
             row++;
             saveButton.Clicked += OnSaveClicked;
 
@@ -181,20 +181,20 @@ namespace A
                 // the button.
                 if (project != IrasProject.EmptyProject)
                 {
-                    clearCacheButton = TU.AddHorizontalButton(grid, Txt.Get(Text.ClearCache), "", TU.MyFont, row);
+                    clearCacheButton = FormHelpers.AddHorizontalButton(grid, Txt.Get(Text.ClearCache), "", FormHelpers.MyFont, row);
                     row++;
                     clearCacheButton.Clicked += OnClearCacheClicked;
-                    deactivateButton = TU.AddHorizontalButton(grid, Txt.Get(Text.DeactivateProject), "", TU.MyFont, row);
+                    deactivateButton = FormHelpers.AddHorizontalButton(grid, Txt.Get(Text.DeactivateProject), "", FormHelpers.MyFont, row);
                     row++;
                     deactivateButton.Clicked += OnDeactivateClicked;
                 }
 
             }
 
-            openProjectButton = TU.AddHorizontalButton(grid, Txt.Get(Text.OpenProject), "", TU.MyFont, row);
+            openProjectButton = FormHelpers.AddHorizontalButton(grid, Txt.Get(Text.OpenProject), "", FormHelpers.MyFont, row);
             row++;
             openProjectButton.Clicked += OnOpenInBrowserClicked;
-            closeButton = TU.AddHorizontalButton(grid, Txt.Get(Text.Cancel), "", TU.MyFont, row);
+            closeButton = FormHelpers.AddHorizontalButton(grid, Txt.Get(Text.Cancel), "", FormHelpers.MyFont, row);
             row++;
             closeButton.Clicked += OnCloseClicked;
 
@@ -327,7 +327,7 @@ namespace A
                 else
                 {
                     savedProject = new IrasProject(userSettings);
-                    XB.H.BB(currentProject, savedProject);
+                    XB.H.ReplaceProject(currentProject, savedProject);
                 }
 
                 // Later saves, deactivate and clear-cache act on the newly stored project from
@@ -540,7 +540,7 @@ namespace A
                     // clearing.
                     cacheSizeLabel.Text = "0 B";
 
-                    AF.K(currentProject);
+                    AF.ClearProjectCache(currentProject);
 
                     // After the media files are removed the alarm model is told so that it stops
                     // referring to them.

@@ -46,11 +46,11 @@ namespace A
             promptLabel.TextColor = Color.Blue;
             if (Device.Idiom == TargetIdiom.Phone)
             {
-                promptLabel.FontSize = TU.MyFont.FontSize;
+                promptLabel.FontSize = FormHelpers.MyFont.FontSize;
             }
             else
             {
-                promptLabel.FontSize = TU.MyFontHeader.FontSize;
+                promptLabel.FontSize = FormHelpers.MyFontHeader.FontSize;
             }
             promptLabel.IsVisible = false;
 
@@ -82,7 +82,7 @@ namespace A
                     Text = "SkipTheSettings",
                     IsVisible = false,
                     BackgroundColor = IrasBasic.IrasColors.DarkBlue,
-                    FontSize = TU.MyFontMain.FontSize,
+                    FontSize = FormHelpers.MyFontMain.FontSize,
                     Margin = new Thickness(16),
                 };
             }
@@ -204,8 +204,8 @@ namespace A
             titleLabel = new Label
             {
                 BackgroundColor = IrasBasic.IrasColors.ProjectSettingsBackground,
-                FontFamily = TU.MyFontHeader.FontFamily,
-                FontSize = TU.MyFontHeader.FontSize,
+                FontFamily = FormHelpers.MyFontHeader.FontFamily,
+                FontSize = FormHelpers.MyFontHeader.FontSize,
                 TextColor = IrasBasic.UniColor.RGB(56, 56, 56),
                 StyleId = "CloseThisPage",
                 HorizontalOptions = LayoutOptions.Start,
@@ -215,9 +215,9 @@ namespace A
             titleGrid.Children.Add(titleLabel, 0, 0);
 
 		    // TU builds a fresh Image on each get, so each frame gets its own icons.
-		    var screenLockImg = TU.MyValuesImage;
-		    var taskBarImg = TU.HistoryImage;
-		    var closeImg = TU.DiaryImage;
+		    var screenLockImg = FormHelpers.MyValuesImage;
+		    var taskBarImg = FormHelpers.HistoryImage;
+		    var closeImg = FormHelpers.DiaryImage;
 
 		    screenLockImg.GestureRecognizers.Add(new TapGestureRecognizer
 		    {
@@ -299,10 +299,10 @@ namespace A
         /// The prompt text is set after the overlay visibility, so an empty string leaves the shown
         /// overlay without a prompt.
         /// </summary>
-        public void ShowCoverView(bool b, string s)
+        public void ShowCoverView(bool show, string prompt)
         {
-            ShowIndicator = b;
-            promptLabel.Text = s;
+            ShowIndicator = show;
+            promptLabel.Text = prompt;
         }
 
         void OnSkipTheSettingsButtonClicked(Object sender, EventArgs e)

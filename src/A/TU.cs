@@ -6,7 +6,7 @@ namespace A
 	/// Shared screen-building helpers. Each Add* method puts a caption in column 0 and its control
 	/// in column 1 of the given row, so the target grid is assumed to have two columns.
 	/// </summary>
-	sealed class TU
+	sealed class FormHelpers
 	{
 		public static Image MyValuesImage
 		{

@@ -16,7 +16,7 @@ namespace A {
 	internal sealed class XB:IIrasApiNewEventsReceivedConsumer {
 
 		/// <summary>
-		/// Volatile so that the unlocked first check in H sees a fully built instance.
+		/// Volatile so that the unlocked first check in Instance sees a fully built instance.
 		/// </summary>
 		private static volatile XB instance;
 		private int interval;
@@ -31,7 +31,7 @@ namespace A {
 		private IrasProject selectedProject=null;
 		private string pushToken;
 
-		public CancellationTokenSource mt=new CancellationTokenSource();
+		public CancellationTokenSource pollCancellation=new CancellationTokenSource();
 
 		private XB() {
 			this.Configure();
@@ -42,7 +42,7 @@ namespace A {
 		/// <summary>
 		/// Retreives the Singleton instance
 		/// </summary>
-		/// <value>The H.</value>
+		/// <value>The instance.</value>
 		internal static XB H {
 			get {
 				if (instance==null) {
@@ -61,7 +61,7 @@ namespace A {
 		/// <summary>
 		/// Gets or sets the polling interval of the selected project
 		/// </summary>
-		/// <value>The I.</value>
+		/// <value>The poll interval.</value>
 		internal int I {
 			set { interval=value; }
 			get { return interval; }
@@ -70,8 +70,8 @@ namespace A {
 		/// <summary>
 		/// Gets or sets the ramdomDelta
 		/// </summary>
-		/// <value>The J.</value>
-		internal int J {
+		/// <value>The random delta.</value>
+		internal int RandomDelta {
 			set { randomDelta=value; }
 			get { return randomDelta; }
 		}
@@ -89,7 +89,7 @@ namespace A {
 		internal string L {
 			set {
 				// The new token is copied into every loaded project's Api. Projects added later
-				// get it in BB and CB, projects loaded later in Y.
+				// get it in ReplaceProject and AddProject, projects loaded later in GetProjects.
 				if (pushToken!=value) {
 					if (this.projects!=null) {
 						foreach (IrasProject i in this.projects) {
@@ -115,20 +115,20 @@ namespace A {
 					// instead of starting a second loop.
 					if (polling) {
 						this.pollCounter=II.C(4097);
-						// A token cancelled by U's setter would end the running loop on its next
+						// A token cancelled by SelectedProject's setter would end the running loop on its next
 						// step; a fresh one keeps it going for this request.
-						if (this.mt.IsCancellationRequested) {
-							this.mt=new CancellationTokenSource();
+						if (this.pollCancellation.IsCancellationRequested) {
+							this.pollCancellation=new CancellationTokenSource();
 						}
 					} else {
-						// A fresh token is needed because U's setter may have cancelled the
+						// A fresh token is needed because SelectedProject's setter may have cancelled the
 						// previous one, and a cancelled source cannot be reused.
-						this.mt=new CancellationTokenSource();
+						this.pollCancellation=new CancellationTokenSource();
 						this.StartPolling();
 					}
 				}
 				// The flag is stored after StartPolling has begun. StartPolling runs synchronously
-				// up to its first await, so the order matters if that code reads M.
+				// up to its first await, so the order matters if that code reads IsPolling.
 				this.polling=value;
 			}
 			get { return polling; }
@@ -155,7 +155,7 @@ namespace A {
 		private void Configure() {
 			this.randomDelta=II.C(4101);
 			this.interval=II.C(4105);
-			// Assigning M twice runs the setter twice. With a true value, the second call only
+			// Assigning IsPolling twice runs the setter twice. With a true value, the second call only
 			// resets the counter of the poll already running.
 			this.M=II.C(4109)!=0;
 			this.M=II.C(4113)!=0;
@@ -179,7 +179,7 @@ namespace A {
 			while (this.pollCounter<II.C(24384)) {
 				// Cancellation is checked only once per step, so a cancel takes effect after at
 				// most one delay.
-				if (this.mt.Token.IsCancellationRequested) {
+				if (this.pollCancellation.Token.IsCancellationRequested) {
 					break;
 				}
 				IrasBasic.Logger.W(A.L.i,HI.C(45434)+this.pollCounter.ToString());
@@ -196,7 +196,7 @@ namespace A {
 		private void UpdateProject(IrasProject project,double sek) {
 			if (project!=null) {
 				IrasBasic.Logger.W(A.L.i,"StartUpdateOpticClick");
-				// StartUpdate is called synchronously so that IsUpdating is already set before S
+				// StartUpdate is called synchronously so that IsUpdating is already set before PollProjects
 				// checks it again on its next pass.
 				project.StartUpdate();
 				LoggedAsync.Do(delegate {
@@ -206,7 +206,7 @@ namespace A {
 						project.FinishUpdate();
 					} catch (Exception ex) {
 						IrasBasic.Logger.W(A.L.i,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
-						// Finished here too, or IsUpdating would stay set and S would skip the
+						// Finished here too, or IsUpdating would stay set and PollProjects would skip the
 						// project from then on.
 						project.FinishUpdate();
 						// The exception is rethrown after logging so that LoggedAsync still sees
@@ -225,32 +225,32 @@ namespace A {
 			if (this.projects==null) {
 				return;
 			}
-			List<IrasProject> k;
+			List<IrasProject> snapshot;
 			lock (syncRoot) {
 				// A snapshot under the lock lets the loop run while other threads add or remove
 				// projects.
-				k=new List<IrasProject>(this.projects);
+				snapshot=new List<IrasProject>(this.projects);
 			}
-			foreach (IrasProject j in k) {
-				if (j.UserSettings.AllwaysPolling||IrasBasic.Database.IsForeground||j.NeedsPolling()) {
-					if (!j.IsUpdating) {
+			foreach (IrasProject project in snapshot) {
+				if (project.UserSettings.AllwaysPolling||IrasBasic.Database.IsForeground||project.NeedsPolling()) {
+					if (!project.IsUpdating) {
 						// LastUpdate holds a DateTime in its ToBinary form. For example, 90
 						// seconds since the last update gives since = 90.
-						double since=(DateTime.Now-DateTime.FromBinary(j.LastUpdate)).TotalSeconds;
-						if (j==this.U) {
+						double since=(DateTime.Now-DateTime.FromBinary(project.LastUpdate)).TotalSeconds;
+						if (project==this.U) {
 							if (IrasBasic.Database.IsForeground) {
 								if (since>=this.I) {
 									IrasBasic.Logger.W(A.L.j,HI.C(6721));
-									UpdateProject(j,since);
+									UpdateProject(project,since);
 								}
 								continue;
 							}
 						}
-						if (j!=IrasProject.EmptyProject) {
+						if (project!=IrasProject.EmptyProject) {
 							// The random addition spreads out background updates so that projects
 							// don't all poll at the same moment.
-							if (since>=this.J+RandomGenerator.Next(II.C(4137))) {
-								UpdateProject(j,since);
+							if (since>=this.RandomDelta+RandomGenerator.Next(II.C(4137))) {
+								UpdateProject(project,since);
 							}
 						}
 					}
@@ -326,7 +326,7 @@ namespace A {
 		/// <summary>
 		/// The listener for changes of the projects
 		/// </summary>
-		/// <value>The T.</value>
+		/// <value>The listener.</value>
 		internal IProjectStoreConsumer T {
 			set {
 				if (this.listener!=value) {
@@ -342,15 +342,15 @@ namespace A {
 		/// <summary>
 		/// Retrieves the selected Project
 		/// </summary>
-		/// <value>The U.</value>
+		/// <value>The selected project.</value>
 		internal IrasProject U {
 			set {
 				if (this.selectedProject!=value) {
 					this.selectedProject=value;
 					IrasBasic.Database.SleepForGood(HI.C(7061)+selectedProject);
 					//Cancel poll on the newly selected Project
-					if (this.mt!=null) {
-						this.mt.Cancel();
+					if (this.pollCancellation!=null) {
+						this.pollCancellation.Cancel();
 					}
 					this.OnSelectedProjectChanged(selectedProject);
 				}
@@ -360,7 +360,7 @@ namespace A {
 		}
 
 		internal IrasProject V(string boxIdentifier) {
-			// The list is loaded lazily on first lookup, outside the lock. Y then checks again
+			// The list is loaded lazily on first lookup, outside the lock. GetProjects then checks again
 			// under the lock.
 			if (this.projects==null) {
 				projects=Y();
@@ -380,7 +380,7 @@ namespace A {
 		}
 
 		internal List<IrasProject> X() {
-			// The reload (Y) runs under the lock too, so that no other thread finds the list cleared
+			// The reload (GetProjects) runs under the lock too, so that no other thread finds the list cleared
 			// between its null check and its use.
 			lock (syncRoot) {
 				// Clearing the field forces a reload of the projects from the stored settings.
@@ -392,7 +392,7 @@ namespace A {
 		/// <summary>
 		/// Gets the project and initialize the Managers if the have not been done
 		/// </summary>
-		/// <returns>The Y.</returns>
+		/// <returns>The projects.</returns>
 		internal List<IrasProject> Y() {
 			bool listLoaded=II.C(4193)!=0;
 			bool selectionChanged=false;
@@ -413,7 +413,7 @@ namespace A {
 						// servers.
 						if (!string.IsNullOrEmpty(usersettings.ServerUrl)) {
 							this.projects.Add(project);
-							// On a reload (X) the selection moves to the new project of its server, so
+							// On a reload (ReloadProjects) the selection moves to the new project of its server, so
 							// it stays one of the list's projects.
 							if (this.selectedProject!=null&&this.selectedProject.UserSettings.ServerUrl==usersettings.ServerUrl) {
 								this.selectedProject=project;
@@ -434,10 +434,10 @@ namespace A {
 					}
 					listLoaded=II.C(4217)!=0;
 				}
-				// Taken under the lock: a reload (X) on another thread may clear the field after it.
+				// Taken under the lock: a reload (ReloadProjects) on another thread may clear the field after it.
 				loaded=projects;
 			}
-			// The listeners are called after the lock is released (in a reload, X still holds it on
+			// The listeners are called after the lock is released (in a reload, ReloadProjects still holds it on
 			// this thread), so their callbacks can use this class again.
 			if (listLoaded) {
 				this.OnProjectListChanged(false);
@@ -456,16 +456,16 @@ namespace A {
 			} return settings;
 		}
 
-		internal List<YB> AB(bool includePictures,bool includePdfs) {
-			List<YB> urls=new List<YB>();
-			// Y loads the list if needed. Each event adds up to two entries, one picture URL and
+		internal List<MediaUrl> GetMediaUrls(bool includePictures,bool includePdfs) {
+			List<MediaUrl> urls=new List<MediaUrl>();
+			// GetProjects loads the list if needed. Each event adds up to two entries, one picture URL and
 			// one PDF URL, each paired with the box identifier.
 			foreach (IrasProject project in XB.H.Y()) {
 				foreach (EventInfo eventInfo in project.Api.OverViewCache.Values) {
 					if (includePictures) {
-						urls.Add(new YB(project.Api.GetPicUrlForMapKey(eventInfo.MediaKey,eventInfo.PathName),project.Api.ServerBoxIdentifier));
+						urls.Add(new MediaUrl(project.Api.GetPicUrlForMapKey(eventInfo.MediaKey,eventInfo.PathName),project.Api.ServerBoxIdentifier));
 					} if (includePdfs) {
-						urls.Add(new YB(project.Api.GetPdfUrlForMapKey(eventInfo.MediaKey,eventInfo.PathName),project.Api.ServerBoxIdentifier));
+						urls.Add(new MediaUrl(project.Api.GetPdfUrlForMapKey(eventInfo.MediaKey,eventInfo.PathName),project.Api.ServerBoxIdentifier));
 					}
 				}
 			}
@@ -477,7 +477,7 @@ namespace A {
 		/// </summary>
 		/// <param name="oldProject">Old project.</param>
 		/// <param name="newProject">New project.</param>
-		internal void BB(IrasProject oldProject,IrasProject newProject) {
+		internal void ReplaceProject(IrasProject oldProject,IrasProject newProject) {
 			bool overrideMain=II.C(4225)!=0;
 			if (this.projects==null) {
 				projects=Y();
@@ -582,7 +582,7 @@ namespace A {
 				}
 			}
 			// Runs even when oldProject was not in the list.
-			AF.K(oldProject);
+			AF.ClearProjectCache(oldProject);
 			if (overrideMain) {
 				this.OnSelectedProjectChanged(this.selectedProject);
 			}
@@ -592,7 +592,7 @@ namespace A {
 		/// <summary>
 		/// Logs out all projects and waits until they are disconnected.
 		/// </summary>
-		internal void GB() {
+		internal void LogoutAll() {
 			foreach (IrasProject project in this.projects) {
 				LoggedAsync.Do(delegate {
 					try {
@@ -632,7 +632,7 @@ namespace A {
 			}
 		}
 
-		internal void HB() {
+		internal void UpdateEventListNames() {
 			foreach (IrasProject project in this.projects) {
 				if (project.AlarmModel!=null) {
 					project.AlarmModel.AC();
@@ -653,7 +653,7 @@ namespace A {
 						settings.Add(project.UserSettings);
 					}
 				}
-				AF.Q(settings);
+				AF.SaveUserSettings(settings);
 			}
 		}
 

@@ -1,13 +1,13 @@
 namespace A {
 	/// <summary>
-	/// Holds a media URL (C) together with the box identifier of the server it belongs to (D).
+	/// Holds a media URL (Url) together with the box identifier of the server it belongs to (BoxIdentifier).
 	/// </summary>
-	internal sealed class YB {
-		public string C;
-		public string D;
-		public YB(string c,string d) {
-			this.C=c;
-			this.D=d;
+	internal sealed class MediaUrl {
+		public string Url;
+		public string BoxIdentifier;
+		public MediaUrl(string c,string d) {
+			this.Url=c;
+			this.BoxIdentifier=d;
 		}
 	}
 }
