@@ -66,9 +66,9 @@ namespace A
                                 // the first property finds no column and CreateTable runs.
                                 if (typeof(T).Name == "ConfigurationID")
                                 {
-                                    var result = Database.Connection.DropTable<T>();
+                                    Database.Connection.DropTable<T>();
                                     // BoxMac is its key; ImplicitPK would make ID a second primary key and the table would fail.
-                                    var result2 = Database.Connection.CreateTable<T>();
+                                    Database.Connection.CreateTable<T>();
                                     break;
                                 }
                             }
@@ -92,7 +92,7 @@ namespace A
                                     // CreateTable on an existing table adds missing columns in
                                     // SQLite-net; rows stay in the table, and the log text
                                     // describes a rebuild.
-                                    var result = Database.Connection.CreateTable<T>(CreateFlags.ImplicitPK);
+                                    Database.Connection.CreateTable<T>(CreateFlags.ImplicitPK);
                                     break;
                                 }
                             }
@@ -263,12 +263,12 @@ namespace A
                         // iMatches stays 0, which means "not stored yet".
                         var sItemInDB = Database.Connection.CreateCommand("SELECT rowid FROM [FileStore] WHERE [URL]=? AND [BoxMAC]=?", f.Url, f.BoxMac).ExecuteScalar<string>();
                         var iMatches = 0L;
-                        var bItemExists = Int64.TryParse(sItemInDB, out iMatches);
+                        Int64.TryParse(sItemInDB, out iMatches);
                         if (iMatches == 0)
                         {
                             // Url and BoxMac are not the primary key here, so this check is what
                             // keeps a pair from being inserted twice.
-                            int result = Database.Connection.Insert(f);
+                            Database.Connection.Insert(f);
                         }
                         else
                         {
@@ -330,7 +330,7 @@ namespace A
                     var dbSize = Database.Connection.CreateCommand("SELECT SUM (LENGTH (Data)) FROM [FileStore] WHERE BoxMAC = ?", currentProjectRef.BoxIdentifier).ExecuteScalar<string>();
 
                     var iMatches = 0L;
-                    var bItemExists = Int64.TryParse(dbSize, out iMatches);
+                    Int64.TryParse(dbSize, out iMatches);
 
                     return iMatches;
                 }
@@ -354,9 +354,9 @@ namespace A
             {
                 try
                 {
-                    var dbRemove1 = Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
                     currentProjectRef.CachedMediaFileSize = 0;
-                    var dbRemove2 = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
@@ -375,8 +375,8 @@ namespace A
             {
                 try
                 {
-                    var dbRemove1 = Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sBoxMac).ExecuteNonQuery();
-                    var dbRemove2 = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sBoxMac).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
@@ -403,7 +403,7 @@ namespace A
                 {
                     var configCardCheck = Database.Connection.CreateCommand("SELECT rowid FROM [ConfigurationID] WHERE BoxMAC = ?", sURL).ExecuteScalar<string>();
                     var iMatches = 0L;
-                    var bItemExists = Int64.TryParse(configCardCheck, out iMatches);
+                    Int64.TryParse(configCardCheck, out iMatches);
 
                     // A missing row parses to 0, so Get is only called when a row exists and
                     // cannot throw for a missing key.
@@ -421,8 +421,8 @@ namespace A
 
                             //ALERT NOTICE: THIS WILL DELETE **ALL** cache entries for a given project whenever the project changes outside of route cards! use with caution!
 
-                            var dbRemove = Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sURL).ExecuteNonQuery();
-                            var dbRemove1 = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sURL).ExecuteNonQuery();
+                            Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sURL).ExecuteNonQuery();
+                            Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sURL).ExecuteNonQuery();
 
                         }
                     }
@@ -438,14 +438,14 @@ namespace A
                             // than one row nothing is written.
                             if (Query.Count == 0)    //if no configuration is set
                             {
-                                int configNewEntry = Database.Connection.Insert(new ConfigurationID(sURL, iCardID, iCallingCard));   //config card store
+                                Database.Connection.Insert(new ConfigurationID(sURL, iCardID, iCallingCard));   //config card store
                             }
                         }
                         if (Query != null)
                         {
                             if (Query.Count == 1)
                             {
-                                int configUpdateEntry = Database.Connection.Update(new ConfigurationID(sURL, iCardID, iCallingCard)); //config card update
+                                Database.Connection.Update(new ConfigurationID(sURL, iCardID, iCallingCard)); //config card update
                             }
                         }
                     }
@@ -498,11 +498,11 @@ namespace A
             {
                 try
                 {
-                    var dbOverwriteStored = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ? AND [Server] LIKE ? AND [EventID] LIKE ?", sBoxMac, "%" + IrasBasic.Database.PhoneLanguage() + "%", eventInfo.OrderID).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ? AND [Server] LIKE ? AND [EventID] LIKE ?", sBoxMac, "%" + IrasBasic.Database.PhoneLanguage() + "%", eventInfo.OrderID).ExecuteNonQuery();
                     var eventMapObject = new EventInfoDB(eventInfo, sBoxMac, IrasBasic.Database.PhoneLanguage());
 
                     Database.Connection.BeginTransaction();
-                    var store = Database.Connection.Insert(eventMapObject);
+                    Database.Connection.Insert(eventMapObject);
                     Database.Connection.Commit();
                 }
                 catch (Exception ex)
@@ -522,7 +522,7 @@ namespace A
             {
                 try
                 {
-                    var dbOverwriteStored = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
@@ -570,11 +570,11 @@ namespace A
                 try
                 {
                     Database.Connection.BeginTransaction();
-                    var removeDBRows = Database.Connection.DropTable<IrasProjectUserSettings>();
-                    var recreateDBTable = Database.Connection.CreateTable<IrasProjectUserSettings>(CreateFlags.ImplicitPK);
+                    Database.Connection.DropTable<IrasProjectUserSettings>();
+                    Database.Connection.CreateTable<IrasProjectUserSettings>(CreateFlags.ImplicitPK);
                     // false: InsertAll opens no transaction of its own inside the one already
                     // begun.
-                    var addNewRowList = Database.Connection.InsertAll(list, false);
+                    Database.Connection.InsertAll(list, false);
                     Database.Connection.Commit();
                 }
                 catch (Exception ex)
@@ -592,7 +592,7 @@ namespace A
                 try
                 {
                     Database.Connection.BeginTransaction();
-                    var updateIrasProjectUserSettings = Database.Connection.Update(settings);
+                    Database.Connection.Update(settings);
                     Database.Connection.Commit();
                 }
                 catch (Exception ex)
@@ -616,7 +616,7 @@ namespace A
                 {
                     var query = Database.Connection.CreateCommand("SELECT rowid FROM [CacheStore] WHERE [BoxMAC] = ?", sBoxUrl).ExecuteScalar<string>();
                     var matches = 0L;
-                    var itemExists = Int64.TryParse(query, out matches);
+                    Int64.TryParse(query, out matches);
                     if (matches != 0)
                     {
                         cachePreferences = Database.Connection.Get<CachePreferences>(sBoxUrl);
@@ -641,8 +641,8 @@ namespace A
             {
                 try
                 {
-                    var removeDBRows = Database.Connection.CreateCommand("DELETE FROM [CacheStore] WHERE [BoxMAC] = ?", cacheResult.BoxMac).ExecuteNonQuery();
-                    int dbInsert = Database.Connection.Insert(cacheResult);
+                    Database.Connection.CreateCommand("DELETE FROM [CacheStore] WHERE [BoxMAC] = ?", cacheResult.BoxMac).ExecuteNonQuery();
+                    Database.Connection.Insert(cacheResult);
                 }
                 catch (Exception ex)
                 {
@@ -666,7 +666,7 @@ namespace A
                     var dbFileEntry = Database.Connection.Get<FileDBEntry>(f => f.Url == sURL && f.BoxMac == sBoxMac);
                     if (dbFileEntry != null)
                     {
-                        int dbDelete = Database.Connection.Delete(dbFileEntry);
+                        Database.Connection.Delete(dbFileEntry);
                     }
                 }
                 catch (Exception ex)
