@@ -238,17 +238,17 @@ namespace A
         {
 
             var intent = new Intent(context, typeof(MainActivity));
-            var action = intent.SetAction(Iras_Notification_Intent_Open_Activity);
+            intent.SetAction(Iras_Notification_Intent_Open_Activity);
             // SingleTop with ClearTop brings an existing MainActivity to the front and drops the
             // activities above it, instead of stacking a new one.
-            var flags = intent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.ClearTop);
-            var category = intent.AddCategory(Android_Intent_Category_Launcher);
+            intent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.ClearTop);
+            intent.AddCategory(Android_Intent_Category_Launcher);
             // A null openUrl leaves the extra out entirely, so the receiver sees no URL rather
             // than an empty one.
             if (openUrl != null)
             {
 
-                var url = intent.PutExtra(Iras_Task_Open_Url, openUrl);
+                intent.PutExtra(Iras_Task_Open_Url, openUrl);
             }
             return intent;
              
@@ -295,7 +295,7 @@ namespace A
         /// </summary>
         internal void Q(Context context, string title, string text, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
         {
-            var builder = Q(context, title, text, true, 0, Resource.Drawable.Notification, bitmap, project, firstOption, secondOption);
+            Q(context, title, text, true, 0, Resource.Drawable.Notification, bitmap, project, firstOption, secondOption);
         }
 
         /// <summary>
@@ -323,12 +323,12 @@ namespace A
         {
             // The builder is changed in place, so the caller's builder keeps the new title and
             // text for later updates.
-            var builder = notificationBuilder.SetContentTitle(title);
-            var builder2 = notificationBuilder.SetContentText(text);
+            notificationBuilder.SetContentTitle(title);
+            notificationBuilder.SetContentText(text);
             // A null pendingIntent keeps the content intent the builder already had.
             if (pendingIntent != null)
             {
-                var builder3 = notificationBuilder.SetContentIntent(pendingIntent);
+                notificationBuilder.SetContentIntent(pendingIntent);
             }
             var manager = (NotificationManager)context.GetSystemService(Context_Service_Notification);
             manager.Notify(id, notificationBuilder.Build());
@@ -364,10 +364,10 @@ namespace A
 							var apkURI = Android.Net.Uri.Parse(Android_FileProvider_Content_Scheme + get_E() + 
                                                    Android_FileProvider_Authority_Name + "/" + 
                                                    IrasX_Downloaded_FileName);
-							var data = intent.SetData(apkURI);
+							intent.SetData(apkURI);
 							// SetDataAndType replaces the data set just before and adds a generic
 							// MIME type so any matching viewer can be offered.
-							var type = intent.SetDataAndType(apkURI, Iras_Variable_MimeType_GenericType);
+							intent.SetDataAndType(apkURI, Iras_Variable_MimeType_GenericType);
 							context.StartActivity(intent);
 						}
 					}

@@ -4,7 +4,6 @@ namespace A {
 	using System.Linq;
 	using System.Threading;
 	using System.Threading.Tasks;
-	using Android.Graphics;
 	using IrasBasic;
 	using IrasBasic.Activitys;
 
@@ -294,10 +293,9 @@ namespace A {
 							}
 						}
 					}
-					Bitmap bitmp=null;
 					try{
 						LoggedAsync.Do(delegate {
-							MB.get_C().Q(IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext, ZenteRen.Txt.Get(IrasBasic.Text.A_s__Teilnehmer), e.Project.ToString(), bitmp,e.Project,e.CommingFire!=0,false);
+							MB.get_C().Q(IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext, ZenteRen.Txt.Get(IrasBasic.Text.A_s__Teilnehmer), e.Project.ToString(), null,e.Project,e.CommingFire!=0,false);
 						});
 						if(e.ListeDerNeuenFeuer != null){
 							if(e.ListeDerNeuenFeuer.Count>0){
