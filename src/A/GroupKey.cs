@@ -31,7 +31,7 @@ namespace A
 	}
 
 	/// <summary>
-	/// The same key under the name the revision overview uses (MG).
+	/// The same key under the name the revision overview uses.
 	/// </summary>
 	internal sealed class D<T1, T2> : C<T1, T2>
 	{

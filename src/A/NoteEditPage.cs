@@ -49,53 +49,51 @@ namespace A
                 Height = new GridLength(1.0, GridUnitType.Star)
             });
             grid.VerticalOptions = LayoutOptions.FillAndExpand;
-            Grid grid2 = grid;
             NavigationPage.SetHasNavigationBar(this, false);
-            Color color = (Color)UniColor.RGB(64, 64, 64);
+            Color color = UniColor.RGB(64, 64, 64);
             frame = new SettingsFrame();
-            grid2.Children.Add(frame);
-            Content = grid2;
+            grid.Children.Add(frame);
+            Content = grid;
             frame.ScreenLockImageClicked += OnSave;
             frame.TaskBarImageClicked += OnDelete;
             frame.SkipTheSettingsButtonClicked += OnCancel;
-            Grid grid3 = new Grid
+            contentGrid = new Grid
             {
                 RowSpacing = 2.0,
                 ColumnSpacing = 2.0
             };
-            grid3.ColumnDefinitions.Add(new ColumnDefinition
+            contentGrid.ColumnDefinitions.Add(new ColumnDefinition
             {
                 Width = new GridLength(30.0 / 450.0, GridUnitType.Star)
             });
-            grid3.ColumnDefinitions.Add(new ColumnDefinition
+            contentGrid.ColumnDefinitions.Add(new ColumnDefinition
             {
                 Width = new GridLength(1.0, GridUnitType.Star)
             });
-            grid3.RowDefinitions.Add(new RowDefinition
+            contentGrid.RowDefinitions.Add(new RowDefinition
             {
                 Height = new GridLength(0.015, GridUnitType.Star)
             });
-            grid3.RowDefinitions.Add(new RowDefinition
+            contentGrid.RowDefinitions.Add(new RowDefinition
             {
                 Height = new GridLength(1.0, GridUnitType.Auto)
             });
-            grid3.RowDefinitions.Add(new RowDefinition
+            contentGrid.RowDefinitions.Add(new RowDefinition
             {
                 Height = new GridLength(1.0, GridUnitType.Auto)
             });
-            grid3.RowDefinitions.Add(new RowDefinition
+            contentGrid.RowDefinitions.Add(new RowDefinition
             {
                 Height = new GridLength(1.0, GridUnitType.Auto)
             });
-            grid3.RowDefinitions.Add(new RowDefinition
+            contentGrid.RowDefinitions.Add(new RowDefinition
             {
                 Height = new GridLength(1.0, GridUnitType.Auto)
             });
-            grid3.RowDefinitions.Add(new RowDefinition
+            contentGrid.RowDefinitions.Add(new RowDefinition
             {
                 Height = new GridLength(0.2, GridUnitType.Star)
             });
-            contentGrid = grid3;
             // Detector 0 addresses a whole group (zone). Only then does a maintenance box need the
             // extra rows for the test-mode block.
             if (detector == 0)
@@ -118,7 +116,7 @@ namespace A
             }
             frame.VerticalOptions = LayoutOptions.FillAndExpand;
             frame.ScrollView.Content = contentGrid;
-            // Row indices must follow the RowDefinitions above in order. Spacer rows from TU.AddHorizontalSeperator
+            // Row indices must follow the RowDefinitions above in order. Spacer rows from FormHelpers.AddHorizontalSeperator
             // take the star-sized heights.
             int row = 0;
             FormHelpers.AddHorizontalSeperator(contentGrid, row++);
@@ -199,8 +197,7 @@ namespace A
                                 dictionary.Add("gruppe", string.Format("{0}", element.gruppe.ToString("X04")));
                                 dictionary.Add("melder", string.Format("{0}", element.melder.ToString("X08")));
                                 dictionary.Add("parameter", "0x00");
-                                Dictionary<string, string> dictionary2 = dictionary;
-                                bool boOk = await project.Api.ExecuteCommand("TestMeldung", "TestMeldung", dictionary2);
+                                await project.Api.ExecuteCommand("TestMeldung", "TestMeldung", dictionary);
                             }
                             else
                             {
@@ -209,8 +206,7 @@ namespace A
                                 dictionary.Add("gruppe", string.Format("{0}", element.gruppe.ToString("X04")));
                                 dictionary.Add("melder", string.Format("{0}", element.melder.ToString("X08")));
                                 dictionary.Add("parameter", "0x00");
-                                Dictionary<string, string> dictionary2 = dictionary;
-                                bool boOk = await project.Api.ExecuteCommand("StopMeldung", "StopMeldung", dictionary2);
+                                await project.Api.ExecuteCommand("StopMeldung", "StopMeldung", dictionary);
                             }
                         }
                     }

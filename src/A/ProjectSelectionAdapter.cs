@@ -239,8 +239,7 @@ namespace A
 
                     // The status text and its colour both follow availability, so the two always
                     // agree.
-                    string userWoiOption = availability[position] ? Txt.Get(Text.Доступен) : Txt.Get(Text.Занят);
-                    statusView.Text = userWoiOption;
+                    statusView.Text = availability[position] ? Txt.Get(Text.Доступен) : Txt.Get(Text.Занят);
                     
                     statusView.SetTextColor(availability[position] ? new Android.Graphics.Color(II.C(17390), II.C(17394), II.C(17398)) : new Android.Graphics.Color(II.C(17378), II.C(17382), II.C(17386)));
                 }

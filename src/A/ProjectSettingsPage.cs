@@ -65,7 +65,7 @@ namespace A
             settingsView.TaskBarImageClicked += OnDeactivateClicked;
             settingsView.SkipTheSettingsButtonClicked += OnCloseClicked;
 
-            Grid eee = new Grid
+            grid = new Grid
             {
                 RowSpacing = 6,
                 ColumnSpacing = 10,
@@ -74,41 +74,40 @@ namespace A
             };
             // Two columns at a 2:1 ratio; rows alternate between 23-star control rows and 10-star
             // spacer rows, and enough are defined for every row the constructor fills.
-            eee.ColumnDefinitions.Add(new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(20, Xamarin.Forms.GridUnitType.Star) });
-            eee.ColumnDefinitions.Add(new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(20, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
-            eee.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
-            grid = eee;
+            grid.ColumnDefinitions.Add(new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(20, Xamarin.Forms.GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(20, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(10, Xamarin.Forms.GridUnitType.Star) });
+            grid.RowDefinitions.Add(new Xamarin.Forms.RowDefinition { Height = new Xamarin.Forms.GridLength(23, Xamarin.Forms.GridUnitType.Star) });
 
             settingsView.ScrollView.Content = grid;
 
-            // Each control takes one row and TU.AddHorizontalSeperator adds a spacer; grouped switches share no spacer,
+            // Each control takes one row and FormHelpers.AddHorizontalSeperator adds a spacer; grouped switches share no spacer,
             // so the order of these calls sets the layout.
             var row = 0;
 
@@ -217,11 +216,11 @@ namespace A
         {
             if (pollingSwitch.IsToggled)
             {
-                var warning = DisplayAlert(Txt.Get(Text.WarningCPU), Txt.Get(Text.WarningPollingHasMoreCPUBattery), Txt.Get(Text.OK));
+                DisplayAlert(Txt.Get(Text.WarningCPU), Txt.Get(Text.WarningPollingHasMoreCPUBattery), Txt.Get(Text.OK));
             }
             else
             {
-                var attention = DisplayAlert(Txt.Get(Text.AttentionPushNotificationsReceived), Txt.Get(Text.TimePollingOnlyInOpenState), Txt.Get(Text.OK));
+                DisplayAlert(Txt.Get(Text.AttentionPushNotificationsReceived), Txt.Get(Text.TimePollingOnlyInOpenState), Txt.Get(Text.OK));
             }
         }
 
@@ -277,7 +276,7 @@ namespace A
                 {
                     if (currentProject != null)
                     {
-                        // A project with an empty BoxIdentifier is not passed to EB, yet the page still closes
+                        // A project with an empty BoxIdentifier is not passed to RemoveProject, yet the page still closes
                         // when the user confirms.
                         if (currentProject.BoxIdentifier != string.Empty)
                         {
@@ -475,8 +474,7 @@ namespace A
             if (currentProject != null)
             {
                 // A new project has no cache yet, so the size label keeps its initial text.
-                var size = currentProject.CachedMediaFileSize;
-                cacheSizeLabel.Text = FormatSize(size);
+                cacheSizeLabel.Text = FormatSize(currentProject.CachedMediaFileSize);
             }
 
         }
@@ -550,8 +548,7 @@ namespace A
                     // passes here.
                     if (currentProject != null)
                     {
-                        var size = currentProject.CachedMediaFileSize;
-                        cacheSizeLabel.Text = FormatSize(size);
+                        cacheSizeLabel.Text = FormatSize(currentProject.CachedMediaFileSize);
                     }
                 }
             }
@@ -603,11 +600,11 @@ namespace A
         {
             if (savedProject.LoginIncorrect)
             {
-                var alert = DisplayAlert(Txt.Get(Text.LoginIncorrect), Txt.Get(Text.PleaseVerifyUarserNameAndPasswordOrCreateNewAccount), Txt.Get(Text.OK));
+                DisplayAlert(Txt.Get(Text.LoginIncorrect), Txt.Get(Text.PleaseVerifyUarserNameAndPasswordOrCreateNewAccount), Txt.Get(Text.OK));
             }
             else
             {
-                var alert = DisplayAlert(Txt.Get(Text.CouldNotReatchServer), Txt.Get(Text.PleaseVerifyIfTheServerIsRunningOnSelectedServerAddress) + string.Format(HI.C(5641), savedProject.Api.Settings.ServerUrl) + Txt.Get(Text.AndTheEndpointParameterFillIsCorrect), Txt.Get(Text.OK));
+                DisplayAlert(Txt.Get(Text.CouldNotReatchServer), Txt.Get(Text.PleaseVerifyIfTheServerIsRunningOnSelectedServerAddress) + string.Format(HI.C(5641), savedProject.Api.Settings.ServerUrl) + Txt.Get(Text.AndTheEndpointParameterFillIsCorrect), Txt.Get(Text.OK));
             }
             settingsView.ShowIndicator = false;
         }

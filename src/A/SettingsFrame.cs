@@ -214,7 +214,7 @@ namespace A
 
             titleGrid.Children.Add(titleLabel, 0, 0);
 
-		    // TU builds a fresh Image on each get, so each frame gets its own icons.
+		    // FormHelpers builds a fresh Image on each get, so each frame gets its own icons.
 		    var screenLockImg = FormHelpers.MyValuesImage;
 		    var taskBarImg = FormHelpers.HistoryImage;
 		    var closeImg = FormHelpers.DiaryImage;
