@@ -31,7 +31,7 @@ namespace A
 		/// <summary>
 		/// Same id as the service's foreground notification, so the two replace each other.
 		/// </summary>
-		private const int Constant_Iras_Foreground_Notification = 345345;
+		private const int Constant_Iras_Foreground_Notification = (int)NotificationTypes.NotificationIdPersistent;
 
 		/// <summary>
 		/// Only box addresses (http and https) are opened as project files.

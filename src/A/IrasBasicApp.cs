@@ -295,7 +295,7 @@ namespace A
         /// </summary>
         internal void Q(Context context, string title, string text, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
         {
-            Q(context, title, text, true, 0, Resource.Drawable.Notification, bitmap, project, firstOption, secondOption);
+            Q(context, title, text, true, (int)NotificationTypes.NotificationIdIndividual, Resource.Drawable.Notification, bitmap, project, firstOption, secondOption);
         }
 
         /// <summary>
