@@ -9,8 +9,8 @@ using IrasBasic.BackgroundService;
 namespace A
 {
 	/// <summary>
-	/// The notification part of MB (called Notifications/NotifyUtility elsewhere) and the names
-	/// MB builds its paths, intents and notifications from.
+	/// The notification part of IrasBasicApp and the names it builds its paths, intents and
+	/// notifications from.
 	/// </summary>
 	internal sealed partial class MB
 	{
@@ -31,7 +31,7 @@ namespace A
 		/// <summary>
 		/// Same id as the service's foreground notification, so the two replace each other.
 		/// </summary>
-		private const int Constant_Iras_Foreground_Notification = 345345;
+		private const int Constant_Iras_Foreground_Notification = (int)NotificationTypes.NotificationIdPersistent;
 
 		/// <summary>
 		/// Only box addresses (http and https) are opened as project files.
@@ -68,14 +68,14 @@ namespace A
 		{
 			if (!ServiceIsStarted)
 			{
-				activity.StartService(M(activity));
+				activity.StartService(CreateServiceIntent(activity));
 				ServiceIsStarted = true;
 			}
 		}
 
 		/// <summary>
 		/// Builds a notification, shows it under the id number and returns its builder for later
-		/// updates (S). When enabled, touching it opens pendingIntent, or MainActivity with the
+		/// updates (UpdateNotification). When enabled, touching it opens pendingIntent, or MainActivity with the
 		/// project selected, and removes it. firstOption sounds the project's notification sound
 		/// (an empty name is the built-in sound, "silent" none), secondOption vibrates.
 		/// </summary>

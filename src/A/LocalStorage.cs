@@ -13,9 +13,9 @@ namespace A
     internal static class AF
     {
         static object syncObject = new Object();
-        internal static void C(string b)
+        internal static void C(string fileName)
         {
-            Database.FileName = b;
+            Database.FileName = fileName;
         }
         internal static void D()
         {
@@ -25,7 +25,7 @@ namespace A
                 checkTableObject<FileDBEntry>();
                 checkTableObject<IrasProjectUserSettings>();
                 checkTableObject<EventInfoDB>();
-                checkTableObject<CF>();
+                checkTableObject<CachePreferences>();
                 checkTableObject<MacAndUDIDMap>();
             }
             catch (Exception ex)
@@ -66,9 +66,9 @@ namespace A
                                 // the first property finds no column and CreateTable runs.
                                 if (typeof(T).Name == "ConfigurationID")
                                 {
-                                    var result = Database.Connection.DropTable<T>();
+                                    Database.Connection.DropTable<T>();
                                     // BoxMac is its key; ImplicitPK would make ID a second primary key and the table would fail.
-                                    var result2 = Database.Connection.CreateTable<T>();
+                                    Database.Connection.CreateTable<T>();
                                     break;
                                 }
                             }
@@ -92,7 +92,7 @@ namespace A
                                     // CreateTable on an existing table adds missing columns in
                                     // SQLite-net; rows stay in the table, and the log text
                                     // describes a rebuild.
-                                    var result = Database.Connection.CreateTable<T>(CreateFlags.ImplicitPK);
+                                    Database.Connection.CreateTable<T>(CreateFlags.ImplicitPK);
                                     break;
                                 }
                             }
@@ -182,10 +182,10 @@ namespace A
         }
 
         /// <summary>
-        /// Background-task form of E. Unlike E, an existing row with null Data is not refetched
-        /// here.
+        /// Background-task form of GetFileIfNeeded. Unlike GetFileIfNeeded, an existing row with
+        /// null Data is not refetched here.
         /// </summary>
-        internal static async Task<FileDBEntry> F(IrasProject projectRef, string sURL, bool bDownloadIfNecessary, string snapshotURL)
+        internal static async Task<FileDBEntry> GetFileIfNeededAsync(IrasProject projectRef, string sURL, bool bDownloadIfNecessary, string snapshotURL)
         {
             if (string.IsNullOrEmpty(sURL)) return null;
             return await Task.Factory.StartNew<FileDBEntry>(() =>
@@ -263,12 +263,12 @@ namespace A
                         // iMatches stays 0, which means "not stored yet".
                         var sItemInDB = Database.Connection.CreateCommand("SELECT rowid FROM [FileStore] WHERE [URL]=? AND [BoxMAC]=?", f.Url, f.BoxMac).ExecuteScalar<string>();
                         var iMatches = 0L;
-                        var bItemExists = Int64.TryParse(sItemInDB, out iMatches);
+                        Int64.TryParse(sItemInDB, out iMatches);
                         if (iMatches == 0)
                         {
                             // Url and BoxMac are not the primary key here, so this check is what
                             // keeps a pair from being inserted twice.
-                            int result = Database.Connection.Insert(f);
+                            Database.Connection.Insert(f);
                         }
                         else
                         {
@@ -321,7 +321,7 @@ namespace A
         /// Bytes of Data stored for this box. SUM over no rows yields NULL, which parses to 0.
         /// Example: two entries of 1200 and 800 bytes give 2000.
         /// </summary>
-        internal static long J(IrasProject currentProjectRef)
+        internal static long CachedFileSize(IrasProject currentProjectRef)
         {
             lock (Database.Connection)
             {
@@ -330,7 +330,7 @@ namespace A
                     var dbSize = Database.Connection.CreateCommand("SELECT SUM (LENGTH (Data)) FROM [FileStore] WHERE BoxMAC = ?", currentProjectRef.BoxIdentifier).ExecuteScalar<string>();
 
                     var iMatches = 0L;
-                    var bItemExists = Int64.TryParse(dbSize, out iMatches);
+                    Int64.TryParse(dbSize, out iMatches);
 
                     return iMatches;
                 }
@@ -348,15 +348,15 @@ namespace A
         /// before the event delete, so a failure there leaves the counter at 0 with files already
         /// gone.
         /// </summary>
-        internal static void K(IrasProject currentProjectRef)
+        internal static void ClearProjectCache(IrasProject currentProjectRef)
         {
             lock (Database.Connection)
             {
                 try
                 {
-                    var dbRemove1 = Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
                     currentProjectRef.CachedMediaFileSize = 0;
-                    var dbRemove2 = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", currentProjectRef.BoxIdentifier).ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
@@ -367,7 +367,7 @@ namespace A
 
         }
         /// <summary>
-        /// Same deletion as K for a bare box identifier, with no project counter to reset.
+        /// Same deletion as ClearProjectCache for a bare box identifier, with no project counter to reset.
         /// </summary>
         internal static void L(string sBoxMac)
         {
@@ -375,8 +375,8 @@ namespace A
             {
                 try
                 {
-                    var dbRemove1 = Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sBoxMac).ExecuteNonQuery();
-                    var dbRemove2 = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sBoxMac).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
@@ -403,7 +403,7 @@ namespace A
                 {
                     var configCardCheck = Database.Connection.CreateCommand("SELECT rowid FROM [ConfigurationID] WHERE BoxMAC = ?", sURL).ExecuteScalar<string>();
                     var iMatches = 0L;
-                    var bItemExists = Int64.TryParse(configCardCheck, out iMatches);
+                    Int64.TryParse(configCardCheck, out iMatches);
 
                     // A missing row parses to 0, so Get is only called when a row exists and
                     // cannot throw for a missing key.
@@ -421,8 +421,8 @@ namespace A
 
                             //ALERT NOTICE: THIS WILL DELETE **ALL** cache entries for a given project whenever the project changes outside of route cards! use with caution!
 
-                            var dbRemove = Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sURL).ExecuteNonQuery();
-                            var dbRemove1 = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sURL).ExecuteNonQuery();
+                            Database.Connection.CreateCommand("DELETE FROM [FileStore] WHERE BoxMAC = ?", sURL).ExecuteNonQuery();
+                            Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sURL).ExecuteNonQuery();
 
                         }
                     }
@@ -438,14 +438,14 @@ namespace A
                             // than one row nothing is written.
                             if (Query.Count == 0)    //if no configuration is set
                             {
-                                int configNewEntry = Database.Connection.Insert(new ConfigurationID(sURL, iCardID, iCallingCard));   //config card store
+                                Database.Connection.Insert(new ConfigurationID(sURL, iCardID, iCallingCard));   //config card store
                             }
                         }
                         if (Query != null)
                         {
                             if (Query.Count == 1)
                             {
-                                int configUpdateEntry = Database.Connection.Update(new ConfigurationID(sURL, iCardID, iCallingCard)); //config card update
+                                Database.Connection.Update(new ConfigurationID(sURL, iCardID, iCallingCard)); //config card update
                             }
                         }
                     }
@@ -498,11 +498,11 @@ namespace A
             {
                 try
                 {
-                    var dbOverwriteStored = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ? AND [Server] LIKE ? AND [EventID] LIKE ?", sBoxMac, "%" + IrasBasic.Database.PhoneLanguage() + "%", eventInfo.OrderID).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ? AND [Server] LIKE ? AND [EventID] LIKE ?", sBoxMac, "%" + IrasBasic.Database.PhoneLanguage() + "%", eventInfo.OrderID).ExecuteNonQuery();
                     var eventMapObject = new EventInfoDB(eventInfo, sBoxMac, IrasBasic.Database.PhoneLanguage());
 
                     Database.Connection.BeginTransaction();
-                    var store = Database.Connection.Insert(eventMapObject);
+                    Database.Connection.Insert(eventMapObject);
                     Database.Connection.Commit();
                 }
                 catch (Exception ex)
@@ -522,7 +522,7 @@ namespace A
             {
                 try
                 {
-                    var dbOverwriteStored = Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
+                    Database.Connection.CreateCommand("DELETE FROM [EventStore] WHERE [BoxMac] = ?", sBoxMac).ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
@@ -563,18 +563,18 @@ namespace A
         /// Replaces all settings with the given list. Drop, create and insert share one transaction
         /// so a failure rolls back to the old rows.
         /// </summary>
-        internal static void Q(List<IrasProjectUserSettings> list)
+        internal static void SaveUserSettings(List<IrasProjectUserSettings> list)
         {
             lock (Database.Connection)
             {
                 try
                 {
                     Database.Connection.BeginTransaction();
-                    var removeDBRows = Database.Connection.DropTable<IrasProjectUserSettings>();
-                    var recreateDBTable = Database.Connection.CreateTable<IrasProjectUserSettings>(CreateFlags.ImplicitPK);
+                    Database.Connection.DropTable<IrasProjectUserSettings>();
+                    Database.Connection.CreateTable<IrasProjectUserSettings>(CreateFlags.ImplicitPK);
                     // false: InsertAll opens no transaction of its own inside the one already
                     // begun.
-                    var addNewRowList = Database.Connection.InsertAll(list, false);
+                    Database.Connection.InsertAll(list, false);
                     Database.Connection.Commit();
                 }
                 catch (Exception ex)
@@ -592,7 +592,7 @@ namespace A
                 try
                 {
                     Database.Connection.BeginTransaction();
-                    var updateIrasProjectUserSettings = Database.Connection.Update(settings);
+                    Database.Connection.Update(settings);
                     Database.Connection.Commit();
                 }
                 catch (Exception ex)
@@ -607,19 +607,19 @@ namespace A
         /// <summary>
         /// Returns the cache preferences for a box, or null when none are stored or reading fails.
         /// </summary>
-        internal static CF T(string sBoxUrl)
+        internal static CachePreferences GetCachePreferences(string sBoxUrl)
         {
             lock (Database.Connection)
             {
-                CF cachePreferences = null;
+                CachePreferences cachePreferences = null;
                 try
                 {
                     var query = Database.Connection.CreateCommand("SELECT rowid FROM [CacheStore] WHERE [BoxMAC] = ?", sBoxUrl).ExecuteScalar<string>();
                     var matches = 0L;
-                    var itemExists = Int64.TryParse(query, out matches);
+                    Int64.TryParse(query, out matches);
                     if (matches != 0)
                     {
-                        cachePreferences = Database.Connection.Get<CF>(sBoxUrl);
+                        cachePreferences = Database.Connection.Get<CachePreferences>(sBoxUrl);
                     }
                 }
                 catch (Exception ex)
@@ -635,14 +635,14 @@ namespace A
         /// <summary>
         /// Delete-then-insert keeps at most one preferences row per box.
         /// </summary>
-        internal static void U(CF cacheResult)
+        internal static void SetCachePreferences(CachePreferences cacheResult)
         {
             lock (Database.Connection)
             {
                 try
                 {
-                    var removeDBRows = Database.Connection.CreateCommand("DELETE FROM [CacheStore] WHERE [BoxMAC] = ?", cacheResult.BoxMac).ExecuteNonQuery();
-                    int dbInsert = Database.Connection.Insert(cacheResult);
+                    Database.Connection.CreateCommand("DELETE FROM [CacheStore] WHERE [BoxMAC] = ?", cacheResult.BoxMac).ExecuteNonQuery();
+                    Database.Connection.Insert(cacheResult);
                 }
                 catch (Exception ex)
                 {
@@ -666,7 +666,7 @@ namespace A
                     var dbFileEntry = Database.Connection.Get<FileDBEntry>(f => f.Url == sURL && f.BoxMac == sBoxMac);
                     if (dbFileEntry != null)
                     {
-                        int dbDelete = Database.Connection.Delete(dbFileEntry);
+                        Database.Connection.Delete(dbFileEntry);
                     }
                 }
                 catch (Exception ex)
@@ -727,7 +727,7 @@ namespace A
             static SQLite.SQLiteConnection connection;
 
             /// <summary>
-            /// Must be set through C before the first Connection access; later changes have no
+            /// Must be set through SetFileName before the first Connection access; later changes have no
             /// effect once the connection exists.
             /// </summary>
             public static string FileName = "";
