@@ -131,15 +131,15 @@ namespace IrasBasic
                 // A failed parse leaves 0, so a non-numeric zone, detector or panel string turns
                 // into position 0, not an error.
                 uint manubernummer;
-                bool isZahl = uint.TryParse(details.gruppe, out manubernummer);
+                uint.TryParse(details.gruppe, out manubernummer);
                 Gruppe = manubernummer;
 
                 int meldernummer;
-                isZahl = int.TryParse(details.melder, out meldernummer);
+                int.TryParse(details.melder, out meldernummer);
                 Melder = meldernummer;
 
                 int bmznummer;
-                isZahl = int.TryParse(details.bmzNr, out bmznummer);
+                int.TryParse(details.bmzNr, out bmznummer);
                 BMZ = bmznummer;
 
                 Typ = (DeviceType)details.typ;

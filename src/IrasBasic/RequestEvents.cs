@@ -656,7 +656,7 @@ namespace IrasBasic
                                             {
                                                 try
                                                 {
-                                                    var ev = this.serverBoxApi.GetEventInfoDetail(eventsOflevelZero);
+                                                    this.serverBoxApi.GetEventInfoDetail(eventsOflevelZero);
                                                 }
                                                 catch  (Exception ex)  {
                                                     LiveIrasService.getInstance.IrasError("Exception :" + ex.Message + " StackTrace : " + ex.StackTrace.ToString());

@@ -186,7 +186,7 @@ namespace IrasBasic
 							revoverviewitems[i].orderID = i + 1;
 						}
 
-						var x = this.RevOverviewHelper(revoverviewitems);
+						this.RevOverviewHelper(revoverviewitems);
 					}
 
 					lock (m_RevisionOverviewSyncObject)
@@ -425,7 +425,7 @@ namespace IrasBasic
 			"&flags=" +
 			flags;
 			}
-			string json = await Project.WebAccess.GetAsync(url, AppTimeouts.REQUEST_TIMEOUT, this);
+			await Project.WebAccess.GetAsync(url, AppTimeouts.REQUEST_TIMEOUT, this);
 			// The local revision data is updated without checking the response. A null note counts
 			// as present here, because only the empty string counts as "no note", even though it
 			// was sent as empty.
@@ -895,7 +895,7 @@ namespace IrasBasic
 					string url_out = Settings.BuildApiUrl(SessionString) + "logout?session=" + SessionString;
 					#endregion
 					Project.AppLogging.Log($"Logout previous session @ {DateTime.Now}");
-					string rawjson_out = Project.WebAccess.Get(url_out, AppTimeouts.REQUEST_TIMEOUT, null);
+					Project.WebAccess.Get(url_out, AppTimeouts.REQUEST_TIMEOUT, null);
 				}
 				SessionString = string.Empty;
 				if (Project.LoginIncorrect == true)
@@ -1217,7 +1217,7 @@ namespace IrasBasic
 				// reconnect from DoWork.
 				string url = Settings.BuildApiUrl(SessionString) + "register?key=" + PushToken + "&unregister=true";
 				#endregion
-				string rawjson = Project.WebAccess.Get(url, AppTimeouts.REQUEST_TIMEOUT, null);
+				Project.WebAccess.Get(url, AppTimeouts.REQUEST_TIMEOUT, null);
 				// The raw field is written, not the PushToken property, so _isPushTokenSent keeps
 				// its value.
 				m_PushToken = PUSHTOKEN_UNDEF;
@@ -1260,7 +1260,7 @@ namespace IrasBasic
 						SendConfigurationChangedNotification();
 					}
 
-					Dictionary<string, string> set = Login();
+					Login();
 					// Cleared only after Login has run, so a settings change that arrives during
 					// login is overwritten here and does not trigger a second reconnect.
 					m_connectionInitializingOrRefreshing = false;
@@ -1524,7 +1524,6 @@ namespace IrasBasic
 
 				if (API_VERSION < 2)
 				{
-					List<EventInfo> overviewItems = new List<EventInfo>();
 					#region HEADER
 					string url = Settings.BuildApiUrl(SessionString) + "overview?offset=0&count=30";
 					#endregion
@@ -1547,7 +1546,7 @@ namespace IrasBasic
 						{
 							overview[i].orderID = i + 1;
 						}
-						bool bUB = AppendOverviewEvents(overview);
+						AppendOverviewEvents(overview);
 					}
 
 					m_overviewpollingstarted = false;
@@ -1777,8 +1776,7 @@ namespace IrasBasic
 			{
 				if (ev.EventId == ServerBoxApi.UNKNOWN_EVENT_ID)
 				{
-					EventInfoDetail test = new EventInfoDetail(ev);
-					return test;
+					return new EventInfoDetail(ev);
 				}
 
 				if (m_eventDetailsCache == null)
@@ -1823,7 +1821,7 @@ namespace IrasBasic
 					// dictionary enumerates first.
 					if (m_eventDetailsCache.Keys.Count > 100)
 					{
-						bool diseu = m_eventDetailsCache.Remove(m_eventDetailsCache.Keys.ElementAt(0));
+						m_eventDetailsCache.Remove(m_eventDetailsCache.Keys.ElementAt(0));
 					}
 				}
 
@@ -2176,14 +2174,14 @@ namespace IrasBasic
 		{
 			// The key press runs in the background without waiting. Callers get no result and no
 			// error.
-			Task task = Common.Do(() =>
+			Common.Do(() =>
 			{
 				int keyValue = GetKeyValueFor(key);
 				if (keyValue != 0)
 				{
 					string url = Settings.BuildApiUrl(SessionString) + "resource/fbf-key";
 					string data = "key=" + keyValue + "&press=1";
-					string result = Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
+					Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
 				}
 			});
 		}
@@ -2194,14 +2192,14 @@ namespace IrasBasic
 		/// <param name="key">Key.</param>
 		public void SendFatKeyPress(FatKey key)
 		{
-			Task task = Common.Do(() =>
+			Common.Do(() =>
 			{
 				int keyValue = GetValueForFatKey(key);
 				if (keyValue != 0)
 				{
 					string url = Settings.BuildApiUrl(SessionString) + "resource/fat-key";
 					string data = "key=" + keyValue + "&press=1";
-					string result = Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
+					Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
 				}
 			});
 		}
@@ -2576,7 +2574,7 @@ namespace IrasBasic
 					ResetHistory();
 
 					var events = ExecuteHistoryRequest(0, 30);
-					bool bUB = AppendHistoryEvents(events);
+					AppendHistoryEvents(events);
 
 					if (_canceltoken.IsCancellationRequested) return;
 					eventsReceived(new List<ServerBoxHistoryEvent>(m_HistoryCache.Values));

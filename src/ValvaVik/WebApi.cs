@@ -31,7 +31,6 @@ namespace ValvaVik
         public WebApi(IrasProject parent)
         {
             Project = parent;
-            bool relayed = Project.UserSettings.IsRelayed;
         }
 
         #region Webservice-Methods

@@ -127,7 +127,7 @@ namespace IrasBasic.BackgroundService
 				// The started message is shown only when the list holds nothing but the current
 				// project, or is empty.
 				if (!otherProjectFound) {
-					var build = MB.get_C().Q (this.ApplicationContext.ApplicationContext, Txt.Get (Text.AppTitle), Txt.Get (Text.ServiceStartedMessage), false, 314159, MB.NotificationIcon (), null, null,false,false);
+					MB.get_C().Q (this.ApplicationContext.ApplicationContext, Txt.Get (Text.AppTitle), Txt.Get (Text.ServiceStartedMessage), false, 314159, MB.NotificationIcon (), null, null,false,false);
 				}
 			}
 
@@ -181,8 +181,7 @@ namespace IrasBasic.BackgroundService
 
                 	if (!IrasBasic.Database.IsForeground && XB.H.Y().Count (p =>p.UserSettings.AllwaysPolling|| p.NeedsPolling ()) == 0)
 		                {
-			                var break_time = EnableInsights.BACKGROUND_TIMEROUT_MS;
-			                if (sw.ElapsedMilliseconds > break_time)
+			                if (sw.ElapsedMilliseconds > EnableInsights.BACKGROUND_TIMEROUT_MS)
 			                {			                
 				                _serviceIsRunning = false;
 
@@ -219,17 +218,16 @@ namespace IrasBasic.BackgroundService
         }
 
 		// Builds an e-mail intent holding the message, the source, the stack traces, the time and
-		// the app version, then opens a chooser. PutExtra, SetType and AddFlags return the same
-		// intent, so the extra variables all refer to one object.
+		// the app version, then opens a chooser.
 		private void errorHandling(Exception e, string from)
 		{
 		    Intent emailIntent = new Intent(Intent.ActionSend);
 		    Insights.Report(e, Xamarin.Insights.Severity.Critical);
             const string emailAddress = "";
 
-		    Intent i = emailIntent.PutExtra(Intent.ExtraEmail, new string[] { emailAddress });
+		    emailIntent.PutExtra(Intent.ExtraEmail, new string[] { emailAddress });
 
-		    Intent intent2 = emailIntent.PutExtra(Intent.ExtraSubject, "Error in "+e.Message + ": Android IRAS BASIC");
+		    emailIntent.PutExtra(Intent.ExtraSubject, "Error in "+e.Message + ": Android IRAS BASIC");
 		    
             string textStackTrace = String.Empty;
             // Each part sits on its own line with three trailing spaces; an inner exception adds
@@ -241,16 +239,16 @@ namespace IrasBasic.BackgroundService
                 textStackTrace = textStackTrace + e.InnerException.Message + "   " + System.Environment.NewLine + e.InnerException.StackTrace;
 		    }
             
-		    Intent intent3 = emailIntent.PutExtra(Intent.ExtraText,
+		    emailIntent.PutExtra(Intent.ExtraText,
 		        (System.DateTime.Now + "  " + System.Environment.NewLine
 		         + this.PackageManager.GetPackageInfo(this.PackageName, 0).VersionName + "   " + System.Environment.NewLine) + textStackTrace);
 
-            Intent emailIntent2= emailIntent.SetType("plain/text");
-		    Intent emailIntent3 = emailIntent.AddFlags(ActivityFlags.NewTask);
+            emailIntent.SetType("plain/text");
+		    emailIntent.AddFlags(ActivityFlags.NewTask);
             // The chooser needs NewTask because it is started from an application context, not
             // from an activity.
             Intent d = Intent.CreateChooser(emailIntent, Txt.Get (Text.SendErrorReport));
-            Intent emailIntent4 = d.AddFlags(ActivityFlags.NewTask);
+            d.AddFlags(ActivityFlags.NewTask);
 			ServiceContext.StartActivity (d);
 		}
 	

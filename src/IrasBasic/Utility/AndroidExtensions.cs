@@ -82,18 +82,18 @@ namespace IrasBasic.Utility {
 			// Identical texts therefore share an id.
 			if ((int)Build.VERSION.SdkInt >= 21) {
 				// Flush drops anything still queued, so only the newest announcement is spoken.
-				var res = _tts.Speak (_text, QueueMode.Flush, null, _text.GetHashCode ().ToString ());
+				_tts.Speak (_text, QueueMode.Flush, null, _text.GetHashCode ().ToString ());
 			} else {
-				var res = _tts.Speak (_text, QueueMode.Flush, null, null);
+				_tts.Speak (_text, QueueMode.Flush, null, null);
 			}
 		}
 
 		public static void PlaySilentForApi (this TTS _tts, int _time) {
 			if ((int)Build.VERSION.SdkInt >= 21) {
 				// Add queues the pause after the current speech instead of cutting it off.
-				var res = _tts.PlaySilentUtterance (_time, QueueMode.Add, null);
+				_tts.PlaySilentUtterance (_time, QueueMode.Add, null);
 			} else {
-				var res = _tts.PlaySilence (_time, QueueMode.Add, null);
+				_tts.PlaySilence (_time, QueueMode.Add, null);
 			}
 		}
 	}

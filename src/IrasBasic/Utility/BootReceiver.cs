@@ -23,7 +23,7 @@ namespace IrasBasic.Utility {
                 // preference, which defaults to off.
                 bool _autostart = _prefs.GetBoolean("pref_autostart", false);
 				if (_autostart) {
-					ComponentName _started = context.StartService (new Intent(context, typeof (IrasBackgroundService)));
+					context.StartService (new Intent(context, typeof (IrasBackgroundService)));
 				}
 			}
 		}

@@ -100,8 +100,8 @@ namespace IrasBasic.Utility {
 					// The file URI must match the path that was written above so that the viewer
 					// opens the same file.
 					m_uri = Android.Net.Uri.Parse ("file://" + m_path + "/" + m_exportname);
-                    Intent intent = intentOpenFolder.SetDataAndType (m_uri, m_mimetype);
-                    Intent newIntent = intentOpenFolder.SetFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
+                    intentOpenFolder.SetDataAndType (m_uri, m_mimetype);
+                    intentOpenFolder.SetFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
 
                     // Request code 0 with UpdateCurrent means a later download can replace the
                     // extras of an earlier pending intent.
@@ -126,8 +126,8 @@ namespace IrasBasic.Utility {
 		void DownloadFileCompleted (object _sender, AsyncCompletedEventArgs _args) {
 			Intent openIntent = new Intent (Intent.ActionView);
 			m_uri = Android.Net.Uri.Parse ("file://" + m_path + "/" + m_exportname);
-			Intent typedIntent = openIntent.SetDataAndType (m_uri, m_mimetype);
-			Intent flaggedIntent = openIntent.SetFlags (ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
+			openIntent.SetDataAndType (m_uri, m_mimetype);
+			openIntent.SetFlags (ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
 			PendingIntent openPending = PendingIntent.GetActivity (MainActivity.Instance, 0, openIntent, PendingIntentFlags.UpdateCurrent);
 			Notify (openPending, "Done");
 			NotifyComplete ();

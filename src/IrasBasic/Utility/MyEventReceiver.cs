@@ -40,7 +40,7 @@ namespace IrasBasic.Utility {
 				if (intent.Data.SchemeSpecificPart.Equals (context.PackageName)) {
 					// This restarts the background service after the app has been updated, because
 					// an update stops the running process.
-					ComponentName replacedService = context.StartService (new Intent (context, typeof (IrasBackgroundService)));
+					context.StartService (new Intent (context, typeof (IrasBackgroundService)));
 				}
 			}
 		}

@@ -34,8 +34,7 @@ namespace IrasBasic.IrasBasicCommon.ServerBox
             // Type is cast to ushort then int so it is sent as its unsigned number.
             post.Add("typ", String.Format("{0}", (int)(ushort)bedienung.Bereich.From.typ));
             // The command is narrowed to a byte, so values above 255 wrap.
-            var r = await callApi.ExecuteCommand(ServerBoxCommand.SendBedienung, String.Format("{0}",(byte)(int)bedienung.Befehl),post);
-            return r;
+            return await callApi.ExecuteCommand(ServerBoxCommand.SendBedienung, String.Format("{0}",(byte)(int)bedienung.Befehl),post);
         }
     }
 }
