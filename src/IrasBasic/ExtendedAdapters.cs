@@ -142,7 +142,7 @@ namespace IrasBasic
                         {
                             IrasProject current = ((Holder<IrasProject>)(sender as View).Tag).Value;
                             if (m_Context is MainActivity)
-                                (m_Context as MainActivity).OpenProjectDialog((current as IrasProject).BoxIdentifier);
+                                (m_Context as MainActivity).OpenProjectDialog(current.BoxIdentifier);
                         }
                     };
                

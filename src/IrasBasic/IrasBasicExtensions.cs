@@ -69,7 +69,7 @@ namespace IrasBasic
 			// A null string throws here; an empty string returns an empty result.
 			for (int i = 0; i < str.Length; i = i + 1)
 			{
-				int c = (int)str[i];
+				int c = str[i];
 				// While the flag is set, characters are dropped until one above the threshold
 				// appears, and only then does normal filtering resume.
 				if (previousFound)

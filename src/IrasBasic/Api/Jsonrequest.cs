@@ -242,7 +242,7 @@ namespace IrasBasic.Api
 		  _isNewEvent = new List<ServerBoxIsNewEvent> ();
 		  _presentEvents = new List<int> ();
       // Starts as "empty" so a reply without revision data does not look like an active revision.
-      revisionState = new RevisionState(){revisionState = (int)LocalRevisionState.RevzustModeEmpty};
+      revisionState = new RevisionState(){revisionState = LocalRevisionState.RevzustModeEmpty};
     }
 
 		public List<ServerBoxIsNewEvent> isNewEvent

@@ -280,7 +280,7 @@ namespace IrasBasic.BackgroundService
 
 			// A foreground notification id must be nonzero; this id keeps the ongoing notification
 			// apart from the start message.
-			StartForeground(345345, notification);
+			StartForeground((int)NotificationTypes.NotificationIdPersistent, notification);
 		}
 
         public override void OnDestroy()

@@ -80,7 +80,7 @@ namespace IrasBasic.Utility {
 		public static void SpeakForApi (this TTS _tts, string _text) {
 			// API 21 and newer need an utterance id, which is taken from the text's hash.
 			// Identical texts therefore share an id.
-			if ((int)Build.VERSION.SdkInt >= 21) {
+			if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop) {
 				// Flush drops anything still queued, so only the newest announcement is spoken.
 				_tts.Speak (_text, QueueMode.Flush, null, _text.GetHashCode ().ToString ());
 			} else {
@@ -89,7 +89,7 @@ namespace IrasBasic.Utility {
 		}
 
 		public static void PlaySilentForApi (this TTS _tts, int _time) {
-			if ((int)Build.VERSION.SdkInt >= 21) {
+			if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop) {
 				// Add queues the pause after the current speech instead of cutting it off.
 				_tts.PlaySilentUtterance (_time, QueueMode.Add, null);
 			} else {
