@@ -22,16 +22,16 @@ namespace IrasBasic
 		}
 
 		/// <summary>
-		/// The task runs Database.SleepBetweenTries with the id before the action, so the action always
+		/// The task runs Database.SleepBetweenTries with the delay before the action, so the action always
 		/// follows that call on the same task.
 		/// </summary>
-		internal static void Do(int turningId, Action turningActie)
+		internal static void Do(int delay, Action action)
 		{
 			Task task = new Task(() =>
 			{
-				Database.SleepBetweenTries(turningId);
+				Database.SleepBetweenTries(delay);
 
-				turningActie();
+				action();
 			});
 
 			task.Start();
@@ -140,9 +140,9 @@ namespace IrasBasic
 
 	internal sealed class Logger
 	{
-		private static Queue<byte[]> mqq_logs;
+		private static Queue<byte[]> logQueue;
 
-		private bool stopping;
+		private bool started;
 		private string activeTag;
 		private int intervalSeconds;
 		private Task task;
@@ -182,35 +182,35 @@ namespace IrasBasic
 			Logger.Instance.activeTag = debugTag;
 			Logger.Instance.intervalSeconds = debugIntervalSeconds;
 
-			// The stopping flag guards against a second start; the worker tasks and queue are
+			// The started flag guards against a second start; the worker tasks and queue are
 			// created only once.
-			if (!Logger.Instance.stopping)
+			if (!Logger.Instance.started)
 			{
-				Logger.Instance.stopping = true;
+				Logger.Instance.started = true;
 
 				Logger.Instance.task = new Task(Logger.Instance.Run);
 				Logger.Instance.task.Start();
 
-				mqq_logs = new Queue<byte[]>();
+				logQueue = new Queue<byte[]>();
 
-				Task taskb = new Task(() =>
+				Task queueTask = new Task(() =>
 					{
 						while (true)
 						{
 							// Count is read outside the lock while Dequeue is taken under it, so
 							// only this loop must remove entries.
-							if (mqq_logs.Count > 0)
+							if (logQueue.Count > 0)
 							{
-								byte[] random = null;
+								byte[] message = null;
 
 								lock (Logger.Instance.baselogsLock)
 								{
-									random = mqq_logs.Dequeue();
+									message = logQueue.Dequeue();
 								}
 
-								if (random != null)
+								if (message != null)
 								{
-									Logger.Instance.Pf(random);
+									Logger.Instance.HandleMessage(message);
 								}
 							}
 
@@ -220,7 +220,7 @@ namespace IrasBasic
 						}
 					});
 
-				taskb.Start();
+				queueTask.Start();
 			}
 		}
 
@@ -275,7 +275,7 @@ namespace IrasBasic
 			W(index, str + HI.C(36675) + msg);
 		}
 
-		private void Pf(byte[] msgbase)
+		private void HandleMessage(byte[] msgbase)
 		{
 			return;
 		}
@@ -371,14 +371,14 @@ namespace IrasBasic
 	/// </summary>
 	internal sealed class LayerFilterCell
 	{
-		private Xamarin.Forms.Switch skewed1;
-		private Xamarin.Forms.Switch leaved1;
-		private int layout;
+		private Xamarin.Forms.Switch comming;
+		private Xamarin.Forms.Switch going;
+		private int layerid;
 
-		internal Xamarin.Forms.Switch Comming { get { return skewed1; } set { skewed1 = value; } }
+		internal Xamarin.Forms.Switch Comming { get { return comming; } set { comming = value; } }
 
-		internal Xamarin.Forms.Switch Going { get { return leaved1; } set { leaved1 = value; } }
+		internal Xamarin.Forms.Switch Going { get { return going; } set { going = value; } }
 
-		internal int Layerid { get { return layout; } set { layout = value; } }
+		internal int Layerid { get { return layerid; } set { layerid = value; } }
 	}
 }
