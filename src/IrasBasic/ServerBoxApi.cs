@@ -1358,7 +1358,7 @@ namespace IrasBasic
 			// StopElevatedFBFActivity.
 			if (m_requestdFbfState == true)
 			{
-				RFC0();
+				RequestFbfState();
 			}
 
 			if (this.TextupdateRequest == true)
@@ -2207,7 +2207,7 @@ namespace IrasBasic
 		/// <summary>
 		/// Requests the FBF state once.
 		/// </summary>
-		private void RFC0()
+		private void RequestFbfState()
 		{
 			#region MAIL21
 			String url = this.Settings.BuildReactionApiUrl(SessionString) + "app/actors";

@@ -56,7 +56,7 @@ namespace IrasBasic.Api
         BUTTON_9,
         FBF_TASTER_ESTOP,
 
-        // The box's names of the cells above (ServerBoxApi.RFC0 reads its LED list with them).
+        // The box's names of the cells above (ServerBoxApi.RequestFbfState reads its LED list with them).
         FBF_LF_UEAUS = UEEAusgeloest,
         FBF_LF_LAUS = LoeschanlageAusgeloest,
         FBF_LT_BSTOP = BrandfallSteuerungAb,
@@ -65,7 +65,7 @@ namespace IrasBasic.Api
         FBF_LT_UEAB = UEEAb,
         FBF_TASTER_ÜPR = UEENrPruefen,
 
-        // CommunicationIf_FBF's LED store: the LED cells, as RFC0 maps the box's LED ids.
+        // CommunicationIf_FBF's LED store: the LED cells, as RequestFbfState maps the box's LED ids.
         _KeyCellLedUeAusgeloest = UEEAusgeloest,
         _KeyCellLedLoeschanlageAusgeloest = LoeschanlageAusgeloest,
         _KeyCellLedBrandfallsteuerung = BrandfallSteuerungAb,
@@ -75,7 +75,7 @@ namespace IrasBasic.Api
         _KeyCellLedUePruefen = UEENrPruefen,
         _KeyCellLedBetrieb = BedienfeldInBetrieb,
 
-        // CommunicationIf_FBF's key store: the box's BUTTON ids, as RFC0 maps them to the keys
+        // CommunicationIf_FBF's key store: the box's BUTTON ids, as RequestFbfState maps them to the keys
         // and GetKeyValueFor to the key codes sent.
         Key_Cell_BrandfallsteuerungAb = FBF_LF_UEAUS,
         Key_Cell_AkkustischeSignaleAb = FBF_LF_LAUS,
