@@ -44,8 +44,8 @@ namespace IrasBasic
         internal CommunicationIf_FBF(ServerBoxApi sbApi)
         {
             this.sbApi = sbApi;
-            this.fbfWPielniRekstellenSetupRead();
-            this.fbfWPielniRekstellenSetupSendingState();
+            this.fbfWPLesenRueckstellen();
+            this.fbfWPSchreibenRueckstellen();
             fbfButtonDictionary = new Dictionary<FBFCellID_e, FBFButton>();
             // Registered last so that a server update can only arrive once both stores are filled.
             sbApi.FbfUpdateConsumer = this;
@@ -131,7 +131,7 @@ namespace IrasBasic
             return ret;
         }
 
-        private void fbfWPielniRekstellenSetupRead()
+        private void fbfWPLesenRueckstellen()
         {
             fbfWPLesen = new Dictionary<FBFCellID_e, LedState_e>();
             foreach (FBFCellID_e id in Enum.GetValues(typeof(FBFCellID_e)))
@@ -140,7 +140,7 @@ namespace IrasBasic
             }
         }
 
-        private void fbfWPielniRekstellenSetupSendingState()
+        private void fbfWPSchreibenRueckstellen()
         {
             fbfButtonDictionary = new Dictionary<FBFCellID_e, FBFButton>();
             fbfWPSchreiben = new Dictionary<FBFCellID_e, LedState_e>();
