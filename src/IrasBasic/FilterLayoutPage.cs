@@ -18,7 +18,7 @@ namespace IrasBasic
         private Grid _dateGrid;
         private Grid _layerGrid;
         private Entry _filterText;
-        private Button _zusment;
+        private Button _search;
         private Button _cancel;
         private IFilterLauncher _launcher;
         private Switch _date;
@@ -74,7 +74,7 @@ namespace IrasBasic
 
             var scroll = new ScrollView() { Content = area, VerticalOptions = LayoutOptions.FillAndExpand };
 
-            var hangeFontColor = new Color(32 / 255.0, 110 / 255.0, 134 / 255.0);
+            var labelColor = new Color(32 / 255.0, 110 / 255.0, 134 / 255.0);
 
             //append a headline bar
             var sub1 = new StackLayout() { Orientation = StackOrientation.Vertical, Padding = p, BackgroundColor = new Color(237.0 / 255.0, 237.0 / 255.0, 237.0 / 255.0) };
@@ -83,7 +83,7 @@ namespace IrasBasic
             check.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(10.0, GridUnitType.Star) });
             check.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
 
-            check.Children.Add(new Label() { Text = "Zeitfilter", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, 0);
+            check.Children.Add(new Label() { Text = "Zeitfilter", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, 0);
 
             _date = new Switch();
             _date.Toggled += DateToggle;
@@ -96,9 +96,9 @@ namespace IrasBasic
 
             var dateGrid = new Grid() { RowSpacing = 10, ColumnSpacing = p };
 
-            dateGrid.Children.Add(new Label() { Text = "Von", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, 0);
+            dateGrid.Children.Add(new Label() { Text = "Von", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, 0);
 
-            dateGrid.Children.Add(new Label() { Text = "Bis", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, 1);
+            dateGrid.Children.Add(new Label() { Text = "Bis", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, 1);
 
             // Placeholder values only; Initialize overwrites all four pickers from the filter
             // before the page is shown.
@@ -130,7 +130,7 @@ namespace IrasBasic
             check1.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(10.0, GridUnitType.Star) });
             check1.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
 
-            check1.Children.Add(new Label() { Text = "Ebenenfilter", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, 0);
+            check1.Children.Add(new Label() { Text = "Ebenenfilter", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, 0);
 
             _layer = new Switch();
             _layer.Toggled += LayerToggle;
@@ -151,8 +151,8 @@ namespace IrasBasic
             layerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
 
-            layerGrid.Children.Add(new Label() { Text = "Ebene", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, 0);
-            layerGrid.Children.Add(new Label() { Text = "Zugang", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 1, 0);
+            layerGrid.Children.Add(new Label() { Text = "Ebene", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, 0);
+            layerGrid.Children.Add(new Label() { Text = "Zugang", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 1, 0);
 
             // Every layer the API reports gets one row, in the order returned; an empty result
             // leaves only the neutral row.
@@ -163,19 +163,19 @@ namespace IrasBasic
             int next = 1;
             foreach (var ld in layerDefs)
             {
-                layerGrid.Children.Add(new Label() { Text = ld.Name, FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, next);
+                layerGrid.Children.Add(new Label() { Text = ld.Name, FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, next);
                 // Each cell keeps its own switches so Initialize and Apply can read and set them
                 // by Layerid.
-                var f2f = new LayerFilterCell { Layerid = ld.LayerId, Comming = new Switch(), Going = new Switch() };
-                _layerFilters.Add(f2f);
-                layerGrid.Children.Add(f2f.Comming, 1, next);
-                layerGrid.Children.Add(f2f.Going, 2, next);
+                var cell = new LayerFilterCell { Layerid = ld.LayerId, Comming = new Switch(), Going = new Switch() };
+                _layerFilters.Add(cell);
+                layerGrid.Children.Add(cell.Comming, 1, next);
+                layerGrid.Children.Add(cell.Going, 2, next);
                 next += 1;
             }
 
             // The neutral row always comes last and uses Layerid 0, so a real layer with id 0
             // would be matched by the same filter entries.
-            layerGrid.Children.Add(new Label() { Text = "Neutral", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, next);
+            layerGrid.Children.Add(new Label() { Text = "Neutral", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, next);
             var neutral = new LayerFilterCell { Layerid = 0, Comming = new Switch(), Going = new Switch() };
             _layerFilters.Add(neutral);
             layerGrid.Children.Add(neutral.Comming, 1, next);
@@ -196,7 +196,7 @@ namespace IrasBasic
             check2.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(10.0, GridUnitType.Star) });
             check2.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
 
-            check2.Children.Add(new Label() { Text = "Textfilter", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = hangeFontColor }, 0, 0);
+            check2.Children.Add(new Label() { Text = "Textfilter", FontFamily = f.FontFamily, FontSize = f.FontSize, TextColor = labelColor }, 0, 0);
 
             _object = new Switch();
             _object.Toggled += ObjectToggled;
@@ -229,16 +229,16 @@ namespace IrasBasic
             // even though iOS and UWP fonts are chosen above.
             var width = Android.App.Application.Context.Resources.DisplayMetrics.WidthPixels / Android.App.Application.Context.Resources.DisplayMetrics.Density;
 
-            var zusment = _zusment = new Button { Text = "Suchen",  Font = f };
-            zusment.TextColor = Color.FromRgb(237.0, 237.0, 237.0);
-            zusment.BackgroundColor = new Color(48.0 / 255.0, 156.0 / 255.0, 200.0 / 255.0);
-            zusment.HorizontalOptions = LayoutOptions.Start;
+            var search = _search = new Button { Text = "Suchen",  Font = f };
+            search.TextColor = Color.FromRgb(237.0, 237.0, 237.0);
+            search.BackgroundColor = new Color(48.0 / 255.0, 156.0 / 255.0, 200.0 / 255.0);
+            search.HorizontalOptions = LayoutOptions.Start;
             // Each button gets half the screen width minus 40 units of padding and spacing, in the
             // device-independent units Forms lays out in; on a 1080 px screen of density 3 that is
             // (360 - 40) / 2 = 160.
-            zusment.WidthRequest = (width - 40) / 2;
-            footer.Children.Add(zusment, 0, 0);
-            zusment.Clicked += Zusment;
+            search.WidthRequest = (width - 40) / 2;
+            footer.Children.Add(search, 0, 0);
+            search.Clicked += Search;
 
             var cancel = _cancel = new Button { Text = "Cancel", Font = f };
             cancel.TextColor = Color.FromRgb(237.0, 237.0, 237.0);
@@ -321,7 +321,7 @@ namespace IrasBasic
         /// Apply must run before closing so the launcher sees the updated filter when told the
         /// result is true.
         /// </summary>
-        private void Zusment(object sender, System.EventArgs e)
+        private void Search(object sender, System.EventArgs e)
         {
             Apply();
             _launcher.CloseForm(true);
