@@ -39,12 +39,12 @@ public class MyGcmListenerService : GcmListenerService
             // either.
             if (IrasBackgroundService.ServiceContext != null)
             {
-                var nachricht = XB.H.V(data.GetString(BaseClass__.TKMNachricht));
+                var project = XB.H.V(data.GetString(PushMessageKeys.TKMNachricht));
 
                 // A message counts as complete only when the project payload, title and body keys
                 // are all present; any missing key gives fewer than 3.
                 int keyCount = 0;
-                if (data.ContainsKey(BaseClass__.TKMNachricht))
+                if (data.ContainsKey(PushMessageKeys.TKMNachricht))
                     keyCount++;
                 if (data.ContainsKey(TKCNotificationTitle))
                     keyCount++;
@@ -53,14 +53,14 @@ public class MyGcmListenerService : GcmListenerService
 
                 // On a complete message for a known project whose connection is down, showing the
                 // notification is handed to LoggedAsync.Do and the key dump below is skipped.
-                if (keyCount == 3 && nachricht != null && !nachricht.Api.IsConnected)
+                if (keyCount == 3 && project != null && !project.Api.IsConnected)
                 {
                     LoggedAsync.Do(() =>
                     {
                         MB.get_C().Q(
                             IrasBackgroundService.ServiceContext,
-                            nachricht.ToString(),
-                            data.GetString(TKCNotificationBody), null, nachricht,
+                            project.ToString(),
+                            data.GetString(TKCNotificationBody), null, project,
                             false,
                             false);
                     });

@@ -17,7 +17,7 @@ namespace IrasBasic
 	/// <summary>
 	/// Keys shared by the push services.
 	/// </summary>
-	internal static class BaseClass__
+	internal static class PushMessageKeys
 	{
 		/// <summary>
 		/// Key of the push message entry that names the project (its box identifier).

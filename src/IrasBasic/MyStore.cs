@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 using System.IO;
 using static IrasBasic.EFlowApp;
-using static IrasBasic.BaseClass__;
+using static IrasBasic.PushMessageKeys;
 
 namespace IrasBasic
 {
