@@ -116,12 +116,12 @@ namespace IrasBasic
             _time = details.time;
             _date = details.date;
 
-            DateTime dtFather;
+            DateTime parsedTime;
             // Date and time are joined with a space and parsed with the current culture; on
             // failure _DateTimeOK stays false and the bottom line falls back to the raw strings.
-            if (DateTime.TryParse(Date + " " + Time, out dtFather))
+            if (DateTime.TryParse(Date + " " + Time, out parsedTime))
             {
-                Fattime = dtFather;
+                Fattime = parsedTime;
                 _DateTimeOK = true;
             }
 
@@ -130,9 +130,9 @@ namespace IrasBasic
             {
                 // A failed parse leaves 0, so a non-numeric zone, detector or panel string turns
                 // into position 0, not an error.
-                uint manubernummer;
-                uint.TryParse(details.gruppe, out manubernummer);
-                Gruppe = manubernummer;
+                uint gruppennummer;
+                uint.TryParse(details.gruppe, out gruppennummer);
+                Gruppe = gruppennummer;
 
                 int meldernummer;
                 int.TryParse(details.melder, out meldernummer);

@@ -2,9 +2,9 @@ namespace IrasBasic
 {
 	public static class Gadget
 	{
-		private static bool C;
+		private static bool isPhone;
 
-		public static bool IsPhone { get { return C; } private set { C = value; } }
+		public static bool IsPhone { get { return isPhone; } private set { isPhone = value; } }
 
 		public static void SetIsPhone()
 		{

@@ -382,11 +382,11 @@ namespace ValvaVik
                 {
                     // The '?' is searched only after the last '/', so a '?' that is followed by a
                     // '/' later in the address is not found and the address is returned unchanged.
-                    int ampersand = url.IndexOf("?", lastSlash);
-                    if (ampersand != -1)
+                    int questionMark = url.IndexOf("?", lastSlash);
+                    if (questionMark != -1)
                     {
-                        string addresse = url.Substring(0, ampersand + 1);
-                        string json = url.Substring(ampersand + 1, url.Length - ampersand - 1);
+                        string addresse = url.Substring(0, questionMark + 1);
+                        string json = url.Substring(questionMark + 1, url.Length - questionMark - 1);
 
                         return addresse + Uri.EscapeUriString(json);
                     }

@@ -39,7 +39,7 @@ namespace IrasBasic.BackgroundService
         // Static flag shared by OnStartCommand, the polling loop and OnDestroy. It keeps setup to
         // the first start, and clearing it ends the polling loop after its current pass.
         private static Boolean _serviceIsRunning = false;
-        private static Boolean _debug = false;
+        private static Boolean _insightsInitialized = false;
         private static Android.Content.Context _serviceContext = null;
 
 		/// <summary>
@@ -51,21 +51,21 @@ namespace IrasBasic.BackgroundService
 		#region IniStuff
 
 		// Sets up Insights from the main activity context if there is one, else from the service
-		// context. _debug becomes true only on the activity path, so only that path stops later
+		// context. _insightsInitialized becomes true only on the activity path, so only that path stops later
 		// calls from setting it up again.
 		public static void InitInsights ()
 		{
-			if (!_debug)
+			if (!_insightsInitialized)
 			{
 				if (MainActivity.Instance != null)
 				{
 					Xamarin.Insights.Initialize ("YOUR_INSIGHTS_API_KEY", MainActivity.Instance.ApplicationContext, false);
-					_debug = true;
+					_insightsInitialized = true;
 				}
 				else if (IrasBackgroundService.ServiceContext != null)
 				{
 					Xamarin.Insights.Initialize ("YOUR_INSIGHTS_API_KEY", IrasBackgroundService.ServiceContext, false);
-					_debug = false;
+					_insightsInitialized = false;
 				}
 			}
 		}
