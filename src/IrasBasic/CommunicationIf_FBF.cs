@@ -217,7 +217,7 @@ namespace IrasBasic
     }
 
         /// <summary>
-        /// Despite the name this reads the key store; inactive buttons and buttons without
+        /// Reads the key store; inactive buttons and buttons without
         /// endWithReply always report off.
         /// </summary>
         public LedState_e FbfWpislLesenLedSet(FBFCellID_e id)

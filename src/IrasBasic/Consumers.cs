@@ -21,7 +21,7 @@ namespace IrasBasic
 	}
 
 	/// <summary>
-	/// The category tags each entry for Logger.W.
+	/// The category tags each entry for Logger.Write.
 	/// </summary>
 	internal enum LogCategory
 	{

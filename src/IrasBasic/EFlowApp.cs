@@ -6,7 +6,7 @@ namespace IrasBasic
 	internal static class EFlowApp
 	{
 		/// <summary>
-		/// Kind of a log entry; passed to Logger.W as its channel.
+		/// Kind of a log entry; passed to Logger.Write as its channel.
 		/// </summary>
 		internal enum EType
 		{

@@ -1,7 +1,7 @@
 namespace IrasBasic
 {
 	/// <summary>
-	/// A project's log (IrasProject.AppLogging): writes to the app log (Logger.W) with the project's
+	/// A project's log (IrasProject.AppLogging): writes to the app log (Logger.Write) with the project's
 	/// name in front, so lines of several boxes can be told apart.
 	/// </summary>
 	internal sealed class ProjectLogging
