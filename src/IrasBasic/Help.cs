@@ -11,7 +11,7 @@ namespace IrasBasic
 		/// Server URLs whose box answered a push registration without confirming that its push
 		/// notifications are disabled.
 		/// </summary>
-		public static readonly List<string> CACHE_DATA_2 = new List<string>();
+		public static readonly List<string> ServerUrlsWithoutPushDisabled = new List<string>();
 
 		private static int netErrorCounter;
 

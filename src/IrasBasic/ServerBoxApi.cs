@@ -912,12 +912,12 @@ namespace IrasBasic
 					new KeyValuePair<string, string>("login", Settings.UserName),
 					new KeyValuePair<string, string>("password", Settings.PasswordHash)
 				};
-				Random ad = new Random();
+				Random random = new Random();
 				#endregion
 				// Next(1) always returns 0, so this string is always "0-0".
-				int LognoncE = ad.Next(1);
-				int LognoncE1 = ad.Next(1);
-				String LoginNonce = LognoncE.ToString() + "-" + LognoncE1.ToString();
+				int noncePart1 = random.Next(1);
+				int noncePart2 = random.Next(1);
+				String LoginNonce = noncePart1.ToString() + "-" + noncePart2.ToString();
 				Project.AppLogging.Log($"Call LOGIN @ {DateTime.Now}");
 				raw_json = Project.WebAccess.Post(url, dic, AppTimeouts.REQUEST_TIMEOUT, this).JDeserialize<Dictionary<string, string>>();
 				// The previous failure flags are cleared before the response is read, so a
@@ -1298,13 +1298,13 @@ namespace IrasBasic
 							// DoWork is async void, so the caller gets control back at this await.
 							// The event requests below run later, after the token request
 							// completes, and a second DoWork call can overlap with this one.
-							bool skipcallback_pt = await SendTokenAsync(m_PushToken);
+							bool tokenSent = await SendTokenAsync(m_PushToken);
 
 							// The token counts as sent only when SendTokenAsync returns true. That
 							// happens whenever notifications are enabled, whatever the server
 							// answered, so a failed request is not retried until the token changes
 							// or Reset runs.
-							if (skipcallback_pt)
+							if (tokenSent)
 							{
 								m_oldPushToken = m_PushToken;
 								this._isPushTokenSent = true;
@@ -1568,12 +1568,12 @@ namespace IrasBasic
 							m_overviewCache = new SortedList<int, EventInfo>();
 						}
 						List<ServerBoxOverviewElement> overview = null;
-						bool bDise = false;
+						bool bDone = false;
 						int count = 0;
 						// Paging goes in blocks of 30, each starting at the orderID of the highest
 						// cached entry, until the end marker arrives, a page brings nothing new,
 						// or more than 5 requests return no list.
-						while (!bDise && !m_isForcedLogout && !string.IsNullOrEmpty(SessionString))
+						while (!bDone && !m_isForcedLogout && !string.IsNullOrEmpty(SessionString))
 						{
 							if (m_overviewCache.Count == 0)
 							{
@@ -1590,7 +1590,7 @@ namespace IrasBasic
 								// in the revision overview.
 								if (overview.Count == 1 && overview[0].orderID == 0)
 								{
-									bDise = true;
+									bDone = true;
 									m_overviewpollingstarted = false;
 									lock (m_OverviewSyncObject)
 									{
@@ -1612,7 +1612,7 @@ namespace IrasBasic
 									continue;
 								}
 
-								bDise = true;
+								bDone = true;
 								m_overviewpollingstarted = false;
 								break;
 							}
@@ -1620,7 +1620,7 @@ namespace IrasBasic
 							count = count + 1;
 							if (count > 5)
 							{
-								bDise = true;
+								bDone = true;
 								m_overviewpollingstarted = false;
 								break;
 							}
@@ -1698,38 +1698,38 @@ namespace IrasBasic
 			string rawjson = Project.WebAccess.Get(url, AppTimeouts.INLETRESPONSE_TIMEOUT, this);
 			JSONEventDetails res = null;
 
-			JsonAPIRequestData oub = rawjson.JDeserialize<JsonAPIRequestData>();
-			if (oub != null)
+			JsonAPIRequestData response = rawjson.JDeserialize<JsonAPIRequestData>();
+			if (response != null)
 			{
 				// Panel-specific types below FDAP_EV_TYPEN_LAST are folded into the app's types.
 				// Values at or above it are kept unchanged.
-				if (oub.detailsForEvent.typ < (int)FDAP_EV_TYPEN.FDAP_EV_TYPEN_LAST)
+				if (response.detailsForEvent.typ < (int)FDAP_EV_TYPEN.FDAP_EV_TYPEN_LAST)
 				{
-					switch ((FDAP_EV_TYPEN)oub.detailsForEvent.typ)
+					switch ((FDAP_EV_TYPEN)response.detailsForEvent.typ)
 					{
 						case FDAP_EV_TYPEN.FDA221_MK:
 						case FDAP_EV_TYPEN.FDA221_ELA_MK:
-							oub.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_BMZ;
+							response.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_BMZ;
 							break;
 						case FDAP_EV_TYPEN.FDA221_ELA:
 						case FDAP_EV_TYPEN.FDA221_WINTER:
-							oub.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_ELA;
+							response.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_ELA;
 							break;
 						case FDAP_EV_TYPEN.FDA221_LINE:
 							ushort ty = (ushort)ServerBoxEventTypes_e.EVT_SG;
 							// For line events the melder field carries the type. If it does not
 							// parse as a ushort, TryParse sets ty to 0, which overwrites the
 							// EVT_SG preset. The melder field is cleared afterwards.
-							ushort.TryParse($"{oub.detailsForEvent.melder}", out ty);
-							oub.detailsForEvent.typ = ty;
-							oub.detailsForEvent.melder = Constants.XEMPTY;
+							ushort.TryParse($"{response.detailsForEvent.melder}", out ty);
+							response.detailsForEvent.typ = ty;
+							response.detailsForEvent.melder = Constants.XEMPTY;
 							break;
 						default:
-							oub.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_SG;
+							response.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_SG;
 							break;
 					}
 				}
-				res = oub.detailsForEvent;
+				res = response.detailsForEvent;
 			}
 
 			return res;
@@ -2686,10 +2686,10 @@ namespace IrasBasic
 						{
 							// The stored UDID for this box is sent if one exists. Otherwise uuid
 							// stays empty.
-							MacAndUDIDMap depp = A.AF.GetDevice(m_serverBoxIdentifier);
-							if (depp != null)
+							MacAndUDIDMap device = A.AF.GetDevice(m_serverBoxIdentifier);
+							if (device != null)
 							{
-								uuid = depp.UDID;
+								uuid = device.UDID;
 							}
 						}
 					}
@@ -2710,7 +2710,7 @@ namespace IrasBasic
 					{
 						// For API version 2 or higher the device is stored only when the answer
 						// contains the box-push-notifications-disabled marker. Any other answer,
-						// including null, adds the server URL to CACHE_DATA_2.
+						// including null, adds the server URL to ServerUrlsWithoutPushDisabled.
 						if (json != null && json.Contains("box-push-notifications-disabled"))
 						{
 							if (m_serverBoxIdentifier != null)
@@ -2723,7 +2723,7 @@ namespace IrasBasic
 						}
 						else
 						{
-							Help.CACHE_DATA_2.Add(Project.ServerBoxSettings.ServerUrl);
+							Help.ServerUrlsWithoutPushDisabled.Add(Project.ServerBoxSettings.ServerUrl);
 						}
 					}
 					else
