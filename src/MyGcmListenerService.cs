@@ -29,9 +29,9 @@ public class MyGcmListenerService : GcmListenerService
 
     public override void OnMessageReceived(string from, Bundle data)
     {
-        var tString = data.GetString(TKCMessage);
+        var message = data.GetString(TKCMessage);
         Android.Util.Log.Debug("MyGcmListenerService", "Message From: " + from);
-        Android.Util.Log.Debug("MyGcmListenerService", "Message: " + tString);
+        Android.Util.Log.Debug("MyGcmListenerService", "Message: " + message);
 
         if (data != null)
         {

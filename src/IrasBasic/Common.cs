@@ -152,7 +152,7 @@ namespace IrasBasic
 		private bool active;
 		private object baselogsLock;
 		private bool writeToCloud;
-		private bool openEndedCloud;
+		private bool writeLocalLog;
 		private string dataLogging;
 		private bool fileLogging;
 		private List<L> logWriters;
@@ -169,7 +169,7 @@ namespace IrasBasic
 					self = new Logger();
 					self.baselogsLock = new object();
 					self.active = II.C(12577) != 0;
-					self.openEndedCloud = II.C(12581) != 0;
+					self.writeLocalLog = II.C(12581) != 0;
 					self.logWriters = new List<L>();
 				}
 
@@ -243,7 +243,7 @@ namespace IrasBasic
 
 		internal static void WriteLocalLogg()
 		{
-			Logger.Instance.openEndedCloud = true;
+			Logger.Instance.writeLocalLog = true;
 			W(II.C(12573), HI.C(36617));
 		}
 
