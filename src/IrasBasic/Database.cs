@@ -238,7 +238,7 @@ internal sealed class Database
         return;
     }
 
-    internal static string get_MD5(string input)
+    internal static string GetMD5(string input)
     {
         using (MD5 md5Hash = MD5.Create())
         {
