@@ -136,7 +136,7 @@ namespace IrasBasic
 			{
 				// When the response has no list, the tuple still reports success and carries null.
 				// The paging loop counts that case in runs.
-				return new Tuple<bool, List<JSONRevisionOverviewElement>>(flagOverview_rv, (res_rv.overviewForRevision ?? default(List<JSONRevisionOverviewElement>)));
+				return new Tuple<bool, List<JSONRevisionOverviewElement>>(flagOverview_rv, res_rv.overviewForRevision);
 			}
 			return new Tuple<bool, List<JSONRevisionOverviewElement>>(false, null);
 		}
