@@ -6,7 +6,7 @@ namespace IrasBasic
 	internal static class EFlowApp
 	{
 		/// <summary>
-		/// Kind of a log entry; passed to Logger.W as its channel.
+		/// Kind of a log entry; passed to Logger.Write as its channel.
 		/// </summary>
 		internal enum EType
 		{
@@ -17,7 +17,7 @@ namespace IrasBasic
 	/// <summary>
 	/// Keys shared by the push services.
 	/// </summary>
-	internal static class BaseClass__
+	internal static class PushMessageKeys
 	{
 		/// <summary>
 		/// Key of the push message entry that names the project (its box identifier).

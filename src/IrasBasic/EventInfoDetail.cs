@@ -116,12 +116,12 @@ namespace IrasBasic
             _time = details.time;
             _date = details.date;
 
-            DateTime dtFather;
+            DateTime parsedTime;
             // Date and time are joined with a space and parsed with the current culture; on
             // failure _DateTimeOK stays false and the bottom line falls back to the raw strings.
-            if (DateTime.TryParse(Date + " " + Time, out dtFather))
+            if (DateTime.TryParse(Date + " " + Time, out parsedTime))
             {
-                Fattime = dtFather;
+                Fattime = parsedTime;
                 _DateTimeOK = true;
             }
 
@@ -130,16 +130,16 @@ namespace IrasBasic
             {
                 // A failed parse leaves 0, so a non-numeric zone, detector or panel string turns
                 // into position 0, not an error.
-                uint manubernummer;
-                bool isZahl = uint.TryParse(details.gruppe, out manubernummer);
-                Gruppe = manubernummer;
+                uint gruppennummer;
+                uint.TryParse(details.gruppe, out gruppennummer);
+                Gruppe = gruppennummer;
 
                 int meldernummer;
-                isZahl = int.TryParse(details.melder, out meldernummer);
+                int.TryParse(details.melder, out meldernummer);
                 Melder = meldernummer;
 
                 int bmznummer;
-                isZahl = int.TryParse(details.bmzNr, out bmznummer);
+                int.TryParse(details.bmzNr, out bmznummer);
                 BMZ = bmznummer;
 
                 Typ = (DeviceType)details.typ;

@@ -136,7 +136,7 @@ namespace IrasBasic
 			{
 				// When the response has no list, the tuple still reports success and carries null.
 				// The paging loop counts that case in runs.
-				return new Tuple<bool, List<JSONRevisionOverviewElement>>(flagOverview_rv, (res_rv.overviewForRevision ?? default(List<JSONRevisionOverviewElement>)));
+				return new Tuple<bool, List<JSONRevisionOverviewElement>>(flagOverview_rv, res_rv.overviewForRevision);
 			}
 			return new Tuple<bool, List<JSONRevisionOverviewElement>>(false, null);
 		}
@@ -186,7 +186,7 @@ namespace IrasBasic
 							revoverviewitems[i].orderID = i + 1;
 						}
 
-						var x = this.RevOverviewHelper(revoverviewitems);
+						this.RevOverviewHelper(revoverviewitems);
 					}
 
 					lock (m_RevisionOverviewSyncObject)
@@ -425,7 +425,7 @@ namespace IrasBasic
 			"&flags=" +
 			flags;
 			}
-			string json = await Project.WebAccess.GetAsync(url, AppTimeouts.REQUEST_TIMEOUT, this);
+			await Project.WebAccess.GetAsync(url, AppTimeouts.REQUEST_TIMEOUT, this);
 			// The local revision data is updated without checking the response. A null note counts
 			// as present here, because only the empty string counts as "no note", even though it
 			// was sent as empty.
@@ -895,7 +895,7 @@ namespace IrasBasic
 					string url_out = Settings.BuildApiUrl(SessionString) + "logout?session=" + SessionString;
 					#endregion
 					Project.AppLogging.Log($"Logout previous session @ {DateTime.Now}");
-					string rawjson_out = Project.WebAccess.Get(url_out, AppTimeouts.REQUEST_TIMEOUT, null);
+					Project.WebAccess.Get(url_out, AppTimeouts.REQUEST_TIMEOUT, null);
 				}
 				SessionString = string.Empty;
 				if (Project.LoginIncorrect == true)
@@ -912,12 +912,12 @@ namespace IrasBasic
 					new KeyValuePair<string, string>("login", Settings.UserName),
 					new KeyValuePair<string, string>("password", Settings.PasswordHash)
 				};
-				Random ad = new Random();
+				Random random = new Random();
 				#endregion
 				// Next(1) always returns 0, so this string is always "0-0".
-				int LognoncE = ad.Next(1);
-				int LognoncE1 = ad.Next(1);
-				String LoginNonce = LognoncE.ToString() + "-" + LognoncE1.ToString();
+				int noncePart1 = random.Next(1);
+				int noncePart2 = random.Next(1);
+				String LoginNonce = noncePart1.ToString() + "-" + noncePart2.ToString();
 				Project.AppLogging.Log($"Call LOGIN @ {DateTime.Now}");
 				raw_json = Project.WebAccess.Post(url, dic, AppTimeouts.REQUEST_TIMEOUT, this).JDeserialize<Dictionary<string, string>>();
 				// The previous failure flags are cleared before the response is read, so a
@@ -1217,7 +1217,7 @@ namespace IrasBasic
 				// reconnect from DoWork.
 				string url = Settings.BuildApiUrl(SessionString) + "register?key=" + PushToken + "&unregister=true";
 				#endregion
-				string rawjson = Project.WebAccess.Get(url, AppTimeouts.REQUEST_TIMEOUT, null);
+				Project.WebAccess.Get(url, AppTimeouts.REQUEST_TIMEOUT, null);
 				// The raw field is written, not the PushToken property, so _isPushTokenSent keeps
 				// its value.
 				m_PushToken = PUSHTOKEN_UNDEF;
@@ -1260,7 +1260,7 @@ namespace IrasBasic
 						SendConfigurationChangedNotification();
 					}
 
-					Dictionary<string, string> set = Login();
+					Login();
 					// Cleared only after Login has run, so a settings change that arrives during
 					// login is overwritten here and does not trigger a second reconnect.
 					m_connectionInitializingOrRefreshing = false;
@@ -1298,13 +1298,13 @@ namespace IrasBasic
 							// DoWork is async void, so the caller gets control back at this await.
 							// The event requests below run later, after the token request
 							// completes, and a second DoWork call can overlap with this one.
-							bool skipcallback_pt = await SendTokenAsync(m_PushToken);
+							bool tokenSent = await SendTokenAsync(m_PushToken);
 
 							// The token counts as sent only when SendTokenAsync returns true. That
 							// happens whenever notifications are enabled, whatever the server
 							// answered, so a failed request is not retried until the token changes
 							// or Reset runs.
-							if (skipcallback_pt)
+							if (tokenSent)
 							{
 								m_oldPushToken = m_PushToken;
 								this._isPushTokenSent = true;
@@ -1358,7 +1358,7 @@ namespace IrasBasic
 			// StopElevatedFBFActivity.
 			if (m_requestdFbfState == true)
 			{
-				RFC0();
+				RequestFbfState();
 			}
 
 			if (this.TextupdateRequest == true)
@@ -1524,7 +1524,6 @@ namespace IrasBasic
 
 				if (API_VERSION < 2)
 				{
-					List<EventInfo> overviewItems = new List<EventInfo>();
 					#region HEADER
 					string url = Settings.BuildApiUrl(SessionString) + "overview?offset=0&count=30";
 					#endregion
@@ -1547,7 +1546,7 @@ namespace IrasBasic
 						{
 							overview[i].orderID = i + 1;
 						}
-						bool bUB = AppendOverviewEvents(overview);
+						AppendOverviewEvents(overview);
 					}
 
 					m_overviewpollingstarted = false;
@@ -1569,12 +1568,12 @@ namespace IrasBasic
 							m_overviewCache = new SortedList<int, EventInfo>();
 						}
 						List<ServerBoxOverviewElement> overview = null;
-						bool bDise = false;
+						bool bDone = false;
 						int count = 0;
 						// Paging goes in blocks of 30, each starting at the orderID of the highest
 						// cached entry, until the end marker arrives, a page brings nothing new,
 						// or more than 5 requests return no list.
-						while (!bDise && !m_isForcedLogout && !string.IsNullOrEmpty(SessionString))
+						while (!bDone && !m_isForcedLogout && !string.IsNullOrEmpty(SessionString))
 						{
 							if (m_overviewCache.Count == 0)
 							{
@@ -1591,7 +1590,7 @@ namespace IrasBasic
 								// in the revision overview.
 								if (overview.Count == 1 && overview[0].orderID == 0)
 								{
-									bDise = true;
+									bDone = true;
 									m_overviewpollingstarted = false;
 									lock (m_OverviewSyncObject)
 									{
@@ -1613,7 +1612,7 @@ namespace IrasBasic
 									continue;
 								}
 
-								bDise = true;
+								bDone = true;
 								m_overviewpollingstarted = false;
 								break;
 							}
@@ -1621,7 +1620,7 @@ namespace IrasBasic
 							count = count + 1;
 							if (count > 5)
 							{
-								bDise = true;
+								bDone = true;
 								m_overviewpollingstarted = false;
 								break;
 							}
@@ -1699,38 +1698,38 @@ namespace IrasBasic
 			string rawjson = Project.WebAccess.Get(url, AppTimeouts.INLETRESPONSE_TIMEOUT, this);
 			JSONEventDetails res = null;
 
-			JsonAPIRequestData oub = rawjson.JDeserialize<JsonAPIRequestData>();
-			if (oub != null)
+			JsonAPIRequestData response = rawjson.JDeserialize<JsonAPIRequestData>();
+			if (response != null)
 			{
 				// Panel-specific types below FDAP_EV_TYPEN_LAST are folded into the app's types.
 				// Values at or above it are kept unchanged.
-				if (oub.detailsForEvent.typ < (int)FDAP_EV_TYPEN.FDAP_EV_TYPEN_LAST)
+				if (response.detailsForEvent.typ < (int)FDAP_EV_TYPEN.FDAP_EV_TYPEN_LAST)
 				{
-					switch ((FDAP_EV_TYPEN)oub.detailsForEvent.typ)
+					switch ((FDAP_EV_TYPEN)response.detailsForEvent.typ)
 					{
 						case FDAP_EV_TYPEN.FDA221_MK:
 						case FDAP_EV_TYPEN.FDA221_ELA_MK:
-							oub.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_BMZ;
+							response.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_BMZ;
 							break;
 						case FDAP_EV_TYPEN.FDA221_ELA:
 						case FDAP_EV_TYPEN.FDA221_WINTER:
-							oub.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_ELA;
+							response.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_ELA;
 							break;
 						case FDAP_EV_TYPEN.FDA221_LINE:
 							ushort ty = (ushort)ServerBoxEventTypes_e.EVT_SG;
 							// For line events the melder field carries the type. If it does not
 							// parse as a ushort, TryParse sets ty to 0, which overwrites the
 							// EVT_SG preset. The melder field is cleared afterwards.
-							ushort.TryParse($"{oub.detailsForEvent.melder}", out ty);
-							oub.detailsForEvent.typ = ty;
-							oub.detailsForEvent.melder = Constants.XEMPTY;
+							ushort.TryParse($"{response.detailsForEvent.melder}", out ty);
+							response.detailsForEvent.typ = ty;
+							response.detailsForEvent.melder = Constants.XEMPTY;
 							break;
 						default:
-							oub.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_SG;
+							response.detailsForEvent.typ = (ushort)ServerBoxEventTypes_e.EVT_SG;
 							break;
 					}
 				}
-				res = oub.detailsForEvent;
+				res = response.detailsForEvent;
 			}
 
 			return res;
@@ -1777,8 +1776,7 @@ namespace IrasBasic
 			{
 				if (ev.EventId == ServerBoxApi.UNKNOWN_EVENT_ID)
 				{
-					EventInfoDetail test = new EventInfoDetail(ev);
-					return test;
+					return new EventInfoDetail(ev);
 				}
 
 				if (m_eventDetailsCache == null)
@@ -1823,7 +1821,7 @@ namespace IrasBasic
 					// dictionary enumerates first.
 					if (m_eventDetailsCache.Keys.Count > 100)
 					{
-						bool diseu = m_eventDetailsCache.Remove(m_eventDetailsCache.Keys.ElementAt(0));
+						m_eventDetailsCache.Remove(m_eventDetailsCache.Keys.ElementAt(0));
 					}
 				}
 
@@ -2176,14 +2174,14 @@ namespace IrasBasic
 		{
 			// The key press runs in the background without waiting. Callers get no result and no
 			// error.
-			Task task = Common.Do(() =>
+			Common.Do(() =>
 			{
 				int keyValue = GetKeyValueFor(key);
 				if (keyValue != 0)
 				{
 					string url = Settings.BuildApiUrl(SessionString) + "resource/fbf-key";
 					string data = "key=" + keyValue + "&press=1";
-					string result = Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
+					Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
 				}
 			});
 		}
@@ -2194,14 +2192,14 @@ namespace IrasBasic
 		/// <param name="key">Key.</param>
 		public void SendFatKeyPress(FatKey key)
 		{
-			Task task = Common.Do(() =>
+			Common.Do(() =>
 			{
 				int keyValue = GetValueForFatKey(key);
 				if (keyValue != 0)
 				{
 					string url = Settings.BuildApiUrl(SessionString) + "resource/fat-key";
 					string data = "key=" + keyValue + "&press=1";
-					string result = Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
+					Project.WebAccess.Get(url + "?" + data, AppTimeouts.REQUEST_TIMEOUT, this);
 				}
 			});
 		}
@@ -2209,7 +2207,7 @@ namespace IrasBasic
 		/// <summary>
 		/// Requests the FBF state once.
 		/// </summary>
-		private void RFC0()
+		private void RequestFbfState()
 		{
 			#region MAIL21
 			String url = this.Settings.BuildReactionApiUrl(SessionString) + "app/actors";
@@ -2576,7 +2574,7 @@ namespace IrasBasic
 					ResetHistory();
 
 					var events = ExecuteHistoryRequest(0, 30);
-					bool bUB = AppendHistoryEvents(events);
+					AppendHistoryEvents(events);
 
 					if (_canceltoken.IsCancellationRequested) return;
 					eventsReceived(new List<ServerBoxHistoryEvent>(m_HistoryCache.Values));
@@ -2688,10 +2686,10 @@ namespace IrasBasic
 						{
 							// The stored UDID for this box is sent if one exists. Otherwise uuid
 							// stays empty.
-							MacAndUDIDMap depp = A.AF.GetDevice(m_serverBoxIdentifier);
-							if (depp != null)
+							MacAndUDIDMap device = A.AF.GetDevice(m_serverBoxIdentifier);
+							if (device != null)
 							{
-								uuid = depp.UDID;
+								uuid = device.UDID;
 							}
 						}
 					}
@@ -2712,7 +2710,7 @@ namespace IrasBasic
 					{
 						// For API version 2 or higher the device is stored only when the answer
 						// contains the box-push-notifications-disabled marker. Any other answer,
-						// including null, adds the server URL to CACHE_DATA_2.
+						// including null, adds the server URL to ServerUrlsWithoutPushDisabled.
 						if (json != null && json.Contains("box-push-notifications-disabled"))
 						{
 							if (m_serverBoxIdentifier != null)
@@ -2725,7 +2723,7 @@ namespace IrasBasic
 						}
 						else
 						{
-							Help.CACHE_DATA_2.Add(Project.ServerBoxSettings.ServerUrl);
+							Help.ServerUrlsWithoutPushDisabled.Add(Project.ServerBoxSettings.ServerUrl);
 						}
 					}
 					else
