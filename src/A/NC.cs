@@ -46,16 +46,16 @@ internal sealed class NC : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasA
 	object mediaCacheLock = new Object ();
 	object eventListsLock = new Object ();
 
-	internal NC (IrasBasic.IrasProject b)
+	internal NC (IrasBasic.IrasProject project)
 	{
 		selectionLock = new Object ();
 
-		api = b.Api;
-		Project = b;
+		api = project.Api;
+		Project = project;
 
 		api.AddCompleteEventConsumer (this);
 
-		BC ();
+		ResetLists ();
 	}
 
 	internal IrasBasic.EventInfoDetail SelectedEvent {
@@ -108,7 +108,7 @@ get{
 			}
 }
 
-	internal  int NB {
+	internal  int CachedMediaCount {
 get { return cachedMediaCount; }
 // Writing through this setter notifies the progress consumer on every change. CacheMediaFiles
 // writes the field directly and notifies once per step instead.
@@ -118,7 +118,7 @@ private set {
 			}
 }
 
-	 internal int OB{
+	 internal int MediaCount{
 get { return mediaCount; }
  private set {
 				mediaCount = value;
@@ -211,14 +211,14 @@ get { return project; }
 private set { project= value; }
 }
 
-	public void XB (IrasBasic.RevisionRequestType_e a, int c)
+	public void SetRevisionPollMode (IrasBasic.RevisionRequestType_e requestType, int pollId)
 	{
-api.SetRevisionPollMode (a, c);
+api.SetRevisionPollMode (requestType, pollId);
 	}
 
 	public IrasBasic.RevisionRequestType_e YB { get { return api.Requesttype; } }
 
-	public int ZB { get { return api.RevsionPollID; } }
+	public int RevisionPollId { get { return api.RevsionPollID; } }
 
 internal void AC ()
 	{
@@ -239,7 +239,7 @@ internal void AC ()
 	/// Resets to the two built-in lists and drops any layer lists. It runs from the constructor, so
 	/// eventLists is never null afterwards.
 	/// </summary>
-	public void BC ()
+	public void ResetLists ()
 	{
 		lock (eventListsLock) {
 		eventLists = new Dictionary<int, DF> ();
@@ -252,20 +252,20 @@ internal void AC ()
 	internal void CC ()
 	{
 		if (RB == II.C ( 4765 )) {
-			JC (II.C ( 4769 ));
+			RequestLayer (II.C ( 4769 ));
 		}
 	}
 
-	internal void DC (int b)
+	internal void SetSelectedEventIndex (int index)
 	{
 		lock (selectionLock) {
 			if (eventLists.ContainsKey (currentTab)) {
-				eventLists [currentTab].SelectedEventIndex = b;
+				eventLists [currentTab].SelectedEventIndex = index;
 			}
 		}
 	}
 
-	internal async void EC (IrasBasic.EventInfo a)
+	internal async void EC (IrasBasic.EventInfo eventInfo)
 	{
 		try {
 			IrasBasic.EventInfo selected = null;
@@ -278,7 +278,7 @@ internal void AC ()
 			// list count, which the range check under the lock then replaces with the fallback
 			// index.
 			foreach (IrasBasic.EventInfo item in eventLists [currentTab].C) {
-				if (ReferenceEquals (item, a)) {
+				if (ReferenceEquals (item, eventInfo)) {
 					found = II.C ( 24524 ) != 0;
 					break;
 				}
@@ -343,18 +343,18 @@ internal void AC ()
 							}
 							NotifyUiChanged ();
 
-		 string b = api.GetPicUrlForEvent (selected);
-		 IrasBasic.Db.FileDBEntry c = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (delegate {
+		 string picUrl = api.GetPicUrlForEvent (selected);
+		 IrasBasic.Db.FileDBEntry cachedPreview = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (delegate {
 								if (string.IsNullOrEmpty (selected.MediaKey)) {
 									return null;
 								}
-								return AF.E (api.Project, selected.MediaKey, II.C ( 24496 ) != 0, b);
+								return AF.E (api.Project, selected.MediaKey, II.C ( 24496 ) != 0, picUrl);
 							});
 
 						// A null result means nothing was found for this media key. The preview is
 						// then fetched in the background so this caller is not held up. When an
 						// entry exists, the preview is loaded inline.
-						if (c == null) {
+						if (cachedPreview == null) {
 							IrasBasic.LoggedAsync.Do (() => {
 								try {
 									loadPreview.Invoke ();
@@ -389,15 +389,15 @@ internal void AC ()
 							});
 						}
 
-					string b = api.GetPicUrlForEvent (selected);
-							IrasBasic.Db.FileDBEntry c = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (delegate {
+					string picUrl = api.GetPicUrlForEvent (selected);
+							IrasBasic.Db.FileDBEntry cachedPreview = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (delegate {
 								if (string.IsNullOrEmpty (selected.MediaKey)) {
 									return null;
 								}
-								return AF.E (api.Project, selected.MediaKey, II.C ( 24500 ) != 0, b);
+								return AF.E (api.Project, selected.MediaKey, II.C ( 24500 ) != 0, picUrl);
 							});
 
-						if (c == null) {
+						if (cachedPreview == null) {
 							IsEventMapLoading = II.C ( 24580 ) != 0;
 							IrasBasic.LoggedAsync.Do (() => {
 								try {
@@ -434,11 +434,11 @@ internal void FC ()
 	 /// A new call only resets the remaining count. The running loop picks up the new value, so
 	 /// repeated arrivals extend one countdown rather than starting several.
 	 /// </summary>
-	 void StartTabResetCountdown (int a)
+	 void StartTabResetCountdown (int count)
 	{
-		countdownRemaining = a;
+		countdownRemaining = count;
 		if (!countdownRunning) {
-			System.Threading.Tasks.Task b = Common.Do (new System.Action (RunTabResetCountdown));
+			Common.Do (RunTabResetCountdown);
 		}
 	}
 
@@ -456,25 +456,25 @@ internal void FC ()
 		countdownRunning = II.C ( 4809 ) != 0;
 
         System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> currentEvents = api.GetCurrentEvents ();
-		int needReset=GetLowestLayerWithEvents (currentEvents);
-		if (currentTab != II.C ( 4813 ) && currentTab != II.C ( 4817 ) && currentTab != II.C ( 4821 ) && currentTab != II.C ( 4825 )&&needReset!=currentTab) {
-				LC (needReset, II.C ( 4829 ) != 0);
+		int lowestLayer=GetLowestLayerWithEvents (currentEvents);
+		if (currentTab != II.C ( 4813 ) && currentTab != II.C ( 4817 ) && currentTab != II.C ( 4821 ) && currentTab != II.C ( 4825 )&&lowestLayer!=currentTab) {
+				LC (lowestLayer, II.C ( 4829 ) != 0);
 			}
 	}
 
-	internal int IC ()
+	internal int GetLowestLayerWithCurrentEvents ()
 	{
-        System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> a = api.GetCurrentEvents ();
-		return GetLowestLayerWithEvents (a);
+        System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> currentEvents = api.GetCurrentEvents ();
+		return GetLowestLayerWithEvents (currentEvents);
 	}
 
 	 /// <summary>
 	 /// While a countdown is running, the request is only recorded in requestedTab. The tab changes
 	 /// when the countdown ends, not here.
 	 /// </summary>
-	 internal void JC (int a)
+	 internal void RequestLayer (int layer)
 	{
-		requestedTab = a;
+		requestedTab = layer;
 
 		if (!countdownRunning) {
 			LC (requestedTab, II.C ( 4833 ) != 0);
@@ -487,65 +487,65 @@ internal void FC ()
 	/// </summary>
 	int GetLowestLayerWithEvents(System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> currentEvents)
 	{
-		int b = II.C ( 4837 );
+		int lowest = II.C ( 4837 );
 
-		foreach (int c in currentEvents.Keys) {
-				if (eventLists.ContainsKey (c)) {
+		foreach (int layer in currentEvents.Keys) {
+				if (eventLists.ContainsKey (layer)) {
 					
-					if (eventLists [c].C.Count > II.C ( 4841 )) {
-					b = Math.Min (c, b);
+					if (eventLists [layer].C.Count > II.C ( 4841 )) {
+					lowest = Math.Min (layer, lowest);
 					}
 				}
 		}
-		return b;
+		return lowest;
 	}
 
 	/// <summary>
-	/// When b is true, a countdown starts before switching, so later event arrivals do not move the
-	/// user away from this tab at once.
+	/// When startCountdown is true, a countdown starts before switching, so later event arrivals
+	/// do not move the user away from this tab at once.
 	/// </summary>
-	internal void LC(int a, bool b)
+	internal void LC(int layer, bool startCountdown)
 	{
-		if (a == II.C ( 4845 ) || a == II.C ( 4849 ) || a == II.C ( 4853 )) {
-			RB = a;
+		if (layer == II.C ( 4845 ) || layer == II.C ( 4849 ) || layer == II.C ( 4853 )) {
+			RB = layer;
 			return;
 		}
-			if (!eventLists.ContainsKey (a)) {
+			if (!eventLists.ContainsKey (layer)) {
 				return;
 			}
 
-			if (b) {
-				if (a == II.C ( 4857 )) {
+			if (startCountdown) {
+				if (layer == II.C ( 4857 )) {
 					StartTabResetCountdown (II.C ( 4861 ));
-				} else if (a != II.C ( 4865 )) {
+				} else if (layer != II.C ( 4865 )) {
 				StartTabResetCountdown (II.C ( 4869 ));
 				}
 			}
 
-			IrasBasic.EventInfo c;
+			IrasBasic.EventInfo selected;
 
 			lock (selectionLock) {
-				if (a == II.C ( 4877 ) || a == II.C ( 4881 )) {
-				RB = a;
+				if (layer == II.C ( 4877 ) || layer == II.C ( 4881 )) {
+				RB = layer;
 				} else {
-					// An unknown or empty target layer falls back to a fixed tab, so RB never
+					// An unknown or empty target layer falls back to a fixed tab, so SelectedLayer never
 					// points at an empty layer list.
-					if (! eventLists.ContainsKey (a) || eventLists [a].C.Count == 0) {
-						a = II.C ( 4885 );
+					if (! eventLists.ContainsKey (layer) || eventLists [layer].C.Count == 0) {
+						layer = II.C ( 4885 );
 					}
 
-				RB = a;
+				RB = layer;
 				}
 			}
 
 			NotifyUiChanged ();
-			c = null;
+			selected = null;
 		// The event is reselected only when the stored index is still inside the list.
 		// CurrentTabChanged is cleared only in that case.
 		if (eventLists [currentTab].C.Count> eventLists [currentTab].SelectedEventIndex) {
-				c = eventLists [currentTab].C [eventLists [currentTab].SelectedEventIndex];
+				selected = eventLists [currentTab].C [eventLists [currentTab].SelectedEventIndex];
 
-			EC (c);
+			EC (selected);
 			CurrentTabChanged = II.C ( 4889 ) != 0;
 			}
 	}
@@ -556,45 +556,45 @@ internal void FC ()
 	/// </summary>
 	int GetLayerWithNewestEvent ()
 	{
-		 System.Collections.Generic.Dictionary<int, int> a = new Dictionary<int,int>();
+		 System.Collections.Generic.Dictionary<int, int> newestIdByLayer = new Dictionary<int,int>();
 
-		foreach (int b in eventLists.Keys) {
-			if (b != II.C ( 4893 ) && b != II.C ( 4897 ) && b != II.C ( 4901 )) {
-					a.Add (b, II.C ( 4905 ));
+		foreach (int layer in eventLists.Keys) {
+			if (layer != II.C ( 4893 ) && layer != II.C ( 4897 ) && layer != II.C ( 4901 )) {
+					newestIdByLayer.Add (layer, II.C ( 4905 ));
 					
-                    foreach (IrasBasic.EventInfo c2 in eventLists [b].C) {
-							a [b] = Math.Max (a [b], c2.EventId);
+                    foreach (IrasBasic.EventInfo eventInfo in eventLists [layer].C) {
+							newestIdByLayer [layer] = Math.Max (newestIdByLayer [layer], eventInfo.EventId);
 						}
 			}
 		}
 
-		int d = II.C ( 4909 );
+		int newestId = II.C ( 4909 );
 
-		foreach (int e in a.Keys) {
+		foreach (int layer in newestIdByLayer.Keys) {
 			
-		d = Math.Max (a [e], d);
+		newestId = Math.Max (newestIdByLayer [layer], newestId);
 			}
 
-		int f = II.C ( 4913 );
+		int result = II.C ( 4913 );
 
-		foreach (int g in a.Keys) {
-			if (d != 0 && a [g] == d) {
-				f = g;
+		foreach (int layer in newestIdByLayer.Keys) {
+			if (newestId != 0 && newestIdByLayer [layer] == newestId) {
+				result = layer;
 				break;
 				}
 			}
 
-		return f;
+		return result;
 		}
 
 	void ApplyCurrentEvents()
 		{
-		System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> a = api.GetCurrentEvents ();
+		System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> currentEvents = api.GetCurrentEvents ();
 
-		foreach (int b in a.Keys) {
-				if (eventLists.ContainsKey (b)) {
+		foreach (int layer in currentEvents.Keys) {
+				if (eventLists.ContainsKey (layer)) {
 
-					eventLists [b].D (a [b]);
+					eventLists [layer].D (currentEvents [layer]);
 				} else {
 					ApplyConfiguration ();
 					// An unknown layer means the definitions are stale. The remaining layers are
@@ -603,13 +603,13 @@ internal void FC ()
 				}
 		}
 
-		int c = GetLowestLayerWithEvents (a);
-		if (c == currentTab) {
+		int lowestLayer = GetLowestLayerWithEvents (currentEvents);
+		if (lowestLayer == currentTab) {
 			LC (currentTab, II.C ( 4917 ) != 0);
-		} else if (c != II.C ( 4921 )) {
+		} else if (lowestLayer != II.C ( 4921 )) {
 				if (currentTab != II.C ( 4925 ) && currentTab != II.C ( 4929 ) && currentTab != II.C ( 4933 ) && currentTab != II.C ( 4937 ) && currentTab != II.C ( 4941 )) {
 					
-				JC (c);
+				RequestLayer (lowestLayer);
 				}
 
 		} else {
@@ -624,17 +624,17 @@ internal void FC ()
 
 	internal async void OC ()
 	{
-		string ha = await api.StartRevisionAsync ();
+		await api.StartRevisionAsync ();
 	}
 
 internal async void PC ()
 	{
-		string ha = await api.StopRevisionAsync ();
+		await api.StopRevisionAsync ();
 	}
 
 	internal async void QC ()
 	{
-		string ha = await api.ContinueRevisionAsync ();
+		await api.ContinueRevisionAsync ();
 	}
 
 	/// <summary>
@@ -655,9 +655,9 @@ internal async void PC ()
 							}
 						}
 					}
-					foreach(IrasBasic.EventLayer x in eventLayerDefinitions) {
+					foreach(IrasBasic.EventLayer layer in eventLayerDefinitions) {
 						lock (eventListsLock) {
-							eventLists.Add (x.LayerId, new DF (x.Name, x.LayerId));
+							eventLists.Add (layer.LayerId, new DF (layer.Name, layer.LayerId));
 						}
 					}
 		}
@@ -682,7 +682,7 @@ internal async void PC ()
 			}
 		} else {
 			if (eventLists.ContainsKey (II.C ( 5037 ))) {
-				bool b = eventLists.Remove (II.C ( 5041 ));
+				eventLists.Remove (II.C ( 5041 ));
 
 				// If the removed list was on screen, the view falls back so currentTab never names
 				// a missing list.
@@ -692,52 +692,52 @@ internal async void PC ()
 			}
 		}
 
-		IrasBasic.LoggedAsync.Do (new System.Action (UpdateEventOverviewList));
+		IrasBasic.LoggedAsync.Do (UpdateEventOverviewList);
 
 		ApplyConfiguration ();
 	}
 
-	void OnOverviewItemsReceived (List<IrasBasic.EventInfo> a)
+	void OnOverviewItemsReceived (List<IrasBasic.EventInfo> items)
 	{
 		if (groupPlaceholderEvents == null) {
 			groupPlaceholderEvents = new List<IrasBasic.EventInfo> ();
 		}
 
-		List<IrasBasic.EventInfo> b = new List<IrasBasic.EventInfo> (a);
+		List<IrasBasic.EventInfo> events = new List<IrasBasic.EventInfo> (items);
 		// Takes one representative per (BMZ, Gruppe) pair. A placeholder is added only when no
 		// entry with a zero Melder exists for that group.
-		foreach (IrasBasic.EventInfo c in b.Where((cA) => (ulong)cA.Gruppe > (ulong)(long)II.C ( 24652 )).GroupBy((cB) => new C<int,long>(cB.BMZ, cB.Gruppe)).Select((cC) => cC.First()).ToList()) {
-			if (c.Melder != 0) {
+		foreach (IrasBasic.EventInfo first in events.Where((e) => (ulong)e.Gruppe > (ulong)II.C ( 24652 )).GroupBy((e) => new C<int,long>(e.BMZ, e.Gruppe)).Select((g) => g.First()).ToList()) {
+			if (first.Melder != 0) {
 				
-				if (b.FirstOrDefault (a1 => a1.BMZ == c.BMZ && a1.Gruppe == c.Gruppe ? a1.Melder == II.C ( 24640 ) : II.C ( 24644 ) != 0) == null) {
+				if (events.FirstOrDefault (e => e.BMZ == first.BMZ && e.Gruppe == first.Gruppe ? e.Melder == II.C ( 24640 ) : II.C ( 24644 ) != 0) == null) {
 					
 					// Placeholders are kept across calls and reused, so the same group keeps the
 					// same EventInfo instance between updates.
-					IrasBasic.EventInfo d = groupPlaceholderEvents.Where((cE) => cE.BMZ == c.BMZ ? cE.Gruppe == c.Gruppe : II.C ( 24648 ) != 0).FirstOrDefault();
-					if (d == null) {
-					if (c.BMZ == 0) {
-							d = new IrasBasic.EventInfo (II.C ( 5053 ), II.C ( 5057 ), ZenteRen.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.Gruppe, II.C ( 5065 )) {
+					IrasBasic.EventInfo placeholder = groupPlaceholderEvents.Where((e) => e.BMZ == first.BMZ ? e.Gruppe == first.Gruppe : II.C ( 24648 ) != 0).FirstOrDefault();
+					if (placeholder == null) {
+					if (first.BMZ == 0) {
+							placeholder = new IrasBasic.EventInfo (II.C ( 5053 ), II.C ( 5057 ), ZenteRen.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + first.Gruppe, II.C ( 5065 )) {
 								Melder = II.C ( 5069 ),
-								Gruppe = c.Gruppe
+								Gruppe = first.Gruppe
 							};
 						} else {
-							d = new IrasBasic.EventInfo (II.C ( 5073 ), II.C ( 5077 ), ZenteRen.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + c.BMZ + HI.C ( 6227 ) + c.Gruppe, II.C ( 5109 )) {
+							placeholder = new IrasBasic.EventInfo (II.C ( 5073 ), II.C ( 5077 ), ZenteRen.Txt.Get (IrasBasic.Text.SyncedLocationId) + HI.C ( 4440 ) + first.BMZ + HI.C ( 6227 ) + first.Gruppe, II.C ( 5109 )) {
 								Melder = II.C ( 5113 ),
-								Gruppe = c.Gruppe,
-								BMZ = c.BMZ
+								Gruppe = first.Gruppe,
+								BMZ = first.BMZ
 							};
 						}
-					groupPlaceholderEvents.Add (d);
+					groupPlaceholderEvents.Add (placeholder);
 					}
-					b.Add (d);
+					events.Add (placeholder);
 				}
 			}
 		}
 
 		// Sorted by BMZ, then Gruppe, then Melder, so each placeholder sorts just before the real
 		// entries of its group.
-		b = b.OrderBy((cF) => cF.BMZ).ThenBy((cG) => cG.Gruppe).ThenBy((cH) => cH.Melder).ToList();
-		TB [II.C ( 5117 )].C = b;
+		events = events.OrderBy((e) => e.BMZ).ThenBy((e) => e.Gruppe).ThenBy((e) => e.Melder).ToList();
+		TB [II.C ( 5117 )].C = events;
 		NotifyUiChanged ();
 	}
 
@@ -760,11 +760,11 @@ internal async void PC ()
 			cacheCancellation.Cancel ();
 			cacheCancellation = new System.Threading.CancellationTokenSource ();
 		}
-		System.Threading.CancellationTokenSource a = cacheCancellation;
-		var b = System.Threading.Tasks.Task.Run (() => CacheMediaFiles (a), a.Token);
+		System.Threading.CancellationTokenSource cancellation = cacheCancellation;
+		System.Threading.Tasks.Task.Run (() => CacheMediaFiles (cancellation), cancellation.Token);
 	}
 
-	void CacheMediaFiles(System.Threading.CancellationTokenSource a)
+	void CacheMediaFiles(System.Threading.CancellationTokenSource cancellation)
 	{
 		// The lock serialises caching runs. A new run waits until a cancelled one has left, so the
 		// counters and CachedMediaFileSize are reset only by one run at a time.
@@ -772,32 +772,32 @@ internal async void PC ()
 			try {
 			mediaCount = II.C ( 24660 );
 			cachedMediaCount = II.C ( 24664 );
-			int b = II.C ( 24668 );
+			int downloadedCount = II.C ( 24668 );
 			Project.CachedMediaFileSize = II.C ( 24672 );
 		// Works on a snapshot so the list can change while entries are downloaded. The first pass
 		// counts and sizes what is already cached. Downloading happens only if CacheAllMedia is
 		// set.
-		List<IrasBasic.EventInfo> c = new List<IrasBasic.EventInfo> (eventLists [II.C ( 24676 )].C);
-		foreach (IrasBasic.EventInfo d in c) {
-				if (a.IsCancellationRequested) {
+		List<IrasBasic.EventInfo> events = new List<IrasBasic.EventInfo> (eventLists [II.C ( 24676 )].C);
+		foreach (IrasBasic.EventInfo eventInfo in events) {
+				if (cancellation.IsCancellationRequested) {
 					return;
 				} else {
-					string e = WB.GetPicUrlForEvent (d);
-					string pdfUrl = WB.GetPdfUrlForEvent (d);
-					if (e != HI.C ( 14613 ) && pdfUrl != HI.C ( 14613 )) {
+					string picUrl = WB.GetPicUrlForEvent (eventInfo);
+					string pdfUrl = WB.GetPdfUrlForEvent (eventInfo);
+					if (picUrl != HI.C ( 14613 ) && pdfUrl != HI.C ( 14613 )) {
 						mediaCount = mediaCount + II.C ( 24680 );
 					}
 
-					FileDBEntry f = AF.E (Project, d.MediaKey, II.C ( 24684 ) != 0, e);
-					FileDBEntry g = AF.E (Project, d.MediaKey, II.C ( 24688 ) != 0, pdfUrl);
+					FileDBEntry picEntry = AF.E (Project, eventInfo.MediaKey, II.C ( 24684 ) != 0, picUrl);
+					FileDBEntry pdfEntry = AF.E (Project, eventInfo.MediaKey, II.C ( 24688 ) != 0, pdfUrl);
 
-					if (f != null) {
-						Project.CachedMediaFileSize += f.Data.Length;
+					if (picEntry != null) {
+						Project.CachedMediaFileSize += picEntry.Data.Length;
 					}
-					if (g != null) {
-						Project.CachedMediaFileSize += g.Data.Length;
+					if (pdfEntry != null) {
+						Project.CachedMediaFileSize += pdfEntry.Data.Length;
 					}
-					if (f != null || g != null) {
+					if (picEntry != null || pdfEntry != null) {
 						cachedMediaCount = cachedMediaCount + II.C ( 24692 );
 					}
 				}
@@ -807,38 +807,38 @@ internal async void PC ()
 			return;
 			}
 
-			foreach (IrasBasic.EventInfo d in c) {
-				if (a.IsCancellationRequested) {
+			foreach (IrasBasic.EventInfo eventInfo in events) {
+				if (cancellation.IsCancellationRequested) {
 					return;
 				}
 
 				// With the Wi-Fi-only setting on, the loop waits here, polling until Database.NetworkIsConnected is true,
 				// and still honours cancellation.
 				while (WB.Project.UserSettings.CacheOnlyInWiFi && ! Database.NetworkIsConnected) {
-					if (a.IsCancellationRequested) {
+					if (cancellation.IsCancellationRequested) {
 						return;
 					}
 					
 				Database.SleepBetweenTries (II.C ( 24696 ));
 				}
 
-			string g = WB.GetPicUrlForEvent (d);
-			string pdfUrl = WB.GetPdfUrlForEvent (d);
+			string picUrl = WB.GetPicUrlForEvent (eventInfo);
+			string pdfUrl = WB.GetPdfUrlForEvent (eventInfo);
 			// Caching stops completely, not just for this event, once this condition holds.
 			if (Database.FreeSpace () <= Database.TotalSpace () || !Project.Connected) {
 
 				break;
 				}
-			if (g != HI.C ( 14613 )) {
-				FileDBEntry f = AF.E(Project, d.MediaKey, II.C ( 24700 ) != 0, g);
-					b += II.C ( 24704 );
+			if (picUrl != HI.C ( 14613 )) {
+				AF.E(Project, eventInfo.MediaKey, II.C ( 24700 ) != 0, picUrl);
+					downloadedCount += II.C ( 24704 );
 				}
 			if (pdfUrl != HI.C ( 14613 )) {
-				FileDBEntry g1 = AF.E (Project, d.MediaKey, II.C ( 24708 ) != 0, pdfUrl);
+				AF.E (Project, eventInfo.MediaKey, II.C ( 24708 ) != 0, pdfUrl);
 				}
 				// Math.Max keeps the progress count from dropping below the count from the first
 				// pass.
-				cachedMediaCount = Math.Max (b, cachedMediaCount);
+				cachedMediaCount = Math.Max (downloadedCount, cachedMediaCount);
 			NotifyCachedMediaProgressChanged ();
 			}
 			} catch (Exception) {
@@ -872,18 +872,17 @@ NotifyUiChanged ();
 		if (!WB.IsConnected) {
 			if (WB.Project != null) {
 				if (WB.Project.UserSettings.NotifyOnDisconnect) {
-					global::A.MB c = global::A.MB.get_C ();
-					Android.Content.Context a = IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext;
+					global::A.MB app = global::A.MB.get_C ();
+					Android.Content.Context context = IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext;
 
-                    System.String b = ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLost);
+                    System.String title = ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLost);
 
-					System.String d = DateTime.Now.ToString () + HI.C ( 7347 ) + ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLostBecauseInternetMissingOrSelectedProjectWentOffline) + HI.C ( 7490 ) + WB.Project.ProjectName + HI.C ( 7495 ) + ZenteRen.Txt.Get (IrasBasic.Text.IfThisNotesOccursRepeatedly_PleaseMakeSureYourInternetConnectionIsProperlyWorkingAndThatNoTimeoutErrorsAreLoggedByTheServer);
+					System.String text = DateTime.Now.ToString () + HI.C ( 7347 ) + ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLostBecauseInternetMissingOrSelectedProjectWentOffline) + HI.C ( 7490 ) + WB.Project.ProjectName + HI.C ( 7495 ) + ZenteRen.Txt.Get (IrasBasic.Text.IfThisNotesOccursRepeatedly_PleaseMakeSureYourInternetConnectionIsProperlyWorkingAndThatNoTimeoutErrorsAreLoggedByTheServer);
 
 					// The notification is built only when the user asked to be told about
 					// disconnects. UI refresh and the new-events call below run on every
 					// connection change.
-					bool e = II.C ( 5169 ) != 0;int f = II.C ( 5173 );
-					Android.Support.V4.App.NotificationCompat.Builder auc = c.Q (a, b, d, e, f, global::A.MB.NotificationIcon (), (Android.Graphics.Bitmap)null, WB.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
+					app.Q (context, title, text, II.C ( 5169 ) != 0, II.C ( 5173 ), global::A.MB.NotificationIcon (), (Android.Graphics.Bitmap)null, WB.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
 				}
 			}
 		}
@@ -940,14 +939,14 @@ ApplyCurrentEvents ();
 		}
 	}
 
-	internal IrasBasic.Api.JSONRevisionOverviewElement SelectedRevisionOveriewElement{ get{ return selectedRevisionOverviewElement;} set{ selectedRevisionOverviewElement = value;} }
+	internal IrasBasic.Api.JSONRevisionOverviewElement SelectedRevisionOverviewElement{ get{ return selectedRevisionOverviewElement;} set{ selectedRevisionOverviewElement = value;} }
 
 	void UpdateEventOverviewList()
 	{
 		try{
 					// Overview items arrive through the callback. Current events are applied right
 					// after the request is made. Failures are logged and rethrown to LoggedAsync.
-					api.GetOverviewItems (new System.Action<List<IrasBasic.EventInfo>> (OnOverviewItemsReceived));
+					api.GetOverviewItems (OnOverviewItemsReceived);
 					ApplyCurrentEvents ();
 		}catch(Exception e)
 		{
