@@ -18,7 +18,7 @@ namespace A
     private object eventsLock = new object();
     private bool overviewRequested;
 
-    private bool dataPending;
+    private bool dataReceived;
 
     private List<RevisionHistory> revisionHistory;
 
@@ -60,8 +60,8 @@ namespace A
     }
 
     /// <summary>
-    /// Sets the request type on every call. A value of zero leaves the request value and pending
-    /// state as they are. A new nonzero value clears the cached events, because they belong to the
+    /// Sets the request type on every call. A value of zero leaves the request value and received
+    /// flag as they are. A new nonzero value clears the cached events, because they belong to the
     /// previous value.
     /// </summary>
     public void E(RevisionRequestType_e mode, int value)
@@ -71,14 +71,14 @@ namespace A
         return;
       if (requestValue != value)
       {
-        dataPending = II.C(7117) != 0;
+        dataReceived = II.C(7117) != 0;
         lock (eventsLock)
           revisionEvents.Clear();
       }
       requestValue = value;
     }
 
-    public List<JSONRevisionOverviewElement> m_CurrentRevisionOverview
+    public List<JSONRevisionOverviewElement> CurrentRevisionOverview
     {
       get
       {
@@ -86,8 +86,7 @@ namespace A
       }
       set
       {
-        List<JSONRevisionOverviewElement> list = value;
-        currentRevisionOverview = list;
+        currentRevisionOverview = value;
       }
     }
 
@@ -124,7 +123,7 @@ namespace A
     {
       get
       {
-        return dataPending;
+        return dataReceived;
       }
     }
 
@@ -142,7 +141,7 @@ namespace A
         revisionState = (RevisionState) II.C(7141);
         revisionEvents = new List<JSONRevisionEvent>();
         overviewRequested = II.C(7145) != 0;
-        dataPending = II.C(7149) != 0;
+        dataReceived = II.C(7149) != 0;
         requestType = (RevisionRequestType_e) II.C(7153);
       }
       finally
@@ -152,7 +151,7 @@ namespace A
       Monitor.Enter(overviewLock);
       try
       {
-        m_CurrentRevisionOverview = new List<JSONRevisionOverviewElement>();
+        CurrentRevisionOverview = new List<JSONRevisionOverviewElement>();
       }
       finally
       {
@@ -163,17 +162,17 @@ namespace A
     public List<JSONRevisionOverviewElement> L()
     {
       lock (overviewLock)
-        return new List<JSONRevisionOverviewElement>(m_CurrentRevisionOverview);
+        return new List<JSONRevisionOverviewElement>(CurrentRevisionOverview);
     }
 
     public List<RevisionHistory> M()
     {
       lock (overviewLock)
       {
-        List<RevisionHistory> g = new List<RevisionHistory>();
+        List<RevisionHistory> history = new List<RevisionHistory>();
         if (revisionHistory != null)
-          g = new List<RevisionHistory>(revisionHistory);
-        return g;
+          history = new List<RevisionHistory>(revisionHistory);
+        return history;
       }
     }
 
@@ -185,7 +184,7 @@ namespace A
     /// </summary>
     private bool UpdateFlags(int bmzNr, uint gruppe, int melder, bool isNote, int[] setedFlags)
     {
-      bool flag = II.C(7169) != 0;
+      bool changed = II.C(7169) != 0;
       lock (eventsLock)
       using (List<JSONRevisionEvent>.Enumerator enumerator = revisionEvents.GetEnumerator())
       {
@@ -196,27 +195,27 @@ namespace A
           {
             if (current.gruppe == gruppe && current.melder == melder)
             {
-              bool flag2 = II.C(7173) != 0;
+              bool flagsDiffer = II.C(7173) != 0;
               // Arrays of different lengths are always treated as changed, and the sort is
               // skipped.
               if (setedFlags.Length != current.setedFlags.Length)
               {
-                flag2 = II.C(7177) != 0;
+                flagsDiffer = II.C(7177) != 0;
               }
               else
               {
-                List<int> list1 = new List<int>(setedFlags);
-                list1.Sort();
-                List<int> list2 = new List<int>(current.setedFlags);
-                list2.Sort();
-                if (!list1.SequenceEqual(list2))
-                  flag2 = II.C(7181) != 0;
+                List<int> givenFlags = new List<int>(setedFlags);
+                givenFlags.Sort();
+                List<int> storedFlags = new List<int>(current.setedFlags);
+                storedFlags.Sort();
+                if (!givenFlags.SequenceEqual(storedFlags))
+                  flagsDiffer = II.C(7181) != 0;
               }
-              if (((uint) current.isNote > (uint) II.C(7185) == isNote ? 1 : 0) == II.C(7189) | flag2)
+              if (((uint) current.isNote > (uint) II.C(7185) == isNote ? 1 : 0) == II.C(7189) | flagsDiffer)
               {
                 current.setedFlags = (int[]) setedFlags.Clone();
                 current.isNote = isNote ? II.C(7197) : II.C(7193);
-                flag = II.C(7201) != 0;
+                changed = II.C(7201) != 0;
               }
             }
           }
@@ -224,36 +223,36 @@ namespace A
       }
       lock (overviewLock)
       {
-        using (List<JSONRevisionOverviewElement>.Enumerator enumerator = m_CurrentRevisionOverview.GetEnumerator())
+        using (List<JSONRevisionOverviewElement>.Enumerator enumerator = CurrentRevisionOverview.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
             JSONRevisionOverviewElement current = enumerator.Current;
             if (current.bmz == bmzNr && current.gruppe == gruppe && current.melder == melder)
             {
-              bool flag2 = II.C(7209) != 0;
+              bool flagsDiffer = II.C(7209) != 0;
               if (setedFlags.Length != current.Flags.Length)
               {
-                flag2 = II.C(7213) != 0;
+                flagsDiffer = II.C(7213) != 0;
               }
               else
               {
-                List<int> list1 = new List<int>(setedFlags);
-                list1.Sort();
-                List<int> list2 = new List<int>(current.Flags);
-                list2.Sort();
-                if (!list1.SequenceEqual(list2))
-                  flag2 = II.C(7217) != 0;
+                List<int> givenFlags = new List<int>(setedFlags);
+                givenFlags.Sort();
+                List<int> storedFlags = new List<int>(current.Flags);
+                storedFlags.Sort();
+                if (!givenFlags.SequenceEqual(storedFlags))
+                  flagsDiffer = II.C(7217) != 0;
               }
-              if ((current.Notes == isNote ? 1 : 0) == II.C(7221) | flag2)
+              if ((current.Notes == isNote ? 1 : 0) == II.C(7221) | flagsDiffer)
               {
                 current.Flags = (int[]) setedFlags.Clone();
                 current.Notes = isNote;
-                flag = II.C(7225) != 0;
+                changed = II.C(7225) != 0;
               }
             }
           }
-          return flag;
+          return changed;
         }
       }
     }
@@ -278,8 +277,8 @@ namespace A
       {
         if (generatedOverviewElements == null)
           generatedOverviewElements = new List<JSONRevisionOverviewElement>();
-        List<JSONRevisionOverviewElement> list1 = new List<JSONRevisionOverviewElement>(overview);
-        IEnumerator<JSONRevisionOverviewElement> enumerator = list1.Where(ev1 => ev1.gruppe > (uint) II.C(24756)).GroupBy(ev1 => new
+        List<JSONRevisionOverviewElement> elements = new List<JSONRevisionOverviewElement>(overview);
+        IEnumerator<JSONRevisionOverviewElement> enumerator = elements.Where(ev1 => ev1.gruppe > (uint) II.C(24756)).GroupBy(ev1 => new
         {
           bmz = ev1.bmz,
           gruppe = ev1.gruppe
@@ -291,17 +290,17 @@ namespace A
             JSONRevisionOverviewElement current = enumerator.Current;
             if (current.melder != 0)
             {
-              JSONRevisionOverviewElement element1 = list1.FirstOrDefault(ev1 => ev1.bmz == current.bmz && ev1.gruppe == current.gruppe && ev1.melder == II.C(24744));
-              if (element1 == null)
+              JSONRevisionOverviewElement existingHeader = elements.FirstOrDefault(ev1 => ev1.bmz == current.bmz && ev1.gruppe == current.gruppe && ev1.melder == II.C(24744));
+              if (existingHeader == null)
               {
-                JSONRevisionOverviewElement element2 = generatedOverviewElements.Where(ev1 => ev1.bmz == current.bmz && ev1.gruppe == current.gruppe).FirstOrDefault();
-                if (element2 == null)
+                JSONRevisionOverviewElement header = generatedOverviewElements.Where(ev1 => ev1.bmz == current.bmz && ev1.gruppe == current.gruppe).FirstOrDefault();
+                if (header == null)
                 {
                   // A bmz of zero gets a group-style label. Any other bmz gets a detector-style
                   // label that includes bmz and group.
                   if (current.bmz == 0)
                   {
-                    element2 = new JSONRevisionOverviewElement()
+                    header = new JSONRevisionOverviewElement()
                     {
                       melder = II.C(7233),
                       gruppe = current.gruppe,
@@ -310,16 +309,17 @@ namespace A
                   }
                   else
                   {
-                    JSONRevisionOverviewElement revisionOverviewElement = new JSONRevisionOverviewElement();
-                    revisionOverviewElement.melder = II.C(7241);
-                    revisionOverviewElement.gruppe = current.gruppe;
-                    revisionOverviewElement.bmz = current.bmz;
-                    revisionOverviewElement.buttonName = ZenteRen.Txt.Get(Text.Melder) + HI.C(4440) + current.bmz + HI.C(6227) + current.gruppe;
-                    element2 = revisionOverviewElement;
+                    header = new JSONRevisionOverviewElement()
+                    {
+                      melder = II.C(7241),
+                      gruppe = current.gruppe,
+                      bmz = current.bmz,
+                      buttonName = ZenteRen.Txt.Get(Text.Melder) + HI.C(4440) + current.bmz + HI.C(6227) + current.gruppe
+                    };
                   }
-                  generatedOverviewElements.Add(element2);
+                  generatedOverviewElements.Add(header);
                 }
-                list1.Add(element2);
+                elements.Add(header);
               }
             }
           }
@@ -330,8 +330,7 @@ namespace A
         }
         // The ordering by bmz, group and detector places each synthesized entry in line with the
         // detectors of its group.
-        List<JSONRevisionOverviewElement> list2 = list1.OrderBy(ev => ev.bmz).ThenBy(ev => ev.gruppe).ThenBy(ev => ev.melder).ToList();
-        m_CurrentRevisionOverview = list2;
+        CurrentRevisionOverview = elements.OrderBy(ev => ev.bmz).ThenBy(ev => ev.gruppe).ThenBy(ev => ev.melder).ToList();
       }
       RaiseOverviewChanged();
     }
@@ -365,10 +364,9 @@ namespace A
     {
       lock (eventsLock)
       {
-        foreach (JSONRevisionEvent jsonRevisionEvent1 in revisionEvents)
+        foreach (JSONRevisionEvent stored in revisionEvents)
         {
-          JSONRevisionEvent jsonRevisionEvent2 = jsonRevisionEvent1;
-          if (jsonRevisionEvent2.id == ev.id)
+          if (stored.id == ev.id)
             return II.C(7277) != 0;
         }
         revisionEvents.Insert(index, ev);
@@ -380,10 +378,9 @@ namespace A
     {
       lock (eventsLock)
       {
-        foreach (JSONRevisionEvent jsonRevisionEvent1 in revisionEvents)
+        foreach (JSONRevisionEvent stored in revisionEvents)
         {
-          JSONRevisionEvent jsonRevisionEvent2 = jsonRevisionEvent1;
-          if (jsonRevisionEvent2.id == ev.id)
+          if (stored.id == ev.id)
             return II.C(7289) != 0;
         }
         revisionEvents.Add(ev);
@@ -406,7 +403,7 @@ namespace A
         if (!overviewRequested)
         {
           overviewRequested = II.C(7313) != 0;
-          serverBoxApi.GetRevisionOverviewAsync(new Action<List<JSONRevisionOverviewElement>>(OnRevisionOverviewReceived));
+          serverBoxApi.GetRevisionOverviewAsync(OnRevisionOverviewReceived);
         }
         RevisionRequestResult revisionRequestResult = null;
         if (serverBoxApi.ApiVersion <= II.C(7317))
@@ -422,8 +419,7 @@ namespace A
           else
           {
             revisionRequestResult = serverBoxApi.GetRevisionData(maxEventId, minEventId, II.C(7337), requestValue);
-            L level = (L) II.C(7341);
-            string msg = string.Concat(new object[]
+            Logger.W((L) II.C(7341), string.Concat(new object[]
             {
               HI.C(9472),
               maxEventId,
@@ -432,8 +428,7 @@ namespace A
               HI.C(9524),
               revisionRequestResult.Data.revItems.Count,
               HI.C(9541)
-            });
-            Logger.W(level, msg);
+            }));
           }
         }
         if (revisionRequestResult == null)
@@ -446,8 +441,8 @@ namespace A
           // merged.
           if (result != revisionModeVersion)
           {
-            int num1 = maxEventId;
-            int num2 = minEventId;
+            int previousMax = maxEventId;
+            int previousMin = minEventId;
             revisionEvents = new List<JSONRevisionEvent>();
             revisionModeVersion = result;
             maxEventId = II.C(7377);
@@ -456,7 +451,7 @@ namespace A
             // If bounds were already known, the items in this result belong to the window of the
             // previous session, so they are discarded. The next call fetches again from empty
             // bounds. Only when both bounds were already zero is the first result used directly.
-            if (num1 != 0 || num2 != 0)
+            if (previousMax != 0 || previousMin != 0)
               return;
           }
           if (revisionRequestResult.Mode != (int) revisionState)
@@ -465,12 +460,11 @@ namespace A
             if (revisionStateChanged != null)
               revisionStateChanged(this, EventArgs.Empty);
           }
-          dataPending = II.C(7385) != 0;
+          dataReceived = II.C(7385) != 0;
           if (revisionRequestResult.Data.revItems.Count != 0)
           {
-            foreach (JSONRevisionEvent jsonRevisionEvent in revisionRequestResult.Data.revItems)
+            foreach (JSONRevisionEvent ev in revisionRequestResult.Data.revItems)
             {
-              JSONRevisionEvent ev = jsonRevisionEvent;
               // Events with id zero take no part in the bounds or the merge. A zero bound here
               // means "unset", which is why the minimum check treats zero as empty and does not
               // compare against it.
@@ -482,20 +476,16 @@ namespace A
                   lowestId = ev.id;
               }
             }
-            L level1 = (L) II.C(7389);
-            string msg1 = string.Concat(HI.C(9554), highestId, HI.C(9603), lowestId);
-            Logger.W(level1, msg1);
+            Logger.W((L) II.C(7389), string.Concat(HI.C(9554), highestId, HI.C(9603), lowestId));
             // Bounds only widen. With maxEventId 120 and minEventId 80, a batch with ids 95 to 130
             // moves the maximum to 130 and leaves the minimum at 80.
             if (maxEventId == 0 || highestId > maxEventId && highestId != 0)
               maxEventId = highestId;
             if (minEventId == 0 || lowestId < minEventId && lowestId != 0)
               minEventId = lowestId;
-            L level2 = (L) II.C(7413);
-            string msg2 = string.Concat(HI.C(9620), maxEventId, HI.C(9675), minEventId);
-            Logger.W(level2, msg2);
-            int num = II.C(7437);
-            JSONRevisionEvent ev1 = null;
+            Logger.W((L) II.C(7413), string.Concat(HI.C(9620), maxEventId, HI.C(9675), minEventId));
+            int newEventCount = II.C(7437);
+            JSONRevisionEvent lastNewEvent = null;
             using (List<JSONRevisionEvent>.Enumerator enumerator = revisionRequestResult.Data.revItems.GetEnumerator())
             {
               while (enumerator.MoveNext())
@@ -517,14 +507,14 @@ namespace A
                       // so a resent event can still update flags.
                       UpdateFlags(current.bmzNr, current.gruppe, current.melder, (uint) current.isNote > (uint) II.C(7449), current.setedFlags);
                       // Only genuinely new events above the last announced id count toward speech,
-                      // and only those whose isOutGoing matches the marker string. ev1 keeps the
-                      // last such event for the single-event announcement.
+                      // and only those whose isOutGoing matches the marker string. lastNewEvent keeps
+                      // the last such event for the single-event announcement.
                       if (InsertEvent(index, current) && !suppressAnnouncements && lastAnnouncedEventId < current.id)
                       {
                         if (current.isOutGoing == HI.C(1631))
                         {
-                          num += II.C(7453);
-                          ev1 = current;
+                          newEventCount += II.C(7453);
+                          lastNewEvent = current;
                         }
                       }
                       inserted = II.C(7457) != 0;
@@ -538,8 +528,8 @@ namespace A
                     {
                       if (current.isOutGoing == HI.C(1631))
                       {
-                        num += II.C(7469);
-                        ev1 = current;
+                        newEventCount += II.C(7469);
+                        lastNewEvent = current;
                       }
                     }
                   }
@@ -548,15 +538,15 @@ namespace A
             }
             // One new event is spoken in full. Several are spoken only as a count, so a large
             // batch does not queue many utterances.
-            if (num > II.C(7473))
+            if (newEventCount > II.C(7473))
             {
-              if (num == II.C(7477))
+              if (newEventCount == II.C(7477))
               {
-                AnnounceEvent(ev1);
+                AnnounceEvent(lastNewEvent);
               }
               else
               {
-                AnnounceEventCount(num);
+                AnnounceEventCount(newEventCount);
               }
             }
             Monitor.Enter(overviewLock);
@@ -566,60 +556,59 @@ namespace A
               // descending list for that detector counts, which is the newest one. The entry shows
               // fire only when that event has the checked event code and the outgoing marker; an
               // entry with no events is cleared.
-              foreach (JSONRevisionOverviewElement elements in m_CurrentRevisionOverview)
+              foreach (JSONRevisionOverviewElement element in CurrentRevisionOverview)
               {
                 bool found = II.C(7485) != 0;
                 lock (eventsLock)
-                foreach (JSONRevisionEvent jsonRevisionEvent in revisionEvents)
+                foreach (JSONRevisionEvent rev in revisionEvents)
                 {
-                  JSONRevisionEvent rev = jsonRevisionEvent;
-                  if (rev.bmzNr == elements.bmz && rev.gruppe == elements.gruppe && rev.melder == elements.melder)
+                  if (rev.bmzNr == element.bmz && rev.gruppe == element.gruppe && rev.melder == element.melder)
                   {
                     found = II.C(7489) != 0;
                     if (rev.eventCode == II.C(7493) && rev.isOutGoing == HI.C(1631))
                     {
-                      elements.boRevFeuer = II.C(7497) != 0;
+                      element.boRevFeuer = II.C(7497) != 0;
                       break;
                     }
-                    elements.boRevFeuer = II.C(7501) != 0;
+                    element.boRevFeuer = II.C(7501) != 0;
                     break;
                   }
                 }
                 if (!found)
-                  elements.boRevFeuer = II.C(7505) != 0;
+                  element.boRevFeuer = II.C(7505) != 0;
               }
-              // list1 begins with every overview entry, and each entry named in revTestMode is
+              // notInTest begins with every overview entry, and each entry named in revTestMode is
               // removed from it. Whatever remains was not reported as in test, so any test flag it
               // still has is cleared below.
-              List<JSONRevisionOverviewElement> list1 = new List<JSONRevisionOverviewElement>(m_CurrentRevisionOverview);
+              List<JSONRevisionOverviewElement> notInTest = new List<JSONRevisionOverviewElement>(CurrentRevisionOverview);
               using (List<JSONRevisionElementInTest>.Enumerator enumerator = revisionRequestResult.Data.revTestMode.GetEnumerator())
               {
                 while (enumerator.MoveNext())
                 {
                   JSONRevisionElementInTest current = enumerator.Current;
-                  foreach (JSONRevisionOverviewElement elements in m_CurrentRevisionOverview)
+                  foreach (JSONRevisionOverviewElement element in CurrentRevisionOverview)
                   {
-                    if (current.TBMZ == elements.bmz && current.TGroup == elements.gruppe && current.TDetector == elements.melder)
+                    if (current.TBMZ == element.bmz && current.TGroup == element.gruppe && current.TDetector == element.melder)
                     {
-                      list1.Remove(elements);
+                      notInTest.Remove(element);
                       if (current.TState == 0 && current.ProgressState == II.C(7509))
                       {
-                        elements.boTestModeAktiv = II.C(7513) != 0;
-                        elements.boInTestModeGeschaltetErwarteBestaetigung = II.C(7517) != 0;
+                        element.boTestModeAktiv = II.C(7513) != 0;
+                        element.boInTestModeGeschaltetErwarteBestaetigung = II.C(7517) != 0;
                         break;
                       }
-                      elements.boTestModeAktiv = II.C(7521) != 0;
+                      element.boTestModeAktiv = II.C(7521) != 0;
                       break;
                     }
                   }
                 }
               }
-              foreach (JSONRevisionOverviewElement elements in list1)
+              foreach (JSONRevisionOverviewElement element in notInTest)
               {
-                if (elements.boTestModeAktiv)
+                if (element.boTestModeAktiv)
                 {
-                  elements.boTestModeAktiv = II.C(7525) != 0;
-                  elements.boInTestModeGeschaltetErwarteBestaetigung = II.C(7529) != 0;
+                  element.boTestModeAktiv = II.C(7525) != 0;
+                  element.boInTestModeGeschaltetErwarteBestaetigung = II.C(7529) != 0;
                 }
               }
             }
@@ -632,7 +621,7 @@ namespace A
           }
           else
           {
-            if (!dataPending)
+            if (!dataReceived)
               RaiseEventsChanged();
           }
         }
@@ -693,10 +682,10 @@ namespace A
     /// </summary>
     public bool Z(int bmzNr, uint gruppe, int melder)
     {
-      List<JSONRevisionEvent> list;
+      List<JSONRevisionEvent> snapshot;
       lock (eventsLock)
-        list = new List<JSONRevisionEvent>(revisionEvents);
-      using (List<JSONRevisionEvent>.Enumerator enumerator = list.GetEnumerator())
+        snapshot = new List<JSONRevisionEvent>(revisionEvents);
+      using (List<JSONRevisionEvent>.Enumerator enumerator = snapshot.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
@@ -729,11 +718,11 @@ namespace A
       }
     }
 
-    private void AnnounceEventCount(int anzahl)
+    private void AnnounceEventCount(int count)
     {
       if (!serverBoxApi.Project.UserSettings.SprachAusgabeBeiRevision)
         return;
-      Database.WriteSpeakByText(anzahl.ToString() + ZenteRen.Txt.Get(Text.NeueMeldungenSprache));
+      Database.WriteSpeakByText(count.ToString() + ZenteRen.Txt.Get(Text.NeueMeldungenSprache));
     }
   }
 }
