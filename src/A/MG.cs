@@ -27,7 +27,7 @@ namespace A
                 {
                     this.project = project;
                     activity = context as Activity;
-                    // The incoming list is copied, so the later Clear in E never empties the
+                    // The incoming list is copied, so the later Clear in ReloadData never empties the
                     // caller's list. If context is null or not an Activity, every field stays null
                     // and the adapter cannot be used.
                     this.elements = new List<JSONRevisionOverviewElement>(items);
@@ -37,7 +37,6 @@ namespace A
             }
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public List<JSONRevisionOverviewElement> get_C()
         {
             return allElements;
@@ -49,52 +48,52 @@ allElements = new List<JSONRevisionOverviewElement>(this.elements);
 // Entries are grouped by the (bmz, gruppe) pair, and only the first entry of each pair is kept, so
 // there is one candidate per control panel and zone. The order of first appearance in elements
 // decides which entry represents the pair.
-var xx = this.elements.GroupBy(x1 => new D<int, uint>(x1.bmz, x1.gruppe)).Select(x2 => x2.First()).ToList();
-List<JSONRevisionOverviewElement> xxx = new List<JSONRevisionOverviewElement>();
+var firstOfEachGroup = this.elements.GroupBy(x1 => new D<int, uint>(x1.bmz, x1.gruppe)).Select(x2 => x2.First()).ToList();
+List<JSONRevisionOverviewElement> groupRows = new List<JSONRevisionOverviewElement>();
 
 foreach (
-                JSONRevisionOverviewElement jsonRevisionOverviewElement in
-                    xx)
+                JSONRevisionOverviewElement first in
+                    firstOfEachGroup)
             {
 // An entry with melder 0 is the group's own header row, so it is used directly.
-if(jsonRevisionOverviewElement.melder == 0){
-xxx.Add(jsonRevisionOverviewElement);
+if(first.melder == 0){
+groupRows.Add(first);
 }else{
 // The lookup for an existing header matches on bmz and gruppe, so a melder-0 entry under another
 // control panel with the same zone number does not serve as the header here.
-var x10 = this.elements.FirstOrDefault(x => x.bmz == jsonRevisionOverviewElement.bmz && x.gruppe == jsonRevisionOverviewElement.gruppe && x.melder == 0);
-if (x10 == null)
+var existingHeader = this.elements.FirstOrDefault(x => x.bmz == first.bmz && x.gruppe == first.gruppe && x.melder == 0);
+if (existingHeader == null)
 {
-JSONRevisionOverviewElement jsonRevisionOverviewElement1;
+JSONRevisionOverviewElement header;
 // A synthesized header gets melder 0 when bmz is 0, and melder -1 otherwise. Both values fail the
 // melder != 0 child filter only in the first case. The -1 header is never in elements, so it is
 // never counted as a child either.
-if(jsonRevisionOverviewElement.bmz == 0){
-jsonRevisionOverviewElement1 = new JSONRevisionOverviewElement()
+if(first.bmz == 0){
+header = new JSONRevisionOverviewElement()
 	{
 		melder = 0,
-		gruppe = jsonRevisionOverviewElement.gruppe,
-		buttonName = ZenteRen.Txt.Get(IrasBasic.Text.Gruppe) + ": " + jsonRevisionOverviewElement.gruppe
+		gruppe = first.gruppe,
+		buttonName = ZenteRen.Txt.Get(IrasBasic.Text.Gruppe) + ": " + first.gruppe
 	};
 }else{
-jsonRevisionOverviewElement1 = new JSONRevisionOverviewElement()
+header = new JSONRevisionOverviewElement()
 	{
 						melder = -1,
-						gruppe = jsonRevisionOverviewElement.gruppe,
-						bmz = jsonRevisionOverviewElement.bmz,
-						buttonName = ZenteRen.Txt.Get(IrasBasic.Text.BMZ) + ": " + jsonRevisionOverviewElement.bmz + " (Gruppe " +
-				                jsonRevisionOverviewElement.gruppe
+						gruppe = first.gruppe,
+						bmz = first.bmz,
+						buttonName = ZenteRen.Txt.Get(IrasBasic.Text.BMZ) + ": " + first.bmz + " (Gruppe " +
+				                first.gruppe
 	};
 
 }
 
-// The synthesized header goes into allElements directly before the group's first entry, so get_C
+// The synthesized header goes into allElements directly before the group's first entry, so GetButtonList
 // returns a flat list with headers in place. elements itself is left without synthesized rows.
-allElements.Insert(allElements.IndexOf(jsonRevisionOverviewElement), jsonRevisionOverviewElement1);
-xxx.Add(jsonRevisionOverviewElement1);
+allElements.Insert(allElements.IndexOf(first), header);
+groupRows.Add(header);
 
 }else{
-xxx.Add(x10);
+groupRows.Add(existingHeader);
 }
 }
 
@@ -102,9 +101,9 @@ xxx.Add(x10);
 
 // Groups are displayed sorted by control panel, then by zone, whatever the input order. Group
 // positions therefore index this sorted list, not elements.
-xxx = xxx.OrderBy(x => x.bmz).ThenBy(x => x.gruppe).ToList();
+groupRows = groupRows.OrderBy(x => x.bmz).ThenBy(x => x.gruppe).ToList();
 
-groups = xxx;
+groups = groupRows;
 
         }
 
@@ -134,9 +133,8 @@ groups = xxx;
             get { return true; }
         }
 
-        public Android.Views.View F(Android.Views.View view, JSONRevisionOverviewElement element, Android.Views.ViewGroup parent, bool isChild)
+        public Android.Views.View GetRowView(Android.Views.View view, JSONRevisionOverviewElement item, Android.Views.ViewGroup parent, bool isChild)
         {
-            JSONRevisionOverviewElement item = element;
             // Click handlers are attached only when a view is inflated. Recycled views keep the
             // handler from their first binding, which prevents one tap from firing several
             // handlers.
@@ -156,9 +154,9 @@ groups = xxx;
                     ImageView clickableIcon = view.FindViewById<ImageView>(Resource.Id.clickableIcon);
                     clickableIcon.Click += this.OnIconClick;
                 }
-                catch (System.Exception Exception)
+                catch (System.Exception ex)
                 {
-                    System.Console.WriteLine((Exception.Message ?? ""));
+                    System.Console.WriteLine((ex.Message ?? ""));
                 }
             }
 
@@ -218,57 +216,57 @@ groups = xxx;
                                 }
                             }
 
-                            int Progress = 0;
+                            int inspected = 0;
 
                             // Progress is taken over every non-header entry in the same zone of
                             // the same control panel, the children shown for the group.
-                            var xx = this.elements.Where(x => x.bmz == item.bmz && x.gruppe == item.gruppe && x.melder != 0).ToList();
+                            var children = this.elements.Where(x => x.bmz == item.bmz && x.gruppe == item.gruppe && x.melder != 0).ToList();
                             {
-                                if (xx.Count >= 1)
+                                if (children.Count >= 1)
                                 {
                                     foreach (
-                                        JSONRevisionOverviewElement jsonRevisionOverviewElement in
-                                            xx)
+                                        JSONRevisionOverviewElement child in
+                                            children)
                                     {
-                                        if (project.Api.RevisionContainsObject(jsonRevisionOverviewElement.bmz,
-                                            jsonRevisionOverviewElement.gruppe,
-                                            jsonRevisionOverviewElement.melder))
+                                        if (project.Api.RevisionContainsObject(child.bmz,
+                                            child.gruppe,
+                                            child.melder))
                                         {
-                                            // Each inspected entry adds 1 to Progress. With no
-                                            // inspected entry, namin is 0 and the empty-progress
+                                            // Each inspected entry adds 1 to inspected. With no
+                                            // inspected entry, percent is 0 and the empty-progress
                                             // icon is shown.
-                                            Progress = Progress + 1;
+                                            inspected = inspected + 1;
 
                                         }
                                     }
 
-                                    // Integer division is used. Example: Progress 2 over 4
+                                    // Integer division is used. Example: inspected 2 over 4
                                     // entries gives 200 / 4 = 50.
-                                    int namin = (Progress * 100) / xx.Count;
+                                    int percent = (inspected * 100) / children.Count;
 
                                     // The bands are checked in order, and a value that falls in
                                     // none of them leaves the icon set earlier in this method.
-                                    if (namin == 0)
+                                    if (percent == 0)
                                     {
                                         clickableIcon.SetImageResource(Resource.Drawable.blubb4);
                                     }
-                                    else if (namin > 0 && namin <= 25)
+                                    else if (percent > 0 && percent <= 25)
                                     {
                                         clickableIcon.SetImageResource(Resource.Drawable.blubb3);
                                     }
-                                    else if (namin > 26 && namin <= 50)
+                                    else if (percent > 26 && percent <= 50)
                                     {
                                         clickableIcon.SetImageResource(Resource.Drawable.blubb2);
                                     }
-                                    else if (namin > 51 && namin <= 75)
+                                    else if (percent > 51 && percent <= 75)
                                     {
                                         clickableIcon.SetImageResource(Resource.Drawable.blubb1);
                                     }
-                                    else if (namin > 76 && namin <= 99)
+                                    else if (percent > 76 && percent <= 99)
                                     {
                                         clickableIcon.SetImageResource(Resource.Drawable.blubb);
                                     }
-                                    else if (namin == 100)
+                                    else if (percent == 100)
                                     {
                                         clickableIcon.SetImageResource(Resource.Drawable.revFire);
                                     }
@@ -289,7 +287,8 @@ groups = xxx;
                         // The flag icon carries the entry as its tag, so a click handler can
                         // recover which entry the row shows, even after the view is recycled.
                         flagIcon.Tag = new Holder<JSONRevisionOverviewElement>(item);
-                        // The click handlers (OnIconClick, test, test2) sit on the clickable icon and read its tag.
+                        // The click handlers (OnIconClick, OnChildIconClick, OnGroupIconClick) sit on the
+                        // clickable icon and read its tag.
                         clickableIcon.Tag = flagIcon.Tag;
 
 
@@ -308,9 +307,9 @@ groups = xxx;
                         }
                     }
                 }
-                catch (System.Exception Exception)
+                catch (System.Exception ex)
                 {
-                    System.Console.WriteLine((Exception.Message ?? ""));
+                    System.Console.WriteLine((ex.Message ?? ""));
                 }
             }
 
@@ -375,14 +374,14 @@ groups = xxx;
                 try
                 {
                     ImageView clickableIcon = view.FindViewById<ImageView>(Resource.Id.clickableIcon);
-                    clickableIcon.Click += test;
+                    clickableIcon.Click += OnChildIconClick;
                 }
-                catch (System.Exception Exception)
+                catch (System.Exception ex)
                 {
-                    System.Console.WriteLine((Exception.Message ?? ""));
+                    System.Console.WriteLine((ex.Message ?? ""));
                 }
             }
-            return this.F(view, this.elements.Where(x => x.gruppe == groups[groupPosition].gruppe && x.bmz == groups[groupPosition].bmz && x.melder != 0).ToArray()[childPosition], parent, true);
+            return this.GetRowView(view, this.elements.Where(x => x.gruppe == groups[groupPosition].gruppe && x.bmz == groups[groupPosition].bmz && x.melder != 0).ToArray()[childPosition], parent, true);
         }
 
         public override Java.Lang.Object GetGroup(int groupPosition)
@@ -403,20 +402,20 @@ groups = xxx;
         {
             groupPosition = 0;
             childPosition = -1;
-            var x = groups.FirstOrDefault(x1 => x1.bmz == element.bmz && x1.gruppe == element.gruppe);
-            if (x != null)
+            var group = groups.FirstOrDefault(x1 => x1.bmz == element.bmz && x1.gruppe == element.gruppe);
+            if (group != null)
             {
-                groupPosition = groups.IndexOf(x);
+                groupPosition = groups.IndexOf(group);
             }
 
-            var xx = this.elements.FirstOrDefault(x1 => x1.gruppe == element.gruppe && x1.bmz == element.bmz && x1.melder == element.melder);
-            if (xx != null && x != null)
+            var match = this.elements.FirstOrDefault(x1 => x1.gruppe == element.gruppe && x1.bmz == element.bmz && x1.melder == element.melder);
+            if (match != null && group != null)
             {
                 // The child index is looked up in the same filtered list that GetChildView uses,
                 // so it can be passed straight back to it.
-                var vvvv = this.elements.Where(x2 => x2.gruppe == x.gruppe && x2.bmz == x.bmz && x2.melder != 0).ToList();
+                var children = this.elements.Where(x2 => x2.gruppe == group.gruppe && x2.bmz == group.bmz && x2.melder != 0).ToList();
 
-                childPosition = vvvv.IndexOf(xx);
+                childPosition = children.IndexOf(match);
             }
 
 
@@ -432,14 +431,14 @@ groups = xxx;
                 try
                 {
                     ImageView clickableIcon = view.FindViewById<ImageView>(Resource.Id.clickableIcon);
-                    clickableIcon.Click += test2;
+                    clickableIcon.Click += OnGroupIconClick;
                 }
-                catch (System.Exception Exception)
+                catch (System.Exception ex)
                 {
-                    System.Console.WriteLine((Exception.Message ?? ""));
+                    System.Console.WriteLine((ex.Message ?? ""));
                 }
             }
-            return this.F(view, groups[groupPosition], parent, false);
+            return this.GetRowView(view, groups[groupPosition], parent, false);
         }
 
         public override bool IsChildSelectable(int groupPosition, int childPosition)
@@ -449,8 +448,8 @@ groups = xxx;
 
         private void OnIconClick(object sender, System.EventArgs e)
         {
-            // The tag is expected to be the FG wrapper set in F. Any other tag type makes info
-            // null.
+            // The tag is expected to be the Holder wrapper set in GetRowView. Any other tag type
+            // makes info null.
             Java.Lang.Object tag = (sender as Android.Views.View).Tag;
             if (tag != null)
             {
@@ -465,7 +464,7 @@ groups = xxx;
             }
         }
 
-        private void test(object sender, EventArgs e)
+        private void OnChildIconClick(object sender, EventArgs e)
         {
             Java.Lang.Object tag = (sender as Android.Views.View).Tag;
             if (tag != null)
@@ -484,7 +483,7 @@ groups = xxx;
             }
         }
 
-        private void test2(object sender, EventArgs e)
+        private void OnGroupIconClick(object sender, EventArgs e)
         {
             Java.Lang.Object tag = (sender as Android.Views.View).Tag;
             if (tag != null)
