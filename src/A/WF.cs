@@ -29,22 +29,22 @@ namespace A
         private bool grouped;
         
         /// <summary>
-        /// Fields stay unset unless b is an Activity; any other object leaves events and groups
+        /// Fields stay unset unless context is an Activity; any other object leaves events and groups
         /// null, and the first member that touches them then throws.
         /// </summary>
-        public WF(object b, List<EventInfo> e)
+        public WF(object context, List<EventInfo> items)
         {
-            if (b != null)
+            if (context != null)
             {
-                if (b is Activity)
+                if (context is Activity)
                 {
                     this.grouped = ((II.C(17210) != 0));
                     
-                    this.activity = (b as Activity);
+                    this.activity = (context as Activity);
                     
-                    // Works on its own copy of e, so later changes to the caller's list are not
-                    // seen until C is called.
-                    this.events = new List<EventInfo>(e);
+                    // Works on its own copy of items, so later changes to the caller's list are not
+                    // seen until ReloadData is called.
+                    this.events = new List<EventInfo>(items);
                     
                     BuildGroups();
                 }
@@ -56,11 +56,11 @@ namespace A
         /// Replaces the contents in place and rebuilds the groups before notifying, so the list
         /// view never reads groups built from the old events.
         /// </summary>
-        public void C(List<EventInfo> b)
+        public void C(List<EventInfo> items)
         {
             events.Clear();
             
-            events.AddRange(b);
+            events.AddRange(items);
             
             BuildGroups();
             
@@ -76,7 +76,7 @@ namespace A
             // below; events itself is never changed here.
             this.eventsWithHeaders = new List<EventInfo>(events);
             
-            List<EventInfo> eventInfoList = new List<EventInfo>();
+            List<EventInfo> groupRows = new List<EventInfo>();
 
             bool layered = false;
 
@@ -90,7 +90,7 @@ namespace A
                     {
                         this.grouped = ((II.C(17030) != 0));
                         
-                        eventInfoList = events;
+                        groupRows = events;
 
                         layered = true;
                     }
@@ -101,46 +101,45 @@ namespace A
             {
                 this.grouped = ((II.C(17034) != 0));
                 //группируем события одного устройства
-                List<EventInfo> eventInfoList2 = (from e in events where (ulong)e.Gruppe > (ulong)II.C(26440) group e by new { BMZ = e.BMZ, Gruppe = e.Gruppe } into G select G.First()).ToList();
+                List<EventInfo> firstOfEachGroup = (from e in events where (ulong)e.Gruppe > (ulong)II.C(26440) group e by new { BMZ = e.BMZ, Gruppe = e.Gruppe } into G select G.First()).ToList();
                 //записываем в один список все не группирующиеся события и уже сгруппированные
-                List<EventInfo> eventInfoList3 = (from e in events where e.Gruppe == II.C(26444) select e).ToList();
+                List<EventInfo> ungrouped = (from e in events where e.Gruppe == II.C(26444) select e).ToList();
                 
-                eventInfoList.AddRange(eventInfoList3);
+                groupRows.AddRange(ungrouped);
                 
                 // Each candidate becomes a group row in one of three ways: the event itself when
                 // its Melder is 0, an existing event of the same BMZ and Gruppe found by Melder,
                 // or a new synthetic header event.
-                using (List<EventInfo>.Enumerator enumerator = eventInfoList2.GetEnumerator())
+                using (List<EventInfo>.Enumerator enumerator = firstOfEachGroup.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
                         EventInfo eventInfo = enumerator.Current;
-                        EventInfo eventInfo_duplicate = eventInfo;
                         
                         if (eventInfo.Melder == 0)
                         {
-                            eventInfoList.Add(eventInfo);
+                            groupRows.Add(eventInfo);
                         }
                         else
                         {
-                            EventInfo eventInfo2 = (from e in events
-                                                    where e.BMZ == eventInfo_duplicate.BMZ && e.Gruppe == eventInfo_duplicate.Gruppe && e.Melder == II.C(26432)
+                            EventInfo existingHeader = (from e in events
+                                                    where e.BMZ == eventInfo.BMZ && e.Gruppe == eventInfo.Gruppe && e.Melder == II.C(26432)
                                                     select e).FirstOrDefault<EventInfo>();
 
-                            if (eventInfo2 != null)
+                            if (existingHeader != null)
                             {
-                                eventInfoList.Add(eventInfo2);
+                                groupRows.Add(existingHeader);
                             }
                             else
                             {
-                                EventInfo eventInfo3;
+                                EventInfo header;
                                 
                                 // With no BMZ the header text holds only the group number;
                                 // otherwise it holds both BMZ and Gruppe, so rows from different
                                 // BMZ can be told apart.
                                 if (eventInfo.BMZ == 0)
                                 {
-                                    eventInfo3 = new EventInfo(II.C(17038), II.C(17042), Txt.Get(Text.Gruppe) + HI.C(4440) + eventInfo.Gruppe, II.C(17050))
+                                    header = new EventInfo(II.C(17038), II.C(17042), Txt.Get(Text.Gruppe) + HI.C(4440) + eventInfo.Gruppe, II.C(17050))
                                     {
                                         Melder = (II.C(17054)),
                                         Gruppe = (eventInfo.Gruppe)
@@ -148,7 +147,7 @@ namespace A
                                 }
                                 else
                                 {
-                                    eventInfo3 = new EventInfo(II.C(17058), II.C(17062), string.Concat(new object[]
+                                    header = new EventInfo(II.C(17058), II.C(17062), string.Concat(new object[]
                                     {
                                         Txt.Get(Text.Gruppe),
                                         HI.C(4440),
@@ -165,9 +164,9 @@ namespace A
                                 
                                 // The header is placed just before the event it stands for, which
                                 // keeps it next to that event in eventsWithHeaders.
-                                eventsWithHeaders.Insert(eventsWithHeaders.IndexOf(eventInfo), eventInfo3);
+                                eventsWithHeaders.Insert(eventsWithHeaders.IndexOf(eventInfo), header);
                                 
-                                eventInfoList.Add(eventInfo3);
+                                groupRows.Add(header);
                             }
                         }
                     }
@@ -175,19 +174,19 @@ namespace A
 
                 // If enough events carry an EventId above the limit, the groups are ordered by
                 // newest EventId first; otherwise they are ordered by BMZ and then Gruppe.
-                if (eventInfoList.Count((EventInfo e) => e.EventId > II.C(26448)) > II.C(17102))
+                if (groupRows.Count((EventInfo e) => e.EventId > II.C(26448)) > II.C(17102))
                 {
-                    eventInfoList = eventInfoList.OrderByDescending(e => e.EventId).ToList();
+                    groupRows = groupRows.OrderByDescending(e => e.EventId).ToList();
                 }
                 else
                 {
-                    eventInfoList = eventInfoList.OrderBy(e => e.BMZ).ThenBy(e => e.Gruppe).ToList();
+                    groupRows = groupRows.OrderBy(e => e.BMZ).ThenBy(e => e.Gruppe).ToList();
                 }
             }
             
             // groups is what GroupCount, GetGroupView and the child lookups index into, so it has
             // to be reassigned on every rebuild.
-            this.groups = eventInfoList;
+            this.groups = groupRows;
         }
 
 
@@ -216,50 +215,50 @@ namespace A
         /// <summary>
         /// Метод для создания отображаемого элемента
         /// </summary>
-        public View E(View b, EventInfo e, ViewGroup g, bool l, bool m, int p)
+        public View GetRowView(View view, EventInfo eventInfo, ViewGroup parent, bool isGroup, bool isExpanded, int position)
         {
             //если конвертируемый элемент пуст
-            if (b == null)
+            if (view == null)
             {
                 try
                 {//если элемент - группа
                     // Group rows and child rows inflate different layouts, so a recycled view must
                     // come from a row of the same kind.
-                    if (l)
+                    if (isGroup)
                     {
-                        b = activity.LayoutInflater.Inflate(II.C(17110), g, ((II.C(17114) != 0)));
+                        view = activity.LayoutInflater.Inflate(II.C(17110), parent, ((II.C(17114) != 0)));
                     }
                     else
                     {
-                        b = activity.LayoutInflater.Inflate(II.C(17118), g, ((II.C(17122) != 0)));
+                        view = activity.LayoutInflater.Inflate(II.C(17118), parent, ((II.C(17122) != 0)));
                     }
                 }
                 catch (Exception ex)
                 {
-                    // If inflation fails, b stays null and the method returns null.
+                    // If inflation fails, view stays null and the method returns null.
                     System.Console.WriteLine(ex.Message ?? "");
                 }
             }
             
-            if (b != null)
+            if (view != null)
             {
                 try
                 {//находим и заполняем часть элемента - TextView 
-                    CheckedTextView checkedTextView = b.FindViewById<CheckedTextView>(II.C(17126));
+                    CheckedTextView checkedTextView = view.FindViewById<CheckedTextView>(II.C(17126));
                     //размер шрифта
                     checkedTextView.SetTextSizeDirect(II.E(17130));
-                    checkedTextView.Text = e.SummaryText;
+                    checkedTextView.Text = eventInfo.SummaryText;
 
-                    if (l)
+                    if (isGroup)
                     {//если элемент - группа, в зависимости от текущего состояния группы устанавливаем или убираем картинку 
-                        int childrenCount = this.GetChildrenCount(p);
-                        ImageView imageView = b.FindViewById<ImageView>(II.C(17134));
+                        int childrenCount = this.GetChildrenCount(position);
+                        ImageView imageView = view.FindViewById<ImageView>(II.C(17134));
                         
                         // Only groups that have children get an expanded or collapsed indicator;
                         // groups without children get a third image.
                         if (childrenCount > II.C(17138))
                         {
-                            if (m)
+                            if (isExpanded)
                             {
                                 imageView.SetImageDrawable(ContextCompat.GetDrawable(Android.App.Application.Context, II.C(17142)));
                             }
@@ -280,13 +279,13 @@ namespace A
                 }
             }
 
-            return b;
+            return view;
         }
         
         
         /// <summary>
-        /// GetChild and GetGroup return null, so callers must use F and H to get the event behind a
-        /// row.
+        /// GetChild and GetGroup return null, so callers must use GetChildEvent and GetGroupEvent to
+        /// get the event behind a row.
         /// </summary>
         public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
         {
@@ -303,17 +302,17 @@ namespace A
         /// <summary>
         /// Получение события из группы событий
         /// </summary>
-        public EventInfo F(int b, int e)
+        public EventInfo F(int groupPosition, int childPosition)
         {
             return (from event_info in this.events
-                    where event_info.Gruppe == groups[b].Gruppe && event_info.Gruppe != 0 && event_info.Melder != 0 && event_info.BMZ == groups[b].BMZ
-                    select event_info).ToArray<EventInfo>()[e];
+                    where event_info.Gruppe == groups[groupPosition].Gruppe && event_info.Gruppe != 0 && event_info.Melder != 0 && event_info.BMZ == groups[groupPosition].BMZ
+                    select event_info).ToArray<EventInfo>()[childPosition];
         }
 
 
-        public EventInfo H(int b)
+        public EventInfo H(int groupPosition)
         {
-            return this.groups[b];
+            return this.groups[groupPosition];
         }
         
         
@@ -323,8 +322,8 @@ namespace A
             // the events.
             if (this.grouped)
             {
-                // This filter must match the ones in F, GetChildView and I, or child positions
-                // will point at different events.
+                // This filter must match the ones in GetChildEvent, GetChildView and FindPosition, or
+                // child positions will point at different events.
                 return (from event_info in this.events
                         where event_info.Gruppe == groups[groupPosition].Gruppe && event_info.Gruppe != 0 && event_info.Melder != 0 && event_info.BMZ == groups[groupPosition].BMZ
                         select event_info).Count<EventInfo>();
@@ -346,7 +345,7 @@ namespace A
             // row may be shown.
             if (array.Length > childPosition)
             {
-                return E(view, array[childPosition], parent, ((II.C(17158) != 0)), ((II.C(17162) != 0)), childPosition);
+                return GetRowView(view, array[childPosition], parent, ((II.C(17158) != 0)), ((II.C(17162) != 0)), childPosition);
             }
             
             return view;
@@ -370,14 +369,12 @@ namespace A
             View view = convertView;
 
             // Writes a log line on every group row bind.
-            string value = HI.C(42303) 
+            System.Console.WriteLine(HI.C(42303) 
                 + groupPosition 
                 + HI.C(4440) 
-                + groups[groupPosition].ToString();
+                + groups[groupPosition].ToString());
             
-            System.Console.WriteLine(value);
-            
-            return this.E(view, groups[groupPosition], parent, ((II.C(17186) != 0)), isExpanded, groupPosition);
+            return this.GetRowView(view, groups[groupPosition], parent, ((II.C(17186) != 0)), isExpanded, groupPosition);
         }
 
 
@@ -388,32 +385,30 @@ namespace A
 
 
         /// <summary>
-        /// Finds the group index e and the child index g for event b; both keep their preset values
-        /// when nothing matches.
+        /// Finds the group position and the child position of eventInfo; both keep their preset
+        /// values when nothing matches.
         /// </summary>
-        public void I(EventInfo b, out int e, out int g)
+        public void I(EventInfo eventInfo, out int groupPosition, out int childPosition)
         {
-            e = II.C(17194);
+            groupPosition = II.C(17194);
             
-            g = II.C(17198);
+            childPosition = II.C(17198);
 
-            EventInfo eventInfo = (from event_info in this.groups
-                                   where event_info.Gruppe == b.Gruppe && event_info.Gruppe != 0 && event_info.BMZ == b.BMZ
+            EventInfo sameGroup = (from event_info in this.groups
+                                   where event_info.Gruppe == eventInfo.Gruppe && event_info.Gruppe != 0 && event_info.BMZ == eventInfo.BMZ
                                    select event_info).FirstOrDefault<EventInfo>();
             
             // An exact match in groups wins; otherwise the group with the same BMZ and a non-zero
             // Gruppe is used.
-            if (this.groups.Contains(b))
+            if (this.groups.Contains(eventInfo))
             {
-                e = this.groups.IndexOf(b);
+                groupPosition = this.groups.IndexOf(eventInfo);
             }
-            else if (eventInfo != null)
+            else if (sameGroup != null)
             {
-                e = this.groups.IndexOf(eventInfo);
+                groupPosition = this.groups.IndexOf(sameGroup);
             }
 
-            EventInfo eventInfo_duplicate = eventInfo;
-            
             if (this.eventsWithHeaders != null)
             {
                 if (this.eventsWithHeaders.Count > II.C(17202))
@@ -422,18 +417,18 @@ namespace A
                     // under which BuildGroups creates groups.
                     if (this.eventsWithHeaders[II.C(17206)].LayerId == 0)
                     {
-                        EventInfo ei = (from event_info in this.events
-                                        where event_info.Gruppe != 0 && event_info.Gruppe == b.Gruppe && event_info.Melder == b.Melder && event_info.BMZ == b.BMZ
+                        EventInfo match = (from event_info in this.events
+                                        where event_info.Gruppe != 0 && event_info.Gruppe == eventInfo.Gruppe && event_info.Melder == eventInfo.Melder && event_info.BMZ == eventInfo.BMZ
                                         select event_info).FirstOrDefault<EventInfo>();
                         
-                        if (ei != null)
+                        if (match != null)
                         {
-                            // g is b's position within the same filtered child list
+                            // childPosition is match's position within the same filtered child list
                             // GetChildrenCount uses, so it can be passed directly as a child
                             // position.
-                            g = (from event_info in this.events
-                                 where event_info.Gruppe != 0 && event_info.Gruppe == eventInfo_duplicate.Gruppe && event_info.Melder != 0 && event_info.BMZ == eventInfo_duplicate.BMZ
-                                 select event_info).ToList<EventInfo>().IndexOf(ei);
+                            childPosition = (from event_info in this.events
+                                 where event_info.Gruppe != 0 && event_info.Gruppe == sameGroup.Gruppe && event_info.Melder != 0 && event_info.BMZ == sameGroup.BMZ
+                                 select event_info).ToList<EventInfo>().IndexOf(match);
                         }
                     }
                 }
