@@ -18,31 +18,31 @@ namespace A
     /// </summary>
     internal sealed class XF : BaseAdapter<ServerBoxHistoryEvent>
     {
-        public List<ServerBoxHistoryEvent> aje;
+        public List<ServerBoxHistoryEvent> historyEvents;
         
         private Activity activity;
 
-        internal XF(object b, List<ServerBoxHistoryEvent> e)
+        internal XF(object context, List<ServerBoxHistoryEvent> items)
         {
-            if (b != null)
+            if (context != null)
             {
-                if (b is Activity)
+                if (context is Activity)
                 {
-                    this.activity = (Activity)(b as Activity);
+                    this.activity = context as Activity;
                     
-                    // Keeps the caller's list rather than a copy, so C clears and refills that
-                    // same list.
-                    this.aje = e;
+                    // Keeps the caller's list rather than a copy, so ReloadData clears and refills
+                    // that same list.
+                    this.historyEvents = items;
                 }
             }
         }
         
 
-        internal void C(List<ServerBoxHistoryEvent> b)
+        internal void C(List<ServerBoxHistoryEvent> items)
         {
-            aje.Clear();
+            historyEvents.Clear();
             
-            aje.AddRange(b);
+            historyEvents.AddRange(items);
             
             base.NotifyDataSetChanged();
         }
@@ -52,7 +52,7 @@ namespace A
         {
             get
             {
-                return aje[position];
+                return historyEvents[position];
             }
         }
 
@@ -67,7 +67,7 @@ namespace A
         {
             get
             {
-                return this.aje.Count;
+                return this.historyEvents.Count;
             }
         }
 
@@ -78,7 +78,7 @@ namespace A
             
             // The position is checked before anything is read, so a count that changed between the
             // list view's calls does not make it index out of range.
-            if (position >= this.aje.Count)
+            if (position >= this.historyEvents.Count)
             {
                 return null;
             }
@@ -97,45 +97,45 @@ namespace A
             
             if (view != null)
             {
-                if (position < this.aje.Count)
+                if (position < this.historyEvents.Count)
                 {
                     ServerBoxHistoryEvent serverBoxHistoryEvent = this[position];
-                    ImageView imageView = view.FindViewById<ImageView>(II.C(17222));
+                    ImageView directionIcon = view.FindViewById<ImageView>(II.C(17222));
 
                     if (serverBoxHistoryEvent.isOutGoing == HI.C(2049))
                     {
-                        imageView.SetImageResource(II.C(17226));
+                        directionIcon.SetImageResource(II.C(17226));
                     }
                     else
                     {
-                        imageView.SetImageResource(II.C(17230));
+                        directionIcon.SetImageResource(II.C(17230));
                     }
                     
-                    TextView textView = view.FindViewById<TextView>(II.C(17234));
+                    TextView eventCodeView = view.FindViewById<TextView>(II.C(17234));
                     
-                    textView.SetTextSizeDirect(II.E(17238));
+                    eventCodeView.SetTextSizeDirect(II.E(17238));
                     
-                    textView.Text = (serverBoxHistoryEvent.eventCodeName ?? string.Empty);
+                    eventCodeView.Text = (serverBoxHistoryEvent.eventCodeName ?? string.Empty);
                     
-                    TextView textView2 = view.FindViewById<TextView>(II.C(17242));
+                    TextView dateTimeView = view.FindViewById<TextView>(II.C(17242));
                     
-                    textView2.SetTextSizeDirect(II.E(17246));
+                    dateTimeView.SetTextSizeDirect(II.E(17246));
                     
-                    textView2.Text = serverBoxHistoryEvent.dateTime;
+                    dateTimeView.Text = serverBoxHistoryEvent.dateTime;
                     
-                    TextView textView3 = view.FindViewById<TextView>(II.C(17250));
+                    TextView locationView = view.FindViewById<TextView>(II.C(17250));
                     
-                    textView3.SetTextSizeDirect(II.E(17254));
+                    locationView.SetTextSizeDirect(II.E(17254));
                     
                     // A non-empty systemText takes priority; otherwise the location is built from
                     // group and melder, with bmzNr in front only when it is non-zero.
                     if (serverBoxHistoryEvent.systemText != null && serverBoxHistoryEvent.systemText != string.Empty)
                     {
-                        textView3.Text = serverBoxHistoryEvent.systemText ?? "";
+                        locationView.Text = serverBoxHistoryEvent.systemText ?? "";
                     }
                     else if (serverBoxHistoryEvent.bmzNr == 0)
                     {
-                        textView3.Text = string.Concat(new object[]
+                        locationView.Text = string.Concat(new object[]
                                 {
                                     serverBoxHistoryEvent.gruppe,
                                     HI.C(6587),
@@ -144,7 +144,7 @@ namespace A
                     }
                     else
                     {
-                        textView3.Text = string.Concat(new object[]
+                        locationView.Text = string.Concat(new object[]
                         {
                             serverBoxHistoryEvent.bmzNr,
                             HI.C(6227),
@@ -154,12 +154,12 @@ namespace A
                         });
                     }
 
-                    TextView textView4 = view.FindViewById<TextView>(II.C(17282));
+                    TextView eventTextView = view.FindViewById<TextView>(II.C(17282));
 
-                    textView4.SetTextSizeDirect(II.E(17286));
+                    eventTextView.SetTextSizeDirect(II.E(17286));
 
                     // text is trimmed for display; null shows as an empty string.
-                    textView4.Text = ((serverBoxHistoryEvent.text != null) ? serverBoxHistoryEvent.text.Trim() : string.Empty);
+                    eventTextView.Text = ((serverBoxHistoryEvent.text != null) ? serverBoxHistoryEvent.text.Trim() : string.Empty);
                 }
             }
             

@@ -20,25 +20,25 @@ namespace A
        
         private Activity activity;
 
-        public YF(object b, List<EventInfo> e)
+        public YF(object context, List<EventInfo> items)
         {
-            if (b != null)
+            if (context != null)
             {
-                if (b is Activity)
+                if (context is Activity)
                 {
-                    this.activity = (b as Activity);
+                    this.activity = (context as Activity);
                     
-                    this.events = new List<EventInfo>(e);
+                    this.events = new List<EventInfo>(items);
                 }
             }
         }
 
 
-        public void C(List<EventInfo> b)
+        public void ReloadData(List<EventInfo> items)
         {
             this.events.Clear();
             
-            this.events.AddRange(b);
+            this.events.AddRange(items);
             
             base.NotifyDataSetChanged();
         }
@@ -81,7 +81,7 @@ namespace A
             // when it was first inflated.
             if (view != null)
             {
-                ((TextView)view.FindViewById<CheckedTextView>(II.C(17290))).Text = this.events[position].ToString();
+                view.FindViewById<CheckedTextView>(II.C(17290)).Text = this.events[position].ToString();
             }
             
             if (view == null)
