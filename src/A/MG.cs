@@ -185,7 +185,7 @@ groups = groupRows;
 
                     if (item != null)
                     {
-                        textElement.SetTextSizeDirect(12f);
+                        textElement.SetTextSizeDirect(AppConfig.FontSizeSmall);
                         textElement.Text = item.buttonName;
 
                         if (!isChild)
