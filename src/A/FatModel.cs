@@ -3,7 +3,7 @@ using IrasBasic;
 namespace A
 {
 	/// <summary>
-	/// The members FatActivity calls, on top of the display logic in the decompiled FatModel.
+	/// The members FatActivity calls, on top of the display logic in FatModel.Display.cs.
 	/// </summary>
 	internal sealed partial class FatModel
 	{

@@ -28,12 +28,13 @@ namespace A
 			this.serverBox.AddNewEventsReceivedConsumer(this);
 			this.timer = new MyTimer();
 			this.timer.Interval = II.F(5689);
-			this.timer.Elapsed += new EventHandler(this.OnTimerElapsed);
+			this.timer.Elapsed += this.OnTimerElapsed;
 			this.timer.AutoReset = II.C(5697) != 0;
 		}
 
 		/// <summary>
-		/// Assigning a different observer triggers a full refresh, unless rl is set.
+		/// Assigning a different observer triggers a full refresh, unless skipRefreshOnNewObserver is
+		/// set.
 		/// </summary>
 		internal IDisplayConsumer Observer
 		{
@@ -48,20 +49,20 @@ namespace A
 					if (this.observer != value)
 					{
 						this.observer = value;
-						if (!this.rl)
+						if (!this.skipRefreshOnNewObserver)
 						{
 							this.RefreshDisplay();
 						}
 					}
 				}
-				catch (Exception bm)
+				catch (Exception ex)
 				{
-					Database.LogExeption(bm);
+					Database.LogExeption(ex);
 				}
 			}
 		}
 
-		public int AD
+		public int IdleTicks
 		{
 			get
 			{
@@ -385,9 +386,8 @@ namespace A
 		private void InitLeds()
 		{
 			this.ledStates = new Dictionary<FatLed, LedState_e>();
-			foreach (object obj in Enum.GetValues(typeof(FatLed)))
+			foreach (FatLed key in Enum.GetValues(typeof(FatLed)))
 			{
-				FatLed key = (FatLed)obj;
 				this.ledStates.Add(key, (LedState_e)II.C(5529));
 			}
 			this.ledStates[(FatLed)II.C(5533)] = (LedState_e)II.C(5537);
@@ -522,12 +522,7 @@ namespace A
 		{
 			get
 			{
-				string result = this.dateText;
-				if (result == null)
-				{
-					result = string.Empty;
-				}
-				return result;
+				return this.dateText ?? string.Empty;
 			}
 			set
 			{
@@ -539,12 +534,7 @@ namespace A
 		{
 			get
 			{
-				string result = this.timeText;
-				if (result == null)
-				{
-					result = string.Empty;
-				}
-				return result;
+				return this.timeText ?? string.Empty;
 			}
 			set
 			{
@@ -787,7 +777,7 @@ namespace A
 		/// <summary>
 		/// When set, assigning an observer does not trigger a refresh.
 		/// </summary>
-		public volatile bool rl;
+		public volatile bool skipRefreshOnNewObserver;
 
 		private bool suppressNotifications;
 
