@@ -6,7 +6,6 @@ using IrasBasic;
 using IrasBasic.Api;
 using IrasBasic.Db;
 using System.Threading.Tasks;
-using A;
 namespace A
 {
 internal sealed class NC : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasApiNewEventsReceivedConsumer
