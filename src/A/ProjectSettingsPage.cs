@@ -542,7 +542,7 @@ namespace A
 
                     // After the media files are removed the alarm model is told so that it stops
                     // referring to them.
-                    currentProject.AlarmModel.UC();
+                    currentProject.AlarmModel.StartMediaCaching();
 
                     // currentProject is only reassigned on the UI thread, so this check always
                     // passes here.

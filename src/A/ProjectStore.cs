@@ -633,7 +633,7 @@ namespace A {
 		internal void UpdateEventListNames() {
 			foreach (IrasProject project in this.projects) {
 				if (project.AlarmModel!=null) {
-					project.AlarmModel.AC();
+					project.AlarmModel.RefreshListNames();
 				}
 			}
 		}

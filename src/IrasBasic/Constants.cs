@@ -32,7 +32,7 @@ namespace IrasBasic
 		public const string XPDF = ".pdf";
 		/// <summary>
 		/// Returned instead of a media URL when an event has no media; the media consumers
-		/// (NC) compare the URL with this same hidden string.
+		/// (AlarmListModel) compare the URL with this same hidden string.
 		/// </summary>
 		public static readonly string XNOIMG = A.HI.C(14613);
 		#endregion

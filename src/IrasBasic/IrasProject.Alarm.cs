@@ -21,16 +21,16 @@ namespace IrasBasic
 					// With no alarms, minKey stays at int.MaxValue, fails the ContainsKey check
 					// and the result is false.
 					int minKey = int.MaxValue;
-					foreach (int key in this.AlarmModel.TB.Keys)
+					foreach (int key in this.AlarmModel.EventLists.Keys)
 					{
 						minKey = System.Math.Min(minKey, key);
 					}
 
-					if (this.AlarmModel.TB.ContainsKey(minKey))
+					if (this.AlarmModel.EventLists.ContainsKey(minKey))
 					{
 						// The lowest IRT key holds the persistent alarms. One post event is the
 						// default entry, so more than one means an unacknowledged alarm.
-						if (this.AlarmModel.TB[minKey].C.Count > 1 /*default*/)
+						if (this.AlarmModel.EventLists[minKey].C.Count > 1 /*default*/)
 						{
 							return true;
 						}
@@ -56,7 +56,7 @@ namespace IrasBasic
 					int minKey = int.MaxValue;
 					// Iterates over a copy so that changes to the model during the scan cannot
 					// break the enumeration.
-					System.Collections.Generic.Dictionary<int, DF> curAlarms = new System.Collections.Generic.Dictionary<int, DF>(this.AlarmModel.TB);
+					System.Collections.Generic.Dictionary<int, DF> curAlarms = new System.Collections.Generic.Dictionary<int, DF>(this.AlarmModel.EventLists);
 					foreach (int key in curAlarms.Keys)
 					{
 						minKey = System.Math.Min(minKey, key);
@@ -124,9 +124,9 @@ namespace IrasBasic
 			if (this.AlarmModel != null)
 			{
 				System.Text.StringBuilder result = new System.Text.StringBuilder();
-				foreach (int key in this.AlarmModel.TB.Keys)
+				foreach (int key in this.AlarmModel.EventLists.Keys)
 				{
-					DF nr = this.AlarmModel.TB[key];
+					DF nr = this.AlarmModel.EventLists[key];
 					// Keys 0 and 1230 are left out of the overview. Entries are joined with HTML
 					// line breaks.
 					if (key != 0 && key != 1230)

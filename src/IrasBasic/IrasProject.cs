@@ -25,7 +25,7 @@ namespace IrasBasic
 		private string projectName;
 		private ValvaVik.WebApi webAccess;
 		private ServerBoxApi api;
-		private A.NC alarmModel;
+		private A.AlarmListModel alarmModel;
 		private CommunicationIf_FBF fbfModel;
 		private A.FatModel fatModel;
 		private ServerBoxApiSettings serverBoxSettings;
@@ -335,7 +335,7 @@ namespace IrasBasic
 		/// Gets the alarm model.
 		/// </summary>
 		/// <value>The alarm model.</value>
-		internal A.NC AlarmModel
+		internal A.AlarmListModel AlarmModel
 		{
 			get { return this.alarmModel; }
 			private set { this.alarmModel = value; }
@@ -528,7 +528,7 @@ namespace IrasBasic
 			this.Api = new ServerBoxApi(this.ServerBoxSettings, this);
 			if (loadModels)
 			{
-				this.AlarmModel = new A.NC(this);
+				this.AlarmModel = new A.AlarmListModel(this);
 				this.FbfModel = new CommunicationIf_FBF(this.Api);
 				this.FatModel = new A.FatModel(this.Api);
 			}

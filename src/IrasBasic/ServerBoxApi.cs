@@ -81,7 +81,7 @@ namespace IrasBasic
 		private RequestEvents _alarms;
 		#endregion
 
-		private A.DD revisionDateReceiver;
+		private A.RevisionDateReceiver revisionDateReceiver;
 
 		private ServerBoxApiSettings _settings;
 		private volatile bool m_connectionInitializingOrRefreshing;
@@ -319,12 +319,12 @@ namespace IrasBasic
 
 		public List<JSONRevisionOverviewElement> GetRevisionOverviewList()
 		{
-			return revisionDateReceiver.L();
+			return revisionDateReceiver.GetOverviewList();
 		}
 
 		public List<RevisionHistory> GetRevisionHistoryList()
 		{
-			return revisionDateReceiver.M();
+			return revisionDateReceiver.GetHistoryList();
 		}
 
 		public bool GetRevisionOverviewReceived()
@@ -429,7 +429,7 @@ namespace IrasBasic
 			// The local revision data is updated without checking the response. A null note counts
 			// as present here, because only the empty string counts as "no note", even though it
 			// was sent as empty.
-			revisionDateReceiver.O(_bmz, _zone, _det, (_note != String.Empty), _flags);
+			revisionDateReceiver.UpdateObjectFlags(_bmz, _zone, _det, (_note != String.Empty), _flags);
 		}
 
 		public async Task<Note> GetNoteAsync(int _bmz, long _zone, int _det)
@@ -871,10 +871,10 @@ namespace IrasBasic
 			this._alarms.ConnectionError += ConnectionError_Handler;
 			// A new receiver loses the revision state, poll mode and received flags of the
 			// previous session.
-			this.revisionDateReceiver = new A.DD(this);
-			this.revisionDateReceiver.X += RevisionStateChanged_Handler;
-			this.revisionDateReceiver.Y += RevisionDateChanged_Handler;
-			this.revisionDateReceiver.S += RevisionOverviewReceived_Handler;
+			this.revisionDateReceiver = new A.RevisionDateReceiver(this);
+			this.revisionDateReceiver.RevisionStateChanged += RevisionStateChanged_Handler;
+			this.revisionDateReceiver.RevisionDateChanged += RevisionDateChanged_Handler;
+			this.revisionDateReceiver.RevisionOverviewReceived += RevisionOverviewReceived_Handler;
 
 			m_revisionOverviewDataReceived = false;
 		}
@@ -1333,7 +1333,7 @@ namespace IrasBasic
 
 			if (_isRevisionActivity || this.IsRevsionInBoxActiv)
 			{
-				revisionDateReceiver.V();
+				revisionDateReceiver.Poll();
 			}
 
 			// Once the alarm request has finished, any alarms newer than the displayed events'
@@ -1555,7 +1555,7 @@ namespace IrasBasic
 					{
 						eventsReceived(new List<EventInfo>(m_overviewCache.Values));
 					}
-					Project.AlarmModel.UC();
+					Project.AlarmModel.StartMediaCaching();
 					return;
 				}
 
@@ -1626,7 +1626,7 @@ namespace IrasBasic
 							}
 						}
 						m_overviewpollingstarted = false;
-						Project.AlarmModel.UC();
+						Project.AlarmModel.StartMediaCaching();
 					}
 					catch (Exception ex)
 					{
@@ -1880,22 +1880,22 @@ namespace IrasBasic
 
 		public RevisionState GetRevisionState()
 		{
-			return this.revisionDateReceiver.I;
+			return this.revisionDateReceiver.State;
 		}
 
 		public uint GetRevisionID()
 		{
-			return revisionDateReceiver.H;
+			return revisionDateReceiver.RevisionId;
 		}
 
 		public bool GetRevisionDataReceived()
 		{
-			return revisionDateReceiver.J;
+			return revisionDateReceiver.DataReceived;
 		}
 
 		public List<JSONRevisionEvent> GetCurrentRevisionEvents()
 		{
-			return new List<JSONRevisionEvent>(revisionDateReceiver.F);
+			return new List<JSONRevisionEvent>(revisionDateReceiver.CurrentEvents);
 		}
 
 		public Task<string> StartRevisionAsync()
@@ -1963,7 +1963,7 @@ namespace IrasBasic
 
 		public bool RevisionContainsObject(int _bmz, uint _gruppe, int _det)
 		{
-			return this.revisionDateReceiver.Z(_bmz, _gruppe, _det);
+			return this.revisionDateReceiver.ContainsObject(_bmz, _gruppe, _det);
 		}
 
 		public RevisionRequestResult GetRevisionData(int startEventId, int count)
@@ -2088,7 +2088,7 @@ namespace IrasBasic
 		{
 			get
 			{
-				return revisionDateReceiver.C;
+				return revisionDateReceiver.RequestType;
 			}
 		}
 
@@ -2096,13 +2096,13 @@ namespace IrasBasic
 		{
 			get
 			{
-				return this.revisionDateReceiver.D;
+				return this.revisionDateReceiver.PollId;
 			}
 		}
 
 		public void SetRevisionPollMode(RevisionRequestType_e _mode, int _pollid)
 		{
-			this.revisionDateReceiver.E(_mode, _pollid);
+			this.revisionDateReceiver.SetPollMode(_mode, _pollid);
 		}
 
 		#endregion revisionHandling

@@ -33,7 +33,7 @@ namespace IrasBasic.Tests
 				Assert.Equal(3, project.Api.GetLevelInfos().Count);
 
 				// The next poll, as XB's loop makes it (its interval is a hidden number): the box's two events.
-				// The first poll's were dropped: NC.UpdateEventLayers clears the layers in a hidden id range.
+				// The first poll's were dropped: AlarmListModel.UpdateEventLayers clears the layers in a hidden id range.
 				project.DoWork();
 				Assert.Equal(2, project.Api.GetCurrentEvents()[0].Count + project.Api.GetCurrentEvents()[1].Count);
 
@@ -47,7 +47,7 @@ namespace IrasBasic.Tests
 				Assert.Equal("Stand-in box - " + Txt.Get(Text.StatusGetrennt), Status(project, out color));
 
 				// Found again: the next poll logs in. DoWork is async void; what it throws after the login
-				// (NC.UpdateEventLayers adds the layers again, its clearing range is hidden) goes to this
+				// (AlarmListModel.UpdateEventLayers adds the layers again, its clearing range is hidden) goes to this
 				// context instead of ending the test process.
 				box.Start(0);
 				TestHost.Poll(project);
@@ -66,8 +66,8 @@ namespace IrasBasic.Tests
 				Assert.True(project.Connected);
 
 				// The box has ended the session and answers its requests with 401: three of them (the
-				// details NC.EC loads for a selected event) make the app log in anew. The connection's
-				// end runs NC.UpdateEventLayers, which throws (its clearing range is hidden).
+				// details AlarmListModel.SelectEvent loads for a selected event) make the app log in anew. The connection's
+				// end runs AlarmListModel.UpdateEventLayers, which throws (its clearing range is hidden).
 				box.DropSessions();
 				for (int i = 0; i < 3; i++)
 				{

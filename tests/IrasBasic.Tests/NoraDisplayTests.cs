@@ -24,7 +24,7 @@ namespace IrasBasic.Tests
 				try
 				{
 					// A connected project (push off), as the store's polls leave it. The first poll's events are
-					// dropped here: the box's configuration announcement makes the alarm model (NC)
+					// dropped here: the box's configuration announcement makes the alarm model (AlarmListModel)
 					// add its layer lists again, whose removal loop runs on hidden bounds (A.II), so
 					// it throws and RequestEvents drops that answer; the next poll brings them.
 					var project = TestHost.Connected(http, 2);

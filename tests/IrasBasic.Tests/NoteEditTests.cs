@@ -124,7 +124,7 @@ namespace IrasBasic.Tests
 					project.Api.GetRevisionOverviewAsync(list => overview = list);
 					TestHost.WaitFor(() => overview != null);
 					var activity = new MainActivity();
-					var tree = new MG(activity, project, overview, new Android.Widget.ExpandableListView(activity));
+					var tree = new RevisionOverviewAdapter(activity, project, overview, new Android.Widget.ExpandableListView(activity));
 
 					// Group 1 is the box's "Basement" (1/40); a tap on its row's icon.
 					var row = tree.GetGroupView(1, false, null, null);
@@ -165,8 +165,8 @@ namespace IrasBasic.Tests
 					var project = TestHost.Connected(http, 2);
 					Assert.True(project.Api._boIsWartungsBox);
 					// A revision runs (see RevisionTests); the revision tree's group row, whose icon
-					// opens the page (MG), holds the group's overview element.
-					project.AlarmModel.OC();
+					// opens the page (RevisionOverviewAdapter), holds the group's overview element.
+					project.AlarmModel.StartRevision();
 					TestHost.WaitFor(() => TestHost.BoxRevisionMode(box) == 1);
 					project.DoWork();
 					project.DoWork();

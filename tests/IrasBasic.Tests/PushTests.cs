@@ -89,7 +89,7 @@ namespace IrasBasic.Tests
 					Assert.Contains(Tokens(box), t => (string)t["key"] == XB.H.L);
 
 					// Deactivated, the project logs out (LoggedAsync): its token is unregistered first. What the
-					// disconnection then runs fails in NC.UpdateEventLayers (hidden layer ids), and LoggedAsync logs it.
+					// disconnection then runs fails in AlarmListModel.UpdateEventLayers (hidden layer ids), and LoggedAsync logs it.
 					XB.H.EB(project);
 					TestHost.WaitFor(() => Tokens(box).All(t => (string)t["key"] != XB.H.L));
 					Assert.DoesNotContain(Tokens(box), t => (string)t["key"] == XB.H.L);

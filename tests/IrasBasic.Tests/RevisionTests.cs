@@ -35,11 +35,11 @@ namespace IrasBasic.Tests
 					// The tab, once shown (AlarmFragment.MoveContainers), polls the revision data.
 					project.Api.StartRevisionActivity();
 					// Start: the OK of the confirm dialog (MainActivity dialog 1, confirm_SetRevstatus).
-					project.AlarmModel.OC();
+					project.AlarmModel.StartRevision();
 					TestHost.WaitFor(() => TestHost.BoxRevisionMode(box) == 1);
 					Assert.Equal(1, TestHost.BoxRevisionMode(box));
 
-					// The box reports it with the next poll; the revision data poll (A.DD) takes the
+					// The box reports it with the next poll; the revision data poll (RevisionDateReceiver) takes the
 					// state over on its second run: its first drops the answer, as its start bounds
 					// (hidden numbers) differ from the box's mode version.
 					project.DoWork();
@@ -50,14 +50,14 @@ namespace IrasBasic.Tests
 					Assert.Equal(IrasColors.ConnectedRev.R, color.R);
 
 					// Stop (the tab's stop button).
-					project.AlarmModel.PC();
+					project.AlarmModel.StopRevision();
 					TestHost.WaitFor(() => TestHost.BoxRevisionMode(box) == 2);
 					project.DoWork();
 					Assert.False(project.Api.IsRevsionInBoxActiv);
 					Assert.Equal(RevisionState.Finished, project.Api.GetRevisionState());
 
 					// Continue (the tab's continue button) runs it again.
-					project.AlarmModel.QC();
+					project.AlarmModel.ContinueRevision();
 					TestHost.WaitFor(() => TestHost.BoxRevisionMode(box) == 1);
 					project.DoWork();
 					Assert.True(project.Api.IsRevsionInBoxActiv);
@@ -90,7 +90,7 @@ namespace IrasBasic.Tests
 					project.Api.GetRevisionOverviewAsync(list => overview = list);
 					TestHost.WaitFor(() => overview != null);
 					var activity = new MainActivity();
-					var tree = new MG(activity, project, overview, new ExpandableListView(activity));
+					var tree = new RevisionOverviewAdapter(activity, project, overview, new ExpandableListView(activity));
 
 					// Rows by panel, then zone: 1/12 (Kitchen's), 1/40 (Basement), 2/40 (Cellar's).
 					Assert.Equal(3, tree.GroupCount);

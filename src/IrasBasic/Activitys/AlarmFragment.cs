@@ -43,8 +43,8 @@ namespace IrasBasic.Activitys
 		private ProgressBar revisionloadingBar;
 		private ExpandableListView RevisionOverviewExplVw;
 		private ExpandableListView expandWorkaroundList;
-		private MG RevisionOverview_expl;
-		private WF expandableListAdapter;
+		private RevisionOverviewAdapter RevisionOverview_expl;
+		private AlarmEventAdapter expandableListAdapter;
 		private ProgressBar revisionOverviewLoadingBar, detailsLoadingBar, mapLoadingBar;
 		private ImageView mapPreviewImage;
 		private ImageView cameraButton;
@@ -70,7 +70,7 @@ namespace IrasBasic.Activitys
 		private static AlarmFragment instance;
 		private JSONRevisionOverviewElement selectedOverviewElement;
 		private int lastShownLayer;
-		private NC alarmListModel;
+		private AlarmListModel alarmListModel;
 		private Dictionary<int, CheckedTextView> cbdict;
 		private object eventImageLock = new object();
 		private IrasProject project;
@@ -200,16 +200,16 @@ namespace IrasBasic.Activitys
 				// one, so callbacks stop reaching the outgoing project.
 				if (project != myProject || project == XB.H.U)
 				{
-					project.AlarmModel.UB = null;
-					project.AlarmModel.VB = null;
+					project.AlarmModel.CachedMediaItemsConsumer = null;
+					project.AlarmModel.ConfigurationConsumer = null;
 					project.FbfModel.fbfGuiUpdaterRef = null;
 					project.FatModel.Observer = null;
 				}
 				project = myProject;
 				alarmListModel = project.AlarmModel;
-				project.AlarmModel.FC();
-				project.AlarmModel.VB = this;
-				project.AlarmModel.UB = this;
+				project.AlarmModel.RegisterUserActivity();
+				project.AlarmModel.ConfigurationConsumer = this;
+				project.AlarmModel.CachedMediaItemsConsumer = this;
 				// cleanup
 				if (boxhistoryTV.Adapter != null)
 				{
@@ -293,8 +293,8 @@ namespace IrasBasic.Activitys
 			foreach (int i in cbdict.Keys)
 			{
 				if (cbdict.ContainsKey(i))
-					if (alarmListModel.TB.ContainsKey(i))
-						SetLayerButtonText(cbdict[i], alarmListModel.TB[i].Name, alarmListModel.TB[i].C);
+					if (alarmListModel.EventLists.ContainsKey(i))
+						SetLayerButtonText(cbdict[i], alarmListModel.EventLists[i].Name, alarmListModel.EventLists[i].C);
 			}
 		}
 		internal void HistoryContentChanged(List<ServerBoxHistoryEvent> history)
@@ -305,11 +305,11 @@ namespace IrasBasic.Activitys
 				{
 					if (boxhistoryTV.Adapter == null)
 					{
-						boxhistoryTV.Adapter = new XF(MainActivity.Instance, history);
+						boxhistoryTV.Adapter = new BoxHistoryAdapter(MainActivity.Instance, history);
 					}
 					else
 					{
-						(boxhistoryTV.Adapter as XF).C(history);
+						(boxhistoryTV.Adapter as BoxHistoryAdapter).ReloadData(history);
 					}
 
 					boxhistoryTV.Visibility = ViewStates.Visible;
@@ -329,10 +329,10 @@ namespace IrasBasic.Activitys
 		/// </summary>
 		private void FillHistoryView()
 		{
-			cbdict[alarmListModel.RB].Checked = true;
+			cbdict[alarmListModel.SelectedLayer].Checked = true;
 			if (lastShownLayer != LayerCodes.BOXHISTORY_LAYER)
 			{
-				layerNameTV.Text = alarmListModel.TB[alarmListModel.RB].Name;
+				layerNameTV.Text = alarmListModel.EventLists[alarmListModel.SelectedLayer].Name;
 				MoveContainers(ContainerState.History);
 				boxhistoryTV.Visibility = ViewStates.Gone;
 				historyLoadingBar.Visibility = ViewStates.Visible;
@@ -343,7 +343,7 @@ namespace IrasBasic.Activitys
 
 		private void FillRevisionView()
 		{
-			cbdict[alarmListModel.RB].Checked = true;
+			cbdict[alarmListModel.SelectedLayer].Checked = true;
 			MoveContainers(ContainerState.Revision);
 			if (revisionTV.Adapter == null)
 			{
@@ -359,7 +359,7 @@ namespace IrasBasic.Activitys
 		/// </summary>
 		private void SelectEventInList(int position)
 		{
-			if (alarmListModel.TB[alarmListModel.RB].C.Count > position)
+			if (alarmListModel.EventLists[alarmListModel.SelectedLayer].C.Count > position)
 			{
 				try
 				{
@@ -376,12 +376,12 @@ namespace IrasBasic.Activitys
 						int ptopos = 0;
 						int gpos;
 						int cpos;
-						EventInfo selectedEvent = alarmListModel.TB[alarmListModel.RB].C[position];
-						this.expandableListAdapter.I(selectedEvent, out gpos, out cpos);
+						EventInfo selectedEvent = alarmListModel.EventLists[alarmListModel.SelectedLayer].C[position];
+						this.expandableListAdapter.FindPosition(selectedEvent, out gpos, out cpos);
 						// Events without a detector or group, and every layer other than revision,
 						// are shown as groups. Only revision events with both values set are
 						// selected as a child inside an expanded group.
-						if (selectedEvent.Melder == 0 || selectedEvent.Gruppe == 0L || alarmListModel.RB != LayerCodes.REVISION_vLAYER)
+						if (selectedEvent.Melder == 0 || selectedEvent.Gruppe == 0L || alarmListModel.SelectedLayer != LayerCodes.REVISION_vLAYER)
 						{
 							expandWorkaroundList.SetSelectedGroup(gpos);
 							ptopos = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForGroup(gpos));
@@ -413,7 +413,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				cbdict[alarmListModel.RB].Checked = true;
+				cbdict[alarmListModel.SelectedLayer].Checked = true;
 			}
 			catch (Exception ex)
 			{
@@ -422,7 +422,7 @@ namespace IrasBasic.Activitys
 				{
 					keys = keys + key.ToString() + ", ";
 				}
-				throw new Exception(alarmListModel.RB.ToString() + " not found in [" + keys + "]", ex);
+				throw new Exception(alarmListModel.SelectedLayer.ToString() + " not found in [" + keys + "]", ex);
 			}
 			MoveContainers(ContainerState.Alarms);
 			MainActivity.Instance.RunOnUiThread(new Action(FillAlarmList));
@@ -491,11 +491,11 @@ namespace IrasBasic.Activitys
 				cbdict[i].Checked = false;
 			}
 
-			if (alarmListModel.RB == LayerCodes.BOXHISTORY_LAYER)
+			if (alarmListModel.SelectedLayer == LayerCodes.BOXHISTORY_LAYER)
 			{
 				FillHistoryView();
 			}
-			else if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
+			else if (alarmListModel.SelectedLayer == LayerCodes.REVISION_vLAYER)
 			{
 				FillRevisionView();
 			}
@@ -503,7 +503,7 @@ namespace IrasBasic.Activitys
 			{
 				FillAlarmView();
 			}
-			lastShownLayer = alarmListModel.RB;
+			lastShownLayer = alarmListModel.SelectedLayer;
 		}
 
 		private void SetLayerButtonText(CheckedTextView button, string name, List<EventInfo> events)
@@ -537,7 +537,7 @@ namespace IrasBasic.Activitys
 						project.Api.ResetHistory();
 						historyCancelTokenSrc = new CancellationTokenSource();
 						project.Api.GetAllHistoryEvents(new Action<List<ServerBoxHistoryEvent>>(HistoryContentChanged), historyCancelTokenSrc.Token);
-						boxhistoryTV.Adapter = new XF(MainActivity.Instance, new List<ServerBoxHistoryEvent>());
+						boxhistoryTV.Adapter = new BoxHistoryAdapter(MainActivity.Instance, new List<ServerBoxHistoryEvent>());
 					}
 				}
 			}
@@ -771,7 +771,7 @@ namespace IrasBasic.Activitys
 			{
 				imm.HideSoftInputFromWindow(focus.WindowToken, HideSoftInputFlags.None);
 			}
-			alarmListModel.FC();
+			alarmListModel.RegisterUserActivity();
 			if (expandableListAdapter != null)
 			{
 				// A changed search text restarts cycling at the first match. Repeated presses with
@@ -781,7 +781,7 @@ namespace IrasBasic.Activitys
 					currentSearchPosition = 0;
 				}
 				revSearchString = textEdit.Text.ToLower();
-				List<EventInfo> events = alarmListModel.TB[alarmListModel.RB].C.Where(MatchesRevisionSearch).ToList();
+				List<EventInfo> events = alarmListModel.EventLists[alarmListModel.SelectedLayer].C.Where(MatchesRevisionSearch).ToList();
 				if (events.Count > 0)
 				{
 					if (currentSearchPosition >= events.Count)
@@ -791,7 +791,7 @@ namespace IrasBasic.Activitys
 					int ptopos;
 					int gpos;
 					int cpos;
-					this.expandableListAdapter.I(events[this.currentSearchPosition], out gpos, out cpos);
+					this.expandableListAdapter.FindPosition(events[this.currentSearchPosition], out gpos, out cpos);
 					if (events[this.currentSearchPosition].Melder == 0 || events[this.currentSearchPosition].Gruppe == 0L)
 					{
 						expandWorkaroundList.SetSelectedGroup(gpos);
@@ -812,7 +812,7 @@ namespace IrasBasic.Activitys
 		}
 		private void revtextchangedEvent(object sender, Android.Text.TextChangedEventArgs e)
 		{
-			alarmListModel.FC();
+			alarmListModel.RegisterUserActivity();
 		}
 		private void AsycnrevButtonClick(object sender1, EventArgs e1)
 		{
@@ -829,7 +829,7 @@ namespace IrasBasic.Activitys
 					currentAsyncSearchPosition = 0;
 				}
 				revAsyncSearchString = textRevisionEdit.Text.ToLower();
-				List<JSONRevisionOverviewElement> exRevObjects = RevisionOverview_expl.get_C().Where(MatchesRevisionOverviewSearch).ToList();
+				List<JSONRevisionOverviewElement> exRevObjects = RevisionOverview_expl.GetAllElements().Where(MatchesRevisionOverviewSearch).ToList();
 				if (exRevObjects.Count > 0)
 				{
 					if (currentAsyncSearchPosition >= exRevObjects.Count)
@@ -839,7 +839,7 @@ namespace IrasBasic.Activitys
 					int ptopos;
 					int gpos;
 					int cpos;
-					RevisionOverview_expl.K(exRevObjects[this.currentAsyncSearchPosition], out gpos, out cpos);
+					RevisionOverview_expl.FindPosition(exRevObjects[this.currentAsyncSearchPosition], out gpos, out cpos);
 					if (exRevObjects[this.currentAsyncSearchPosition].melder == 0)
 					{
 						RevisionOverviewExplVw.SetSelectedGroup(gpos);
@@ -854,7 +854,7 @@ namespace IrasBasic.Activitys
 						// is no further match to step to.
 						if (exRevObjects.Count == 1)
 						{
-							triggerGUIInFragment(RevisionOverview_expl.H(gpos, cpos));
+							triggerGUIInFragment(RevisionOverview_expl.GetChildElement(gpos, cpos));
 						}
 					}
 					RevisionOverviewExplVw.SetItemChecked(ptopos, true);
@@ -904,7 +904,7 @@ namespace IrasBasic.Activitys
 		}
 		private void OnListScroll(object sender, AbsListView.ScrollEventArgs e)
 		{
-			alarmListModel.FC();
+			alarmListModel.RegisterUserActivity();
 		}
 		#endregion
 
@@ -939,7 +939,7 @@ namespace IrasBasic.Activitys
 			{
 				CheckedTextView button = cbdict[i];
 				button.Tag = i;
-				button.Text = alarmListModel.TB[i].Name;
+				button.Text = alarmListModel.EventLists[i].Name;
 				try
 				{
 					// Removing a handler that was never added is a no-op. This keeps repeated
@@ -955,7 +955,7 @@ namespace IrasBasic.Activitys
 				button.Gravity = GravityFlags.Center;
 			}
 			// The external-response layer is selected after every rebuild.
-			alarmListModel.LC(LayerCodes.EXTERNALRESPONSE_LAYER, true);
+			alarmListModel.SelectLayer(LayerCodes.EXTERNALRESPONSE_LAYER, true);
 		}
 		/// <summary>
 		/// The layer comes from the Tag set in InitializeLayerButtons. The revision layer is
@@ -967,7 +967,7 @@ namespace IrasBasic.Activitys
 			if (LayerID != LayerCodes.REVISION_vLAYER || (project != null && project.Api != null && project.Api.RevisionIsAllowed))
 			{
 				lastShownLayer = LayerCodes.ILLEGAL_vLAYER;
-				alarmListModel.LC(LayerID, true);
+				alarmListModel.SelectLayer(LayerID, true);
 			}
 		}
 		private void InitializeEventCallbacks()
@@ -998,7 +998,7 @@ namespace IrasBasic.Activitys
 			// Switching to History or Alarms stops revision activity on the server, and switching
 			// to Revision starts it. Repeated calls with the same state therefore do not restart
 			// it.
-			if (lastState != st || lastState == ContainerState.Revision && lastRequestType != alarmListModel.YB)
+			if (lastState != st || lastState == ContainerState.Revision && lastRequestType != alarmListModel.RevisionRequestType)
 			{
 				lastState = st;
 				switch (st)
@@ -1060,8 +1060,8 @@ namespace IrasBasic.Activitys
 
 						// The request type is recorded before branching, so the next call can tell
 						// whether the revision layout must be rebuilt.
-						lastRequestType = alarmListModel.YB;
-						RevisionRequestType_e requestType = alarmListModel.YB;
+						lastRequestType = alarmListModel.RevisionRequestType;
+						RevisionRequestType_e requestType = alarmListModel.RevisionRequestType;
 						// Only the history and presence-code request types select a filter
 						// container. Any other type leaves both containers as they were.
 						if (requestType == RevisionRequestType_e.REQUESTTYPE_BMZ_HISTORIE)
@@ -1120,13 +1120,13 @@ namespace IrasBasic.Activitys
 					ShowRevisionProgress = true;
 					// The reset button is offered during a running session only for a maintenance
 					// box.
-					ShowRevisionResetBMZ = alarmListModel.WB._boIsWartungsBox;
+					ShowRevisionResetBMZ = alarmListModel.Api._boIsWartungsBox;
 					// While running, stop is hidden only when neither the five-second display lock
 					// is active nor a group is in test mode.
 					bool stopAllowed = true;
-					if (!alarmListModel.WB.bo5SekundenAnzeigeSperreAktiv())
+					if (!alarmListModel.Api.bo5SekundenAnzeigeSperreAktiv())
 					{
-						if (!alarmListModel.WB.boGruppeImTestMode())
+						if (!alarmListModel.Api.boGruppeImTestMode())
 						{
 							stopAllowed = false;
 						}
@@ -1184,11 +1184,11 @@ namespace IrasBasic.Activitys
 		}
 		private void OnStopClick(object sender, System.EventArgs e)
 		{
-			alarmListModel.PC();
+			alarmListModel.StopRevision();
 		}
 		private void OnContinueClick(object sender, System.EventArgs e)
 		{
-			alarmListModel.QC();
+			alarmListModel.ContinueRevision();
 		}
 
 		private void SetMapDisplayMode(MapDisplayMode mode)
@@ -1223,7 +1223,7 @@ namespace IrasBasic.Activitys
 			{
 				try
 				{
-					if (alarmListModel.MB)
+					if (alarmListModel.StreamInApp)
 					{
 						if (IsVideoDisplaying)
 						{
@@ -1290,8 +1290,8 @@ namespace IrasBasic.Activitys
 		{
 			if (RevisionOverview_expl != null)
 			{
-				triggerGUIInFragment(RevisionOverview_expl.H(e.GroupPosition, e.ChildPosition));
-				int flat = RevisionOverview_expl.J(e.GroupPosition, e.ChildPosition);
+				triggerGUIInFragment(RevisionOverview_expl.GetChildElement(e.GroupPosition, e.ChildPosition));
+				int flat = RevisionOverview_expl.GetFlatPosition(e.GroupPosition, e.ChildPosition);
 				Console.WriteLine("revision overview position: " + flat.ToString());
 				RevisionOverviewExplVw.SetItemChecked(flat, true);
 			}
@@ -1299,8 +1299,8 @@ namespace IrasBasic.Activitys
 
 		private void expListAsyncRevClick(object sender, ExpandableListView.GroupClickEventArgs e)
 		{
-			triggerGUIInFragment(RevisionOverview_expl.I(e.GroupPosition));
-			int ptopos = RevisionOverview_expl.J(e.GroupPosition, -1);
+			triggerGUIInFragment(RevisionOverview_expl.GetGroupElement(e.GroupPosition));
+			int ptopos = RevisionOverview_expl.GetFlatPosition(e.GroupPosition, -1);
 			Console.WriteLine("revision overview position: " + ptopos.ToString());
 			// A click on the already checked group toggles its expansion. A click on any other
 			// group only checks it.
@@ -1334,10 +1334,10 @@ namespace IrasBasic.Activitys
 
 		private void revision_child_clicked_eventHandler(object sender, ExpandableListView.ChildClickEventArgs e)
 		{
-			alarmListModel.FC();
+			alarmListModel.RegisterUserActivity();
 			if (expandableListAdapter != null)
 			{
-				alarmListModel.EC(expandableListAdapter.F(e.GroupPosition, e.ChildPosition));
+				alarmListModel.SelectEvent(expandableListAdapter.GetChildEvent(e.GroupPosition, e.ChildPosition));
 				int flat = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForChild(e.GroupPosition, e.ChildPosition));
 				expandWorkaroundList.SetItemChecked(flat, true);
 			}
@@ -1346,7 +1346,7 @@ namespace IrasBasic.Activitys
 		private void revision_group_clicked_eventHandler(object sender, ExpandableListView.GroupClickEventArgs e)
 		{
 			int ptopos = expandWorkaroundList.GetFlatListPosition(ExpandableListView.GetPackedPositionForGroup(e.GroupPosition));
-			alarmListModel.EC(expandableListAdapter.H(e.GroupPosition));
+			alarmListModel.SelectEvent(expandableListAdapter.GetGroupEvent(e.GroupPosition));
 			// A second click on the checked group collapses it. Only the revision layer lets it
 			// expand, so alarm layers stay as flat groups.
 			if (expandWorkaroundList.CheckedItemPosition == ptopos)
@@ -1356,7 +1356,7 @@ namespace IrasBasic.Activitys
 					expandWorkaroundList.CollapseGroup(e.GroupPosition);
 					return;
 				}
-				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.SelectedLayer == LayerCodes.REVISION_vLAYER)
 				{
 					expandWorkaroundList.ExpandGroup(e.GroupPosition);
 					return;
@@ -1370,10 +1370,10 @@ namespace IrasBasic.Activitys
 
 		private void MapViewListClickEvenHandler(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			alarmListModel.FC();
+			alarmListModel.RegisterUserActivity();
 			if (expandableListAdapter != null)
 			{
-				alarmListModel.EC((expandWorkaroundList.Adapter as YF)[e.Position]);
+				alarmListModel.SelectEvent((expandWorkaroundList.Adapter as EventListAdapter)[e.Position]);
 			}
 		}
 
@@ -1465,7 +1465,7 @@ namespace IrasBasic.Activitys
 				runstopwatch.Reset();
 				// Counts as user activity so that watching a stream is treated like interacting
 				// with the screen.
-				alarmListModel.FC();
+				alarmListModel.RegisterUserActivity();
 				if (frame != null && currentStreamUrl == url && IsVideoDisplaying)
 				{
 					SetMapDisplayMode(MapDisplayMode.Stream);
@@ -1569,9 +1569,9 @@ namespace IrasBasic.Activitys
 				UpdateLayerView();
 				// The history request type loads only the history list. The presence-code type
 				// loads the overview and events and refreshes the buttons.
-				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.SelectedLayer == LayerCodes.REVISION_vLAYER)
 				{
-					RevisionRequestType_e requestType = alarmListModel.YB;
+					RevisionRequestType_e requestType = alarmListModel.RevisionRequestType;
 					if (requestType == RevisionRequestType_e.REQUESTTYPE_BMZ_HISTORIE)
 					{
 						LoadRevisionHistory();
@@ -1664,7 +1664,7 @@ namespace IrasBasic.Activitys
 				// Dynamic layer buttons are inserted from index 3 of the filter bar, after the
 				// fixed buttons that precede them in the layout.
 				int insertIndex = 3;
-				foreach (EventLayer layer in alarmListModel.SB)
+				foreach (EventLayer layer in alarmListModel.EventLayerDefinitions)
 				{
 					CheckedTextView layerButton = (CheckedTextView)inflater.Inflate(Resource.Layout.layer_button, v.FindViewById<ViewGroup>(Resource.Id.filter_container), false);
 					layerButton.Text = layer.Name;
@@ -1673,7 +1673,7 @@ namespace IrasBasic.Activitys
 					// fresh per iteration in C# 5 and later.
 					layerButton.Click += (o, e) =>
 					{
-						alarmListModel.LC(layer.LayerId, true);
+						alarmListModel.SelectLayer(layer.LayerId, true);
 					};
 					layerButton.Checked = false;
 					layerButton.Gravity = GravityFlags.Center;
@@ -1739,12 +1739,12 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				DF layer = alarmListModel.TB[alarmListModel.RB];
+				DF layer = alarmListModel.EventLists[alarmListModel.SelectedLayer];
 				// The adapter is created once and reused with ReloadData on later calls. An
 				// initial selection is made only when the layer has events.
 				if (expandWorkaroundList.Adapter == null)
 				{
-					expandableListAdapter = new WF(MainActivity.Instance, layer.C);
+					expandableListAdapter = new AlarmEventAdapter(MainActivity.Instance, layer.C);
 					expandWorkaroundList.SetAdapter(expandableListAdapter);
 					expandWorkaroundList.SetGroupIndicator(null);
 					if (layer.C.Count > 0)
@@ -1756,7 +1756,7 @@ namespace IrasBasic.Activitys
 				{
 					try
 					{
-						expandableListAdapter.C(layer.C);
+						expandableListAdapter.ReloadData(layer.C);
 						SelectEventInList(layer.SelectedEventIndex);
 					}
 					catch (Exception ex)
@@ -2008,7 +2008,7 @@ namespace IrasBasic.Activitys
 					if (project.Api.RevisionIsAllowed)
 					{
 						lastShownLayer = LayerCodes.ILLEGAL_vLAYER;
-						alarmListModel.LC(LayerCodes.REVISION_vLAYER, true);
+						alarmListModel.SelectLayer(LayerCodes.REVISION_vLAYER, true);
 					}
 				}
 			}
@@ -2048,7 +2048,7 @@ namespace IrasBasic.Activitys
 		private void onclose_Map_layer(object sender, System.EventArgs e)
 		{
 			// The project bar opens from every layer except box history.
-			if (alarmListModel.RB != LayerCodes.BOXHISTORY_LAYER)
+			if (alarmListModel.SelectedLayer != LayerCodes.BOXHISTORY_LAYER)
 				MainActivity.Instance.ShowProjectBar();
 		}
 
@@ -2069,7 +2069,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.SelectedLayer == LayerCodes.REVISION_vLAYER)
 				{
 					List<RevisionHistory> revHisLI = project.Api.GetRevisionHistoryList();
 					if (revHisLI != null && revHisLI.Count > 0)
@@ -2104,7 +2104,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.SelectedLayer == LayerCodes.REVISION_vLAYER)
 				{
 					if (project.Api.GetRevisionOverviewReceived())
 					{
@@ -2113,12 +2113,12 @@ namespace IrasBasic.Activitys
 						{
 							if (RevisionOverviewExplVw.Adapter == null)
 							{
-								RevisionOverview_expl = new MG(MainActivity.Instance, project, overview, RevisionOverviewExplVw);
+								RevisionOverview_expl = new RevisionOverviewAdapter(MainActivity.Instance, project, overview, RevisionOverviewExplVw);
 								RevisionOverviewExplVw.SetAdapter(RevisionOverview_expl);
 							}
 							else
 							{
-								RevisionOverview_expl.E(overview, project);
+								RevisionOverview_expl.ReloadData(overview, project);
 							}
 							RevisionOverviewExplVw.DeferNotifyDataSetChanged();
 							System.Threading.Thread.Sleep(100);
@@ -2169,7 +2169,7 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				if (alarmListModel.RB == LayerCodes.REVISION_vLAYER)
+				if (alarmListModel.SelectedLayer == LayerCodes.REVISION_vLAYER)
 				{
 					// The bar is shown until the server reports revision data received. Later
 					// UpdateGui calls load the list once it is.

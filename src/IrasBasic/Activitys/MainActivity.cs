@@ -631,7 +631,7 @@ namespace IrasBasic.Activitys
          */       
         private void confirm_SetRevstatus (Object b, Android.Content.DialogClickEventArgs e)
         {      
-            XB.H.U.AlarmModel.OC();
+            XB.H.U.AlarmModel.StartRevision();
         }
 
         private async void Restart_CompleteBMZ(Object b, DialogClickEventArgs e)

@@ -16,13 +16,13 @@ namespace A
     /// <summary>
     /// Adapter for incoming and outgoing history events, choosing a direction icon from isOutGoing.
     /// </summary>
-    internal sealed class XF : BaseAdapter<ServerBoxHistoryEvent>
+    internal sealed class BoxHistoryAdapter : BaseAdapter<ServerBoxHistoryEvent>
     {
         public List<ServerBoxHistoryEvent> historyEvents;
         
         private Activity activity;
 
-        internal XF(object context, List<ServerBoxHistoryEvent> items)
+        internal BoxHistoryAdapter(object context, List<ServerBoxHistoryEvent> items)
         {
             if (context != null)
             {
@@ -38,7 +38,7 @@ namespace A
         }
         
 
-        internal void C(List<ServerBoxHistoryEvent> items)
+        internal void ReloadData(List<ServerBoxHistoryEvent> items)
         {
             historyEvents.Clear();
             

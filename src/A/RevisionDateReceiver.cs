@@ -7,7 +7,7 @@ using IrasBasic.Api;
 
 namespace A
 {
-  internal sealed class DD
+  internal sealed class RevisionDateReceiver
   {
     private uint revisionModeVersion;
     private int maxEventId;
@@ -37,13 +37,13 @@ namespace A
     private EventHandler revisionStateChanged;
     private EventHandler revisionEventsChanged;
 
-    public DD(ServerBoxApi api)
+    public RevisionDateReceiver(ServerBoxApi api)
     {
       serverBoxApi = api;
       Reset();
     }
 
-    public RevisionRequestType_e C
+    public RevisionRequestType_e RequestType
     {
       get
       {
@@ -51,7 +51,7 @@ namespace A
       }
     }
 
-    public int D
+    public int PollId
     {
       get
       {
@@ -64,7 +64,7 @@ namespace A
     /// flag as they are. A new nonzero value clears the cached events, because they belong to the
     /// previous value.
     /// </summary>
-    public void E(RevisionRequestType_e mode, int value)
+    public void SetPollMode(RevisionRequestType_e mode, int value)
     {
       requestType = mode;
       if (value == 0)
@@ -94,7 +94,7 @@ namespace A
     /// Returns a copy taken under the lock, so callers can enumerate it while polling changes the
     /// list.
     /// </summary>
-    public List<JSONRevisionEvent> F
+    public List<JSONRevisionEvent> CurrentEvents
     {
       get
       {
@@ -103,7 +103,7 @@ namespace A
       }
     }
 
-    public uint H
+    public uint RevisionId
     {
       get
       {
@@ -111,7 +111,7 @@ namespace A
       }
     }
 
-    public RevisionState I
+    public RevisionState State
     {
       get
       {
@@ -119,7 +119,7 @@ namespace A
       }
     }
 
-    public bool J
+    public bool DataReceived
     {
       get
       {
@@ -159,13 +159,13 @@ namespace A
       }
     }
 
-    public List<JSONRevisionOverviewElement> L()
+    public List<JSONRevisionOverviewElement> GetOverviewList()
     {
       lock (overviewLock)
         return new List<JSONRevisionOverviewElement>(CurrentRevisionOverview);
     }
 
-    public List<RevisionHistory> M()
+    public List<RevisionHistory> GetHistoryList()
     {
       lock (overviewLock)
       {
@@ -257,7 +257,7 @@ namespace A
       }
     }
 
-    public void O(int bmzNr, uint gruppe, int melder, bool isNote, int[] setedFlags)
+    public void UpdateObjectFlags(int bmzNr, uint gruppe, int melder, bool isNote, int[] setedFlags)
     {
       if (!UpdateFlags(bmzNr, gruppe, melder, isNote, setedFlags))
         return;
@@ -346,7 +346,7 @@ namespace A
     /// Adding the same handler twice has no effect, so a view that subscribes again is not notified
     /// twice.
     /// </summary>
-    public event EventHandler S
+    public event EventHandler RevisionOverviewReceived
     {
       add
       {
@@ -394,7 +394,7 @@ namespace A
     /// the revision history. Ids are tracked as a window from minEventId to maxEventId, so each
     /// call sends the known bounds and the server can return events outside them.
     /// </summary>
-    public void V()
+    public void Poll()
     {
       int highestId = II.C(7297);
       int lowestId = II.C(7301);
@@ -648,7 +648,7 @@ namespace A
       revisionEventsChanged(this, EventArgs.Empty);
     }
 
-    public event EventHandler X
+    public event EventHandler RevisionStateChanged
     {
       add
       {
@@ -662,7 +662,7 @@ namespace A
       }
     }
 
-    public event EventHandler Y
+    public event EventHandler RevisionDateChanged
     {
       add
       {
@@ -680,7 +680,7 @@ namespace A
     /// Reports whether any outgoing-marked event exists for the detector, looking at a copy of the
     /// list taken under the lock. A melder of zero matches any detector in the group.
     /// </summary>
-    public bool Z(int bmzNr, uint gruppe, int melder)
+    public bool ContainsObject(int bmzNr, uint gruppe, int melder)
     {
       List<JSONRevisionEvent> snapshot;
       lock (eventsLock)

@@ -14,13 +14,13 @@ namespace A
     /// <summary>
     /// Plain event list showing each EventInfo through ToString.
     /// </summary>
-    internal sealed class YF : BaseAdapter<EventInfo>
+    internal sealed class EventListAdapter : BaseAdapter<EventInfo>
     {
         private List<EventInfo> events;
        
         private Activity activity;
 
-        public YF(object context, List<EventInfo> items)
+        public EventListAdapter(object context, List<EventInfo> items)
         {
             if (context != null)
             {

@@ -8,7 +8,7 @@ using IrasBasic.Db;
 using System.Threading.Tasks;
 namespace A
 {
-internal sealed class NC : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasApiNewEventsReceivedConsumer
+internal sealed class AlarmListModel : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasApiNewEventsReceivedConsumer
 {
 	Dictionary<int, DF> eventLists;
 
@@ -45,7 +45,7 @@ internal sealed class NC : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasA
 	object mediaCacheLock = new Object ();
 	object eventListsLock = new Object ();
 
-	internal NC (IrasBasic.IrasProject project)
+	internal AlarmListModel (IrasBasic.IrasProject project)
 	{
 		selectionLock = new Object ();
 
@@ -87,7 +87,7 @@ internal sealed class NC : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasA
 		private set{currentMapPreviewImage=value;}
 	}
 
-	public bool MB {
+	public bool StreamInApp {
 get{
 				if (SelectedEvent != null) {
 					if (SelectedEvent.CamLink != null) {
@@ -143,7 +143,7 @@ get { return currentTabChanged; }
 			}
 }
 
-	internal int RB {
+	internal int SelectedLayer {
 get { return currentTab; }
 // CurrentTabChanged is raised only on a real change. Setting the same tab again neither flags it
 // nor stops revision activity.
@@ -158,14 +158,14 @@ set {
 		}
 }
 
-	internal List<IrasBasic.EventLayer> SB { get { return api.GetEventLayerDefinitions (); } }
+	internal List<IrasBasic.EventLayer> EventLayerDefinitions { get { return api.GetEventLayerDefinitions (); } }
 
 	/// <summary>
 	/// Hands out a copy taken under eventListsLock, so callers can enumerate it while layers are
 	/// added or removed elsewhere. It returns null if copying fails, so callers must check for
 	/// null.
 	/// </summary>
-	internal Dictionary<int, DF> TB { get { 
+	internal Dictionary<int, DF> EventLists { get { 
 try {
 				lock (eventListsLock) {
 					return new Dictionary<int, DF> (eventLists);
@@ -177,7 +177,7 @@ try {
 }
 	}
 
-	internal ICachedMediaItemsConsumer UB { get { return mediaProgressConsumer; } set {
+	internal ICachedMediaItemsConsumer CachedMediaItemsConsumer { get { return mediaProgressConsumer; } set {
 if (mediaProgressConsumer != value) {
 				mediaProgressConsumer = value;
 
@@ -188,7 +188,7 @@ if (mediaProgressConsumer != value) {
 }
 	}
 
-	internal IConfigurationConsumer VB { get { return uiConsumer; } 
+	internal IConfigurationConsumer ConfigurationConsumer { get { return uiConsumer; } 
 set {
 			// The order matters. ApplyConfiguration runs first so the new consumer sees the layer
 			// setup before the first UiChanged and before the current events are applied.
@@ -203,7 +203,7 @@ set {
 }
 	}
 
-	internal IrasBasic.ServerBoxApi WB { get { return api; } }
+	internal IrasBasic.ServerBoxApi Api { get { return api; } }
 
 	internal IrasBasic.IrasProject Project {
 get { return project; }
@@ -215,11 +215,11 @@ private set { project= value; }
 api.SetRevisionPollMode (requestType, pollId);
 	}
 
-	public IrasBasic.RevisionRequestType_e YB { get { return api.Requesttype; } }
+	public IrasBasic.RevisionRequestType_e RevisionRequestType { get { return api.Requesttype; } }
 
 	public int RevisionPollId { get { return api.RevsionPollID; } }
 
-internal void AC ()
+internal void RefreshListNames ()
 	{
 		if (eventLists != null) {
 			if (eventLists.ContainsKey (II.C ( 4697 ))) {
@@ -250,7 +250,7 @@ internal void AC ()
 
 	internal void CC ()
 	{
-		if (RB == II.C ( 4765 )) {
+		if (SelectedLayer == II.C ( 4765 )) {
 			RequestLayer (II.C ( 4769 ));
 		}
 	}
@@ -264,7 +264,7 @@ internal void AC ()
 		}
 	}
 
-	internal async void EC (IrasBasic.EventInfo eventInfo)
+	internal async void SelectEvent (IrasBasic.EventInfo eventInfo)
 	{
 		try {
 			IrasBasic.EventInfo selected = null;
@@ -420,7 +420,7 @@ internal void AC ()
 		}
 	}
 
-internal void FC ()
+internal void RegisterUserActivity ()
 	{
 		if (currentTab == II.C ( 4781 )) {
 			countdownRemaining = II.C ( 4785 );
@@ -457,7 +457,7 @@ internal void FC ()
         System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<IrasBasic.EventInfo>> currentEvents = api.GetCurrentEvents ();
 		int lowestLayer=GetLowestLayerWithEvents (currentEvents);
 		if (currentTab != II.C ( 4813 ) && currentTab != II.C ( 4817 ) && currentTab != II.C ( 4821 ) && currentTab != II.C ( 4825 )&&lowestLayer!=currentTab) {
-				LC (lowestLayer, II.C ( 4829 ) != 0);
+				SelectLayer (lowestLayer, II.C ( 4829 ) != 0);
 			}
 	}
 
@@ -476,7 +476,7 @@ internal void FC ()
 		requestedTab = layer;
 
 		if (!countdownRunning) {
-			LC (requestedTab, II.C ( 4833 ) != 0);
+			SelectLayer (requestedTab, II.C ( 4833 ) != 0);
 		}
 	}
 
@@ -503,10 +503,10 @@ internal void FC ()
 	/// When startCountdown is true, a countdown starts before switching, so later event arrivals
 	/// do not move the user away from this tab at once.
 	/// </summary>
-	internal void LC(int layer, bool startCountdown)
+	internal void SelectLayer(int layer, bool startCountdown)
 	{
 		if (layer == II.C ( 4845 ) || layer == II.C ( 4849 ) || layer == II.C ( 4853 )) {
-			RB = layer;
+			SelectedLayer = layer;
 			return;
 		}
 			if (!eventLists.ContainsKey (layer)) {
@@ -525,7 +525,7 @@ internal void FC ()
 
 			lock (selectionLock) {
 				if (layer == II.C ( 4877 ) || layer == II.C ( 4881 )) {
-				RB = layer;
+				SelectedLayer = layer;
 				} else {
 					// An unknown or empty target layer falls back to a fixed tab, so SelectedLayer never
 					// points at an empty layer list.
@@ -533,7 +533,7 @@ internal void FC ()
 						layer = II.C ( 4885 );
 					}
 
-				RB = layer;
+				SelectedLayer = layer;
 				}
 			}
 
@@ -544,7 +544,7 @@ internal void FC ()
 		if (eventLists [currentTab].C.Count> eventLists [currentTab].SelectedEventIndex) {
 				selected = eventLists [currentTab].C [eventLists [currentTab].SelectedEventIndex];
 
-			EC (selected);
+			SelectEvent (selected);
 			CurrentTabChanged = II.C ( 4889 ) != 0;
 			}
 	}
@@ -604,7 +604,7 @@ internal void FC ()
 
 		int lowestLayer = GetLowestLayerWithEvents (currentEvents);
 		if (lowestLayer == currentTab) {
-			LC (currentTab, II.C ( 4917 ) != 0);
+			SelectLayer (currentTab, II.C ( 4917 ) != 0);
 		} else if (lowestLayer != II.C ( 4921 )) {
 				if (currentTab != II.C ( 4925 ) && currentTab != II.C ( 4929 ) && currentTab != II.C ( 4933 ) && currentTab != II.C ( 4937 ) && currentTab != II.C ( 4941 )) {
 					
@@ -614,24 +614,24 @@ internal void FC ()
 		} else {
 				if (currentTab != II.C ( 4945 ) && currentTab != II.C ( 4949 ) && currentTab != II.C ( 4953 ) && currentTab != II.C ( 4957 ) && currentTab != II.C ( 4961 )) {
 
-				LC (II.C ( 4965 ), II.C ( 4969 ) != 0);
+				SelectLayer (II.C ( 4965 ), II.C ( 4969 ) != 0);
 				}
 		}
 
 		NotifyUiChanged ();
 	}
 
-	internal async void OC ()
+	internal async void StartRevision ()
 	{
 		await api.StartRevisionAsync ();
 	}
 
-internal async void PC ()
+internal async void StopRevision ()
 	{
 		await api.StopRevisionAsync ();
 	}
 
-	internal async void QC ()
+	internal async void ContinueRevision ()
 	{
 		await api.ContinueRevisionAsync ();
 	}
@@ -669,7 +669,7 @@ internal async void PC ()
 		if (api.Project.FbfModel != null) {
 			api.Project.FbfModel.fbfForceClose ();
 		}
-		UpdateEventLayers (SB);
+		UpdateEventLayers (EventLayerDefinitions);
 
 		if (api.RevisionIsAllowed) {
 			// The list is added and both names are set only when it is missing, so repeated
@@ -736,7 +736,7 @@ internal async void PC ()
 		// Sorted by BMZ, then Gruppe, then Melder, so each placeholder sorts just before the real
 		// entries of its group.
 		events = events.OrderBy((e) => e.BMZ).ThenBy((e) => e.Gruppe).ThenBy((e) => e.Melder).ToList();
-		TB [II.C ( 5117 )].C = events;
+		EventLists [II.C ( 5117 )].C = events;
 		NotifyUiChanged ();
 	}
 
@@ -751,7 +751,7 @@ internal async void PC ()
 	/// Any earlier caching run is cancelled. The task gets its own token source through a local
 	/// copy, so replacing the field does not affect a run that has already started.
 	/// </summary>
-	public void UC ()
+	public void StartMediaCaching ()
 	{
 		if (cacheCancellation == null) {
 			cacheCancellation = new System.Threading.CancellationTokenSource ();
@@ -781,8 +781,8 @@ internal async void PC ()
 				if (cancellation.IsCancellationRequested) {
 					return;
 				} else {
-					string picUrl = WB.GetPicUrlForEvent (eventInfo);
-					string pdfUrl = WB.GetPdfUrlForEvent (eventInfo);
+					string picUrl = Api.GetPicUrlForEvent (eventInfo);
+					string pdfUrl = Api.GetPdfUrlForEvent (eventInfo);
 					if (picUrl != HI.C ( 14613 ) && pdfUrl != HI.C ( 14613 )) {
 						mediaCount = mediaCount + II.C ( 24680 );
 					}
@@ -802,7 +802,7 @@ internal async void PC ()
 				}
 			}
 			NotifyCachedMediaProgressChanged ();
-			if (!WB.Project.UserSettings.CacheAllMedia) {
+			if (!Api.Project.UserSettings.CacheAllMedia) {
 			return;
 			}
 
@@ -813,7 +813,7 @@ internal async void PC ()
 
 				// With the Wi-Fi-only setting on, the loop waits here, polling until Database.NetworkIsConnected is true,
 				// and still honours cancellation.
-				while (WB.Project.UserSettings.CacheOnlyInWiFi && ! Database.NetworkIsConnected) {
+				while (Api.Project.UserSettings.CacheOnlyInWiFi && ! Database.NetworkIsConnected) {
 					if (cancellation.IsCancellationRequested) {
 						return;
 					}
@@ -821,8 +821,8 @@ internal async void PC ()
 				Database.SleepBetweenTries (II.C ( 24696 ));
 				}
 
-			string picUrl = WB.GetPicUrlForEvent (eventInfo);
-			string pdfUrl = WB.GetPdfUrlForEvent (eventInfo);
+			string picUrl = Api.GetPicUrlForEvent (eventInfo);
+			string pdfUrl = Api.GetPdfUrlForEvent (eventInfo);
 			// Caching stops completely, not just for this event, once this condition holds.
 			if (Database.FreeSpace () <= Database.TotalSpace () || !Project.Connected) {
 
@@ -868,20 +868,20 @@ NotifyUiChanged ();
 	
 	public void ConnectionStateChanged ()
 	{
-		if (!WB.IsConnected) {
-			if (WB.Project != null) {
-				if (WB.Project.UserSettings.NotifyOnDisconnect) {
+		if (!Api.IsConnected) {
+			if (Api.Project != null) {
+				if (Api.Project.UserSettings.NotifyOnDisconnect) {
 					global::A.MB app = global::A.MB.get_C ();
 					Android.Content.Context context = IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext;
 
                     System.String title = ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLost);
 
-					System.String text = DateTime.Now.ToString () + HI.C ( 7347 ) + ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLostBecauseInternetMissingOrSelectedProjectWentOffline) + HI.C ( 7490 ) + WB.Project.ProjectName + HI.C ( 7495 ) + ZenteRen.Txt.Get (IrasBasic.Text.IfThisNotesOccursRepeatedly_PleaseMakeSureYourInternetConnectionIsProperlyWorkingAndThatNoTimeoutErrorsAreLoggedByTheServer);
+					System.String text = DateTime.Now.ToString () + HI.C ( 7347 ) + ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLostBecauseInternetMissingOrSelectedProjectWentOffline) + HI.C ( 7490 ) + Api.Project.ProjectName + HI.C ( 7495 ) + ZenteRen.Txt.Get (IrasBasic.Text.IfThisNotesOccursRepeatedly_PleaseMakeSureYourInternetConnectionIsProperlyWorkingAndThatNoTimeoutErrorsAreLoggedByTheServer);
 
 					// The notification is built only when the user asked to be told about
 					// disconnects. UI refresh and the new-events call below run on every
 					// connection change.
-					app.Q (context, title, text, II.C ( 5169 ) != 0, II.C ( 5173 ), global::A.MB.NotificationIcon (), (Android.Graphics.Bitmap)null, WB.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
+					app.Q (context, title, text, II.C ( 5169 ) != 0, II.C ( 5173 ), global::A.MB.NotificationIcon (), (Android.Graphics.Bitmap)null, Api.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
 				}
 			}
 		}

@@ -20,7 +20,7 @@ namespace A
     /// Expandable-list adapter that turns a flat list of EventInfo into group rows, with child rows
     /// for the events sharing a group's BMZ and Gruppe.
     /// </summary>
-    internal sealed class WF : BaseExpandableListAdapter
+    internal sealed class AlarmEventAdapter : BaseExpandableListAdapter
     {
         private List<EventInfo> events;
         private List<EventInfo> eventsWithHeaders;
@@ -32,7 +32,7 @@ namespace A
         /// Fields stay unset unless context is an Activity; any other object leaves events and groups
         /// null, and the first member that touches them then throws.
         /// </summary>
-        public WF(object context, List<EventInfo> items)
+        public AlarmEventAdapter(object context, List<EventInfo> items)
         {
             if (context != null)
             {
@@ -56,7 +56,7 @@ namespace A
         /// Replaces the contents in place and rebuilds the groups before notifying, so the list
         /// view never reads groups built from the old events.
         /// </summary>
-        public void C(List<EventInfo> items)
+        public void ReloadData(List<EventInfo> items)
         {
             events.Clear();
             
@@ -302,7 +302,7 @@ namespace A
         /// <summary>
         /// Получение события из группы событий
         /// </summary>
-        public EventInfo F(int groupPosition, int childPosition)
+        public EventInfo GetChildEvent(int groupPosition, int childPosition)
         {
             return (from event_info in this.events
                     where event_info.Gruppe == groups[groupPosition].Gruppe && event_info.Gruppe != 0 && event_info.Melder != 0 && event_info.BMZ == groups[groupPosition].BMZ
@@ -310,7 +310,7 @@ namespace A
         }
 
 
-        public EventInfo H(int groupPosition)
+        public EventInfo GetGroupEvent(int groupPosition)
         {
             return this.groups[groupPosition];
         }
@@ -388,7 +388,7 @@ namespace A
         /// Finds the group position and the child position of eventInfo; both keep their preset
         /// values when nothing matches.
         /// </summary>
-        public void I(EventInfo eventInfo, out int groupPosition, out int childPosition)
+        public void FindPosition(EventInfo eventInfo, out int groupPosition, out int childPosition)
         {
             groupPosition = II.C(17194);
             

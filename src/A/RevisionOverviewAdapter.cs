@@ -10,7 +10,7 @@ using Android.App;
 
 namespace A
 {
-    internal sealed class MG : BaseExpandableListAdapter
+    internal sealed class RevisionOverviewAdapter : BaseExpandableListAdapter
     {
         private List<JSONRevisionOverviewElement> elements;
         private List<JSONRevisionOverviewElement> allElements;
@@ -19,7 +19,7 @@ namespace A
         private List<JSONRevisionOverviewElement> groups;
         private ExpandableListView listView;
 
-        public MG(object context, IrasBasic.IrasProject project, List<JSONRevisionOverviewElement> items, ExpandableListView listView)
+        public RevisionOverviewAdapter(object context, IrasBasic.IrasProject project, List<JSONRevisionOverviewElement> items, ExpandableListView listView)
         {
             if (context != null)
             {
@@ -37,7 +37,7 @@ namespace A
             }
         }
 
-        public List<JSONRevisionOverviewElement> get_C()
+        public List<JSONRevisionOverviewElement> GetAllElements()
         {
             return allElements;
         }
@@ -112,7 +112,7 @@ groups = groupRows;
         /// view. The rebuild must happen first, because GroupCount and the child queries read
         /// groups.
         /// </summary>
-        public void E(List<JSONRevisionOverviewElement> newElements, IrasBasic.IrasProject newProject)
+        public void ReloadData(List<JSONRevisionOverviewElement> newElements, IrasBasic.IrasProject newProject)
         {
             this.elements.Clear();
             this.elements.AddRange(newElements);
@@ -326,7 +326,7 @@ groups = groupRows;
             return childPosition;
         }
 
-        public JSONRevisionOverviewElement H(int groupPosition, int childPosition)
+        public JSONRevisionOverviewElement GetChildElement(int groupPosition, int childPosition)
         {
 
             // The child index is a position among entries of the same control panel and zone that
@@ -335,7 +335,7 @@ groups = groupRows;
             return this.elements.Where(x => x.gruppe == groups[groupPosition].gruppe && x.bmz == groups[groupPosition].bmz && x.melder != 0).ToArray()[childPosition];
         }
 
-        public JSONRevisionOverviewElement I(int groupPosition)
+        public JSONRevisionOverviewElement GetGroupElement(int groupPosition)
         {
 			return groups[groupPosition];
         }
@@ -351,7 +351,7 @@ groups = groupRows;
         /// own row. Example: group 2, child 1, with only group 0 expanded and holding 3 children,
         /// gives 3 + 1 + 2 + 1 = 7.
         /// </summary>
-        public int J(int groupPosition, int childPosition)
+        public int GetFlatPosition(int groupPosition, int childPosition)
         {
             int num = 0;
             for (int index = 0; index < groupPosition; ++index)
@@ -398,7 +398,7 @@ groups = groupRows;
         /// If no group matches, groupPosition stays 0. If no element matches, childPosition stays
         /// -1.
         /// </summary>
-        public void K(JSONRevisionOverviewElement element, out int groupPosition, out int childPosition)
+        public void FindPosition(JSONRevisionOverviewElement element, out int groupPosition, out int childPosition)
         {
             groupPosition = 0;
             childPosition = -1;
