@@ -39,7 +39,7 @@ public class MyGcmListenerService : GcmListenerService
             // either.
             if (IrasBackgroundService.ServiceContext != null)
             {
-                var project = XB.H.V(data.GetString(PushMessageKeys.TKMNachricht));
+                var project = ProjectStore.Instance.ProjectByBoxIdentifier(data.GetString(PushMessageKeys.TKMNachricht));
 
                 // A message counts as complete only when the project payload, title and body keys
                 // are all present; any missing key gives fewer than 3.
@@ -57,7 +57,7 @@ public class MyGcmListenerService : GcmListenerService
                 {
                     LoggedAsync.Do(() =>
                     {
-                        MB.get_C().Q(
+                        IrasBasicApp.GetInstance().ShowNotification(
                             IrasBackgroundService.ServiceContext,
                             project.ToString(),
                             data.GetString(TKCNotificationBody), null, project,

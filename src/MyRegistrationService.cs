@@ -74,7 +74,7 @@ public class MyRegistrationService : IntentService
 
             // The token is stored before subscribers are told, so a handler that reads the store
             // sees the new value.
-            XB.H.L = token;
+            ProjectStore.Instance.PushToken = token;
             mOnTokenRefreshed?.Invoke(token);
             Console.WriteLine("----------------Token: {0}", token);
         }

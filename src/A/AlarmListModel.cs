@@ -171,7 +171,7 @@ try {
 					return new Dictionary<int, DF> (eventLists);
 				}
 			} catch (Exception e) {
-				Logger.W ((L)II.C ( 4693 ), e.Message + HI.C ( 7426 ) + e.StackTrace);
+				Logger.W ((LogChannel)II.C ( 4693 ), e.Message + HI.C ( 7426 ) + e.StackTrace);
 				return null;
 			}
 }
@@ -318,7 +318,7 @@ internal void RefreshListNames ()
 				if (previewUrl.Equals (HI.C ( 14613 ))) {
 					CurrentMapPreviewImage = null;
 				} else {
-					IrasBasic.Db.FileDBEntry preview = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (() => AF.E (Project, api.GetEventInfoDetail (selected).MediaKey, II.C ( 24492 ) != 0, previewUrl));
+					IrasBasic.Db.FileDBEntry preview = await System.Threading.Tasks.Task.Run<IrasBasic.Db.FileDBEntry> (() => LocalStorage.GetFileIfNeeded (Project, api.GetEventInfoDetail (selected).MediaKey, II.C ( 24492 ) != 0, previewUrl));
 					if (preview != null && preview.Data != null && preview.Data.Length != 0) {
 						CurrentMapPreviewImage = preview.Data;
 					} else {
@@ -347,7 +347,7 @@ internal void RefreshListNames ()
 								if (string.IsNullOrEmpty (selected.MediaKey)) {
 									return null;
 								}
-								return AF.E (api.Project, selected.MediaKey, II.C ( 24496 ) != 0, picUrl);
+								return LocalStorage.GetFileIfNeeded (api.Project, selected.MediaKey, II.C ( 24496 ) != 0, picUrl);
 							});
 
 						// A null result means nothing was found for this media key. The preview is
@@ -393,7 +393,7 @@ internal void RefreshListNames ()
 								if (string.IsNullOrEmpty (selected.MediaKey)) {
 									return null;
 								}
-								return AF.E (api.Project, selected.MediaKey, II.C ( 24500 ) != 0, picUrl);
+								return LocalStorage.GetFileIfNeeded (api.Project, selected.MediaKey, II.C ( 24500 ) != 0, picUrl);
 							});
 
 						if (cachedPreview == null) {
@@ -664,7 +664,7 @@ internal async void StopRevision ()
 
 	public void ConfigurationChanged ()
 	{
-		Logger.W ((L)II.C ( 5009 ), HI.C ( 7431 ));
+		Logger.W ((LogChannel)II.C ( 5009 ), HI.C ( 7431 ));
 
 		if (api.Project.FbfModel != null) {
 			api.Project.FbfModel.fbfForceClose ();
@@ -705,7 +705,7 @@ internal async void StopRevision ()
 		List<IrasBasic.EventInfo> events = new List<IrasBasic.EventInfo> (items);
 		// Takes one representative per (BMZ, Gruppe) pair. A placeholder is added only when no
 		// entry with a zero Melder exists for that group.
-		foreach (IrasBasic.EventInfo first in events.Where((e) => (ulong)e.Gruppe > (ulong)II.C ( 24652 )).GroupBy((e) => new C<int,long>(e.BMZ, e.Gruppe)).Select((g) => g.First()).ToList()) {
+		foreach (IrasBasic.EventInfo first in events.Where((e) => (ulong)e.Gruppe > (ulong)II.C ( 24652 )).GroupBy((e) => new GroupKey<int,long>(e.BMZ, e.Gruppe)).Select((g) => g.First()).ToList()) {
 			if (first.Melder != 0) {
 				
 				if (events.FirstOrDefault (e => e.BMZ == first.BMZ && e.Gruppe == first.Gruppe ? e.Melder == II.C ( 24640 ) : II.C ( 24644 ) != 0) == null) {
@@ -787,8 +787,8 @@ internal async void StopRevision ()
 						mediaCount = mediaCount + II.C ( 24680 );
 					}
 
-					FileDBEntry picEntry = AF.E (Project, eventInfo.MediaKey, II.C ( 24684 ) != 0, picUrl);
-					FileDBEntry pdfEntry = AF.E (Project, eventInfo.MediaKey, II.C ( 24688 ) != 0, pdfUrl);
+					FileDBEntry picEntry = LocalStorage.GetFileIfNeeded (Project, eventInfo.MediaKey, II.C ( 24684 ) != 0, picUrl);
+					FileDBEntry pdfEntry = LocalStorage.GetFileIfNeeded (Project, eventInfo.MediaKey, II.C ( 24688 ) != 0, pdfUrl);
 
 					if (picEntry != null) {
 						Project.CachedMediaFileSize += picEntry.Data.Length;
@@ -829,11 +829,11 @@ internal async void StopRevision ()
 				break;
 				}
 			if (picUrl != HI.C ( 14613 )) {
-				AF.E(Project, eventInfo.MediaKey, II.C ( 24700 ) != 0, picUrl);
+				LocalStorage.GetFileIfNeeded(Project, eventInfo.MediaKey, II.C ( 24700 ) != 0, picUrl);
 					downloadedCount += II.C ( 24704 );
 				}
 			if (pdfUrl != HI.C ( 14613 )) {
-				AF.E (Project, eventInfo.MediaKey, II.C ( 24708 ) != 0, pdfUrl);
+				LocalStorage.GetFileIfNeeded (Project, eventInfo.MediaKey, II.C ( 24708 ) != 0, pdfUrl);
 				}
 				// Math.Max keeps the progress count from dropping below the count from the first
 				// pass.
@@ -871,7 +871,7 @@ NotifyUiChanged ();
 		if (!Api.IsConnected) {
 			if (Api.Project != null) {
 				if (Api.Project.UserSettings.NotifyOnDisconnect) {
-					global::A.MB app = global::A.MB.get_C ();
+					global::A.IrasBasicApp app = global::A.IrasBasicApp.GetInstance ();
 					Android.Content.Context context = IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext;
 
                     System.String title = ZenteRen.Txt.Get (IrasBasic.Text.ConnectionLost);
@@ -881,12 +881,12 @@ NotifyUiChanged ();
 					// The notification is built only when the user asked to be told about
 					// disconnects. UI refresh and the new-events call below run on every
 					// connection change.
-					app.Q (context, title, text, II.C ( 5169 ) != 0, II.C ( 5173 ), global::A.MB.NotificationIcon (), (Android.Graphics.Bitmap)null, Api.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
+					app.ShowNotification (context, title, text, II.C ( 5169 ) != 0, II.C ( 5173 ), global::A.IrasBasicApp.NotificationIcon (), (Android.Graphics.Bitmap)null, Api.Project, II.C ( 5177 ) != 0, II.C ( 5181 ) != 0);
 				}
 			}
 		}
 		NotifyUiChanged ();
-		global::A.XB.H.NewEventsReceived (null);
+		global::A.ProjectStore.Instance.NewEventsReceived (null);
 	}
 	
 	public void TextUpdateReceived ()
@@ -925,7 +925,7 @@ ApplyCurrentEvents ();
 		} else {
 				IsCameraButtonVisible = II.C ( 5205 ) != 0;
 		}
-		Logger.W ((L)II.C ( 5209 ), HI.C ( 7500 ));
+		Logger.W ((LogChannel)II.C ( 5209 ), HI.C ( 7500 ));
 		if (uiConsumer != null) {
 			uiConsumer.UiChanged ();
 		}

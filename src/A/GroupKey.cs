@@ -5,12 +5,12 @@ namespace A
 	/// <summary>
 	/// Two-part key with value equality, used to group events by (BMZ, Gruppe) in GroupBy.
 	/// </summary>
-	internal class C<T1, T2>
+	internal class GroupKey<T1, T2>
 	{
 		private readonly T1 first;
 		private readonly T2 second;
 
-		internal C(T1 first, T2 second)
+		internal GroupKey(T1 first, T2 second)
 		{
 			this.first = first;
 			this.second = second;
@@ -18,7 +18,7 @@ namespace A
 
 		public override bool Equals(object obj)
 		{
-			C<T1, T2> other = obj as C<T1, T2>;
+			GroupKey<T1, T2> other = obj as GroupKey<T1, T2>;
 			return other != null && other.GetType() == this.GetType()
 				&& EqualityComparer<T1>.Default.Equals(this.first, other.first)
 				&& EqualityComparer<T2>.Default.Equals(this.second, other.second);
@@ -33,9 +33,9 @@ namespace A
 	/// <summary>
 	/// The same key under the name the revision overview uses.
 	/// </summary>
-	internal sealed class D<T1, T2> : C<T1, T2>
+	internal sealed class RevisionGroupKey<T1, T2> : GroupKey<T1, T2>
 	{
-		internal D(T1 first, T2 second) : base(first, second)
+		internal RevisionGroupKey(T1 first, T2 second) : base(first, second)
 		{
 		}
 	}

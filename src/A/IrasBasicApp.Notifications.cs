@@ -12,7 +12,7 @@ namespace A
 	/// The notification part of IrasBasicApp and the names it builds its paths, intents and
 	/// notifications from.
 	/// </summary>
-	internal sealed partial class MB
+	internal sealed partial class IrasBasicApp
 	{
 		private const string Directory_Sep_Char = "/";
 		private const string Applications_Dir_Name = "IrasBasic";
@@ -55,7 +55,7 @@ namespace A
 		/// <summary>
 		/// Removes the notifications a previous run of the app left behind.
 		/// </summary>
-		internal static void DeleteOldNotifaction_S()
+		internal static void DeleteOldNotifications()
 		{
 			var manager = (NotificationManager)Application.Context.GetSystemService(Context_Service_Notification);
 			manager.CancelAll();
@@ -79,7 +79,7 @@ namespace A
 		/// project selected, and removes it. firstOption sounds the project's notification sound
 		/// (an empty name is the built-in sound, "silent" none), secondOption vibrates.
 		/// </summary>
-		internal NotificationCompat.Builder Q(Context context, string title, string text, bool enabled, int number, int icon, PendingIntent pendingIntent, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
+		internal NotificationCompat.Builder ShowNotification(Context context, string title, string text, bool enabled, int number, int icon, PendingIntent pendingIntent, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
 		{
 			var builder = new NotificationCompat.Builder(context).SetContentTitle(title).SetContentText(text).SetSmallIcon(icon);
 			if (bitmap != null)
@@ -90,14 +90,14 @@ namespace A
 			{
 				if (pendingIntent == null)
 				{
-					pendingIntent = PendingIntent.GetActivity(context, number, N(context, project != null ? project.BoxIdentifier : null), PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
+					pendingIntent = PendingIntent.GetActivity(context, number, CreateOpenIntent(context, project != null ? project.BoxIdentifier : null), PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 				}
 				builder.SetContentIntent(pendingIntent).SetAutoCancel(true);
 			}
 			if (firstOption && project != null && project.UserSettings.NotificationSound != "silent")
 			{
 				string sound = project.UserSettings.NotificationSound;
-				builder.SetSound(string.IsNullOrEmpty(sound) ? RingtoneManager.GetDefaultUri(RingtoneType.Notification) : Android.Net.Uri.Parse(get_H() + sound));
+				builder.SetSound(string.IsNullOrEmpty(sound) ? RingtoneManager.GetDefaultUri(RingtoneType.Notification) : Android.Net.Uri.Parse(GetSoundsPath() + sound));
 			}
 			if (secondOption)
 			{

@@ -20,7 +20,7 @@ namespace A
 	/// <summary>
 	/// Central helper for the program's paths, activities and notifications
 	/// </summary>
-	internal sealed partial class MB
+	internal sealed partial class IrasBasicApp
 	{
 		/// <summary>
 		/// Get the path to the folder of the program
@@ -29,7 +29,7 @@ namespace A
 		/// <summary>
 		/// Get the path to the folder of the project
 		/// </summary>
-		internal static string get_E() { return GetStoragePath() + Directory_Sep_Char + Projects_Dir_Name + Directory_Sep_Char; }
+		internal static string GetProjectsPath() { return GetStoragePath() + Directory_Sep_Char + Projects_Dir_Name + Directory_Sep_Char; }
 
         /// <summary>
         /// Get the path to the folder of the program on the external storage
@@ -38,7 +38,7 @@ namespace A
         /// <summary>
         /// Get the path to the folder of the sounds
         /// </summary>
-        internal static string get_H() { return GetStoragePath() + Directory_Sep_Char + Sounds_Dir_Name + Directory_Sep_Char; }
+        internal static string GetSoundsPath() { return GetStoragePath() + Directory_Sep_Char + Sounds_Dir_Name + Directory_Sep_Char; }
 
         /// <summary>
         /// Gets the name of the program
@@ -64,7 +64,7 @@ namespace A
         /// <summary>
         /// The single instance of the class IrasBasicApp
         /// </summary>
-        private static MB instance;
+        private static IrasBasicApp instance;
         
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace A
         /// </summary>
         internal List<Activity> activities = new List<Activity>();
 
-        public MB()
+        public IrasBasicApp()
         {
             
         }
@@ -96,14 +96,14 @@ namespace A
         /// Get an instance of the class IrasBasicApp
         /// </summary>
         /// <returns>the object IrasBasicApp</returns>
-        public static MB get_C ()
+        public static IrasBasicApp GetInstance ()
         {
             // Lazy creation with no lock, so two threads calling this at once for the first time
             // can each build their own IrasBasicApp. The public constructor also lets callers create
             // instances outside this one.
             if (instance == null)
             {
-                instance = new MB();
+                instance = new IrasBasicApp();
             }
             return instance;
         }
@@ -157,7 +157,7 @@ namespace A
         /// <summary>
         /// Adds an Activity to the list 
         /// </summary>
-        internal void J(Activity activity)
+        internal void AddActivity(Activity activity)
         {
             // Duplicates are ignored, so an activity registered twice is finished only once by CloseActivities.
             if (!activities.Contains(activity))
@@ -169,7 +169,7 @@ namespace A
         /// <summary>
         /// Closes all activities
         /// </summary>
-        internal void K()
+        internal void CloseActivities()
         {
             // Set before closing so code run while the activities finish can see that the
             // application is being shut.
@@ -195,7 +195,7 @@ namespace A
         /// <summary>
         /// Creates the folders of the program
         /// </summary>
-        internal void L()
+        internal void CreateFolders()
         {
             try
             {
@@ -205,17 +205,17 @@ namespace A
                 {
                         System.IO.Directory.CreateDirectory(GetStoragePath());
                 }
-                if (!System.IO.Directory.Exists(get_H()))
+                if (!System.IO.Directory.Exists(GetSoundsPath()))
                 {
-                        System.IO.Directory.CreateDirectory(get_H());
+                        System.IO.Directory.CreateDirectory(GetSoundsPath());
                 }
                 if (!System.IO.Directory.Exists(GetApplicationPath()))
                 {
                         System.IO.Directory.CreateDirectory(GetApplicationPath());
                 }
-                if (!System.IO.Directory.Exists(get_E()))
+                if (!System.IO.Directory.Exists(GetProjectsPath()))
                 {
-                        System.IO.Directory.CreateDirectory(get_E());
+                        System.IO.Directory.CreateDirectory(GetProjectsPath());
                 }
             }
             catch
@@ -234,7 +234,7 @@ namespace A
         /// <summary>
         /// Creates Intent for the opening of Program
         /// </summary>
-        internal Intent N(Context context, string openUrl)
+        internal Intent CreateOpenIntent(Context context, string openUrl)
         {
 
             var intent = new Intent(context, typeof(MainActivity));
@@ -275,7 +275,7 @@ namespace A
         internal void ShowForegroundNotification(Context context)
         {
 
-            var intent = N(context, null);
+            var intent = CreateOpenIntent(context, null);
             // Request code 0 with no update flag means every call for this same intent gets the
             // same pending intent back.
             var pending = PendingIntent.GetActivity(context, 0, intent, PendingIntentFlags.Immutable);
@@ -293,33 +293,33 @@ namespace A
         /// Create a notification with button and opens a 
         /// project if you touch the notification
         /// </summary>
-        internal void Q(Context context, string title, string text, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
+        internal void ShowNotification(Context context, string title, string text, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
         {
-            Q(context, title, text, true, (int)NotificationTypes.NotificationIdIndividual, Resource.Drawable.Notification, bitmap, project, firstOption, secondOption);
+            ShowNotification(context, title, text, true, (int)NotificationTypes.NotificationIdIndividual, Resource.Drawable.Notification, bitmap, project, firstOption, secondOption);
         }
 
         /// <summary>
         /// Create a notification with button and opens a 
         /// project if you touch the notification
         /// </summary>
-        internal NotificationCompat.Builder Q(Context context, string title, string text, bool enabled, int number, int icon, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
+        internal NotificationCompat.Builder ShowNotification(Context context, string title, string text, bool enabled, int number, int icon, Bitmap bitmap, IrasProject project, bool firstOption, bool secondOption = false)
         {
-            return Q(context, title, text, enabled, number, icon, null, bitmap, project, firstOption, secondOption);
+            return ShowNotification(context, title, text, enabled, number, icon, null, bitmap, project, firstOption, secondOption);
 
         }
 
         /// <summary>
         /// Updates the title and text of a notification and shows it
         /// </summary>
-        internal void S(Context context, NotificationCompat.Builder notificationBuilder, string title, string text, int id)
+        internal void UpdateNotification(Context context, NotificationCompat.Builder notificationBuilder, string title, string text, int id)
         {
-            S(context, notificationBuilder, title, text, id, null);
+            UpdateNotification(context, notificationBuilder, title, text, id, null);
         }
 
         /// <summary>
         /// Updates the title, text and action of a notification and shows it
         /// </summary>
-        internal void S(Context context, NotificationCompat.Builder notificationBuilder, string title, string text, int id, PendingIntent pendingIntent)
+        internal void UpdateNotification(Context context, NotificationCompat.Builder notificationBuilder, string title, string text, int id, PendingIntent pendingIntent)
         {
             // The builder is changed in place, so the caller's builder keeps the new title and
             // text for later updates.
@@ -337,7 +337,7 @@ namespace A
         /// <summary>
         /// Open a URL as file in the browser
         /// </summary>
-        internal void T(string url, string name, Context context, IrasProject project)
+        internal void OpenDocument(string url, string name, Context context, IrasProject project)
         {
             // URLs that don't start with the project file prefix are ignored without any feedback.
             // A null url throws here.
@@ -347,21 +347,21 @@ namespace A
 				{
 					try
 					{
-                        IrasBasic.Db.FileDBEntry fileDBEntry = AF.E(project, name, true, url);
+                        IrasBasic.Db.FileDBEntry fileDBEntry = LocalStorage.GetFileIfNeeded(project, name, true, url);
 						// A null entry means no file is found, and then no viewer is started.
 						if (fileDBEntry != null)
 						{
 							var intent = new Intent(Android_Intent_Action_VIEW);
                             // Every opened file goes to the same fixed name, so each call
                             // overwrites the file written by the previous one.
-                            string filePath = Path.Combine(get_E(), IrasX_Downloaded_FileName);
+                            string filePath = Path.Combine(GetProjectsPath(), IrasX_Downloaded_FileName);
 
                             File.WriteAllBytes(filePath, fileDBEntry.Data);
 
 							// The content URI is built from the projects folder path, the provider
 							// authority name and the file name, in that order, and has to point at
 							// the file written above.
-							var apkURI = Android.Net.Uri.Parse(Android_FileProvider_Content_Scheme + get_E() + 
+							var apkURI = Android.Net.Uri.Parse(Android_FileProvider_Content_Scheme + GetProjectsPath() + 
                                                    Android_FileProvider_Authority_Name + "/" + 
                                                    IrasX_Downloaded_FileName);
 							intent.SetData(apkURI);
@@ -374,7 +374,7 @@ namespace A
 					catch (Exception exc)
 					{
 						Console.WriteLine(Error_Missing_Document_UI + exc.Message + Int_Crlf_Preceeding + exc.StackTrace);
-						Logger.W(A.L.MB, Error_Missing_Document_UI + exc);
+						Logger.W(A.LogChannel.MB, Error_Missing_Document_UI + exc);
 					}
 				}
                 // The lookup and the file write run through LoggedAsync rather than in the

@@ -10,14 +10,14 @@ using IrasBasic.Db;
 
 namespace A
 {
-    internal static class AF
+    internal static class LocalStorage
     {
         static object syncObject = new Object();
-        internal static void C(string fileName)
+        internal static void SetFileName(string fileName)
         {
             Database.FileName = fileName;
         }
-        internal static void D()
+        internal static void CheckTables()
         {
             try
             {
@@ -48,7 +48,7 @@ namespace A
                 {
 
                     var SQLTableAttributes = typeof(T).GetCustomAttributes(true);
-                    Logger.W(A.L.Debug, "Checking " + typeof(T).Name);
+                    Logger.W(A.LogChannel.Debug, "Checking " + typeof(T).Name);
                     foreach (var sqltabattrib in SQLTableAttributes)
                     {
                         if (sqltabattrib is SQLite.TableAttribute)
@@ -75,20 +75,20 @@ namespace A
 
                             foreach (var prop in props)
                             {
-                                Logger.W(A.L.Debug, "Properties: " + prop.Name + "\n");
+                                Logger.W(A.LogChannel.Debug, "Properties: " + prop.Name + "\n");
                                 var bFound = false;
                                 foreach (var objectcolumn in getCurrentColumnsInObject)
                                 {
                                     if (prop.Name == objectcolumn.Name)
                                     {
-                                        Logger.W(A.L.Debug, "Column name match.");
+                                        Logger.W(A.LogChannel.Debug, "Column name match.");
                                         bFound = true;
                                         break;
                                     }
                                 }
                                 if (!bFound)
                                 {
-                                    Logger.W(A.L.Debug, "Column not found on data object, rebuilding table object, losing data.");
+                                    Logger.W(A.LogChannel.Debug, "Column not found on data object, rebuilding table object, losing data.");
                                     // CreateTable on an existing table adds missing columns in
                                     // SQLite-net; rows stay in the table, and the log text
                                     // describes a rebuild.
@@ -115,7 +115,7 @@ namespace A
         /// video snapshot of the same URL are separate rows. Returns null for an empty sURL;
         /// snapshotURL must not be null.
         /// </summary>
-        internal static FileDBEntry E(IrasProject projectRef, string sURL, bool bDownloadIfNecessary, string snapshotURL)
+        internal static FileDBEntry GetFileIfNeeded(IrasProject projectRef, string sURL, bool bDownloadIfNecessary, string snapshotURL)
         {
             if (string.IsNullOrEmpty(sURL)) return null;
             FileDBEntry dbFileEntry = null;
@@ -138,7 +138,7 @@ namespace A
                     // Matches on Url and BoxMac together; the same URL cached for two boxes gives
                     // two rows, and only the first match is used.
                     dbFileEntry = Database.Connection.CreateCommand("SELECT * FROM [FileStore] WHERE [Url]=? AND [BoxMac]=?", sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier).ExecuteQuery<FileDBEntry>().FirstOrDefault<FileDBEntry>();
-                    Logger.W(A.L.Debug, "Retrieved file entry for: " + sURL);
+                    Logger.W(A.LogChannel.Debug, "Retrieved file entry for: " + sURL);
                 }
                 catch (Exception ex)
                 {
@@ -160,15 +160,15 @@ namespace A
                         var data = projectRef.WebAccess.GetImageSynchronous(snapshotURL, 0);
                         if (data != null)
                         {
-                            Logger.W(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                            Logger.W(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                             // The new entry carries the suffixed key, so the next lookup with the
                             // same snapshotURL finds it.
                             dbFileEntry = new FileDBEntry(sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier, data);
-                            AF.H(dbFileEntry, projectRef);
+                            LocalStorage.StoreFile(dbFileEntry, projectRef);
                         }
                         else
                         {
-                            Logger.W(A.L.Debug, "Could not download " + snapshotURL + ".");
+                            Logger.W(A.LogChannel.Debug, "Could not download " + snapshotURL + ".");
                         }
                     }
                 }
@@ -206,7 +206,7 @@ namespace A
                     try
                     {
                         dbFileEntry = Database.Connection.CreateCommand("SELECT * FROM [FileStore] WHERE [Url]=? AND [BoxMac]=?", sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier).ExecuteQuery<FileDBEntry>().FirstOrDefault<FileDBEntry>();
-                        Logger.W(A.L.Debug, "Retrieved file entry for: " + sURL);
+                        Logger.W(A.LogChannel.Debug, "Retrieved file entry for: " + sURL);
                     }
                     catch (Exception ex)
                     {
@@ -221,17 +221,17 @@ namespace A
                     {
                         if (snapshotURL.StartsWith("http"))
                         {
-                            Logger.W(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                            Logger.W(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                             var data = projectRef.WebAccess.GetImageSynchronous(snapshotURL, 0);
                             if (data != null)
                             {
-                                Logger.W(A.L.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                                Logger.W(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                                 dbFileEntry = new FileDBEntry(sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier, data);
-                                AF.H(dbFileEntry, projectRef);
+                                LocalStorage.StoreFile(dbFileEntry, projectRef);
                             }
                             else
                             {
-                                Logger.W(A.L.Debug, "Could not download " + snapshotURL + ".");
+                                Logger.W(A.LogChannel.Debug, "Could not download " + snapshotURL + ".");
                             }
                         }
                     }
@@ -249,7 +249,7 @@ namespace A
         /// Stores an entry only while Database.FreeSpace() exceeds Database.TotalSpace(); otherwise the entry is
         /// dropped without error and the size counter is unchanged.
         /// </summary>
-        internal static void H(FileDBEntry f, IrasProject currentProjectRef)
+        internal static void StoreFile(FileDBEntry f, IrasProject currentProjectRef)
         {
             if (IrasBasic.Database.FreeSpace() > IrasBasic.Database.TotalSpace())
             {
@@ -296,7 +296,7 @@ namespace A
         /// with its own stored RouteCardID as the calling card. Get throws when no row exists; that
         /// is caught and nothing further happens.
         /// </summary>
-        internal static void I(string sURL, int iCardID)
+        internal static void UpdateConfiguration(string sURL, int iCardID)
         {
             ConfigurationID currentConfigurationRouteCardID = null;
             lock (Database.Connection)
@@ -314,7 +314,7 @@ namespace A
 
 
             bool bInProject = false;
-            if (currentConfigurationRouteCardID != null) I(sURL, iCardID, currentConfigurationRouteCardID.RouteCardID, out bInProject);//if we have an entry, we have something we need to do something with (instance of cacheing or on the same card call)
+            if (currentConfigurationRouteCardID != null) UpdateConfiguration(sURL, iCardID, currentConfigurationRouteCardID.RouteCardID, out bInProject);//if we have an entry, we have something we need to do something with (instance of cacheing or on the same card call)
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace A
         /// <summary>
         /// Same deletion as ClearProjectCache for a bare box identifier, with no project counter to reset.
         /// </summary>
-        internal static void L(string sBoxMac)
+        internal static void ClearBoxCache(string sBoxMac)
         {
             lock (Database.Connection)
             {
@@ -393,7 +393,7 @@ namespace A
         /// card differs, all cached files and events for the box are removed first. bInProject is
         /// set to true only in that case.
         /// </summary>
-        internal static void I(string sURL, int iCardID, int iCallingCard, out bool bInProject)
+        internal static void UpdateConfiguration(string sURL, int iCardID, int iCallingCard, out bool bInProject)
         {
             lock (Database.Connection)
             {
@@ -462,7 +462,7 @@ namespace A
         /// Returns the box's cached events for the current server; the server is matched as a
         /// substring through LIKE. A null or empty box identifier gives an empty list, never null.
         /// </summary>
-        internal static List<EventInfo> M(string sBoxMac)
+        internal static List<EventInfo> LoadEvents(string sBoxMac)
         {
             lock (Database.Connection)
             {
@@ -480,7 +480,7 @@ namespace A
                     catch (Exception ex)
                     {
                         IrasBasic.Database.LogExeption(ex);
-                        Logger.W(A.L.Error, ex.ToString());
+                        Logger.W(A.LogChannel.Error, ex.ToString());
                     }
                 }
                 return eventInfoList;
@@ -492,7 +492,7 @@ namespace A
         /// deleted, then the new row is inserted. The delete runs outside the transaction, so a
         /// failed insert leaves the event removed.
         /// </summary>
-        internal static void N(string sBoxMac, EventInfo eventInfo)
+        internal static void StoreEvent(string sBoxMac, EventInfo eventInfo)
         {
             lock (Database.Connection)
             {
@@ -516,7 +516,7 @@ namespace A
             }
         }
 
-        internal static void O(string sBoxMac)
+        internal static void DeleteEvents(string sBoxMac)
         {
             lock (Database.Connection)
             {
@@ -541,7 +541,7 @@ namespace A
         /// Loads every stored settings row with no filter. On failure the empty list is returned,
         /// never null.
         /// </summary>
-        internal static List<IrasProjectUserSettings> P()
+        internal static List<IrasProjectUserSettings> LoadUserSettings()
         {
             lock (Database.Connection)
             {
@@ -585,7 +585,7 @@ namespace A
                 }
             }
         }
-        internal static void S(IrasProjectUserSettings settings)
+        internal static void UpdateUserSettings(IrasProjectUserSettings settings)
         {
             lock (Database.Connection)
             {
@@ -656,7 +656,7 @@ namespace A
         /// Removes one cached file by URL and box. Get with a predicate throws when nothing
         /// matches; that is caught and logged, so a missing entry is not an error to callers.
         /// </summary>
-        internal static void V(string sURL, string sBoxMac)
+        internal static void DeleteCachedFile(string sURL, string sBoxMac)
         {
             if (string.IsNullOrEmpty(sURL)) return;
             lock (Database.Connection)
@@ -672,7 +672,7 @@ namespace A
                 catch (Exception ex)
                 {
                     IrasBasic.Database.LogExeption(ex);
-                    Logger.W(A.L.Error, "Could not remove file entry: " + ex);
+                    Logger.W(A.LogChannel.Error, "Could not remove file entry: " + ex);
                 }
             }
         }

@@ -3,11 +3,11 @@ namespace A
 	/// <summary>
 	/// Channel of a log line for Logger.W; most callers cast the channel from a number.
 	/// </summary>
-	internal enum L
+	internal enum LogChannel
 	{
 		Debug,
 		Error,
-		i,
+		Info,
 		j,
 		MB
 	}

@@ -17,7 +17,7 @@ namespace A
     /// Adapter for server accounts, keeping parallel availability and checked lists indexed like
     /// settingsList.
     /// </summary>
-    internal sealed class AG : BaseAdapter<IrasBasic.IrasProjectUserSettings>
+    internal sealed class ProjectSelectionAdapter : BaseAdapter<IrasBasic.IrasProjectUserSettings>
     {
         private List<IrasBasic.IrasProjectUserSettings> settingsList;
         private Activity activity;
@@ -27,7 +27,7 @@ namespace A
         //состояния чекбоксов элементов списка
         private List<bool> checkedStates;
         
-        internal AG(object context, List<IrasBasic.IrasProjectUserSettings> settingsList, bool allowAll)
+        internal ProjectSelectionAdapter(object context, List<IrasBasic.IrasProjectUserSettings> settingsList, bool allowAll)
         {
             if (context != null)
             {
@@ -59,7 +59,7 @@ namespace A
                     // An account counts as a match only when ServerUrl, UserName and Password all
                     // agree with an entry from LocalStorage.LoadUserSettings(); duplicate entries mark the same index
                     // again.
-                    using (List<IrasBasic.IrasProjectUserSettings>.Enumerator enumerator = AF.P().GetEnumerator())
+                    using (List<IrasBasic.IrasProjectUserSettings>.Enumerator enumerator = LocalStorage.LoadUserSettings().GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {
@@ -103,7 +103,7 @@ namespace A
         /// Exposes the live checked list, so changes made by the caller show up in CheckedSettings and in
         /// GetView.
         /// </summary>
-        public List<bool> C
+        public List<bool> CheckedStates
         {
             get
             {
@@ -113,7 +113,7 @@ namespace A
         /// <summary>
         /// Builds a new list of the checked accounts in settingsList order.
         /// </summary>
-        public List<IrasProjectUserSettings> D
+        public List<IrasProjectUserSettings> CheckedSettings
         {
             get
             {

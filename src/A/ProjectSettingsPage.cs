@@ -280,7 +280,7 @@ namespace A
                         // when the user confirms.
                         if (currentProject.BoxIdentifier != string.Empty)
                         {
-                            XB.H.EB(currentProject);
+                            ProjectStore.Instance.RemoveProject(currentProject);
                         }
 
 
@@ -301,7 +301,7 @@ namespace A
 
             // Projects are compared by server URL only, using the text as typed, with no trimming
             // or case folding.
-            var sameServer = (from r in XB.H.Y() where HasSameServerUrl(r) select r).ToList();
+            var sameServer = (from r in ProjectStore.Instance.GetProjects() where HasSameServerUrl(r) select r).ToList();
             // Another project on that server is a duplicate; currentProject itself is not.
             var existing = (from r in sameServer where !IsCurrentProject(r) select r).FirstOrDefault();
 
@@ -321,12 +321,12 @@ namespace A
                 if (currentProject == null || currentProject.BoxIdentifier == string.Empty)
                 {
                     savedProject = new IrasProject(userSettings);
-                    XB.H.CB(savedProject);
+                    ProjectStore.Instance.AddProject(savedProject);
                 }
                 else
                 {
                     savedProject = new IrasProject(userSettings);
-                    XB.H.ReplaceProject(currentProject, savedProject);
+                    ProjectStore.Instance.ReplaceProject(currentProject, savedProject);
                 }
 
                 // Later saves, deactivate and clear-cache act on the newly stored project from
@@ -538,7 +538,7 @@ namespace A
                     // clearing.
                     cacheSizeLabel.Text = "0 B";
 
-                    AF.ClearProjectCache(currentProject);
+                    LocalStorage.ClearProjectCache(currentProject);
 
                     // After the media files are removed the alarm model is told so that it stops
                     // referring to them.

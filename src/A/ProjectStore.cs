@@ -12,12 +12,12 @@ namespace A {
 	/// received events into notifications. The list is read under syncRoot, but several members
 	/// touch it without the lock.
 	/// </summary>
-	internal sealed class XB:IIrasApiNewEventsReceivedConsumer {
+	internal sealed class ProjectStore:IIrasApiNewEventsReceivedConsumer {
 
 		/// <summary>
 		/// Volatile so that the unlocked first check in Instance sees a fully built instance.
 		/// </summary>
-		private static volatile XB instance;
+		private static volatile ProjectStore instance;
 		private int interval;
 		private int randomDelta;
 		private Random random=null;
@@ -32,7 +32,7 @@ namespace A {
 
 		public CancellationTokenSource pollCancellation=new CancellationTokenSource();
 
-		private XB() {
+		private ProjectStore() {
 			this.Configure();
 		}
 
@@ -42,14 +42,14 @@ namespace A {
 		/// Retreives the Singleton instance
 		/// </summary>
 		/// <value>The instance.</value>
-		internal static XB H {
+		internal static ProjectStore Instance {
 			get {
 				if (instance==null) {
 					// Double-checked locking: only the first caller builds the instance, and later
 					// calls skip the lock.
 					lock (syncRoot) {
 						if (instance==null) {
-							instance=new XB();
+							instance=new ProjectStore();
 						}
 					}
 				}
@@ -61,7 +61,7 @@ namespace A {
 		/// Gets or sets the polling interval of the selected project
 		/// </summary>
 		/// <value>The poll interval.</value>
-		internal int I {
+		internal int PollInterval {
 			set { interval=value; }
 			get { return interval; }
 		}
@@ -85,7 +85,7 @@ namespace A {
 		/// <summary>
 		/// Retreives the Push instance Iden from google
 		/// </summary>
-		internal string L {
+		internal string PushToken {
 			set {
 				// The new token is copied into every loaded project's Api. Projects added later
 				// get it in ReplaceProject and AddProject, projects loaded later in GetProjects.
@@ -106,10 +106,10 @@ namespace A {
 		/// Retreives or sets The polling status
 		/// </summary>
 		/// <value><c>true</c> if this instance is polling; otherwise, <c>false</c>.</value>
-		public bool M {
+		public bool IsPolling {
 			set {
 				if (value) {
-					IrasBasic.Logger.W(A.L.i,HI.C(6627)+polling.ToString());
+					IrasBasic.Logger.W(A.LogChannel.Info,HI.C(6627)+polling.ToString());
 					// If a poll is already running, resetting the counter extends that poll
 					// instead of starting a second loop.
 					if (polling) {
@@ -156,19 +156,19 @@ namespace A {
 			this.interval=II.C(4105);
 			// Assigning IsPolling twice runs the setter twice. With a true value, the second call only
 			// resets the counter of the poll already running.
-			this.M=II.C(4109)!=0;
-			this.M=II.C(4113)!=0;
+			this.IsPolling=II.C(4109)!=0;
+			this.IsPolling=II.C(4113)!=0;
 		}
 
 		/// <summary>
 		/// Manages the polling Requests.
 		/// </summary>
 		private async void StartPolling() {
-			IrasBasic.Logger.W(A.L.i,HI.C(45353));
+			IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45353));
 			// The await keeps the polling state set until the loop ends or is cancelled, and then
 			// the flag is set back.
 			await this.PollAsync();
-			this.M=II.C(24344)!=0;
+			this.IsPolling=II.C(24344)!=0;
 		}
 
 		private async Task PollAsync() {
@@ -181,7 +181,7 @@ namespace A {
 				if (this.pollCancellation.Token.IsCancellationRequested) {
 					break;
 				}
-				IrasBasic.Logger.W(A.L.i,HI.C(45434)+this.pollCounter.ToString());
+				IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45434)+this.pollCounter.ToString());
 				await Task.Delay(II.C(24368));
 				this.pollCounter+=II.C(24380);
 			}
@@ -194,17 +194,17 @@ namespace A {
 		/// <param name="sek">Sek.</param>
 		private void UpdateProject(IrasProject project,double sek) {
 			if (project!=null) {
-				IrasBasic.Logger.W(A.L.i,"StartUpdateOpticClick");
+				IrasBasic.Logger.W(A.LogChannel.Info,"StartUpdateOpticClick");
 				// StartUpdate is called synchronously so that IsUpdating is already set before PollProjects
 				// checks it again on its next pass.
 				project.StartUpdate();
 				LoggedAsync.Do(delegate {
 					try {
-						IrasBasic.Logger.W(A.L.i,HI.C(45479)+project.ProjectName+HI.C(4440)+project.UserSettings.ServerUrl+HI.C(45530)+sek+HI.C(45573));
+						IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45479)+project.ProjectName+HI.C(4440)+project.UserSettings.ServerUrl+HI.C(45530)+sek+HI.C(45573));
 						project.DoWork();
 						project.FinishUpdate();
 					} catch (Exception ex) {
-						IrasBasic.Logger.W(A.L.i,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
+						IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
 						// Finished here too, or IsUpdating would stay set and PollProjects would skip the
 						// project from then on.
 						project.FinishUpdate();
@@ -220,7 +220,7 @@ namespace A {
 		/// Main Service-Loop
 		/// Checks the APIs and uppdate, if needed. 
 		/// </summary>
-		internal void S() {
+		internal void PollProjects() {
 			if (this.projects==null) {
 				return;
 			}
@@ -236,10 +236,10 @@ namespace A {
 						// LastUpdate holds a DateTime in its ToBinary form. For example, 90
 						// seconds since the last update gives since = 90.
 						double since=(DateTime.Now-DateTime.FromBinary(project.LastUpdate)).TotalSeconds;
-						if (project==this.U) {
+						if (project==this.SelectedProject) {
 							if (IrasBasic.Database.IsForeground) {
-								if (since>=this.I) {
-									IrasBasic.Logger.W(A.L.j,HI.C(6721));
+								if (since>=this.PollInterval) {
+									IrasBasic.Logger.W(A.LogChannel.j,HI.C(6721));
 									UpdateProject(project,since);
 								}
 								continue;
@@ -262,7 +262,7 @@ namespace A {
 		/// and push a Notification if the poll is not running in Foreground. 
 		/// </summary>
 		public void NewEventsReceived(EventUpdateEventArgs e) {
-			IrasBasic.Logger.W(A.L.i,"NewEventsReceived");
+			IrasBasic.Logger.W(A.LogChannel.Info,"NewEventsReceived");
 			if (e!=null) {
 				bool notifyOnlyFires=e.Project.UserSettings.NofifyOnlyFire;
 				bool notifyOnlyComing=e.Project.UserSettings.NotifyOnlyComming;
@@ -282,26 +282,26 @@ namespace A {
 					infoShouldFire=true;                          
 				}
 				if(infoShouldFire){
-					IrasBasic.Database.SleepForGood("NewFireGotNotification"+this.M.ToString());
+					IrasBasic.Database.SleepForGood("NewFireGotNotification"+this.IsPolling.ToString());
 					// The selection moves to the project with the event only when no alarm mode is
 					// active on the current one and no foreground poll is running.
-					if (this.U==null||!this.U.AlarmModel.PB) {
-						if (!this.M) {
+					if (this.SelectedProject==null||!this.SelectedProject.AlarmModel.PB) {
+						if (!this.IsPolling) {
 							if (e.Project.UserSettings.NotificationJump) {
 								IrasBasic.Database.SleepForGood("NewFireInAnotherProject");
-								this.U=e.Project;
+								this.SelectedProject=e.Project;
 							}
 						}
 					}
 					try{
 						LoggedAsync.Do(delegate {
-							MB.get_C().Q(IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext, ZenteRen.Txt.Get(IrasBasic.Text.A_s__Teilnehmer), e.Project.ToString(), null,e.Project,e.CommingFire!=0,false);
+							IrasBasicApp.GetInstance().ShowNotification(IrasBasic.BackgroundService.IrasBackgroundService.ServiceContext, ZenteRen.Txt.Get(IrasBasic.Text.A_s__Teilnehmer), e.Project.ToString(), null,e.Project,e.CommingFire!=0,false);
 						});
 						if(e.ListeDerNeuenFeuer != null){
 							if(e.ListeDerNeuenFeuer.Count>0){
 								// The fire dialog is shown only for the selected project, when its
 								// alarm model allows it and its Api reports a maintenance box.
-								if(e.Project == XB.H.U){
+								if(e.Project == ProjectStore.Instance.SelectedProject){
 									if(e.Project.AlarmModel.QB){
 										if (e.Project.Api._boIsWartungsBox){
 											MainActivity.Instance.createFireDialog(e.ListeDerNeuenFeuer[0].ToString());
@@ -325,13 +325,13 @@ namespace A {
 		/// The listener for changes of the projects
 		/// </summary>
 		/// <value>The listener.</value>
-		internal IProjectStoreConsumer T {
+		internal IProjectStoreConsumer Listener {
 			set {
 				if (this.listener!=value) {
 					this.listener=value;
 					this.OnProjectListChanged(false);
 					// A newly attached listener gets the current state straight away.
-					this.OnSelectedProjectChanged(this.U);
+					this.OnSelectedProjectChanged(this.SelectedProject);
 				}
 			}
 			get { return listener; }
@@ -341,7 +341,7 @@ namespace A {
 		/// Retrieves the selected Project
 		/// </summary>
 		/// <value>The selected project.</value>
-		internal IrasProject U {
+		internal IrasProject SelectedProject {
 			set {
 				if (this.selectedProject!=value) {
 					this.selectedProject=value;
@@ -357,33 +357,33 @@ namespace A {
 			get { if (selectedProject==null) { return IrasProject.EmptyProject; }; return selectedProject; }
 		}
 
-		internal IrasProject V(string boxIdentifier) {
+		internal IrasProject ProjectByBoxIdentifier(string boxIdentifier) {
 			// The list is loaded lazily on first lookup, outside the lock. GetProjects then checks again
 			// under the lock.
 			if (this.projects==null) {
-				projects=Y();
+				projects=GetProjects();
 			}
 			lock (syncRoot) {
 				return this.projects.FirstOrDefault((IrasProject project)=>{ return project.BoxIdentifier==boxIdentifier; });
 			}
 		}
 
-		internal IrasProject W(string id) {
+		internal IrasProject ProjectById(string id) {
 			if (this.projects==null) {
-				projects=Y();
+				projects=GetProjects();
 			}
 			lock (syncRoot) {
 				return this.projects.FirstOrDefault((IrasProject project)=>{ return project.BoxIdentifier==id; });
 			}
 		}
 
-		internal List<IrasProject> X() {
+		internal List<IrasProject> ReloadProjects() {
 			// The reload (GetProjects) runs under the lock too, so that no other thread finds the list cleared
 			// between its null check and its use.
 			lock (syncRoot) {
 				// Clearing the field forces a reload of the projects from the stored settings.
 				this.projects=null;
-				return Y();
+				return GetProjects();
 			}
 		}
 
@@ -391,7 +391,7 @@ namespace A {
 		/// Gets the project and initialize the Managers if the have not been done
 		/// </summary>
 		/// <returns>The projects.</returns>
-		internal List<IrasProject> Y() {
+		internal List<IrasProject> GetProjects() {
 			bool listLoaded=II.C(4193)!=0;
 			bool selectionChanged=false;
 			List<IrasProjectUserSettings> usersettingsList=null;
@@ -399,14 +399,14 @@ namespace A {
 			if (this.projects==null) {
 				// The settings are read outside the lock. If another thread has already filled the
 				// list, the result is thrown away.
-				usersettingsList=AF.P();
+				usersettingsList=LocalStorage.LoadUserSettings();
 			}
 			lock (syncRoot) {
 				if (this.projects==null) {
 					projects=new List<IrasProject>();
 					foreach (IrasProjectUserSettings usersettings in usersettingsList) {
 						IrasProject project=new IrasProject(usersettings);
-						project.Api.PushToken=this.L;
+						project.Api.PushToken=this.PushToken;
 						// Entries without a server URL are skipped, so the list only holds usable
 						// servers.
 						if (!string.IsNullOrEmpty(usersettings.ServerUrl)) {
@@ -425,7 +425,7 @@ namespace A {
 						// The first project is selected only if nothing is selected yet. The field
 						// is set directly so that the setter's cancel and notify are not triggered
 						// inside the lock.
-						if(this.U==IrasProject.EmptyProject){
+						if(this.SelectedProject==IrasProject.EmptyProject){
 							this.selectedProject=this.projects[0];
 							selectionChanged=true;
 						}
@@ -441,12 +441,12 @@ namespace A {
 				this.OnProjectListChanged(false);
 			}
 			if (selectionChanged) {
-				this.OnSelectedProjectChanged(this.U);
+				this.OnSelectedProjectChanged(this.SelectedProject);
 			}
 			return loaded;
 		}
 
-		internal List<IrasProjectUserSettings> Z() {
+		internal List<IrasProjectUserSettings> GetUserSettings() {
 			List<IrasProjectUserSettings> settings=new List<IrasProjectUserSettings>();
 			// Throws if the projects have not been loaded yet.
 			foreach (IrasProject project in this.projects) {
@@ -458,7 +458,7 @@ namespace A {
 			List<MediaUrl> urls=new List<MediaUrl>();
 			// GetProjects loads the list if needed. Each event adds up to two entries, one picture URL and
 			// one PDF URL, each paired with the box identifier.
-			foreach (IrasProject project in XB.H.Y()) {
+			foreach (IrasProject project in ProjectStore.Instance.GetProjects()) {
 				foreach (EventInfo eventInfo in project.Api.OverViewCache.Values) {
 					if (includePictures) {
 						urls.Add(new MediaUrl(project.Api.GetPicUrlForMapKey(eventInfo.MediaKey,eventInfo.PathName),project.Api.ServerBoxIdentifier));
@@ -478,7 +478,7 @@ namespace A {
 		internal void ReplaceProject(IrasProject oldProject,IrasProject newProject) {
 			bool overrideMain=II.C(4225)!=0;
 			if (this.projects==null) {
-				projects=Y();
+				projects=GetProjects();
 			}
 			lock (syncRoot) {
 				// An unknown oldProject is ignored, with no logout and no notifications.
@@ -512,7 +512,7 @@ namespace A {
 					this.projects.RemoveAt(i);
 					// The replacement receives the current push token before it becomes visible in
 					// the list.
-					newProject.Api.PushToken=this.L;
+					newProject.Api.PushToken=this.PushToken;
 					this.projects.Insert(i,newProject);
 					if (overrideMain) {
 						this.selectedProject=newProject;
@@ -528,30 +528,30 @@ namespace A {
 		}
 
 		/// <param name="newProject">New project.</param>
-		internal void CB(IrasProject newProject) {
+		internal void AddProject(IrasProject newProject) {
 			bool overrideMain=false;
 			if (this.projects==null) {
-				projects=Y();
+				projects=GetProjects();
 			}
 			lock (syncRoot) {
 				// Adding the first project also selects it.
 				overrideMain=this.projects.Count==0;
 				this.projects.Add(newProject);
-				newProject.Api.PushToken=this.L;
+				newProject.Api.PushToken=this.PushToken;
 				if (overrideMain) {
 					this.selectedProject=this.projects[0];
 				}
 			}
 			this.OnProjectListChanged(true);
 			if (overrideMain) {
-				this.OnSelectedProjectChanged(this.U);
+				this.OnSelectedProjectChanged(this.SelectedProject);
 			}
 		}
 
 		/// <param name="oldProject">Old project.</param>
-		internal void EB(IrasProject oldProject) {
+		internal void RemoveProject(IrasProject oldProject) {
 			if (this.projects==null) {
-				projects=Y();
+				projects=GetProjects();
 			}
 			bool overrideMain=II.C(4269)!=0;
 			lock (syncRoot) {
@@ -580,7 +580,7 @@ namespace A {
 				}
 			}
 			// Runs even when oldProject was not in the list.
-			AF.ClearProjectCache(oldProject);
+			LocalStorage.ClearProjectCache(oldProject);
 			if (overrideMain) {
 				this.OnSelectedProjectChanged(this.selectedProject);
 			}
@@ -638,7 +638,7 @@ namespace A {
 			}
 		}
 
-		internal void IB() {
+		internal void SaveSettings() {
 			lock (syncRoot) {
 				if (this.projects==null) {
 					return;
@@ -651,7 +651,7 @@ namespace A {
 						settings.Add(project.UserSettings);
 					}
 				}
-				AF.SaveUserSettings(settings);
+				LocalStorage.SaveUserSettings(settings);
 			}
 		}
 
@@ -671,16 +671,16 @@ namespace A {
 			if (listener!=null) {
 				listener.ProjectListChanged();
 			} if (save) {
-				this.IB();
+				this.SaveSettings();
 			}
 		}
 
 		/// <summary>
 		/// Notifies the listener about the project list and the selected Project.
 		/// </summary>
-		internal void LB() {
+		internal void NotifyListener() {
 			this.OnProjectListChanged(true);
-			this.OnSelectedProjectChanged(this.U);
+			this.OnSelectedProjectChanged(this.SelectedProject);
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ allElements = new List<JSONRevisionOverviewElement>(this.elements);
 // Entries are grouped by the (bmz, gruppe) pair, and only the first entry of each pair is kept, so
 // there is one candidate per control panel and zone. The order of first appearance in elements
 // decides which entry represents the pair.
-var firstOfEachGroup = this.elements.GroupBy(x1 => new D<int, uint>(x1.bmz, x1.gruppe)).Select(x2 => x2.First()).ToList();
+var firstOfEachGroup = this.elements.GroupBy(x1 => new RevisionGroupKey<int, uint>(x1.bmz, x1.gruppe)).Select(x2 => x2.First()).ToList();
 List<JSONRevisionOverviewElement> groupRows = new List<JSONRevisionOverviewElement>();
 
 foreach (

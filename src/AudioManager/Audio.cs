@@ -4,7 +4,7 @@ using Android.Media;
 namespace AudioManager
 {
     /// <summary>
-    /// Plays a sound file of the app's sound folder (MB.get_H()) by its file name.
+    /// Plays a sound file of the app's sound folder (IrasBasicApp.GetSoundsPath()) by its file name.
     /// </summary>
     public sealed class Audio
     {
@@ -20,7 +20,7 @@ namespace AudioManager
         /// </summary>
         public void PlaySound(string name)
         {
-            string path = A.MB.get_H() + name;
+            string path = A.IrasBasicApp.GetSoundsPath() + name;
             if (!File.Exists(path))
             {
                 throw new FileNotFoundException(path);

@@ -90,7 +90,7 @@ namespace IrasBasic
 				// default instance.
 				if (source == string.Empty)
 				{
-					Logger.W((L)II.C(12517), HI.C(36316));
+					Logger.W((LogChannel)II.C(12517), HI.C(36316));
 					deserialized = true;
 					return t;
 				}
@@ -111,7 +111,7 @@ namespace IrasBasic
 					// callers may still receive null here.
 					if (t == null)
 					{
-						Logger.W((L)II.C(12525), HI.C(36359) + source);
+						Logger.W((LogChannel)II.C(12525), HI.C(36359) + source);
 					}
 
 					return t;
@@ -121,15 +121,15 @@ namespace IrasBasic
 			}
 			catch (Exception ex)
 			{
-				Logger.W((L)II.C(12533), HI.C(36410) + ex);
-				Logger.W((L)II.C(12537), HI.C(36471) + source);
+				Logger.W((LogChannel)II.C(12533), HI.C(36410) + ex);
+				Logger.W((LogChannel)II.C(12537), HI.C(36471) + source);
 
 				// Json.NET can assign null before throwing, so the extra detail is logged only
 				// when no instance remains.
 				if (t == null)
 				{
-					Logger.W((L)II.C(12541), HI.C(36504) + ex.Message + HI.C(36541) + ex.StackTrace);
-					Logger.W((L)II.C(12545), HI.C(36359) + source);
+					Logger.W((LogChannel)II.C(12541), HI.C(36504) + ex.Message + HI.C(36541) + ex.StackTrace);
+					Logger.W((LogChannel)II.C(12545), HI.C(36359) + source);
 				}
 
 				deserialized = false;
@@ -155,7 +155,7 @@ namespace IrasBasic
 		private bool writeLocalLog;
 		private string dataLogging;
 		private bool fileLogging;
-		private List<L> logWriters;
+		private List<LogChannel> logWriters;
 		private static byte marker;
 
 		private static Logger Instance
@@ -170,7 +170,7 @@ namespace IrasBasic
 					self.baselogsLock = new object();
 					self.active = II.C(12577) != 0;
 					self.writeLocalLog = II.C(12581) != 0;
-					self.logWriters = new List<L>();
+					self.logWriters = new List<LogChannel>();
 				}
 
 				return self;
@@ -252,7 +252,7 @@ namespace IrasBasic
 			W(index, string.Format(str, param));
 		}
 
-		internal static void AddLogWriter(L logWriter)
+		internal static void AddLogWriter(LogChannel logWriter)
 		{
 			Logger.Instance.logWriters.Add(logWriter);
 		}

@@ -145,7 +145,7 @@ internal sealed class Database
             // with value 0.
             Dictionary<SoundObj, int> temp = new Dictionary<SoundObj, int>();
             temp.Add(new SoundObj {Path = ""}, 0);
-            var files = Directory.GetFiles(A.MB.get_H());
+            var files = Directory.GetFiles(A.IrasBasicApp.GetSoundsPath());
             var l1 = files.ToList();
             // Values are indexes into the full file list, so they skip numbers where non-sound
             // files sit.
@@ -182,9 +182,9 @@ internal sealed class Database
         var p = MediaPlayer.Create(Xamarin.Forms.Forms.Context, Resource.Raw.gong3mp3);
         if (name != "")
         {
-            if (File.Exists(A.MB.get_H() + "/" + name))
+            if (File.Exists(A.IrasBasicApp.GetSoundsPath() + "/" + name))
             {
-                Android.Net.Uri soundFileUri = Android.Net.Uri.Parse("file://" + A.MB.get_H() + "/" + name);
+                Android.Net.Uri soundFileUri = Android.Net.Uri.Parse("file://" + A.IrasBasicApp.GetSoundsPath() + "/" + name);
                 p.Release();
                 p = MediaPlayer.Create(Xamarin.Forms.Forms.Context, soundFileUri);
             }

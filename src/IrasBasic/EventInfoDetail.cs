@@ -366,7 +366,7 @@ namespace IrasBasic
                     {
                         // Reads the API version of the shared view, not of the api that built this
                         // object; from version 5 this branch leaves the line empty.
-                        if (A.XB.H.U.Api.ApiVersion < ServerBoxApi.API_VERSION_5)
+                        if (A.ProjectStore.Instance.SelectedProject.Api.ApiVersion < ServerBoxApi.API_VERSION_5)
                         {
                             //alte Info
                             if (Text != null && Text != string.Empty)

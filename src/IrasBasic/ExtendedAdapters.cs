@@ -155,7 +155,7 @@ namespace IrasBasic
                         {
                             IrasProject current = ((Holder<IrasProject>)(sender as View).Tag).Value;
                             current.UserSettings.NotificationJump = subscriptions.subscrCheckBox.Checked;
-                            XB.H.IB();
+                            ProjectStore.Instance.SaveSettings();
                         }
                     };
  
@@ -626,7 +626,7 @@ namespace IrasBasic
         void OpenIrasMap(JSONRevisionEvent tag)
         {
             string url = m_Iproject.Api.GetPdfUrlForEvent(tag);
-            MB.get_C().T(url, tag.mapKey, m_Context, m_Iproject);
+            IrasBasicApp.GetInstance().OpenDocument(url, tag.mapKey, m_Context, m_Iproject);
         }
     }
 

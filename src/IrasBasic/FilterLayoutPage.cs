@@ -156,7 +156,7 @@ namespace IrasBasic
 
             // Every layer the API reports gets one row, in the order returned; an empty result
             // leaves only the neutral row.
-            var layerDefs = A.XB.H.U.Api.GetEventLayerDefinitions();
+            var layerDefs = A.ProjectStore.Instance.SelectedProject.Api.GetEventLayerDefinitions();
 
             _layerFilters = new List<LayerFilterCell>();
 

@@ -12,7 +12,7 @@ namespace IrasBasic
 			/// </summary>
 			internal static void ShowDebug(string message)
 			{
-				Logger.W(A.L.Debug, message);
+				Logger.W(A.LogChannel.Debug, message);
 			}
 		}
 	}

@@ -219,7 +219,7 @@ namespace IrasBasic
 				}
 				catch (Exception ex)
 				{
-					Logger.W(A.L.Debug, "ProjectInit: BoxIdentifier Int Parsing failed" + ex.ToString());
+					Logger.W(A.LogChannel.Debug, "ProjectInit: BoxIdentifier Int Parsing failed" + ex.ToString());
 				}
 
 				return identifier;
@@ -298,7 +298,7 @@ namespace IrasBasic
 						this.projectName = value;
 					}
 
-					A.XB.H.NewEventsReceived(null);
+					A.ProjectStore.Instance.NewEventsReceived(null);
 				}
 			}
 		}
@@ -537,7 +537,7 @@ namespace IrasBasic
 			this.RevisionSettings = new IrasProject.FilterSettings();
 			// Registers the project manager for new events from this API. Each Init call adds one
 			// more registration.
-			this.Api.AddNewEventsReceivedConsumer(A.XB.H);
+			this.Api.AddNewEventsReceivedConsumer(A.ProjectStore.Instance);
 		}
 
 		/// <summary>
@@ -575,7 +575,7 @@ namespace IrasBasic
 				// updated from this same info.
 				if (logo.sk != this.UserSettings.BoxLogoID)
 				{
-					A.AF.V(this.UserSettings.BoxLogoUrl, this.BoxIdentifier);
+					A.LocalStorage.DeleteCachedFile(this.UserSettings.BoxLogoUrl, this.BoxIdentifier);
 				}
 
 				this.UserSettings.BoxLogoID = logo.sk;
@@ -602,7 +602,7 @@ namespace IrasBasic
 			// Copied back after the logo and name steps so the saved settings match what is shown.
 			this.UserSettings.ProjectName = this.ProjectName;
 			this.UserSettings.BoxIdentifier = BoxIdentifier;
-			A.AF.S(this.UserSettings);
+			A.LocalStorage.UpdateUserSettings(this.UserSettings);
 		}
 
 		/// <summary>

@@ -6,11 +6,11 @@ namespace IrasBasic
 	internal enum NotificationTypes
 	{
 		/// <summary>
-		/// The event notifications (MB.Q posts them under id 0).
+		/// The event notifications (IrasBasicApp.ShowNotification posts them under id 0).
 		/// </summary>
 		NotificationIdIndividual = 0,
 		/// <summary>
-		/// The ongoing notification of the background service (MB.P, IrasBackgroundService.StartForeground).
+		/// The ongoing notification of the background service (IrasBasicApp.ShowForegroundNotification, IrasBackgroundService.StartForeground).
 		/// </summary>
 		NotificationIdPersistent = 345345
 	}

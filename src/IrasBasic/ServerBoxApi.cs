@@ -834,7 +834,7 @@ namespace IrasBasic
 			}
 			// The overview persisted for this box is loaded back right away, so the cache is not
 			// empty after a reset.
-			foreach (EventInfo var in A.AF.M(_project.BoxIdentifier))
+			foreach (EventInfo var in A.LocalStorage.LoadEvents(_project.BoxIdentifier))
 			{
 				lock (m_OverviewSyncObject)
 				{
@@ -1004,7 +1004,7 @@ namespace IrasBasic
 							// and in-memory overview of the old box.
 							if (Project.BoxIdentifier != raw_json["identifier"])
 							{
-								A.AF.L(Project.BoxIdentifier);
+								A.LocalStorage.ClearBoxCache(Project.BoxIdentifier);
 
 								lock (m_OverviewSyncObject)
 								{
@@ -1075,7 +1075,7 @@ namespace IrasBasic
 										// ceh tells whether the stored revision data changed. If
 										// it did, both overview caches are dropped so they are
 										// loaded fresh.
-										A.AF.I(raw_json["identifier"], tADD, tIDLE, out bool ceh);
+										A.LocalStorage.UpdateConfiguration(raw_json["identifier"], tADD, tIDLE, out bool ceh);
 										if (ceh == true)
 										{
 											lock (m_OverviewSyncObject)
@@ -1453,7 +1453,7 @@ namespace IrasBasic
 				// cached, as long as a box identifier is known.
 				if (m_serverBoxIdentifier != String.Empty)
 				{
-					A.AF.N(m_serverBoxIdentifier, conv);
+					A.LocalStorage.StoreEvent(m_serverBoxIdentifier, conv);
 				}
 				// Returns true if at least one entry was new. Known orderIDs are skipped rather
 				// than ending the batch, unlike the revision and history helpers.
@@ -1541,7 +1541,7 @@ namespace IrasBasic
 					m_overviewCache = new SortedList<int, EventInfo>();
 					if (overview != null)
 					{
-						A.AF.O(m_serverBoxIdentifier);
+						A.LocalStorage.DeleteEvents(m_serverBoxIdentifier);
 						for (int i = 0; i < overview.Count; i++)
 						{
 							overview[i].orderID = i + 1;
@@ -2686,7 +2686,7 @@ namespace IrasBasic
 						{
 							// The stored UDID for this box is sent if one exists. Otherwise uuid
 							// stays empty.
-							MacAndUDIDMap device = A.AF.GetDevice(m_serverBoxIdentifier);
+							MacAndUDIDMap device = A.LocalStorage.GetDevice(m_serverBoxIdentifier);
 							if (device != null)
 							{
 								uuid = device.UDID;
@@ -2717,7 +2717,7 @@ namespace IrasBasic
 							{
 								if (m_serverBoxIdentifier != String.Empty)
 								{
-									A.AF.SetDevice(new MacAndUDIDMap(m_serverBoxIdentifier, _apn_token));
+									A.LocalStorage.SetDevice(new MacAndUDIDMap(m_serverBoxIdentifier, _apn_token));
 								}
 							}
 						}
@@ -2732,7 +2732,7 @@ namespace IrasBasic
 						{
 							if (m_serverBoxIdentifier != String.Empty)
 							{
-								A.AF.SetDevice(new MacAndUDIDMap(m_serverBoxIdentifier, _apn_token));
+								A.LocalStorage.SetDevice(new MacAndUDIDMap(m_serverBoxIdentifier, _apn_token));
 							}
 						}
 					}

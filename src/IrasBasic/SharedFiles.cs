@@ -9,11 +9,11 @@ namespace IrasBasic
 	internal static class SharedFiles
 	{
 		/// <summary>
-		/// Deletes the document that MB.T writes for the viewer app; a missing file is no error.
+		/// Deletes the document that IrasBasicApp.OpenDocument writes for the viewer app; a missing file is no error.
 		/// </summary>
 		internal static void Delete()
 		{
-			string filePath = Path.Combine(MB.get_E(), MB.IrasX_Downloaded_FileName);
+			string filePath = Path.Combine(IrasBasicApp.GetProjectsPath(), IrasBasicApp.IrasX_Downloaded_FileName);
 			if (File.Exists(filePath))
 			{
 				File.Delete(filePath);

@@ -58,7 +58,7 @@ namespace NoRA
         {
             rootPage = new RootPage();
             rootPage.Master = InitEinstellungsSeite();
-            rootPage.Detail = InitAnzeigeSeite(A.XB.H.U);
+            rootPage.Detail = InitAnzeigeSeite(A.ProjectStore.Instance.SelectedProject);
             MainPage = rootPage;
         }
 
@@ -99,11 +99,11 @@ namespace NoRA
 
         private void InitStartseite()
         {
-            A.XB store = A.XB.H;
-            store.T = this;
+            A.ProjectStore store = A.ProjectStore.Instance;
+            store.Listener = this;
             // The returned list is not used here; the call matters for reading the projects and
             // for the store now knowing this App.
-            store.X();
+            store.ReloadProjects();
         }
 
         private void InitLogging()
@@ -173,7 +173,7 @@ namespace NoRA
                 while (!_isSleeping && loop == _updateLoop)
                 {
                     await Task.Delay(10000);
-                    A.XB.H.S();
+                    A.ProjectStore.Instance.PollProjects();
                 }
             });
         }

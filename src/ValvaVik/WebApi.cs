@@ -306,7 +306,7 @@ namespace ValvaVik
                 using (var client = GetClient())
                 {
 
-                    // 0 (the file cache's call, AF.E) keeps the client's own timeout: HttpClient refuses a zero one.
+                    // 0 (the file cache's call, LocalStorage.GetFileIfNeeded) keeps the client's own timeout: HttpClient refuses a zero one.
                     if (milliSecondsTimeout > 0)
                     client.Timeout = TimeSpan.FromMilliseconds(milliSecondsTimeout);
 

@@ -23,7 +23,7 @@ namespace IrasBasic.Tests
 			box = TestHost.StartBox();
 			folder = TestHost.NewStore(true);
 			var project = TestHost.Selected(TestHost.Project(box.Port));
-			XB.H.S();
+			ProjectStore.Instance.PollProjects();
 			TestHost.WaitFor(() => !project.IsUpdating && project.Connected);
 			Assert.True(project.Connected);
 			return project;

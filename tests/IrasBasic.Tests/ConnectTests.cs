@@ -22,7 +22,7 @@ namespace IrasBasic.Tests
 			{
 				var box = TestHost.StartBox();
 				var project = TestHost.Selected(TestHost.NewProject(box.Port));
-				XB.H.S();
+				ProjectStore.Instance.PollProjects();
 				TestHost.WaitFor(() => !project.IsUpdating);
 
 				Assert.True(project.Connected);
@@ -32,7 +32,7 @@ namespace IrasBasic.Tests
 				Assert.Equal(15, project.Api.ApiVersion);
 				Assert.Equal(3, project.Api.GetLevelInfos().Count);
 
-				// The next poll, as XB's loop makes it (its interval is a hidden number): the box's two events.
+				// The next poll, as ProjectStore's loop makes it (its interval is a hidden number): the box's two events.
 				// The first poll's were dropped: AlarmListModel.UpdateEventLayers clears the layers in a hidden id range.
 				project.DoWork();
 				Assert.Equal(2, project.Api.GetCurrentEvents()[0].Count + project.Api.GetCurrentEvents()[1].Count);

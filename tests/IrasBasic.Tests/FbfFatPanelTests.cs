@@ -92,7 +92,7 @@ namespace IrasBasic.Tests
 					// Its identity and name as the login answer brings them.
 					string id = Guid.NewGuid().ToString("N");
 					project.UpdateByInfo(new Dictionary<string, string> { { "BOXIDENTIFIER", id }, { "PROJEKTNAME", "Hall C" } });
-					XB.H.CB(project);
+					ProjectStore.Instance.AddProject(project);
 					var activity = new FbfActivity { Intent = new Android.Content.Intent().PutExtra("a", id) };
 					activity.PerformCreate(null);
 					// Laid out at 480 by 410: the 464 by 390 panel scaled by 440/464, its button row 421 wide, 54 high.
@@ -107,7 +107,7 @@ namespace IrasBasic.Tests
 				}
 				finally
 				{
-					XB.H.EB(project);
+					ProjectStore.Instance.RemoveProject(project);
 					Android.App.Application.SynchronizationContext = null;
 					LayoutInflater.LayoutFactory = layouts;
 				}

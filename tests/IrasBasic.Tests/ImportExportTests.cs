@@ -37,14 +37,14 @@ namespace IrasBasic.Tests
 					{ ServerUrl = "127.0.0.1:" + (i + 1) + "/" + id, UserName = "admin", Password = "iras", ProjectName = name, PushNotificationOff = true })).ToList();
 				try
 				{
-					XB.H.X();
-					XB.H.CB(projects[0]);
-					XB.H.CB(projects[1]);
+					ProjectStore.Instance.ReloadProjects();
+					ProjectStore.Instance.AddProject(projects[0]);
+					ProjectStore.Instance.AddProject(projects[1]);
 
 					// Export (extra Export="2"): the store's projects to choose, OK, the file name, the password.
 					var export = new ImportActivity { Intent = new Intent().PutExtra("Export", "2") };
 					export.PerformCreate(null);
-					var chooser = (AG)export.FindViewById<ListView>(Resource.Id.list_projects).Adapter;
+					var chooser = (ProjectSelectionAdapter)export.FindViewById<ListView>(Resource.Id.list_projects).Adapter;
 					Assert.Equal(2, Enumerable.Range(0, chooser.Count).Count(i => chooser[i].ServerUrl.EndsWith("/" + id)));
 					export.FindViewById<Button>(Resource.Id.btnImport_lablesOk).PerformClick();
 					// The name as offered: a text and today's short date (with slashes in the invariant and US cultures).
@@ -58,9 +58,9 @@ namespace IrasBasic.Tests
 					string file = ((Android.Net.Uri)sent.Extras.Get(Intent.ExtraStream)).Path;
 					Assert.Equal(Intent.ActionSend, sent.Action);
 					Assert.Equal(Path.Combine(folder, "sdcard", "Download", "iras_projects_exported_" + name.Replace('/', '-') + ".xml"), file);
-					// The chosen projects (AG.D), encrypted with the password: the store stand-in's keys
-					// make AG's loops (A.II bounds) choose none, so this list is empty here.
-					List<IrasProjectUserSettings> chosen = chooser.D;
+					// The chosen projects (ProjectSelectionAdapter.CheckedSettings), encrypted with the password: the store stand-in's keys
+					// make the adapter's loops (A.II bounds) choose none, so this list is empty here.
+					List<IrasProjectUserSettings> chosen = chooser.CheckedSettings;
 
 					// The file opened with the app. Its header is a hidden string (Text.ProjectExportXmlHeader
 					// -> its key, no XML): the import reads the root after the XML declaration, so the test
@@ -85,14 +85,14 @@ namespace IrasBasic.Tests
 					// The right one lists the decrypted projects; OK adds the chosen ones and saves.
 					var import = Open("secret");
 					Assert.Equal(before + 3, dialogs.Count);
-					var listed = (AG)import.FindViewById<ListView>(Resource.Id.list_projects).Adapter;
+					var listed = (ProjectSelectionAdapter)import.FindViewById<ListView>(Resource.Id.list_projects).Adapter;
 					Assert.Equal(chosen.Select(p => p.ServerUrl), Enumerable.Range(0, listed.Count).Select(i => listed[i].ServerUrl));
 					import.FindViewById<Button>(Resource.Id.btnImport_lablesOk).PerformClick();
-					Assert.All(chosen, p => Assert.Contains(AF.P(), s => s.ServerUrl == p.ServerUrl));
+					Assert.All(chosen, p => Assert.Contains(LocalStorage.LoadUserSettings(), s => s.ServerUrl == p.ServerUrl));
 				}
 				finally
 				{
-					projects.ForEach(XB.H.EB);
+					projects.ForEach(ProjectStore.Instance.RemoveProject);
 					Context.ActivityStartRequested -= start;
 					Dialog.DialogShown -= shown;
 					Android.Views.LayoutInflater.LayoutFactory = layouts;

@@ -29,11 +29,11 @@ namespace IrasBasic.Tests
 				var http = TestHost.StartBox(out Box box);
 				var project = Connect(http);
 
-				// XB's next poll (its interval is a hidden number) is the program's own call, DoWork.
+				// ProjectStore's next poll (its interval is a hidden number) is the program's own call, DoWork.
 				int id = box.NewEvent(0, 2, 7, 1, "Lobby smoke");
 				project.DoWork();
 
-				AlarmListModel alarms = XB.H.U.AlarmModel;
+				AlarmListModel alarms = ProjectStore.Instance.SelectedProject.AlarmModel;
 				DF fire = alarms.EventLists[0];
 				Assert.Equal("Fire", fire.Name);
 				EventInfo ev = fire.C.Single(e => e.EventId == id);
@@ -66,13 +66,13 @@ namespace IrasBasic.Tests
 				Intent viewer = null;
 				EventHandler<Intent> started = (sender, intent) => viewer = intent;
 				Context.ActivityStartRequested += started;
-				MB.get_C().L();
-				MB.get_C().T(project.Api.GetPdfUrlForEvent((EventInfo)selected), selected.MediaKey, Android.App.Application.Context, project);
+				IrasBasicApp.GetInstance().CreateFolders();
+				IrasBasicApp.GetInstance().OpenDocument(project.Api.GetPdfUrlForEvent((EventInfo)selected), selected.MediaKey, Android.App.Application.Context, project);
 				TestHost.WaitFor(() => viewer != null, 20);
 				Context.ActivityStartRequested -= started;
 
 				Assert.Equal(Intent.ActionView, viewer.Action);
-				Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(MB.get_E(), MB.IrasX_Downloaded_FileName)));
+				Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(IrasBasicApp.GetProjectsPath(), IrasBasicApp.IrasX_Downloaded_FileName)));
 				http.Stop();
 			});
 		}
@@ -87,14 +87,14 @@ namespace IrasBasic.Tests
 				project.DoWork();
 				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.EventLists[0].C.Single(e => e.EventId == 1));
 				string url = project.Api.GetPdfUrlForEvent((EventInfo)selected);
-				// The cache keeps a row without data when it is handed none (AF.H then fails at its size).
-				AF.H(new Db.FileDBEntry(selected.MediaKey, project.BoxIdentifier, null), project);
+				// The cache keeps a row without data when it is handed none (LocalStorage.StoreFile then fails at its size).
+				LocalStorage.StoreFile(new Db.FileDBEntry(selected.MediaKey, project.BoxIdentifier, null), project);
 
-				MB.get_C().L();
-				MB.get_C().T(url, selected.MediaKey, Android.App.Application.Context, project);
-				TestHost.WaitFor(() => AF.E(project, selected.MediaKey, false, url).Data != null, 20);
+				IrasBasicApp.GetInstance().CreateFolders();
+				IrasBasicApp.GetInstance().OpenDocument(url, selected.MediaKey, Android.App.Application.Context, project);
+				TestHost.WaitFor(() => LocalStorage.GetFileIfNeeded(project, selected.MediaKey, false, url).Data != null, 20);
 
-				Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(AF.E(project, selected.MediaKey, false, url).Data));
+				Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(LocalStorage.GetFileIfNeeded(project, selected.MediaKey, false, url).Data));
 				http.Stop();
 			});
 		}

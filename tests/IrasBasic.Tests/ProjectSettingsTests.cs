@@ -21,7 +21,7 @@ namespace IrasBasic.Tests
 		/// <summary>The page ProjectSettingsActivity.OnCreate builds for the extra boxid, shown as the device shows it.</summary>
 		private static ProjectSettingsPage Open(string boxid)
 		{
-			var page = new ProjectSettingsPage(new ProjectSettingsActivity(), XB.H.V(boxid));
+			var page = new ProjectSettingsPage(new ProjectSettingsActivity(), ProjectStore.Instance.ProjectByBoxIdentifier(boxid));
 			typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(page, true);
 			return page;
 		}
@@ -37,9 +37,9 @@ namespace IrasBasic.Tests
 				var box = TestHost.StartBox();
 				string url = "127.0.0.1:" + box.Port;
 				// A stored project of an earlier test on a box that had this port would be a duplicate.
-				foreach (IrasProject old in XB.H.Y().Where(p => p.UserSettings.ServerUrl == url).ToList())
+				foreach (IrasProject old in ProjectStore.Instance.GetProjects().Where(p => p.UserSettings.ServerUrl == url).ToList())
 				{
-					XB.H.EB(old);
+					ProjectStore.Instance.RemoveProject(old);
 				}
 				var alerts = new System.Collections.Generic.List<string>();
 				MessagingCenter.Subscribe<Page, AlertArguments>(alerts, "Xamarin.SendAlert", (p, a) => { alerts.Add(a.Message); a.SetResult(true); });
@@ -58,24 +58,24 @@ namespace IrasBasic.Tests
 					Field<MyEntry>(page, "passwordEntry").Text = "iras";
 					Field<Button>(page, "saveButton").SendClicked();
 					Field<Button>(page, "closeButton").SendClicked();
-					IrasProject project = Assert.Single(XB.H.Y(), p => p.UserSettings.ServerUrl == url);
-					Assert.Contains(AF.P(), s => s.ServerUrl == url && s.UserName == "admin" && s.Password == "iras" && !s.IsHttpsEnabled);
+					IrasProject project = Assert.Single(ProjectStore.Instance.GetProjects(), p => p.UserSettings.ServerUrl == url);
+					Assert.Contains(LocalStorage.LoadUserSettings(), s => s.ServerUrl == url && s.UserName == "admin" && s.Password == "iras" && !s.IsHttpsEnabled);
 
-					// Connected (XB's poll), it is opened by its box identifier; editing it changes it.
+					// Connected (ProjectStore's poll), it is opened by its box identifier; editing it changes it.
 					project.DoWork();
 					Assert.True(project.Connected);
 					page = Open("SBX0004211");
 					Field<Switch>(page, "onlyAlarmSwitch").IsToggled = true;
 					Field<Button>(page, "saveButton").SendClicked();
 					Field<Button>(page, "closeButton").SendClicked();
-					project = Assert.Single(XB.H.Y(), p => p.UserSettings.ServerUrl == url);
-					Assert.Contains(AF.P(), s => s.ServerUrl == url && s.NofifyOnlyFire);
+					project = Assert.Single(ProjectStore.Instance.GetProjects(), p => p.UserSettings.ServerUrl == url);
+					Assert.Contains(LocalStorage.LoadUserSettings(), s => s.ServerUrl == url && s.NofifyOnlyFire);
 
 					// Deactivate (confirmed) removes it.
 					project.DoWork();
 					Field<Button>(Open("SBX0004211"), "deactivateButton").SendClicked();
-					Assert.DoesNotContain(XB.H.Y(), p => p.UserSettings.ServerUrl == url);
-					Assert.DoesNotContain(AF.P(), s => s.ServerUrl == url);
+					Assert.DoesNotContain(ProjectStore.Instance.GetProjects(), p => p.UserSettings.ServerUrl == url);
+					Assert.DoesNotContain(LocalStorage.LoadUserSettings(), s => s.ServerUrl == url);
 				}
 				finally
 				{

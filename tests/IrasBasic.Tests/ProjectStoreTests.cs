@@ -18,12 +18,12 @@ namespace IrasBasic.Tests
 				TestHost.NewStore();
 
 				var settings = new IrasProjectUserSettings { ServerUrl = "127.0.0.1:9", UserName = "user", Password = "secret"};
-				XB.H.CB(new IrasProject(settings));
+				ProjectStore.Instance.AddProject(new IrasProject(settings));
 
-				var reloaded = XB.H.X();
+				var reloaded = ProjectStore.Instance.ReloadProjects();
 				var project = Assert.Single(reloaded, p => p.UserSettings.ServerUrl == "127.0.0.1:9");
 				Assert.Equal("user", project.UserSettings.UserName);
-				Assert.Contains(AF.P(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
+				Assert.Contains(LocalStorage.LoadUserSettings(), s => s.ServerUrl == "127.0.0.1:9" && s.Password == "secret");
 			});
 		}
 
@@ -34,16 +34,16 @@ namespace IrasBasic.Tests
 			{
 				TestHost.NewStore(true);
 				var first = TestHost.Project(1);
-				XB.H.CB(first);
-				XB.H.CB(TestHost.Project(2));
+				ProjectStore.Instance.AddProject(first);
+				ProjectStore.Instance.AddProject(TestHost.Project(2));
 				var third = TestHost.Selected(TestHost.Project(3));
 
-				XB.H.EB(first);
-				Assert.Same(third, XB.H.U);
+				ProjectStore.Instance.RemoveProject(first);
+				Assert.Same(third, ProjectStore.Instance.SelectedProject);
 
-				var reloaded = XB.H.X();
-				Assert.Contains(XB.H.U, reloaded);
-				Assert.Equal("127.0.0.1:3", XB.H.U.UserSettings.ServerUrl);
+				var reloaded = ProjectStore.Instance.ReloadProjects();
+				Assert.Contains(ProjectStore.Instance.SelectedProject, reloaded);
+				Assert.Equal("127.0.0.1:3", ProjectStore.Instance.SelectedProject.UserSettings.ServerUrl);
 			});
 		}
 
@@ -53,18 +53,18 @@ namespace IrasBasic.Tests
 			return Task.Run(() =>
 			{
 				TestHost.NewStore(true);
-				XB.H.CB(TestHost.Project(1));
+				ProjectStore.Instance.AddProject(TestHost.Project(1));
 				Exception failure = null;
 				var reloads = Task.Run(() =>
 				{
 					for (int i = 0; i < 200; i++)
 					{
-						XB.H.X();
+						ProjectStore.Instance.ReloadProjects();
 					}
 				});
 				while (!reloads.IsCompleted && failure == null)
 				{
-					try { XB.H.V("none"); XB.H.W("none"); XB.H.S(); } catch (Exception ex) { failure = ex; }
+					try { ProjectStore.Instance.ProjectByBoxIdentifier("none"); ProjectStore.Instance.ProjectById("none"); ProjectStore.Instance.PollProjects(); } catch (Exception ex) { failure = ex; }
 				}
 				reloads.Wait();
 				Assert.Null(failure);

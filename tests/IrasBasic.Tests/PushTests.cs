@@ -20,7 +20,7 @@ namespace IrasBasic.Tests
 		/// <summary>The system's part for the one service the app starts itself: MyRegistrationService gets the token.</summary>
 		private static void NewToken(Action start)
 		{
-			string old = XB.H.L;
+			string old = ProjectStore.Instance.PushToken;
 			EventHandler<Intent> system = (sender, intent) =>
 			{
 				if (intent.Component?.Type == typeof(MyRegistrationService))
@@ -28,7 +28,7 @@ namespace IrasBasic.Tests
 			};
 			Context.ServiceStartRequested += system;
 			start();
-			TestHost.WaitFor(() => XB.H.L.Length > 0 && XB.H.L != old);
+			TestHost.WaitFor(() => ProjectStore.Instance.PushToken.Length > 0 && ProjectStore.Instance.PushToken != old);
 			Context.ServiceStartRequested -= system;
 		}
 
@@ -54,7 +54,7 @@ namespace IrasBasic.Tests
 			TestHost.NewStore(true);
 			StartService();
 			var project = TestHost.Project(port);
-			XB.H.CB(project);
+			ProjectStore.Instance.AddProject(project);
 			TestHost.Poll(project);
 			TestHost.WaitFor(() => Tokens(box).Count > 0);
 			return project;
@@ -77,26 +77,26 @@ namespace IrasBasic.Tests
 
 					Assert.True(project.Connected);
 					var token = Assert.Single(Tokens(box));
-					Assert.Equal(XB.H.L, (string)token["key"]);
+					Assert.Equal(ProjectStore.Instance.PushToken, (string)token["key"]);
 					Assert.Equal(project.Api.PushToken, (string)token["key"]);
 
 					// GCM renews the token: MyInstanceIDListenerService registers again, the next poll sends the new one.
 					Android.Gms.Iid.InstanceID.GetInstance(Application.Context).DeleteInstanceID();
 					NewToken(() => new MyInstanceIDListenerService().OnTokenRefresh());
-					Assert.NotEqual((string)token["key"], XB.H.L);
+					Assert.NotEqual((string)token["key"], ProjectStore.Instance.PushToken);
 					TestHost.Poll(project);
-					TestHost.WaitFor(() => Tokens(box).Any(t => (string)t["key"] == XB.H.L));
-					Assert.Contains(Tokens(box), t => (string)t["key"] == XB.H.L);
+					TestHost.WaitFor(() => Tokens(box).Any(t => (string)t["key"] == ProjectStore.Instance.PushToken));
+					Assert.Contains(Tokens(box), t => (string)t["key"] == ProjectStore.Instance.PushToken);
 
 					// Deactivated, the project logs out (LoggedAsync): its token is unregistered first. What the
 					// disconnection then runs fails in AlarmListModel.UpdateEventLayers (hidden layer ids), and LoggedAsync logs it.
-					XB.H.EB(project);
-					TestHost.WaitFor(() => Tokens(box).All(t => (string)t["key"] != XB.H.L));
-					Assert.DoesNotContain(Tokens(box), t => (string)t["key"] == XB.H.L);
+					ProjectStore.Instance.RemoveProject(project);
+					TestHost.WaitFor(() => Tokens(box).All(t => (string)t["key"] != ProjectStore.Instance.PushToken));
+					Assert.DoesNotContain(Tokens(box), t => (string)t["key"] == ProjectStore.Instance.PushToken);
 				}
 				finally
 				{
-					XB.H.L = "";
+					ProjectStore.Instance.PushToken = "";
 					http.Stop();
 				}
 			});
@@ -111,17 +111,17 @@ namespace IrasBasic.Tests
 				try
 				{
 					TestHost.NewStore(true);
-					XB.H.CB(TestHost.Project(http.Port));
+					ProjectStore.Instance.AddProject(TestHost.Project(http.Port));
 					StartService();
 
 					// The projects read again from the store (as NoRA's start does), the next poll registers the token.
-					TestHost.Poll(XB.H.X().Single(p => p.UserSettings.ServerUrl == "127.0.0.1:" + http.Port));
+					TestHost.Poll(ProjectStore.Instance.ReloadProjects().Single(p => p.UserSettings.ServerUrl == "127.0.0.1:" + http.Port));
 					TestHost.WaitFor(() => Tokens(box).Count > 0);
-					Assert.Equal(XB.H.L, (string)Assert.Single(Tokens(box))["key"]);
+					Assert.Equal(ProjectStore.Instance.PushToken, (string)Assert.Single(Tokens(box))["key"]);
 				}
 				finally
 				{
-					XB.H.L = "";
+					ProjectStore.Instance.PushToken = "";
 					http.Stop();
 				}
 			});
@@ -165,7 +165,7 @@ namespace IrasBasic.Tests
 				finally
 				{
 					notifications.Notified -= seen;
-					XB.H.L = "";
+					ProjectStore.Instance.PushToken = "";
 					http.Stop();
 				}
 			});

@@ -49,11 +49,11 @@ namespace IrasBasic.Tests
 			Txt.CurrentLanguage = Txt.CurrentLanguageEN;
 			string folder = Path.Combine(Path.GetTempPath(), "iras-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
-			AF.C(Path.Combine(folder, "IrasCacheDB.db3"));
-			AF.D();
+			LocalStorage.SetFileName(Path.Combine(folder, "IrasCacheDB.db3"));
+			LocalStorage.CheckTables();
 			if (reload)
 			{
-				XB.H.X();
+				ProjectStore.Instance.ReloadProjects();
 			}
 			return folder;
 		}
@@ -74,8 +74,8 @@ namespace IrasBasic.Tests
 		/// <summary>The project added to the store and selected, as the drawer leaves it.</summary>
 		internal static IrasProject Selected(IrasProject project)
 		{
-			XB.H.CB(project);
-			XB.H.U = project;
+			ProjectStore.Instance.AddProject(project);
+			ProjectStore.Instance.SelectedProject = project;
 			return project;
 		}
 
@@ -108,7 +108,7 @@ namespace IrasBasic.Tests
 			}
 		}
 
-		/// <summary>A poll, as XB's loop makes it: what DoWork runs after its awaits stays on this thread, what it throws there is kept from the test process.</summary>
+		/// <summary>A poll, as ProjectStore's loop makes it: what DoWork runs after its awaits stays on this thread, what it throws there is kept from the test process.</summary>
 		internal static void Poll(IrasProject project)
 		{
 			SynchronizationContext.SetSynchronizationContext(new InPlace());

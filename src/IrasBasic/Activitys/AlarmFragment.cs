@@ -137,7 +137,7 @@ namespace IrasBasic.Activitys
 		{
 			this.inflater = inflater;
 			this.v = inflater.Inflate(Resource.Layout.AlarmFragment, container, false);
-			this.project = XB.H.U;
+			this.project = ProjectStore.Instance.SelectedProject;
 			filterTabBar = v.FindViewById<LinearLayout>(Resource.Id.filter_container);
 			multiPagerContainer = v.FindViewById<LinearLayout>(Resource.Id.multi_pager_container);
 			revisionActionBar = v.FindViewById<LinearLayout>(Resource.Id.revision_action_bar);
@@ -198,7 +198,7 @@ namespace IrasBasic.Activitys
 				guiUpdatesSuspended = true;
 				// Detaches this view from the old project's models before attaching it to the new
 				// one, so callbacks stop reaching the outgoing project.
-				if (project != myProject || project == XB.H.U)
+				if (project != myProject || project == ProjectStore.Instance.SelectedProject)
 				{
 					project.AlarmModel.CachedMediaItemsConsumer = null;
 					project.AlarmModel.ConfigurationConsumer = null;
@@ -233,7 +233,7 @@ namespace IrasBasic.Activitys
 			if (!initialized)
 			{
 				instance = this;
-				MB.get_C().J(MainActivity.Instance);
+				IrasBasicApp.GetInstance().AddActivity(MainActivity.Instance);
 				InitializeLayerButtons();
 				initialized = true;
 				PegelgaugeController.MainContext.StartSurfaceWork();
@@ -1387,7 +1387,7 @@ namespace IrasBasic.Activitys
 					if (alarmListModel.SelectedEvent != null)
 					{
 						string pdfUrl = project.Api.GetPdfUrlForEvent(alarmListModel.SelectedEvent);
-						MB.get_C().T(pdfUrl, alarmListModel.SelectedEvent.MediaKey, MainActivity.Instance, project);
+						IrasBasicApp.GetInstance().OpenDocument(pdfUrl, alarmListModel.SelectedEvent.MediaKey, MainActivity.Instance, project);
 					}
 				}
 			}
@@ -1693,7 +1693,7 @@ namespace IrasBasic.Activitys
 				// A project without an image name falls back to the default drawable below.
 				if (project.BoxLogoUrl != "")
 				{
-					revisionImageFile = AF.E(project, IrasPaths.ReviewImageEvent.path, true, project.BoxLogoUrl);
+					revisionImageFile = LocalStorage.GetFileIfNeeded(project, IrasPaths.ReviewImageEvent.path, true, project.BoxLogoUrl);
 				}
 				MainActivity.Instance.RunOnUiThread(() =>
 				{

@@ -49,7 +49,7 @@ namespace IrasBasic.Activitys{
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            MB.get_C().StartNotificationService(this);
+            IrasBasicApp.GetInstance().StartNotificationService(this);
 
             this.OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
 
@@ -101,7 +101,7 @@ namespace IrasBasic.Activitys{
             // A missing extra becomes an empty id; an unknown id falls back to the current
             // project.
             string projectId = this.Intent.GetStringExtra("ProjectId") ?? string.Empty;
-            this.ActiveProject = XB.H.V(projectId) ?? XB.H.U;
+            this.ActiveProject = ProjectStore.Instance.ProjectByBoxIdentifier(projectId) ?? ProjectStore.Instance.SelectedProject;
             this.fatModel = this.ActiveProject.FatModel;
             this.fatModel.Initialize();
             LinearLayout container = this.FindViewById<LinearLayout>(Resource.Id.fatLinearLayoutContainer);
@@ -146,7 +146,7 @@ namespace IrasBasic.Activitys{
             // Back finishes the model and opens the main screen instead of the default back
             // behaviour.
             fatModel.Finish();
-            this.StartActivity(MB.get_C().N(this, null));
+            this.StartActivity(IrasBasicApp.GetInstance().CreateOpenIntent(this, null));
         }
 
         // This method increasesses the leds, textboxes and buttons.

@@ -30,14 +30,14 @@ namespace IrasBasic.Activitys
 		protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
-            MB.get_C().J(this);
+            IrasBasicApp.GetInstance().AddActivity(this);
 			OverridePendingTransition(Resource.Animation.fade_in,Resource.Animation.fade_out);
 			SetContentView(Resource.Layout.fbf);
 			// A missing project id becomes empty; an id that finds no project falls back to the
 			// selected project.
 			var _projectID = Intent.GetStringExtra("a") ?? string.Empty;
 
-			_project = XB.H.V(_projectID) ?? XB.H.U;
+			_project = ProjectStore.Instance.ProjectByBoxIdentifier(_projectID) ?? ProjectStore.Instance.SelectedProject;
 
 			// Model can be null, so the handlers check it before use. The confirm callbacks and
 			// OnCreateDialog do not, and they rely on a dialog only opening once the press

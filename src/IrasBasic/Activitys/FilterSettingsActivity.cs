@@ -16,7 +16,7 @@ namespace IrasBasic.Activitys
 		{
 			base.OnCreate (bundle);
 
-			LoadApplication (new XamarinFormsApp (new FilterLayoutPage (this, XB.H.U.HistorySettings)));
+			LoadApplication (new XamarinFormsApp (new FilterLayoutPage (this, ProjectStore.Instance.SelectedProject.HistorySettings)));
 		}
 
 		/// <summary>

@@ -73,9 +73,9 @@ namespace IrasBasic.Activitys
 				{
 					if (listView.Adapter == null)
 					{
-						projects = XB.H.Z();
+						projects = ProjectStore.Instance.GetUserSettings();
 
-						listView.Adapter = new AG(this, projects, true);
+						listView.Adapter = new ProjectSelectionAdapter(this, projects, true);
 					}
 				}
 		
@@ -169,8 +169,8 @@ namespace IrasBasic.Activitys
 								btnOk.Click += Export_Click;
 								if (listView.Adapter == null)
 								{
-									var sets = XB.H.Z();
-									listView.Adapter = new AG(this, projects, false);
+									var sets = ProjectStore.Instance.GetUserSettings();
+									listView.Adapter = new ProjectSelectionAdapter(this, projects, false);
 								}
 							}
 							catch (Exception ex)
@@ -209,12 +209,12 @@ namespace IrasBasic.Activitys
 		{
 			for (var i = 0; i < projects.Count; i++)
 			{
-				if ((listView.Adapter as AG).C[i])
+				if ((listView.Adapter as ProjectSelectionAdapter).CheckedStates[i])
 				{
-					XB.H.CB(new IrasProject(projects[i]));
+					ProjectStore.Instance.AddProject(new IrasProject(projects[i]));
 				}
 			}
-			XB.H.IB();
+			ProjectStore.Instance.SaveSettings();
 			Finish();
 		}
 
@@ -255,7 +255,7 @@ namespace IrasBasic.Activitys
 									var path2 = Android.OS.Environment.GetExternalStoragePublicDirectory(
 										Android.OS.Environment.DirectoryDownloads).AbsolutePath + "/iras_projects_exported_" + time + ".xml";
 									var sw = new StringWriter();
-									serializer.Serialize(sw, (listView.Adapter as AG).D);
+									serializer.Serialize(sw, (listView.Adapter as ProjectSelectionAdapter).CheckedSettings);
 
 									var iv = new byte[16];
 									var passwBytes = GetHash(passwordInput.Text);

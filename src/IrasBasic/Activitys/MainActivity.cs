@@ -98,14 +98,14 @@ namespace IrasBasic.Activitys
 			// crash report.
 			AndroidEnvironment.UnhandledExceptionRaiser += UnhandledExceptionHandler;
 
-			MB.get_C ().L ();
+			IrasBasicApp.GetInstance ().CreateFolders ();
 
 
             // initialize content
 			SetContentView (Resource.Layout.Main);
 			Xamarin.Forms.Forms.Init (this, savedInstanceState);
 
-          	A.AF.D ();
+          	A.LocalStorage.CheckTables ();
 
 			Xamarin.Forms.Forms.ViewInitialized += (object sender, ViewInitializedEventArgs e) =>
 			{
@@ -175,16 +175,16 @@ namespace IrasBasic.Activitys
 
                 // Load saved Preferences
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
-                MB.get_C().Preferences = prefs;
+                IrasBasicApp.GetInstance().Preferences = prefs;
                 // The preference is stored as a string. When it cannot be parsed, TryParse leaves
                 // timeout at 0, and 0 is what gets passed on. With the default of "10000" the
                 // request timeout is 10 seconds.
                 int timeout; Int32.TryParse(prefs.GetString("service_timeout", "10000"), out timeout);
-                XB.H.RequestTimeout = timeout;
+                ProjectStore.Instance.RequestTimeout = timeout;
                 // Same string storage as above. The default of "300000" polls every 5 minutes, and
                 // an unparsable value leaves 0.
                 int updatetime; Int32.TryParse(prefs.GetString("sync_frequency", "300000"), out updatetime);
-                XB.H.I = updatetime / 1000;
+                ProjectStore.Instance.PollInterval = updatetime / 1000;
             }
             else if (!IsMyServiceRunning())
             {
@@ -192,8 +192,8 @@ namespace IrasBasic.Activitys
             }
             // Refreshed on every creation so the handler always points at the live activity,
             // including after recreation.
-            XB.H.T = this;
-            XB.H.M = true;
+            ProjectStore.Instance.Listener = this;
+            ProjectStore.Instance.IsPolling = true;
 
             UpdateLanguage();
         }
@@ -214,14 +214,14 @@ namespace IrasBasic.Activitys
                 if (extra.ContainsKey("pushurl"))
                 {
                     string url = extra.GetString("pushurl");
-                    IrasProject target = XB.H.V(url);
+                    IrasProject target = ProjectStore.Instance.ProjectByBoxIdentifier(url);
                     // The lookup may return null or the IrasProject.EmptyProject placeholder. Both
                     // mean no matching project, and the push URL is then ignored.
                     if (target != null && target != IrasProject.EmptyProject)
 
                     {
                         SelectedProjectChanged(target);
-                        XB.H.IsStartingFromPushMessage = true;
+                        ProjectStore.Instance.IsStartingFromPushMessage = true;
                         System.Console.WriteLine(url);
                     }
                 }
@@ -242,11 +242,11 @@ namespace IrasBasic.Activitys
                 Instance.StartService(new Intent(this, typeof(IrasBackgroundService)));
             }
 
-            if (XB.H != null)
+            if (ProjectStore.Instance != null)
             {
                 // The drawer opens on its own only when there is more than one project to choose
                 // from.
-                if (XB.H.Y().Count > 1)
+                if (ProjectStore.Instance.GetProjects().Count > 1)
                 {
                     ShowProjectBar();
                 }
@@ -279,7 +279,7 @@ namespace IrasBasic.Activitys
             FindViewById<TextView>(Resource.Id.projectbar_version).Text = Txt.Get(Text.AppVersion);
             ProjectListChanged();
             // Pushes the new texts to every project listener, not just this screen.
-            XB.H.LB();
+            ProjectStore.Instance.NotifyListener();
             alarmFragment.UpdateLanguage();
         }
 
@@ -462,7 +462,7 @@ namespace IrasBasic.Activitys
                                     if (uniqueUrl == null)
                                         uniqueUrl = string.Empty;
 
-                                    IrasProject project = XB.H.V(uniqueUrl);
+                                    IrasProject project = ProjectStore.Instance.ProjectByBoxIdentifier(uniqueUrl);
 
                                     if (project == null)
                                         project = IrasProject.EmptyProject;
@@ -492,7 +492,7 @@ namespace IrasBasic.Activitys
                     // 1. Instantiate an AlertDialog.Builder with its constructor
                     Android.App.AlertDialog.Builder dialog1 = builder1.SetIconAttribute(Resource.Drawable.Warning);
                     // Panels with an API version below 3 get a different confirmation text.
-                    if (XB.H.U.Api.ApiVersion < 3)
+                    if (ProjectStore.Instance.SelectedProject.Api.ApiVersion < 3)
                         dialog1.SetTitle(Txt.Get(Text.RevisionStartConfirmOld));
                     else
                         dialog1.SetTitle(Txt.Get(Text.RevisionStartConfirm));
@@ -509,7 +509,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog3 = builder3.SetTitle(Txt.Get(Text.RevisionHistoryExportOptions));
 
                     // 3. Add Options
-                    builderdialog3.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
+                    builderdialog3.SetItems(GetExportOptions(ProjectStore.Instance.SelectedProject.Api.ExportoptionsRevision), ExportRevisionHistoryTrack_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder3.Create();
                 case DIALOG_EXPORTHISTORY:
@@ -520,7 +520,7 @@ namespace IrasBasic.Activitys
                     Android.App.AlertDialog.Builder builderdialog4 = builder4.SetTitle(Txt.Get(Text.HistoryExportOptions));
 
                     // 3. Add Options
-                    builderdialog4.SetItems(GetExportOptions(XB.H.U.Api.ExportoptionsHistory), ExportHistory_Clicked);
+                    builderdialog4.SetItems(GetExportOptions(ProjectStore.Instance.SelectedProject.Api.ExportoptionsHistory), ExportHistory_Clicked);
                     // 4. Get the AlertDialog from create()
                     return builder4.Create();
 
@@ -587,20 +587,20 @@ namespace IrasBasic.Activitys
         {
             // e.Which is the position in the export options list that GetExportOptions was built
             // from.
-            string url = XB.H.U.Api.GetRevisionExportURL(XB.H.U.Api.ExportoptionsRevision[e.Which].type, new ExportFilter(), AppHelper.NoRevision);
+            string url = ProjectStore.Instance.SelectedProject.Api.GetRevisionExportURL(ProjectStore.Instance.SelectedProject.Api.ExportoptionsRevision[e.Which].type, new ExportFilter(), AppHelper.NoRevision);
             // The file name takes the form "RevisionHistory" plus the date as yyyy-MM-dd, a dot,
             // and the option's extension.
-            String outFileName = "RevisionHistory" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + XB.H.U.Api.ExportoptionsRevision[e.Which].extension;
-            DoDownload(url,outFileName, XB.H.U.Api.ExportoptionsRevision[e.Which].mime);
+            String outFileName = "RevisionHistory" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + ProjectStore.Instance.SelectedProject.Api.ExportoptionsRevision[e.Which].extension;
+            DoDownload(url,outFileName, ProjectStore.Instance.SelectedProject.Api.ExportoptionsRevision[e.Which].mime);
         }
 
         private void ExportHistory_Clicked(object b, Android.Content.DialogClickEventArgs e)
         {
-            string url = XB.H.U.Api.GetHistoryExportURL(XB.H.U.Api.ExportoptionsHistory[e.Which].type, XB.H.U.HistorySettings.GetExportFilter());
+            string url = ProjectStore.Instance.SelectedProject.Api.GetHistoryExportURL(ProjectStore.Instance.SelectedProject.Api.ExportoptionsHistory[e.Which].type, ProjectStore.Instance.SelectedProject.HistorySettings.GetExportFilter());
             // Same pattern as the revision export, with the "DeviceEvents" prefix and the
             // project's history filter.
-            String outFileName = "DeviceEvents" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + XB.H.U.Api.ExportoptionsHistory[e.Which].extension;
-            DoDownload(url, outFileName, XB.H.U.Api.ExportoptionsHistory[e.Which].mime);
+            String outFileName = "DeviceEvents" + System.DateTime.Now.ToString("yyyy-MM-dd") + "." + ProjectStore.Instance.SelectedProject.Api.ExportoptionsHistory[e.Which].extension;
+            DoDownload(url, outFileName, ProjectStore.Instance.SelectedProject.Api.ExportoptionsHistory[e.Which].mime);
         }
 
         private void DoDownload(string protocolUri, string fileName, string mimeType)
@@ -631,7 +631,7 @@ namespace IrasBasic.Activitys
          */       
         private void confirm_SetRevstatus (Object b, Android.Content.DialogClickEventArgs e)
         {      
-            XB.H.U.AlarmModel.StartRevision();
+            ProjectStore.Instance.SelectedProject.AlarmModel.StartRevision();
         }
 
         private async void Restart_CompleteBMZ(Object b, DialogClickEventArgs e)
@@ -647,7 +647,7 @@ namespace IrasBasic.Activitys
 
             // The call is awaited inside async void, so a failure here is not observed by the
             // dialog.
-            await XB.H.U.Api.ExecuteCommand("perform_on_device", "trigger_device_event", data);
+            await ProjectStore.Instance.SelectedProject.Api.ExecuteCommand("perform_on_device", "trigger_device_event", data);
         }
 
         public override void OnBackPressed()
@@ -700,7 +700,7 @@ namespace IrasBasic.Activitys
             if(MainActivity._instance != null)
             {
                 // Stop alarmpolling
-                MB.get_C().K();
+                IrasBasicApp.GetInstance().CloseActivities();
 
                 MainActivity._instance.StopService(new Intent(MainActivity._instance, typeof(IrasBackgroundService)));
                 
@@ -757,19 +757,19 @@ namespace IrasBasic.Activitys
 
         private void ProjectListChangedCall()
         {
-            projectList.Adapter = new IrasListAdapter(this, XB.H.Y());
+            projectList.Adapter = new IrasListAdapter(this, ProjectStore.Instance.GetProjects());
             projectList.ItemClick += (object sender, AdapterView.ItemClickEventArgs e) => {
                 IrasProject project = ((IrasListAdapter)projectList.Adapter)[e.Position];
                 
                 // A tap only sets the selected project in the store. The fragment and list highlight
                 // are updated through SelectedProjectChanged.
-                XB.H.U = project;
+                ProjectStore.Instance.SelectedProject = project;
             };
         }
 
         private void UpdateProjectListCall()
         {
-            (projectList.Adapter as IrasListAdapter).SetNewListAndRefresh(XB.H.Y());
+            (projectList.Adapter as IrasListAdapter).SetNewListAndRefresh(ProjectStore.Instance.GetProjects());
         }
     }
 }

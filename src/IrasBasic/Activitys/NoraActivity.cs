@@ -32,7 +32,7 @@ namespace IrasBasic.Activitys
             Bundle extras = Intent.Extras;	
 			// The project name arrives as an intent extra under a resource-defined key; a missing
 			// extra bundle would throw here before the fallback below is reached.
-			IrasProject irasProject = A.XB.H.V (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
+			IrasProject irasProject = A.ProjectStore.Instance.ProjectByBoxIdentifier (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
 			// An unknown or missing project name falls back to the shared default project instead
 			// of failing.
 			if (irasProject == null)

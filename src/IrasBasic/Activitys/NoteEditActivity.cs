@@ -40,7 +40,7 @@ namespace IrasBasic.Activitys
 			// The same project key as the display activity, so both resolve the project the same
 			// way.
 			string sProjectName = extras.GetString(Application.Context.Resources.GetString(Resource.String.general_key_irasproject));
-			irasProject = A.XB.H.V (sProjectName);
+			irasProject = A.ProjectStore.Instance.ProjectByBoxIdentifier (sProjectName);
 			// Falls back to the default project, so the note editor always receives a non-null
 			// project.
 			if (irasProject == null)

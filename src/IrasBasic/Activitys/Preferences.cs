@@ -169,7 +169,7 @@ namespace IrasBasic.Activitys
 			{
 				try 
 				{
-					ISharedPreferences prefs = MB.get_C().Preferences;
+					ISharedPreferences prefs = IrasBasicApp.GetInstance().Preferences;
 
 					if (key == MainActivity.Instance.Resources.GetString(Resource.String.irasbasic_key_debuginformations)) {
 						bool b = prefs.GetBoolean(MainActivity.Instance.Resources.GetString(Resource.String.irasbasic_key_debuginformations), false);
@@ -203,7 +203,7 @@ namespace IrasBasic.Activitys
 			{
 				try
 				{
-					ISharedPreferences prefs = MB.get_C().Preferences;
+					ISharedPreferences prefs = IrasBasicApp.GetInstance().Preferences;
 
 					if (key == MainActivity.Instance.Resources.GetString(Resource.String.irasbasic_key_start_boot))
 					{
@@ -279,14 +279,14 @@ namespace IrasBasic.Activitys
 			    // parsing fails.
 			    SummaryRefresh();
 
-				ISharedPreferences prefs = MB.get_C().Preferences;
+				ISharedPreferences prefs = IrasBasicApp.GetInstance().Preferences;
 				if (key == MainActivity.Instance.GetString(Resource.String.temper_prefs_telnet)) {
 					Int32 telnetport;
 
 					// A non-numeric entry makes TryParse fail, and the telnet port in use is kept.
 					Boolean success = Int32.TryParse(prefs.GetString(MainActivity.Instance.GetString(Resource.String.temper_prefs_telnet), Application.Context.Resources.GetString(Resource.String.tmp_default_telnet_port)), out telnetport);
 					if (success)
-						XB.H.TelnetPort = telnetport;
+						ProjectStore.Instance.TelnetPort = telnetport;
 				}
 
 				if (key == MainActivity.Instance.GetString(Resource.String.temper_prefs_https)) {
@@ -295,7 +295,7 @@ namespace IrasBasic.Activitys
 					// Falls back to the telnet default resource when unset, and a failed parse
 					// stores 0 as the https port.
 					Boolean success = Int32.TryParse(prefs.GetString(MainActivity.Instance.GetString(Resource.String.temper_prefs_https), Application.Context.Resources.GetString(Resource.String.tmp_default_telnet_port)), out _port);
-                    XB.H.HttpsPort = _port;
+                    ProjectStore.Instance.HttpsPort = _port;
 				}
 			}
 		}

@@ -31,7 +31,7 @@ namespace IrasBasic.Activitys
 
 			Bundle extras = Intent.Extras;
 			// No fallback here, so the settings page may receive a null project.
-			IrasProject irasProject = A.XB.H.V (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
+			IrasProject irasProject = A.ProjectStore.Instance.ProjectByBoxIdentifier (extras.GetString (Application.Context.Resources.GetString(Resource.String.general_key_irasproject)));				
 
 			Page page = new NavigationPage(new A.ProjectSettingsPage(this, irasProject));				
 			LoadApplication (new XamarinFormsApp(page));		

@@ -77,7 +77,7 @@ namespace IrasBasic.BackgroundService
 			Console.WriteLine ("BackgroundServiceGotCalled OnStartCommand");
 			InitInsights ();
 			Console.WriteLine ("OnStartCommand Notifications.DeleteOldNotifaction_S");
-			MB.DeleteOldNotifaction_S ();
+			IrasBasicApp.DeleteOldNotifications ();
 			Console.WriteLine ("OnStartCommand Ini");
 			// This is assigned after InitInsights has run, so on the very first start InitInsights
 			// can use the service path only if an earlier start already set this field.
@@ -108,15 +108,15 @@ namespace IrasBasic.BackgroundService
                 // Polling runs off the main thread and loops until _serviceIsRunning is cleared.
                 _pollingTask = Task.Factory.StartNew(doPolling);
 
-                XB.H.M=true;
+                ProjectStore.Instance.IsPolling=true;
 
 				bool otherProjectFound = false;
 
 				// Every project gets its forced logout reset. otherProjectFound becomes true as
 				// soon as any project differs from the current one.
-				foreach (IrasProject p in XB.H.Y()) {
+				foreach (IrasProject p in ProjectStore.Instance.GetProjects()) {
 
-					if (p != XB.H.U)
+					if (p != ProjectStore.Instance.SelectedProject)
 						otherProjectFound = true;
 
 					p.Api.ResetForcedLogout ();
@@ -127,7 +127,7 @@ namespace IrasBasic.BackgroundService
 				// The started message is shown only when the list holds nothing but the current
 				// project, or is empty.
 				if (!otherProjectFound) {
-					MB.get_C().Q (this.ApplicationContext.ApplicationContext, Txt.Get (Text.AppTitle), Txt.Get (Text.ServiceStartedMessage), false, 314159, MB.NotificationIcon (), null, null,false,false);
+					IrasBasicApp.GetInstance().ShowNotification (this.ApplicationContext.ApplicationContext, Txt.Get (Text.AppTitle), Txt.Get (Text.ServiceStartedMessage), false, 314159, IrasBasicApp.NotificationIcon (), null, null,false,false);
 				}
 			}
 
@@ -179,7 +179,7 @@ namespace IrasBasic.BackgroundService
                 while (_serviceIsRunning)
                 {
 
-                	if (!IrasBasic.Database.IsForeground && XB.H.Y().Count (p =>p.UserSettings.AllwaysPolling|| p.NeedsPolling ()) == 0)
+                	if (!IrasBasic.Database.IsForeground && ProjectStore.Instance.GetProjects().Count (p =>p.UserSettings.AllwaysPolling|| p.NeedsPolling ()) == 0)
 		                {
 			                if (sw.ElapsedMilliseconds > EnableInsights.BACKGROUND_TIMEROUT_MS)
 			                {			                
@@ -196,7 +196,7 @@ namespace IrasBasic.BackgroundService
 					
                     // PollProjects still runs once on the pass that triggers the idle stop,
                     // because the flag is checked only at the top of the loop.
-                    XB.H.S ();
+                    ProjectStore.Instance.PollProjects ();
                     try
                     {
                         // The pulse sets the poll interval. An exception during the sleep is
@@ -266,11 +266,11 @@ namespace IrasBasic.BackgroundService
 				Txt.CurrentLanguage = "en";
 			}
 
-			PendingIntent pendingIntentNewIras = PendingIntent.GetActivity(this.ApplicationContext.ApplicationContext, 0, MB.get_C().N (this.ApplicationContext.ApplicationContext, null), PendingIntentFlags.UpdateCurrent);
+			PendingIntent pendingIntentNewIras = PendingIntent.GetActivity(this.ApplicationContext.ApplicationContext, 0, IrasBasicApp.GetInstance().CreateOpenIntent (this.ApplicationContext.ApplicationContext, null), PendingIntentFlags.UpdateCurrent);
 
 			builder
 				.SetOngoing(true)
-					.SetSmallIcon(MB.NotificationIcon ())
+					.SetSmallIcon(IrasBasicApp.NotificationIcon ())
 					.SetTicker(Txt.Get(Text.ServiceTicker))
 					.SetContentTitle(Txt.Get(Text.ServiceTitle))
 					.SetContentText(Txt.Get(Text.ServiceText))

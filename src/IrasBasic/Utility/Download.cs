@@ -117,9 +117,9 @@ namespace IrasBasic.Utility {
 		void Notify (PendingIntent _pendingIntent, string _text) {
 			// Ausgelagert, verschiedene Versionsabfragen.
             if (m_builder == null) {
-				m_builder = MB.get_C().Q (IrasBackgroundService.ServiceContext, m_title, m_exportname + _text, true, m_notifcationid, MB.NotificationIcon(), _pendingIntent, null, null, false, false);
+				m_builder = IrasBasicApp.GetInstance().ShowNotification (IrasBackgroundService.ServiceContext, m_title, m_exportname + _text, true, m_notifcationid, IrasBasicApp.NotificationIcon(), _pendingIntent, null, null, false, false);
             } else {
-				MB.get_C().S (IrasBackgroundService.ServiceContext, m_builder, m_title, m_exportname + _text, m_notifcationid, _pendingIntent);
+				IrasBasicApp.GetInstance().UpdateNotification (IrasBackgroundService.ServiceContext, m_builder, m_title, m_exportname + _text, m_notifcationid, _pendingIntent);
             }
 		}
 

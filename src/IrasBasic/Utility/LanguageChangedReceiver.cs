@@ -23,7 +23,7 @@ namespace IrasBasic.Utility {
 				}
                 // Each project's connection is forced to reconnect so that it picks up the new
                 // language.
-                foreach (var _proj in XB.H.Y())
+                foreach (var _proj in ProjectStore.Instance.GetProjects())
                 {
 				    _proj.Api.ForceReconnect ();
                 }

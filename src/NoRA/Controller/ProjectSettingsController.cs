@@ -23,7 +23,7 @@ namespace NoRA.Controller
         /// </summary>
         public void Update()
         {
-            viewModel.Projects = A.XB.H.Y().Select(project => new BindableProject(project)).ToList();
+            viewModel.Projects = A.ProjectStore.Instance.GetProjects().Select(project => new BindableProject(project)).ToList();
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace NoRA.Controller
         /// </summary>
         public void SelectProject(IrasProject project)
         {
-            A.XB.H.U = project;
+            A.ProjectStore.Instance.SelectedProject = project;
         }
     }
 }
