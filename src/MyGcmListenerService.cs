@@ -69,7 +69,7 @@ public class MyGcmListenerService : GcmListenerService
                 // Any other message, including one for an unknown project, is written to the
                 // log key by key for diagnosis.
                 foreach (var key in data.KeySet())
-                    Logger.W(EType.Information, "Key {0} Value {1}", key, data.GetString(key));
+                    Logger.Write(EType.Information, "Key {0} Value {1}", key, data.GetString(key));
             }
         }
     }

@@ -10,7 +10,7 @@ namespace A
 {
 internal sealed class AlarmListModel : IrasBasic.IIrasApiAllEventsConsumer, IrasBasic.IIrasApiNewEventsReceivedConsumer
 {
-	Dictionary<int, DF> eventLists;
+	Dictionary<int, MonitorGroup> eventLists;
 
 	IConfigurationConsumer uiConsumer;
 	ICachedMediaItemsConsumer mediaProgressConsumer;
@@ -165,13 +165,13 @@ set {
 	/// added or removed elsewhere. It returns null if copying fails, so callers must check for
 	/// null.
 	/// </summary>
-	internal Dictionary<int, DF> EventLists { get { 
+	internal Dictionary<int, MonitorGroup> EventLists { get { 
 try {
 				lock (eventListsLock) {
-					return new Dictionary<int, DF> (eventLists);
+					return new Dictionary<int, MonitorGroup> (eventLists);
 				}
 			} catch (Exception e) {
-				Logger.W ((LogChannel)II.C ( 4693 ), e.Message + HI.C ( 7426 ) + e.StackTrace);
+				Logger.Write ((LogChannel)II.C ( 4693 ), e.Message + HI.C ( 7426 ) + e.StackTrace);
 				return null;
 			}
 }
@@ -241,9 +241,9 @@ internal void RefreshListNames ()
 	public void ResetLists ()
 	{
 		lock (eventListsLock) {
-		eventLists = new Dictionary<int, DF> ();
-		eventLists.Add (II.C ( 4737 ), new DF (ZenteRen.Txt.Get (IrasBasic.Text.AllEvents), II.C ( 4745 )));
-		eventLists.Add (II.C ( 4749 ), new DF (ZenteRen.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 4757 )));
+		eventLists = new Dictionary<int, MonitorGroup> ();
+		eventLists.Add (II.C ( 4737 ), new MonitorGroup (ZenteRen.Txt.Get (IrasBasic.Text.AllEvents), II.C ( 4745 )));
+		eventLists.Add (II.C ( 4749 ), new MonitorGroup (ZenteRen.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 4757 )));
 		}
 		currentTab = II.C ( 4761 );
 	}
@@ -276,7 +276,7 @@ internal void RefreshListNames ()
 			// position counts the items before the match. If nothing matches, it ends equal to the
 			// list count, which the range check under the lock then replaces with the fallback
 			// index.
-			foreach (IrasBasic.EventInfo item in eventLists [currentTab].C) {
+			foreach (IrasBasic.EventInfo item in eventLists [currentTab].eventList) {
 				if (ReferenceEquals (item, eventInfo)) {
 					found = II.C ( 24524 ) != 0;
 					break;
@@ -296,14 +296,14 @@ internal void RefreshListNames ()
 		lock (selectionLock) {
 				if (eventLists.ContainsKey (currentTab)) {
 					
-					if (eventLists [currentTab].C.Count > position) {
+					if (eventLists [currentTab].eventList.Count > position) {
 					selectedIndex = position;
 				} else {
 		selectedIndex = II.C ( 24544 );
 				}
 
-					if (eventLists [currentTab].C.Count > selectedIndex) {
-						selected = eventLists [currentTab].C [selectedIndex];
+					if (eventLists [currentTab].eventList.Count > selectedIndex) {
+						selected = eventLists [currentTab].eventList [selectedIndex];
 					}
 
 					eventLists [currentTab].SelectedEventIndex = selectedIndex;
@@ -491,7 +491,7 @@ internal void RegisterUserActivity ()
 		foreach (int layer in currentEvents.Keys) {
 				if (eventLists.ContainsKey (layer)) {
 					
-					if (eventLists [layer].C.Count > II.C ( 4841 )) {
+					if (eventLists [layer].eventList.Count > II.C ( 4841 )) {
 					lowest = Math.Min (layer, lowest);
 					}
 				}
@@ -529,7 +529,7 @@ internal void RegisterUserActivity ()
 				} else {
 					// An unknown or empty target layer falls back to a fixed tab, so SelectedLayer never
 					// points at an empty layer list.
-					if (! eventLists.ContainsKey (layer) || eventLists [layer].C.Count == 0) {
+					if (! eventLists.ContainsKey (layer) || eventLists [layer].eventList.Count == 0) {
 						layer = II.C ( 4885 );
 					}
 
@@ -541,8 +541,8 @@ internal void RegisterUserActivity ()
 			selected = null;
 		// The event is reselected only when the stored index is still inside the list.
 		// CurrentTabChanged is cleared only in that case.
-		if (eventLists [currentTab].C.Count> eventLists [currentTab].SelectedEventIndex) {
-				selected = eventLists [currentTab].C [eventLists [currentTab].SelectedEventIndex];
+		if (eventLists [currentTab].eventList.Count> eventLists [currentTab].SelectedEventIndex) {
+				selected = eventLists [currentTab].eventList [eventLists [currentTab].SelectedEventIndex];
 
 			SelectEvent (selected);
 			CurrentTabChanged = II.C ( 4889 ) != 0;
@@ -561,7 +561,7 @@ internal void RegisterUserActivity ()
 			if (layer != II.C ( 4893 ) && layer != II.C ( 4897 ) && layer != II.C ( 4901 )) {
 					newestIdByLayer.Add (layer, II.C ( 4905 ));
 					
-                    foreach (IrasBasic.EventInfo eventInfo in eventLists [layer].C) {
+                    foreach (IrasBasic.EventInfo eventInfo in eventLists [layer].eventList) {
 							newestIdByLayer [layer] = Math.Max (newestIdByLayer [layer], eventInfo.EventId);
 						}
 			}
@@ -593,7 +593,7 @@ internal void RegisterUserActivity ()
 		foreach (int layer in currentEvents.Keys) {
 				if (eventLists.ContainsKey (layer)) {
 
-					eventLists [layer].D (currentEvents [layer]);
+					eventLists [layer].setEventList (currentEvents [layer]);
 				} else {
 					ApplyConfiguration ();
 					// An unknown layer means the definitions are stale. The remaining layers are
@@ -656,7 +656,7 @@ internal async void StopRevision ()
 					}
 					foreach(IrasBasic.EventLayer layer in eventLayerDefinitions) {
 						lock (eventListsLock) {
-							eventLists.Add (layer.LayerId, new DF (layer.Name, layer.LayerId));
+							eventLists.Add (layer.LayerId, new MonitorGroup (layer.Name, layer.LayerId));
 						}
 					}
 		}
@@ -664,7 +664,7 @@ internal async void StopRevision ()
 
 	public void ConfigurationChanged ()
 	{
-		Logger.W ((LogChannel)II.C ( 5009 ), HI.C ( 7431 ));
+		Logger.Write ((LogChannel)II.C ( 5009 ), HI.C ( 7431 ));
 
 		if (api.Project.FbfModel != null) {
 			api.Project.FbfModel.fbfForceClose ();
@@ -676,7 +676,7 @@ internal async void StopRevision ()
 			// configuration changes do not duplicate it.
 			if (!eventLists.ContainsKey (II.C ( 5013 )))
 			{
-				eventLists.Add (II.C ( 5017 ), new DF (ZenteRen.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 5025 )));
+				eventLists.Add (II.C ( 5017 ), new MonitorGroup (ZenteRen.Txt.Get (IrasBasic.Text.NewEvents), II.C ( 5025 )));
 				eventLists [II.C ( 5029 )].Name = ZenteRen.Txt.Get (IrasBasic.Text.MyEvents);
 			}
 		} else {
@@ -736,7 +736,7 @@ internal async void StopRevision ()
 		// Sorted by BMZ, then Gruppe, then Melder, so each placeholder sorts just before the real
 		// entries of its group.
 		events = events.OrderBy((e) => e.BMZ).ThenBy((e) => e.Gruppe).ThenBy((e) => e.Melder).ToList();
-		EventLists [II.C ( 5117 )].C = events;
+		EventLists [II.C ( 5117 )].eventList = events;
 		NotifyUiChanged ();
 	}
 
@@ -776,7 +776,7 @@ internal async void StopRevision ()
 		// Works on a snapshot so the list can change while entries are downloaded. The first pass
 		// counts and sizes what is already cached. Downloading happens only if CacheAllMedia is
 		// set.
-		List<IrasBasic.EventInfo> events = new List<IrasBasic.EventInfo> (eventLists [II.C ( 24676 )].C);
+		List<IrasBasic.EventInfo> events = new List<IrasBasic.EventInfo> (eventLists [II.C ( 24676 )].eventList);
 		foreach (IrasBasic.EventInfo eventInfo in events) {
 				if (cancellation.IsCancellationRequested) {
 					return;
@@ -925,7 +925,7 @@ ApplyCurrentEvents ();
 		} else {
 				IsCameraButtonVisible = II.C ( 5205 ) != 0;
 		}
-		Logger.W ((LogChannel)II.C ( 5209 ), HI.C ( 7500 ));
+		Logger.Write ((LogChannel)II.C ( 5209 ), HI.C ( 7500 ));
 		if (uiConsumer != null) {
 			uiConsumer.UiChanged ();
 		}

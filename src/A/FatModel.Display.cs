@@ -90,7 +90,7 @@ namespace A
 
 		public void NewEventsReceived(EventUpdateEventArgs e)
 		{
-			Logger.W((LogChannel)II.C(5225), HI.C(7578));
+			Logger.Write((LogChannel)II.C(5225), HI.C(7578));
 			this.RefreshDisplay();
 		}
 
@@ -261,7 +261,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				Logger.W((LogChannel)II.C(5481), HI.C(7643) + ex.Message + HI.C(7684) + ex.StackTrace);
+				Logger.Write((LogChannel)II.C(5481), HI.C(7643) + ex.Message + HI.C(7684) + ex.StackTrace);
 			}
 		}
 
@@ -311,7 +311,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				Logger.W((LogChannel)II.C(24720), HI.C(45976) + ex.Message + HI.C(7052) + ex.StackTrace.ToString());
+				Logger.Write((LogChannel)II.C(24720), HI.C(45976) + ex.Message + HI.C(7052) + ex.StackTrace.ToString());
 				throw;
 			}
 		}

@@ -374,11 +374,11 @@ namespace A
 					catch (Exception exc)
 					{
 						Console.WriteLine(Error_Missing_Document_UI + exc.Message + Int_Crlf_Preceeding + exc.StackTrace);
-						Logger.W(A.LogChannel.MB, Error_Missing_Document_UI + exc);
+						Logger.Write(A.LogChannel.MB, Error_Missing_Document_UI + exc);
 					}
 				}
                 // The lookup and the file write run through LoggedAsync rather than in the
-                // caller's flow. Any failure is written to the console and to Logger.W instead of
+                // caller's flow. Any failure is written to the console and to Logger.Write instead of
                 // being thrown.
                 IrasBasic.LoggedAsync.Do(action);
 			}

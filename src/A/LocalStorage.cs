@@ -48,7 +48,7 @@ namespace A
                 {
 
                     var SQLTableAttributes = typeof(T).GetCustomAttributes(true);
-                    Logger.W(A.LogChannel.Debug, "Checking " + typeof(T).Name);
+                    Logger.Write(A.LogChannel.Debug, "Checking " + typeof(T).Name);
                     foreach (var sqltabattrib in SQLTableAttributes)
                     {
                         if (sqltabattrib is SQLite.TableAttribute)
@@ -75,20 +75,20 @@ namespace A
 
                             foreach (var prop in props)
                             {
-                                Logger.W(A.LogChannel.Debug, "Properties: " + prop.Name + "\n");
+                                Logger.Write(A.LogChannel.Debug, "Properties: " + prop.Name + "\n");
                                 var bFound = false;
                                 foreach (var objectcolumn in getCurrentColumnsInObject)
                                 {
                                     if (prop.Name == objectcolumn.Name)
                                     {
-                                        Logger.W(A.LogChannel.Debug, "Column name match.");
+                                        Logger.Write(A.LogChannel.Debug, "Column name match.");
                                         bFound = true;
                                         break;
                                     }
                                 }
                                 if (!bFound)
                                 {
-                                    Logger.W(A.LogChannel.Debug, "Column not found on data object, rebuilding table object, losing data.");
+                                    Logger.Write(A.LogChannel.Debug, "Column not found on data object, rebuilding table object, losing data.");
                                     // CreateTable on an existing table adds missing columns in
                                     // SQLite-net; rows stay in the table, and the log text
                                     // describes a rebuild.
@@ -138,7 +138,7 @@ namespace A
                     // Matches on Url and BoxMac together; the same URL cached for two boxes gives
                     // two rows, and only the first match is used.
                     dbFileEntry = Database.Connection.CreateCommand("SELECT * FROM [FileStore] WHERE [Url]=? AND [BoxMac]=?", sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier).ExecuteQuery<FileDBEntry>().FirstOrDefault<FileDBEntry>();
-                    Logger.W(A.LogChannel.Debug, "Retrieved file entry for: " + sURL);
+                    Logger.Write(A.LogChannel.Debug, "Retrieved file entry for: " + sURL);
                 }
                 catch (Exception ex)
                 {
@@ -160,7 +160,7 @@ namespace A
                         var data = projectRef.WebAccess.GetImageSynchronous(snapshotURL, 0);
                         if (data != null)
                         {
-                            Logger.W(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                            Logger.Write(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                             // The new entry carries the suffixed key, so the next lookup with the
                             // same snapshotURL finds it.
                             dbFileEntry = new FileDBEntry(sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier, data);
@@ -168,7 +168,7 @@ namespace A
                         }
                         else
                         {
-                            Logger.W(A.LogChannel.Debug, "Could not download " + snapshotURL + ".");
+                            Logger.Write(A.LogChannel.Debug, "Could not download " + snapshotURL + ".");
                         }
                     }
                 }
@@ -206,7 +206,7 @@ namespace A
                     try
                     {
                         dbFileEntry = Database.Connection.CreateCommand("SELECT * FROM [FileStore] WHERE [Url]=? AND [BoxMac]=?", sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier).ExecuteQuery<FileDBEntry>().FirstOrDefault<FileDBEntry>();
-                        Logger.W(A.LogChannel.Debug, "Retrieved file entry for: " + sURL);
+                        Logger.Write(A.LogChannel.Debug, "Retrieved file entry for: " + sURL);
                     }
                     catch (Exception ex)
                     {
@@ -221,17 +221,17 @@ namespace A
                     {
                         if (snapshotURL.StartsWith("http"))
                         {
-                            Logger.W(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                            Logger.Write(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                             var data = projectRef.WebAccess.GetImageSynchronous(snapshotURL, 0);
                             if (data != null)
                             {
-                                Logger.W(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
+                                Logger.Write(A.LogChannel.Debug, "Downloaded file entry for: " + snapshotURL + ", storing in database.");
                                 dbFileEntry = new FileDBEntry(sURL + sSnapshotSuffix, projectRef.UserSettings.BoxIdentifier, data);
                                 LocalStorage.StoreFile(dbFileEntry, projectRef);
                             }
                             else
                             {
-                                Logger.W(A.LogChannel.Debug, "Could not download " + snapshotURL + ".");
+                                Logger.Write(A.LogChannel.Debug, "Could not download " + snapshotURL + ".");
                             }
                         }
                     }
@@ -480,7 +480,7 @@ namespace A
                     catch (Exception ex)
                     {
                         IrasBasic.Database.LogExeption(ex);
-                        Logger.W(A.LogChannel.Error, ex.ToString());
+                        Logger.Write(A.LogChannel.Error, ex.ToString());
                     }
                 }
                 return eventInfoList;
@@ -672,7 +672,7 @@ namespace A
                 catch (Exception ex)
                 {
                     IrasBasic.Database.LogExeption(ex);
-                    Logger.W(A.LogChannel.Error, "Could not remove file entry: " + ex);
+                    Logger.Write(A.LogChannel.Error, "Could not remove file entry: " + ex);
                 }
             }
         }

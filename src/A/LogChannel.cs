@@ -1,7 +1,7 @@
 namespace A
 {
 	/// <summary>
-	/// Channel of a log line for Logger.W; most callers cast the channel from a number.
+	/// Channel of a log line for Logger.Write; most callers cast the channel from a number.
 	/// </summary>
 	internal enum LogChannel
 	{

@@ -109,7 +109,7 @@ namespace A {
 		public bool IsPolling {
 			set {
 				if (value) {
-					IrasBasic.Logger.W(A.LogChannel.Info,HI.C(6627)+polling.ToString());
+					IrasBasic.Logger.Write(A.LogChannel.Info,HI.C(6627)+polling.ToString());
 					// If a poll is already running, resetting the counter extends that poll
 					// instead of starting a second loop.
 					if (polling) {
@@ -164,7 +164,7 @@ namespace A {
 		/// Manages the polling Requests.
 		/// </summary>
 		private async void StartPolling() {
-			IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45353));
+			IrasBasic.Logger.Write(A.LogChannel.Info,HI.C(45353));
 			// The await keeps the polling state set until the loop ends or is cancelled, and then
 			// the flag is set back.
 			await this.PollAsync();
@@ -181,7 +181,7 @@ namespace A {
 				if (this.pollCancellation.Token.IsCancellationRequested) {
 					break;
 				}
-				IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45434)+this.pollCounter.ToString());
+				IrasBasic.Logger.Write(A.LogChannel.Info,HI.C(45434)+this.pollCounter.ToString());
 				await Task.Delay(II.C(24368));
 				this.pollCounter+=II.C(24380);
 			}
@@ -194,17 +194,17 @@ namespace A {
 		/// <param name="sek">Sek.</param>
 		private void UpdateProject(IrasProject project,double sek) {
 			if (project!=null) {
-				IrasBasic.Logger.W(A.LogChannel.Info,"StartUpdateOpticClick");
+				IrasBasic.Logger.Write(A.LogChannel.Info,"StartUpdateOpticClick");
 				// StartUpdate is called synchronously so that IsUpdating is already set before PollProjects
 				// checks it again on its next pass.
 				project.StartUpdate();
 				LoggedAsync.Do(delegate {
 					try {
-						IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45479)+project.ProjectName+HI.C(4440)+project.UserSettings.ServerUrl+HI.C(45530)+sek+HI.C(45573));
+						IrasBasic.Logger.Write(A.LogChannel.Info,HI.C(45479)+project.ProjectName+HI.C(4440)+project.UserSettings.ServerUrl+HI.C(45530)+sek+HI.C(45573));
 						project.DoWork();
 						project.FinishUpdate();
 					} catch (Exception ex) {
-						IrasBasic.Logger.W(A.LogChannel.Info,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
+						IrasBasic.Logger.Write(A.LogChannel.Info,HI.C(45576)+ex.Message+"|"+ex.StackTrace.ToString());
 						// Finished here too, or IsUpdating would stay set and PollProjects would skip the
 						// project from then on.
 						project.FinishUpdate();
@@ -239,7 +239,7 @@ namespace A {
 						if (project==this.SelectedProject) {
 							if (IrasBasic.Database.IsForeground) {
 								if (since>=this.PollInterval) {
-									IrasBasic.Logger.W(A.LogChannel.j,HI.C(6721));
+									IrasBasic.Logger.Write(A.LogChannel.j,HI.C(6721));
 									UpdateProject(project,since);
 								}
 								continue;
@@ -262,7 +262,7 @@ namespace A {
 		/// and push a Notification if the poll is not running in Foreground. 
 		/// </summary>
 		public void NewEventsReceived(EventUpdateEventArgs e) {
-			IrasBasic.Logger.W(A.LogChannel.Info,"NewEventsReceived");
+			IrasBasic.Logger.Write(A.LogChannel.Info,"NewEventsReceived");
 			if (e!=null) {
 				bool notifyOnlyFires=e.Project.UserSettings.NofifyOnlyFire;
 				bool notifyOnlyComing=e.Project.UserSettings.NotifyOnlyComming;

@@ -419,7 +419,7 @@ namespace A
           else
           {
             revisionRequestResult = serverBoxApi.GetRevisionData(maxEventId, minEventId, II.C(7337), requestValue);
-            Logger.W((LogChannel) II.C(7341), string.Concat(new object[]
+            Logger.Write((LogChannel) II.C(7341), string.Concat(new object[]
             {
               HI.C(9472),
               maxEventId,
@@ -476,14 +476,14 @@ namespace A
                   lowestId = ev.id;
               }
             }
-            Logger.W((LogChannel) II.C(7389), string.Concat(HI.C(9554), highestId, HI.C(9603), lowestId));
+            Logger.Write((LogChannel) II.C(7389), string.Concat(HI.C(9554), highestId, HI.C(9603), lowestId));
             // Bounds only widen. With maxEventId 120 and minEventId 80, a batch with ids 95 to 130
             // moves the maximum to 130 and leaves the minimum at 80.
             if (maxEventId == 0 || highestId > maxEventId && highestId != 0)
               maxEventId = highestId;
             if (minEventId == 0 || lowestId < minEventId && lowestId != 0)
               minEventId = lowestId;
-            Logger.W((LogChannel) II.C(7413), string.Concat(HI.C(9620), maxEventId, HI.C(9675), minEventId));
+            Logger.Write((LogChannel) II.C(7413), string.Concat(HI.C(9620), maxEventId, HI.C(9675), minEventId));
             int newEventCount = II.C(7437);
             JSONRevisionEvent lastNewEvent = null;
             using (List<JSONRevisionEvent>.Enumerator enumerator = revisionRequestResult.Data.revItems.GetEnumerator())
@@ -616,7 +616,7 @@ namespace A
             {
               Monitor.Exit(overviewLock);
             }
-            Logger.W((LogChannel) II.C(7533), HI.C(9694) + revisionEvents.Count);
+            Logger.Write((LogChannel) II.C(7533), HI.C(9694) + revisionEvents.Count);
             RaiseEventsChanged();
           }
           else
@@ -714,7 +714,7 @@ namespace A
       }
       catch (Exception ex)
       {
-        Logger.W((LogChannel) II.C(7557), HI.C(9761) + ex.ToString());
+        Logger.Write((LogChannel) II.C(7557), HI.C(9761) + ex.ToString());
       }
     }
 

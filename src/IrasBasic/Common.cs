@@ -90,7 +90,7 @@ namespace IrasBasic
 				// default instance.
 				if (source == string.Empty)
 				{
-					Logger.W((LogChannel)II.C(12517), HI.C(36316));
+					Logger.Write((LogChannel)II.C(12517), HI.C(36316));
 					deserialized = true;
 					return t;
 				}
@@ -111,7 +111,7 @@ namespace IrasBasic
 					// callers may still receive null here.
 					if (t == null)
 					{
-						Logger.W((LogChannel)II.C(12525), HI.C(36359) + source);
+						Logger.Write((LogChannel)II.C(12525), HI.C(36359) + source);
 					}
 
 					return t;
@@ -121,15 +121,15 @@ namespace IrasBasic
 			}
 			catch (Exception ex)
 			{
-				Logger.W((LogChannel)II.C(12533), HI.C(36410) + ex);
-				Logger.W((LogChannel)II.C(12537), HI.C(36471) + source);
+				Logger.Write((LogChannel)II.C(12533), HI.C(36410) + ex);
+				Logger.Write((LogChannel)II.C(12537), HI.C(36471) + source);
 
 				// Json.NET can assign null before throwing, so the extra detail is logged only
 				// when no instance remains.
 				if (t == null)
 				{
-					Logger.W((LogChannel)II.C(12541), HI.C(36504) + ex.Message + HI.C(36541) + ex.StackTrace);
-					Logger.W((LogChannel)II.C(12545), HI.C(36359) + source);
+					Logger.Write((LogChannel)II.C(12541), HI.C(36504) + ex.Message + HI.C(36541) + ex.StackTrace);
+					Logger.Write((LogChannel)II.C(12545), HI.C(36359) + source);
 				}
 
 				deserialized = false;
@@ -238,18 +238,18 @@ namespace IrasBasic
 		internal static void WriteToCloud()
 		{
 			Logger.Instance.writeToCloud = true;
-			W(II.C(12565), HI.C(36578));
+			Write(II.C(12565), HI.C(36578));
 		}
 
 		internal static void WriteLocalLogg()
 		{
 			Logger.Instance.writeLocalLog = true;
-			W(II.C(12573), HI.C(36617));
+			Write(II.C(12573), HI.C(36617));
 		}
 
-		internal static void W(object index, string str, params object[] param)
+		internal static void Write(object index, string str, params object[] param)
 		{
-			W(index, string.Format(str, param));
+			Write(index, string.Format(str, param));
 		}
 
 		internal static void AddLogWriter(LogChannel logWriter)
@@ -262,17 +262,17 @@ namespace IrasBasic
 			Logger.Instance.logWriters.Clear();
 		}
 
-		internal static void W(object index, string str)
+		internal static void Write(object index, string str)
 		{
 		}
 
-		internal static void W(object index, string str, string str2)
+		internal static void Write(object index, string str, string str2)
 		{
 			// The second string is Base64 encoded from its UTF-8 bytes, so it cannot break the
 			// line format; for example "ab" becomes "YWI=".
 			string msg = (str2 != null) ? System.Convert.ToBase64String(Encoding.UTF8.GetBytes(str2)) : HI.C(36656);
 
-			W(index, str + HI.C(36675) + msg);
+			Write(index, str + HI.C(36675) + msg);
 		}
 
 		private void HandleMessage(byte[] msgbase)

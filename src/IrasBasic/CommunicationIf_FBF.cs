@@ -119,7 +119,7 @@ namespace IrasBasic
         /// <summary>
         /// liefert FBF-Led-Wert des Lesespeichers
         /// </summary>
-        internal LedState_e FbfWpislLesenLedStateGet(FBFCellID_e fbfCell)
+        internal LedState_e FbfWPLesenLedGet(FBFCellID_e fbfCell)
         {
             LedState_e ret = LedState_e.LedLeuchtetNicht;
             // An unconfigured cell shows its stored state; a configured cell shows it only when
@@ -220,7 +220,7 @@ namespace IrasBasic
         /// Reads the key store; inactive buttons and buttons without
         /// endWithReply always report off.
         /// </summary>
-        public LedState_e FbfWpislLesenLedSet(FBFCellID_e id)
+        public LedState_e FbfWPSchreibenLedGet(FBFCellID_e id)
         {
             if (fbfButtonDictionary.ContainsKey(id) 
                 && (fbfButtonDictionary[id].Typ != ButtonTyp_e.Taster || fbfButtonDictionary[id].active == 0))
@@ -237,7 +237,7 @@ namespace IrasBasic
         /// Three outcomes: the configured name for an active button, an empty string for an
         /// inactive one, and null for an unconfigured cell.
         /// </summary>
-        internal String FbfWpIsLesenTextGet(FBFCellID_e fbfCell)
+        internal String FbfWPLesenTextGet(FBFCellID_e fbfCell)
         {
             if (fbfButtonDictionary.ContainsKey(fbfCell))
             {

@@ -302,7 +302,7 @@ internal sealed class Database
             speech = string.Format("{0} at {1}, {2}", jsonRevEv.eventCodeName, jsonRevEv.systemText, textToSay);
         }
         Plugin.TextToSpeech.CrossTextToSpeech.Current.Speak(speech);
-        Logger.W(LogCategory.Speech, "-------------------------" + speech);
+        Logger.Write(LogCategory.Speech, "-------------------------" + speech);
     }
 
     internal static float DurchsageLauter

@@ -12,7 +12,7 @@ namespace IrasBasic
 			/// </summary>
 			internal static void ShowDebug(string message)
 			{
-				Logger.W(A.LogChannel.Debug, message);
+				Logger.Write(A.LogChannel.Debug, message);
 			}
 		}
 	}

@@ -30,7 +30,7 @@ namespace IrasBasic
 					{
 						// The lowest IRT key holds the persistent alarms. One post event is the
 						// default entry, so more than one means an unacknowledged alarm.
-						if (this.AlarmModel.EventLists[minKey].C.Count > 1 /*default*/)
+						if (this.AlarmModel.EventLists[minKey].eventList.Count > 1 /*default*/)
 						{
 							return true;
 						}
@@ -56,7 +56,7 @@ namespace IrasBasic
 					int minKey = int.MaxValue;
 					// Iterates over a copy so that changes to the model during the scan cannot
 					// break the enumeration.
-					System.Collections.Generic.Dictionary<int, DF> curAlarms = new System.Collections.Generic.Dictionary<int, DF>(this.AlarmModel.EventLists);
+					System.Collections.Generic.Dictionary<int, MonitorGroup> curAlarms = new System.Collections.Generic.Dictionary<int, MonitorGroup>(this.AlarmModel.EventLists);
 					foreach (int key in curAlarms.Keys)
 					{
 						minKey = System.Math.Min(minKey, key);
@@ -70,7 +70,7 @@ namespace IrasBasic
 							// because it is checked as persistent.
 							if (key < 1000 && key != minKey)
 							{
-								if (curAlarms[key].C.Count > 1 /* default */)
+								if (curAlarms[key].eventList.Count > 1 /* default */)
 								{
 									return true;
 								}
@@ -126,12 +126,12 @@ namespace IrasBasic
 				System.Text.StringBuilder result = new System.Text.StringBuilder();
 				foreach (int key in this.AlarmModel.EventLists.Keys)
 				{
-					DF nr = this.AlarmModel.EventLists[key];
+					MonitorGroup nr = this.AlarmModel.EventLists[key];
 					// Keys 0 and 1230 are left out of the overview. Entries are joined with HTML
 					// line breaks.
 					if (key != 0 && key != 1230)
 					{
-						result.Append(nr.Name + ": " + nr.C.Count + "<br />");
+						result.Append(nr.Name + ": " + nr.eventList.Count + "<br />");
 					}
 				}
 

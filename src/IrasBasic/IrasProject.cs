@@ -219,7 +219,7 @@ namespace IrasBasic
 				}
 				catch (Exception ex)
 				{
-					Logger.W(A.LogChannel.Debug, "ProjectInit: BoxIdentifier Int Parsing failed" + ex.ToString());
+					Logger.Write(A.LogChannel.Debug, "ProjectInit: BoxIdentifier Int Parsing failed" + ex.ToString());
 				}
 
 				return identifier;

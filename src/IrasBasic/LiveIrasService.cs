@@ -26,12 +26,12 @@ namespace IrasBasic
 
 		public void Live(string message)
 		{
-			Logger.W(A.LogChannel.Debug, message);
+			Logger.Write(A.LogChannel.Debug, message);
 		}
 
 		public void IrasError(string message)
 		{
-			Logger.W(A.LogChannel.Error, message);
+			Logger.Write(A.LogChannel.Error, message);
 		}
 
 		public void IrasError(Exception ex)

@@ -39,7 +39,7 @@ namespace IrasBasic
 					}
 					catch (Exception ex)
 					{
-						Logger.W((LogChannel)II.C(25428), ex.ToString());
+						Logger.Write((LogChannel)II.C(25428), ex.ToString());
 
 						if (MainActivity.Instance != null)
 						{

@@ -8,13 +8,13 @@ using Environment = System.Environment;
 
 namespace IrasBasic
 {
-   internal sealed class DF
+   internal sealed class MonitorGroup
     {
         #region Constructor
         /// <summary>
         /// A new group starts with the first event selected.
         /// </summary>
-        internal DF(string name, int layerID)
+        internal MonitorGroup(string name, int layerID)
         {
             Name = name;
             LayerId = layerID;
@@ -49,7 +49,7 @@ namespace IrasBasic
         /// Setting a list resets the selection to 0 when the old index falls outside it; a null
         /// value throws here.
         /// </summary>
-        internal List<EventInfo> C
+        internal List<EventInfo> eventList
         {
             set
             {
@@ -74,9 +74,9 @@ namespace IrasBasic
 
         #region Methods
 
-        internal void D(List<EventInfo> eL)
+        internal void setEventList(List<EventInfo> eL)
         {
-            C = eL;
+            eventList = eL;
         }
         #endregion
     }

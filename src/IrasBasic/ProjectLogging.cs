@@ -15,17 +15,17 @@ namespace IrasBasic
 
 		internal void Log(string tag, string message)
 		{
-			Logger.W(A.LogChannel.Info, "[" + this.project.ProjectName + "] " + tag + ": " + message);
+			Logger.Write(A.LogChannel.Info, "[" + this.project.ProjectName + "] " + tag + ": " + message);
 		}
 
 		internal void Log(string message)
 		{
-			Logger.W(A.LogChannel.Info, "[" + this.project.ProjectName + "] " + message);
+			Logger.Write(A.LogChannel.Info, "[" + this.project.ProjectName + "] " + message);
 		}
 
 		internal void LogException(string message)
 		{
-			Logger.W(A.LogChannel.Error, "[" + this.project.ProjectName + "] " + message);
+			Logger.Write(A.LogChannel.Error, "[" + this.project.ProjectName + "] " + message);
 		}
 	}
 }

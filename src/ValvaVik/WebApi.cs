@@ -95,7 +95,7 @@ namespace ValvaVik
                         answer = responseMessageTask.Result.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
                         responseMessageTask.Dispose();
 
-                        Logger.W("new " + method.Method, url, answer);
+                        Logger.Write("new " + method.Method, url, answer);
                     }
                 }
 
@@ -122,7 +122,7 @@ namespace ValvaVik
             }
             catch (Exception e)
             {
-                Logger.W("new " + method.Method + " ERROR", url + Environment.NewLine + "Message: " + e.Message);
+                Logger.Write("new " + method.Method + " ERROR", url + Environment.NewLine + "Message: " + e.Message);
 
                 // Only a TrustFailure wrapped directly inside an AggregateException sets the flag;
                 // any other exception shape leaves it unchanged.
@@ -183,7 +183,7 @@ namespace ValvaVik
 
                         answer = worker;
 
-                        Logger.W("new GETasync", url, answer);
+                        Logger.Write("new GETasync", url, answer);
                     }
                 }
 
@@ -202,7 +202,7 @@ namespace ValvaVik
             }
             catch (Exception e)
             {
-                Logger.W("new GETasync ERROR", url + Environment.NewLine + "Message: " + e.Message);
+                Logger.Write("new GETasync ERROR", url + Environment.NewLine + "Message: " + e.Message);
 
                 if (e is AggregateException)
                 {
@@ -247,7 +247,7 @@ namespace ValvaVik
                             string answer = await response.Content.ReadAsStringAsync();
                             success = response.IsSuccessStatusCode;
 
-                            Logger.W("new POSTjson", url, answer);
+                            Logger.Write("new POSTjson", url, answer);
                         }
                     }
                 }
@@ -353,7 +353,7 @@ namespace ValvaVik
                         }
                         else
                         {
-                            Logger.W("GetImage", "StatusCode: " + result.StatusCode.ToString());
+                            Logger.Write("GetImage", "StatusCode: " + result.StatusCode.ToString());
                             result.Dispose();
                             return null;
                         }
@@ -363,7 +363,7 @@ namespace ValvaVik
             }
             catch (Exception e)
             {
-                Logger.W("new Post Error", "Exception: " + e);
+                Logger.Write("new Post Error", "Exception: " + e);
             }
             return null;
         }

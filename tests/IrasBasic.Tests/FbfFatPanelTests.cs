@@ -42,11 +42,11 @@ namespace IrasBasic.Tests
 					var panel = new Panel();
 					model.fbfGuiUpdaterRef = panel;
 					project.Api.StartElevatedFBFActivity();
-					Assert.Equal(LedState_e.LedLeuchtetNicht, model.FbfWpislLesenLedStateGet(FBFCellID_e._KeyCellLedBrandfallsteuerung));
+					Assert.Equal(LedState_e.LedLeuchtetNicht, model.FbfWPLesenLedGet(FBFCellID_e._KeyCellLedBrandfallsteuerung));
 
 					// The confirm of the "Brandfallsteuerung ab" dialog: the key lights at once and goes to the box.
 					model.FbfKeyBurnUp_Action();
-					Assert.Equal(LedState_e.LedLeuchtet, model.FbfWpislLesenLedSet(FBFCellID_e.Key_Cell_BrandfallsteuerungAb));
+					Assert.Equal(LedState_e.LedLeuchtet, model.FbfWPSchreibenLedGet(FBFCellID_e.Key_Cell_BrandfallsteuerungAb));
 					Func<string, int, int, bool> on = (list, id, value) =>
 						(int)JObject.Parse(box.FbfActors())[list].First(x => (int)x["id"] == id)[list == "LED" ? "LedOn" : "Pressed"] == value;
 					TestHost.WaitFor(() => on("LED", 3, 1));
@@ -57,8 +57,8 @@ namespace IrasBasic.Tests
 					project.DoWork();
 					TestHost.WaitFor(() => panel.Leds > before);
 					Assert.True(panel.Leds > before);
-					Assert.Equal(LedState_e.LedLeuchtet, model.FbfWpislLesenLedStateGet(FBFCellID_e._KeyCellLedBrandfallsteuerung));
-					Assert.Equal(LedState_e.LedLeuchtetNicht, model.FbfWpislLesenLedStateGet(FBFCellID_e._KeyCellLedUeAb));
+					Assert.Equal(LedState_e.LedLeuchtet, model.FbfWPLesenLedGet(FBFCellID_e._KeyCellLedBrandfallsteuerung));
+					Assert.Equal(LedState_e.LedLeuchtetNicht, model.FbfWPLesenLedGet(FBFCellID_e._KeyCellLedUeAb));
 				}
 				finally
 				{

@@ -34,20 +34,20 @@ namespace IrasBasic.Tests
 				project.DoWork();
 
 				AlarmListModel alarms = ProjectStore.Instance.SelectedProject.AlarmModel;
-				DF fire = alarms.EventLists[0];
+				MonitorGroup fire = alarms.EventLists[0];
 				Assert.Equal("Fire", fire.Name);
-				EventInfo ev = fire.C.Single(e => e.EventId == id);
+				EventInfo ev = fire.eventList.Single(e => e.EventId == id);
 				Assert.Equal(2, ev.BMZ);
 				Assert.Equal(7, ev.Gruppe);
-				Assert.DoesNotContain(alarms.EventLists[1].C, e => e.EventId == id);
+				Assert.DoesNotContain(alarms.EventLists[1].eventList, e => e.EventId == id);
 				// The details AlarmListModel.SelectEvent loads for a selected event (object/<id>).
 				Assert.Contains("Lobby smoke", project.Api.GetEventInfoDetail(ev).ToString());
 
 				// Cleared on the box: it leaves the layer with the next poll.
 				box.Clear(id);
 				project.DoWork();
-				Assert.DoesNotContain(alarms.EventLists[0].C, e => e.EventId == id);
-				Assert.Single(alarms.EventLists[0].C);
+				Assert.DoesNotContain(alarms.EventLists[0].eventList, e => e.EventId == id);
+				Assert.Single(alarms.EventLists[0].eventList);
 				http.Stop();
 			});
 		}
@@ -60,7 +60,7 @@ namespace IrasBasic.Tests
 				var http = TestHost.StartBox();
 				var project = Connect(http);
 				project.DoWork();
-				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.EventLists[0].C.Single(e => e.EventId == 1));
+				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.EventLists[0].eventList.Single(e => e.EventId == 1));
 
 				// What AlarmFragment.OnMapPreviewClick does with the selected event.
 				Intent viewer = null;
@@ -85,7 +85,7 @@ namespace IrasBasic.Tests
 				var http = TestHost.StartBox();
 				var project = Connect(http);
 				project.DoWork();
-				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.EventLists[0].C.Single(e => e.EventId == 1));
+				EventInfoDetail selected = project.Api.GetEventInfoDetail(project.AlarmModel.EventLists[0].eventList.Single(e => e.EventId == 1));
 				string url = project.Api.GetPdfUrlForEvent((EventInfo)selected);
 				// The cache keeps a row without data when it is handed none (LocalStorage.StoreFile then fails at its size).
 				LocalStorage.StoreFile(new Db.FileDBEntry(selected.MediaKey, project.BoxIdentifier, null), project);

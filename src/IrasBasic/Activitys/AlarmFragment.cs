@@ -279,7 +279,7 @@ namespace IrasBasic.Activitys
 					}
 					catch (Exception ex)
 					{
-						Logger.W(LogCategory.Error, "UI Change triggered exception: " + ex.Message + "\n" + ex.StackTrace);
+						Logger.Write(LogCategory.Error, "UI Change triggered exception: " + ex.Message + "\n" + ex.StackTrace);
 					}
 				}
 			}
@@ -294,7 +294,7 @@ namespace IrasBasic.Activitys
 			{
 				if (cbdict.ContainsKey(i))
 					if (alarmListModel.EventLists.ContainsKey(i))
-						SetLayerButtonText(cbdict[i], alarmListModel.EventLists[i].Name, alarmListModel.EventLists[i].C);
+						SetLayerButtonText(cbdict[i], alarmListModel.EventLists[i].Name, alarmListModel.EventLists[i].eventList);
 			}
 		}
 		internal void HistoryContentChanged(List<ServerBoxHistoryEvent> history)
@@ -359,7 +359,7 @@ namespace IrasBasic.Activitys
 		/// </summary>
 		private void SelectEventInList(int position)
 		{
-			if (alarmListModel.EventLists[alarmListModel.SelectedLayer].C.Count > position)
+			if (alarmListModel.EventLists[alarmListModel.SelectedLayer].eventList.Count > position)
 			{
 				try
 				{
@@ -376,7 +376,7 @@ namespace IrasBasic.Activitys
 						int ptopos = 0;
 						int gpos;
 						int cpos;
-						EventInfo selectedEvent = alarmListModel.EventLists[alarmListModel.SelectedLayer].C[position];
+						EventInfo selectedEvent = alarmListModel.EventLists[alarmListModel.SelectedLayer].eventList[position];
 						this.expandableListAdapter.FindPosition(selectedEvent, out gpos, out cpos);
 						// Events without a detector or group, and every layer other than revision,
 						// are shown as groups. Only revision events with both values set are
@@ -781,7 +781,7 @@ namespace IrasBasic.Activitys
 					currentSearchPosition = 0;
 				}
 				revSearchString = textEdit.Text.ToLower();
-				List<EventInfo> events = alarmListModel.EventLists[alarmListModel.SelectedLayer].C.Where(MatchesRevisionSearch).ToList();
+				List<EventInfo> events = alarmListModel.EventLists[alarmListModel.SelectedLayer].eventList.Where(MatchesRevisionSearch).ToList();
 				if (events.Count > 0)
 				{
 					if (currentSearchPosition >= events.Count)
@@ -1244,7 +1244,7 @@ namespace IrasBasic.Activitys
 				}
 				catch (Exception ex)
 				{
-					Logger.W(LogCategory.Error, "video error: " + ex);
+					Logger.Write(LogCategory.Error, "video error: " + ex);
 				}
 			}
 		}
@@ -1587,7 +1587,7 @@ namespace IrasBasic.Activitys
 			}
 			catch (Exception e)
 			{
-				Logger.W(LogCategory.Error, "UI update failed: " + e.Message);
+				Logger.Write(LogCategory.Error, "UI update failed: " + e.Message);
 			}
 		}
 
@@ -1724,7 +1724,7 @@ namespace IrasBasic.Activitys
 					catch (Exception ex)
 					{
 						Console.WriteLine("Error Loading List page image: message:" + ex.Message + "  " + ex.StackTrace.ToString());
-						Logger.W(LogCategory.Error, "Error Loading List page image: message:" + ex.Message + "\n" + ex.StackTrace);
+						Logger.Write(LogCategory.Error, "Error Loading List page image: message:" + ex.Message + "\n" + ex.StackTrace);
 					}
 				});
 			}
@@ -1739,15 +1739,15 @@ namespace IrasBasic.Activitys
 		{
 			try
 			{
-				DF layer = alarmListModel.EventLists[alarmListModel.SelectedLayer];
+				MonitorGroup layer = alarmListModel.EventLists[alarmListModel.SelectedLayer];
 				// The adapter is created once and reused with ReloadData on later calls. An
 				// initial selection is made only when the layer has events.
 				if (expandWorkaroundList.Adapter == null)
 				{
-					expandableListAdapter = new AlarmEventAdapter(MainActivity.Instance, layer.C);
+					expandableListAdapter = new AlarmEventAdapter(MainActivity.Instance, layer.eventList);
 					expandWorkaroundList.SetAdapter(expandableListAdapter);
 					expandWorkaroundList.SetGroupIndicator(null);
-					if (layer.C.Count > 0)
+					if (layer.eventList.Count > 0)
 					{
 						SelectEventInList(layer.SelectedEventIndex);
 					}
@@ -1756,7 +1756,7 @@ namespace IrasBasic.Activitys
 				{
 					try
 					{
-						expandableListAdapter.ReloadData(layer.C);
+						expandableListAdapter.ReloadData(layer.eventList);
 						SelectEventInList(layer.SelectedEventIndex);
 					}
 					catch (Exception ex)
@@ -1832,7 +1832,7 @@ namespace IrasBasic.Activitys
 						// handler, which logs it.
 						if (ex.StackTrace.Contains("OutOfMemory"))
 						{
-							Logger.W(LogCategory.Error, "Out of memory while loading the map preview");
+							Logger.Write(LogCategory.Error, "Out of memory while loading the map preview");
 							GC.Collect(GC.MaxGeneration);
 							Console.WriteLine("memory collected after map preview failure");
 						}
@@ -1847,7 +1847,7 @@ namespace IrasBasic.Activitys
 			}
 			catch (Exception ex)
 			{
-				Logger.W(LogCategory.Error, "ERROR while Fill Map view: Message: " + ex.Message);
+				Logger.Write(LogCategory.Error, "ERROR while Fill Map view: Message: " + ex.Message);
 			}
 		}
 
@@ -2096,7 +2096,7 @@ namespace IrasBasic.Activitys
 			catch (Exception e)
 			{
 				Console.WriteLine("FillRevisionData: message:" + e.Message + "  " + e.StackTrace.ToString());
-				Logger.W(LogCategory.Error, e.ToString());
+				Logger.Write(LogCategory.Error, e.ToString());
 			}
 		}
 
@@ -2155,7 +2155,7 @@ namespace IrasBasic.Activitys
 			catch (Exception g)
 			{
 				Console.WriteLine("FillRevisionData: message:" + g.Message + "  " + g.StackTrace.ToString());
-				Logger.W(LogCategory.Error, g.ToString());
+				Logger.Write(LogCategory.Error, g.ToString());
 			}
 		}
 

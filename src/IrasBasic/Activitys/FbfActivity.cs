@@ -130,7 +130,7 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.FbfWpislLesenLedStateGet(key) == LedState_e.On)
+							if(Model.FbfWPLesenLedGet(key) == LedState_e.On)
 							{
 								LedButtons[key].Visibility = ViewStates.Visible;
 								var color = Model.FbfWPLesenColorGet(key);
@@ -154,12 +154,12 @@ namespace IrasBasic.Activitys
 									break;
 								}
 							}
-							else if((int)Model.FbfWpislLesenLedStateGet(key) == (int)FBFLedMode_e.BLINK)
+							else if((int)Model.FbfWPLesenLedGet(key) == (int)FBFLedMode_e.BLINK)
 							{
 								LedButtons[key].Visibility = ViewStates.Visible;
 								LedButtons[key].SetBackgroundForApi(ContextCompat.GetDrawable(this,Resource.Drawable.fbf_button_blink));
 							}
-							else if((int)Model.FbfWpislLesenLedStateGet(key) == (int)FBFLedMode_e.OFF)
+							else if((int)Model.FbfWPLesenLedGet(key) == (int)FBFLedMode_e.OFF)
 							{
 							
 								LedButtons[key].Visibility = ViewStates.Gone;
@@ -184,7 +184,7 @@ namespace IrasBasic.Activitys
 					{
 						if(Model != null)
 						{
-							if(Model.FbfWpislLesenLedSet(key) == LedState_e.On)
+							if(Model.FbfWPSchreibenLedGet(key) == LedState_e.On)
 							{
 								KeyButtons[key].Visibility = ViewStates.Visible;
 								var color = Model.FbfWPLesenColorBlinkGet(key);
@@ -207,12 +207,12 @@ namespace IrasBasic.Activitys
 									break;
 								}
 							}
-							else if((int)Model.FbfWpislLesenLedSet(key) == (int)FBFLedMode_e.BLINK)
+							else if((int)Model.FbfWPSchreibenLedGet(key) == (int)FBFLedMode_e.BLINK)
 							{
 								KeyButtons[key].Visibility = ViewStates.Visible;
 								KeyButtons[key].SetBackgroundForApi(ContextCompat.GetDrawable(this,Resource.Drawable.fbf_key_blink));
 							}
-							else if((int)Model.FbfWpislLesenLedSet(key) == (int)FBFLedMode_e.OFF)
+							else if((int)Model.FbfWPSchreibenLedGet(key) == (int)FBFLedMode_e.OFF)
 							{
 								KeyButtons[key].Visibility = ViewStates.Gone;
 							}
@@ -239,7 +239,7 @@ namespace IrasBasic.Activitys
 			{
 					RunOnUiThread(() =>
 					{
-						var text = Model?.FbfWpIsLesenTextGet(key);
+						var text = Model?.FbfWPLesenTextGet(key);
 						if(text != null)
 						{
 							FBFTexts[key].Text = text;
@@ -339,7 +339,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_btopcenter);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_4) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_4) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input2);
 				}
@@ -347,7 +347,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_btopright);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_5) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_5) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input3);
 				}
@@ -355,7 +355,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_ctopleft);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_6) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_6) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input4);
 				}
@@ -363,7 +363,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_ctopcenter);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_7) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_7) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input5);
 				}
@@ -371,7 +371,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_ctopright);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_8) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_8) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input6);
 				}
@@ -379,7 +379,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_atopleft);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_9) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_9) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input7);
 				}
@@ -387,7 +387,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_atopcenter);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_2) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.KEY_2) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input8);
 				}
@@ -395,7 +395,7 @@ namespace IrasBasic.Activitys
 			txt = FindViewById<TextView>(Resource.Id.text_atopright);
 			if(Model != null)
 			{
-				if(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_1) == null)
+				if(Model.FbfWPLesenTextGet(FBFCellID_e.KEY_1) == null)
 				{
 				    txt.Text = Txt.Get(Text.Input9);
 				}
@@ -421,30 +421,30 @@ namespace IrasBasic.Activitys
 			switch(id)
 			{
 				case Resource.Layout.pop_off:
-				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_5) ?? Txt.Get(Text.PopoffDialogHeader))
+				builder	.SetTitle(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_5) ?? Txt.Get(Text.PopoffDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnXboxConfirm);
 				dialog = builder.Create();
 				break;
 
 				case Resource.Layout.source:
-				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_2) ?? Txt.Get(Text.SourceDialogHeader))
+				builder	.SetTitle(Model.FbfWPLesenTextGet(FBFCellID_e.KEY_2) ?? Txt.Get(Text.SourceDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnSonyConfirm);
 				dialog = builder.Create();
 				break;
 
 				case Resource.Layout.malfunction:
-				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.KEY_1) ?? Txt.Get(Text.MalfunctionDialogHeader))
+				builder	.SetTitle(Model.FbfWPLesenTextGet(FBFCellID_e.KEY_1) ?? Txt.Get(Text.MalfunctionDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnPanasonicConfirm);
 				dialog = builder.Create();
 				break;
 
 				case Resource.Layout.help:
-				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.BUTTON_3) ?? Txt.Get(Text.HelpDialogHeader))
+				builder	.SetTitle(Model.FbfWPLesenTextGet(FBFCellID_e.BUTTON_3) ?? Txt.Get(Text.HelpDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnJVCConfirm);
 				dialog = builder.Create();
 				break;
 				case Resource.Layout.app:
-				builder	.SetTitle(Model.FbfWpIsLesenTextGet(FBFCellID_e.SPLASH) ?? Txt.Get(Text.AppDialogHeader))
+				builder	.SetTitle(Model.FbfWPLesenTextGet(FBFCellID_e.SPLASH) ?? Txt.Get(Text.AppDialogHeader))
 				.SetPositiveButton(Txt.Get (Text.EnableButton),btnOttoConfirm);
 				dialog = builder.Create();
 				break;
@@ -468,7 +468,7 @@ namespace IrasBasic.Activitys
 				}
 				catch (System.Exception e)
 				{
-					Logger.W(LogCategory.Error, e.Message + "\n" + e.StackTrace);
+					Logger.Write(LogCategory.Error, e.Message + "\n" + e.StackTrace);
 				}
 			
 			});

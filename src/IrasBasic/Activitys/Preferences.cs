@@ -120,7 +120,7 @@ namespace IrasBasic.Activitys
 				// For example, a shutdown of 42 ms appends "42 ms" to the localised exit message.
 				closeMessage = Resources.GetString(Resource.String.general_beende_hinweis_ende_nachricht) + stopWatch.ElapsedMilliseconds + " ms";
 
-				Logger.W(LogCategory.Preferences, closeMessage);
+				Logger.Write(LogCategory.Preferences, closeMessage);
 			}
 
 			if (header.Id == Resource.Id.headerimport) {

@@ -46,7 +46,7 @@ namespace IrasBasic.Api
         }
         public void printobj()
         {
-            Logger.W(LogCategory.Debug, bmzNr + "|" + gruppe + "|" + melder);
+            Logger.Write(LogCategory.Debug, bmzNr + "|" + gruppe + "|" + melder);
         }
     }
 

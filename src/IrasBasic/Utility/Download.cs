@@ -109,7 +109,7 @@ namespace IrasBasic.Utility {
 					Notify (pendingIntent, "Done");
 					NotifyComplete ();
 				} catch (Exception _ex) {
-					Logger.W (LogCategory.Download, "DOWNLOAD Exception: " + _ex.Message);
+					Logger.Write (LogCategory.Download, "DOWNLOAD Exception: " + _ex.Message);
 				}
 			}
 		}
@@ -134,7 +134,7 @@ namespace IrasBasic.Utility {
 		}
 
 		void ProgressChanged (object _sender, DownloadProgressChangedEventArgs _args) {
-			Logger.W (LogCategory.Download, "XXXXXXXXX DownloadProgressChanged: " + _args.BytesReceived + "/" + _args.TotalBytesToReceive);
+			Logger.Write (LogCategory.Download, "XXXXXXXXX DownloadProgressChanged: " + _args.BytesReceived + "/" + _args.TotalBytesToReceive);
 			Notify (null, _args.BytesReceived + "/" + _args.TotalBytesToReceive + "B");
 		}
 
